@@ -1,0 +1,27 @@
+using Android.Views;
+using AppCoreUI.Droid.Accessibility;
+using MvvmCross.Binding.Droid.Target;
+using Object = Java.Lang.Object;
+
+namespace AppCoreUI.Droid.Binding
+{
+    public class AdaViewBinding : MvxAndroidTargetBinding
+    {
+        private View ViewGroup => Target as View;
+
+        public AdaViewBinding(View viewGroup) : base(viewGroup)
+        {
+        }
+
+        public override System.Type TargetType => typeof(string);
+
+        /// <summary>
+        /// The bound value is ignored; any update replaces the view's accessibility delegate with
+        /// one built from a null decorator.
+        /// </summary>
+        protected override void SetValueImpl(object target, object value)
+        {
+            ViewGroup.SetAccessibilityDelegate(new ViewAccessibilityDelegate(null));
+        }
+    }
+}
