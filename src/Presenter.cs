@@ -9,7 +9,7 @@ using AppCore.ViewModels;
 using AppCore.ViewModels.Base;
 using AppCoreUI.Droid.Animations;
 using AppCoreUI.Droid.Views;
-using AppCoreUI.Droid.Views.HomeView;
+using static AppCoreUI.Droid.Views.HomeView;
 using Mindscape.Raygun4Net;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Droid.Support.V4;

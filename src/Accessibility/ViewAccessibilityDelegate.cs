@@ -17,8 +17,8 @@ namespace AppCoreUI.Droid.Accessibility {
     public class ViewAccessibilityDelegate : View.AccessibilityDelegate {
         private IAccessibilityDecorator _decorator;
 
-        public ViewAccessibilityDelegate(IAccessibilityDecorator decorator = null) {
-            this._decorator = decorator;
+        public ViewAccessibilityDelegate(IAccessibilityDecorator typeDecorator = null) {
+            this._decorator = typeDecorator;
         }
 
         public override void OnInitializeAccessibilityNodeInfo(View host, AccessibilityNodeInfo info) {

@@ -314,6 +314,11 @@ namespace AppCoreUI.Droid.Adapters
             }
         }
         
+        private View InflateFooterView(ViewGroup parent)
+        {
+            return BindingContext.BindingInflate(_footerLayoutId.Value, parent, false);
+        }
+
         private static View InflateImageGridView(ViewGroup parent, IMvxAndroidBindingContext bindingContext)
         {
             var inflatedView = bindingContext.BindingInflate(Resource.Layout.Vendor_OptionGroup_SelectableOptionItem_ImageGrid, parent, false);

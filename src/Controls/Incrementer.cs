@@ -23,6 +23,7 @@ using Android.Widget;
 using AppCore;
 using AppCoreUI.Droid.Extensions;
 using AppCoreUI.Droid.Helpers;
+using Action = System.Action;
 using MvvmCross.Localization;
 using MvvmCross.Platform;
 using Resource = AppCoreUI.DroidResources.Resource;

@@ -37,6 +37,8 @@ namespace AppCoreUI.Droid.Views
         /// </summary>
         protected virtual int InitialAdaFocusDelay => 350;
 
+        protected const int NativeAdaFocusDelayMilliseconds = 360;
+
         private MvvmCross.Plugins.Messenger.MvxSubscriptionToken _modalChangeToken;
         private int _modalViewCount;
         private bool _loaded;

@@ -1,4 +1,11 @@
 // Stand-in for the ordering API server: a small HTTP service on the loopback address it is given.
-var builder = Microsoft.AspNetCore.Builder.WebApplication.CreateBuilder(args);
-var app = builder.Build();
-app.Run();
+namespace ApiServer
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            ServerHost.Run(args);
+        }
+    }
+}

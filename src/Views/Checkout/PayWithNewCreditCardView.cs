@@ -2,6 +2,7 @@ using System;
 using Android.App;
 using Android.Content;
 using AppCore.ViewModels.Checkout;
+using static AppCore.ViewModels.Checkout.PaymentOptionViewModelBase;
 using Android.OS;
 using Android.Runtime;
 using Android.Text;

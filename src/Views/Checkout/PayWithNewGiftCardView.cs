@@ -5,6 +5,7 @@ using Android.Views;
 using Android.Widget;
 using AppCore.Constants;
 using AppCore.ViewModels.Checkout;
+using static AppCore.ViewModels.Checkout.PaymentOptionViewModelBase;
 using AppCoreUI.Droid.Dialogs;
 using System;
 

@@ -96,7 +96,7 @@ namespace AppCoreUI.Droid.Views.Checkout
             string dispatchDescription = DeliveryMode.Dispatch.GetFriendlyDescription(ViewModel.Restaurant);
             var dispatchChargeDescription = ConfirmDialogFragment.GetInstanceWithTitle(
                     GetLanguage("PlaceOrder_AboutDispatch", dispatchDescription),
-                    versionOrTitle: GetLanguage("Dispatch_DeliveryChargeDescription"));
+                    message: GetLanguage("Dispatch_DeliveryChargeDescription"));
 
             dispatchChargeDescription.Cancelable = false;
             dispatchChargeDescription.SetTargetFragment(this, RequestCodeShowDispatchDescription);

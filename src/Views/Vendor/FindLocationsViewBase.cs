@@ -19,7 +19,7 @@ namespace AppCoreUI.Droid.Views.Vendor
     {
         private const int RequestLocationPermissionId = 101;
 
-        private MellaniaMap _mellaniaMap;
+        private OloMap _mellaniaMap;
         private ListView _restaurantList;
 
         public override string ToolbarFragmentTag => "FindLocationsToolbar";
@@ -32,7 +32,7 @@ namespace AppCoreUI.Droid.Views.Vendor
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
-            _mellaniaMap = view.FindViewById<MellaniaMap>(AppCoreUI.DroidResources.Resource.Id.RestaurantMap);
+            _mellaniaMap = view.FindViewById<OloMap>(AppCoreUI.DroidResources.Resource.Id.RestaurantMap);
             _restaurantList = view.FindViewById<ListView>(AppCoreUI.DroidResources.Resource.Id.Restaurantlist);
             // After a search finishes, accessibility focus moves to the results, or back to the
             // search input when there is nothing to show.
@@ -42,7 +42,7 @@ namespace AppCoreUI.Droid.Views.Vendor
             return view;
         }
 
-        public override MellaniaFragmentBase CreateToolbarFragment()
+        public override OloFragmentBase CreateToolbarFragment()
         {
             return new FindLocationsToolbarFragment();
         }

@@ -5,7 +5,7 @@ using Android.Graphics;
 using Android.OS;
 using Android.Widget;
 using AppCore.Annotations;
-using MellaniaApiClient.Entities;
+using OloApiClient.Entities;
 using AppCoreUI.Droid.Controls;
 using AppCoreUI.Droid.Extensions;
 using AppCore.ViewModels.Vendor;

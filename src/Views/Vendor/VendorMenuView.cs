@@ -39,7 +39,7 @@ namespace AppCoreUI.Droid.Views.Vendor
 
             _recyclerView.SetItemAnimator(new DefaultItemAnimator { SupportsChangeAnimations = true });
             _recyclerView.HasFixedSize = true;
-            _adapter = new VendorMenuRecyclerAdapter(BindingContext, Activity.GetThemeColor(AppCoreUI.DroidResources.Resource.Attribute.mellania_color_background));
+            _adapter = new VendorMenuRecyclerAdapter(BindingContext, Activity.GetThemeColor(AppCoreUI.DroidResources.Resource.Attribute.olo_color_background));
             _recyclerView.Adapter = _adapter;
         }
 
