@@ -12,18 +12,14 @@ using AppCore.Annotations;
 using AppCore.Extensions;
 using AppCore.Payments.Abstract;
 using AppCore.ViewModels.Checkout;
-using AppCoreUI.Resources;
 using AppCoreUI.Droid.Controls;
 using AppCoreUI.Droid.Extensions;
 using AppCoreUI.Droid.Adapters;
 using AppCoreUI.Droid.Logging;
-using AppCoreUI.Droid.Resources;
 using AppCoreUI.Droid.Animations;
 using AppCoreUI.Droid.Decorators;
-using AppCoreUI.Droid.Services;
 using AppCoreUI.Droid.Views;
 using Android.Support.V7.Widget;
-using AppCoreUI.Helpers;
 using AppCore.ViewModels.Adapters.Checkout;
 using AppCoreUI.DroidResources;
 

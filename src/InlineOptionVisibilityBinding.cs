@@ -2,7 +2,6 @@ using MvvmCross.Binding.Droid.Target;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Transitions;
-using AppCoreUI.Droid.Transitions;
 using AppCoreUI.DroidResources;
 
 namespace AppCoreUI.Droid

@@ -13,7 +13,6 @@ using AppCore.Extensions;
 using AppCore.ViewModels.Adapters;
 using AppCoreUI.Droid.Controls;
 using AppCoreUI.Droid.Extensions;
-using AppCoreUI.Droid.Graphics;
 using AppCoreUI.DroidResources;
 using MvvmCross.Binding.Droid.BindingContext;
 using MvvmCross.Core.ViewModels;

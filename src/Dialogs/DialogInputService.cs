@@ -41,25 +41,25 @@ namespace AppCoreUI.Droid.Dialogs
         public Task<string> GetStringAsync(InputDialogParameters parameters, Func<string, bool> validateHandler = null)
         {
             // wrap the delegate in ShowDialogAsync<T> to provide common tasks before and after showing the control specific dialogs
-            return ShowDialogAsync(TextInputDialogTag, tcs => GetInputDialog(parameters, validateHandler, tcs));
+            return ShowDialogAsync<string>(TextInputDialogTag, tcs => GetInputDialog(parameters, validateHandler, tcs));
         }
 
         public Task<ButtonType> GetChoiceAsync(DialogParameters parameters)
         {
             // wrap the delegate in ShowDialogAsync<T> to provide common tasks before and after showing the control specific dialogs
-            return ShowDialogAsync(ChoiceDialogTag, tcs => GetChoiceDialog(parameters, tcs));
+            return ShowDialogAsync<ButtonType>(ChoiceDialogTag, tcs => GetChoiceDialog(parameters, tcs));
         }
 
         public Task<int?> GetChoiceListAsync(ChoiceListDialogParameters parameters)
         {
             // wrap the delegate in ShowDialogAsync<T> to provide common tasks before and after showing the control specific dialogs
-            return ShowDialogAsync(ChoiceListDialogTag, tcs => GetChoiceListDialog(parameters, tcs));
+            return ShowDialogAsync<int?>(ChoiceListDialogTag, tcs => GetChoiceListDialog(parameters, tcs));
         }
 
         public Task<DateTime?> GetDateTimeAsync(DateTimeDialogParameters parameters)
         {
             // wrap the delegate in ShowDialogAsync<T> to provide common tasks before and after showing the control specific dialogs
-            return ShowDialogAsync(DateTimeDialogTag, tcs => GetDateTimeDialog(parameters, tcs));
+            return ShowDialogAsync<DateTime?>(DateTimeDialogTag, tcs => GetDateTimeDialog(parameters, tcs));
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using AppCoreUI.DroidResources;
-using MonkeyCache.LiteDB;
 using Plugin.CurrentActivity;
 
 
@@ -63,7 +62,7 @@ namespace AppCoreUI.Droid.Extensions
         /// </summary>
         /// <param name="button">This Text View</param>
         /// <param name="drawablePosition">Drawable (side) to tint.</param>
-        public static void TintDrawable(this TextView button, CompoundDrawableIndex drawablePosition)
+        public static void TintDrawable(this TextView button, CompoundDrawableIndex drawablePosition = CompoundDrawableIndex.Left)
         {
             // Only the default text colour is used, so the icon does not follow pressed or
             // disabled text colours.
@@ -333,7 +332,7 @@ namespace AppCoreUI.Droid.Extensions
         /// <returns>The color with alpha.</returns>
         /// <param name="color">Color.</param>
         /// <param name="factor">Factor. 0.0-1.0</param>
-        public static int ColorWithAlpha(int color, float factor)
+        public static int ColorWithAlpha(this int color, float factor)
         {
             // Only alpha changes, e.g. alpha 200 with factor 0.5 becomes 100.
             int alpha = (int)(Color.GetAlphaComponent(color) * factor);

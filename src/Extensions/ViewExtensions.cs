@@ -14,7 +14,6 @@ using AppCoreUI.Droid.Accessibility;
 using AppCoreUI.Droid.Controls;
 using AppCoreUI.Droid.Dialogs;
 using AppCoreUI.Droid.Views;
-using AppCoreUI.Logic.Accessibility;
 using MvvmCross.Localization;
 using MvvmCross.Platform;
 using OloApiClient.Entities;

@@ -12,7 +12,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using AppCore.Logging;
-using AppCoreUI.Logging;
 using Firebase.Analytics;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Droid.Platform;

@@ -20,7 +20,6 @@ namespace AppCoreUI.Droid.Views
     using AppCore.ViewModels.Base;
     using AppCoreUI.Droid.Configuration;
     using AppCoreUI.Droid.Extensions;
-    using AppCoreUI.Droid.Presenters;
     using AppCoreUI.Droid.Views.Toolbars;
     using MvvmCross.Binding.BindingContext;
     using MvvmCross.Platform;

@@ -13,7 +13,6 @@ using AppCoreUI.Droid.Accessibility;
 using AppCoreUI.Droid.Dialogs;
 using AppCoreUI.Droid.Extensions;
 using AppCoreUI.DroidResources;
-using AppCoreUI.Framework.Helpers;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Droid.BindingContext;
 using OloApiClient.Entities;
@@ -125,22 +124,22 @@ namespace AppCoreUI.Droid.Views.Checkout
 
         private void OnDeliveryModeActionFinished(int unused)
         {
-            _deliveryModeContainer?.SetAdaFocus(focusDelay: 360, mustSpeak: true);
+            _deliveryModeContainer?.SetAdaFocus(focusDelayMs: 360, announce: true);
         }
 
         private void OnWantedTimeActionFinished(int unused)
         {
-            _wantedTimeContainer?.SetAdaFocus(focusDelay: 360, mustSpeak: true);
+            _wantedTimeContainer?.SetAdaFocus(focusDelayMs: 360, announce: true);
         }
 
         private void OnCouponActionFinished(int unused)
         {
-            _couponInfo?.SetAdaFocus(focusDelay: 360, mustSpeak: true);
+            _couponInfo?.SetAdaFocus(focusDelayMs: 360, announce: true);
         }
 
         private void OnRewardsActionFinished(int focusDelay = 0)
         {
-            _buttonRewards.SetAdaFocus(focusDelay: focusDelay, mustSpeak: true);
+            _buttonRewards.SetAdaFocus(focusDelayMs: focusDelay, announce: true);
         }
 
         /// <summary>
@@ -152,14 +151,14 @@ namespace AppCoreUI.Droid.Views.Checkout
         {
             if (_productList.ChildCount == 0)
             {
-                this.View.FindViewById<TableRow>(Resource.Id.SubtotalRow).SetAdaFocus(focusDelay: 360, mustSpeak: true);
+                this.View.FindViewById<TableRow>(Resource.Id.SubtotalRow).SetAdaFocus(focusDelayMs: 360, announce: true);
                 return;
             }
 
             // Rows are tagged with the product id in UpdateUIFromBasket, so a removed product's id
             // finds nothing and the first row is used.
             var productView = _productList.FindViewWithTag(productId) ?? _productList.GetChildAt(0);
-            productView.SetAdaFocus(focusDelay: 360, mustSpeak: true);
+            productView.SetAdaFocus(focusDelayMs: 360, announce: true);
         }
 
         private string GetAboutDispatchTitle()
@@ -441,7 +440,7 @@ namespace AppCoreUI.Droid.Views.Checkout
                             GetLanguage("Basket_DialogRemovePrompt"),
                             GetLanguage("Basket_DialogCancelPrompt"),
                             null,
-                            product.Id);
+                            new Java.Lang.Long(product.Id));
                         fragment.SetTargetFragment(this, REQUEST_CODE_REMOVE_ITEM);
                         fragment.Show(FragmentManager, "removeItemDlg");
 

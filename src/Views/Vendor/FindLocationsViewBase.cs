@@ -12,6 +12,7 @@ using AppCore.Extensions;
 using AppCore.ViewModels.Vendor;
 using AppCoreUI.Droid.Controls;
 using AppCoreUI.Droid.Views.Toolbars;
+using IMenuItem = Android.Views.IMenuItem;
 
 namespace AppCoreUI.Droid.Views.Vendor
 {

@@ -1,0 +1,8 @@
+namespace AppCore.Configuration
+{
+    public enum CurbsideTrackingProvider
+    {
+        None,
+        Olo
+    }
+}

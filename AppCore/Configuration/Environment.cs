@@ -1,0 +1,9 @@
+namespace AppCore.Configuration
+{
+    public enum Environment
+    {
+        Production,
+        Staging,
+        Development
+    }
+}

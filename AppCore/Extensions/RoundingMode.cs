@@ -1,0 +1,9 @@
+namespace AppCore.Extensions
+{
+    public enum RoundingMode
+    {
+        Down,
+        Up,
+        Round
+    }
+}

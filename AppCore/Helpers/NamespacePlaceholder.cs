@@ -1,0 +1,9 @@
+namespace AppCore.Helpers
+{
+    /// <summary>
+    /// Keeps the namespace, which the platform code imports, in existence; it holds no type yet.
+    /// </summary>
+    internal static class NamespacePlaceholder
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace AppCore
+{
+    /// <summary>
+    /// The platform's screen-reader state and announcements, and the focus setter that moves
+    /// accessibility focus after commands finish.
+    /// </summary>
+    public interface IAccessibilityManager : IDisposable
+    {
+        IAdaFocusSetter FocusSetter { get; }
+        bool IsEnabled { get; }
+        bool IsTouchExploreEnabled { get; }
+        void Announcement(string message, int milliseconds = 100);
+        void LayoutChanged();
+        void RemoveElementInFocusFromCache(string id);
+        bool RestoreElementInFocus(string id, int milliseconds = 750);
+        void SaveElementInFocus(string id);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Reflection;
+
+namespace AppCore.Instrumentation.Diagnostics
+{
+    public interface IStackFrame
+    {
+        MethodBase GetMethod();
+    }
+}

@@ -1,0 +1,8 @@
+namespace AppCore.Instrumentation.Diagnostics
+{
+    public interface IStackTrace
+    {
+        int FrameCount { get; }
+        IStackFrame GetFrame(int index);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace AppCore.Logging
+{
+    /// <summary>
+    /// Where error reports go (the platform registers one, e.g. Raygun).
+    /// </summary>
+    public interface IErrorStore
+    {
+        void Store(Exception ex, IDictionary customData = null, IList<string> tags = null);
+    }
+}

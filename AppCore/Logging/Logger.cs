@@ -1,0 +1,64 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using MvvmCross.Platform;
+
+namespace AppCore.Logging
+{
+    /// <summary>
+    /// Writes log entries to the MvvmCross trace; errors also go to the registered IErrorStore
+    /// with their data.
+    /// </summary>
+    public class Logger : ILogger
+    {
+        public void Error(Exception ex, IDictionary<string, string> data = null)
+        {
+            if (ex == null)
+            {
+                return;
+            }
+
+            Mvx.Error("{0}{1}", ex, Describe(data));
+            Store(ex, data);
+        }
+
+        public void Error(string message, IDictionary<string, string> data = null)
+        {
+            Mvx.Error("{0}{1}", message, Describe(data));
+            Store(new Exception(message), data);
+        }
+
+        public void Warning(string message)
+        {
+            Mvx.Warning("{0}", message);
+        }
+
+        public void Info(string message)
+        {
+            Mvx.Trace("{0}", message);
+        }
+
+        private static string Describe(IDictionary<string, string> data)
+        {
+            return data == null || data.Count == 0 ? string.Empty : " (" + string.Join(", ", data.Select(kv => kv.Key + ": " + kv.Value)) + ")";
+        }
+
+        private static void Store(Exception ex, IDictionary<string, string> data)
+        {
+            if (!Mvx.TryResolve<IErrorStore>(out var store) || store == null)
+            {
+                return;
+            }
+
+            try
+            {
+                store.Store(ex, data == null ? null : new Hashtable(data.ToDictionary(kv => (object)kv.Key, kv => (object)kv.Value)));
+            }
+            catch (Exception storeError)
+            {
+                Mvx.Warning("Error store failed: {0}", storeError.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using System.Linq;
+using System.Threading.Tasks;
+using AppCore.ViewModels.Base;
+using AppCore.ViewModels.User;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// A view model of a checkout step: moves on to the next step that applies.
+    /// </summary>
+    public abstract class CheckoutViewModelBase : ViewModelBase
+    {
+        public Basket CurrentBasket => StateManager?.CurrentBasket;
+
+        public Restaurant Restaurant => StateManager?.CurrentRestaurant;
+
+        /// <summary>
+        /// Opens the first step after <paramref name="completed"/> that applies: upsell (when the
+        /// restaurant suggests products), sign in or guest details, phone number, custom fields,
+        /// then the order review.
+        /// </summary>
+        protected async Task ContinueCheckoutAsync(CheckoutStep completed)
+        {
+            var basket = CurrentBasket;
+            if (basket == null)
+            {
+                return;
+            }
+
+            if (completed < CheckoutStep.Upsell)
+            {
+                var upsells = await ApiClient.GetUpsellsAsync(basket.Id);
+                if (upsells != null && upsells.Count > 0)
+                {
+                    ShowViewModel<UpsellViewModel>();
+                    return;
+                }
+            }
+
+            if (completed < CheckoutStep.SignIn && !IsUserLoggedIn && StateManager?.Guest == null)
+            {
+                ShowViewModel<LoginViewModel>(new { isCheckout = true });
+                return;
+            }
+
+            if (completed < CheckoutStep.Phone && string.IsNullOrWhiteSpace(CurrentUser?.PhoneNumber ?? StateManager?.Guest?.PhoneNumber))
+            {
+                ShowViewModel<CollectPhoneNumberViewModel>();
+                return;
+            }
+
+            if (completed < CheckoutStep.CustomFields && CustomFieldsFor(basket).Any())
+            {
+                ShowViewModel<BasketCustomFieldsViewModel>();
+                return;
+            }
+
+            ShowViewModel<PlaceOrderViewModel>();
+        }
+
+        /// <summary>
+        /// The restaurant's custom fields that apply to the basket's handoff mode.
+        /// </summary>
+        protected System.Collections.Generic.IEnumerable<CustomField> CustomFieldsFor(Basket basket)
+        {
+            var fields = Restaurant?.CustomFields ?? new System.Collections.Generic.List<CustomField>();
+            return fields.Where(f => f.Modes == null || f.Modes.Count == 0 || f.Modes.Contains(basket.DeliveryMode));
+        }
+
+        protected void RaiseBasketChanged()
+        {
+            RaisePropertyChanged(nameof(CurrentBasket));
+            RaisePropertyChanged(nameof(Restaurant));
+        }
+    }
+}

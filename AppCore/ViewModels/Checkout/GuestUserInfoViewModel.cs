@@ -1,0 +1,95 @@
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// A guest's first name, last name and e-mail for the order.
+    /// </summary>
+    public class GuestUserInfoViewModel : CheckoutViewModelBase
+    {
+        public const int FirstNameMissing = 101;
+        public const int LastNameMissing = 102;
+        public const int EmailInvalid = 103;
+
+        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+
+        private string _firstName;
+        private string _lastName;
+        private string _emailAddress;
+        private string _phoneNumber;
+
+        public GuestUserInfoViewModel()
+        {
+            ContinueGuestCheckoutCommand = CreateCommand(ContinueAsync);
+            var guest = StateManager?.Guest;
+            _firstName = guest?.FirstName;
+            _lastName = guest?.LastName;
+            _emailAddress = guest?.EmailAddress;
+            _phoneNumber = guest?.PhoneNumber;
+        }
+
+        public string FirstName
+        {
+            get => _firstName;
+            set => SetProperty(ref _firstName, value);
+        }
+
+        public string LastName
+        {
+            get => _lastName;
+            set => SetProperty(ref _lastName, value);
+        }
+
+        public string EmailAddress
+        {
+            get => _emailAddress;
+            set => SetProperty(ref _emailAddress, value);
+        }
+
+        public string PhoneNumber
+        {
+            get => _phoneNumber;
+            set => SetProperty(ref _phoneNumber, value);
+        }
+
+        /// <summary>
+        /// Its result is 101, 102 or 103 for a missing first name, last name or e-mail.
+        /// </summary>
+        public IMvxCommand ContinueGuestCheckoutCommand { get; }
+
+        private async Task<int> ContinueAsync()
+        {
+            if (string.IsNullOrWhiteSpace(FirstName))
+            {
+                ShowMessage(GetText("GuestUserInfo_FirstNameRequired"));
+                return FirstNameMissing;
+            }
+
+            if (string.IsNullOrWhiteSpace(LastName))
+            {
+                ShowMessage(GetText("GuestUserInfo_LastNameRequired"));
+                return LastNameMissing;
+            }
+
+            if (string.IsNullOrWhiteSpace(EmailAddress) || !EmailPattern.IsMatch(EmailAddress.Trim()))
+            {
+                ShowMessage(GetText("GuestUserInfo_EmailRequired"));
+                return EmailInvalid;
+            }
+
+            StateManager.Guest = new GuestInfo
+            {
+                FirstName = FirstName.Trim(),
+                LastName = LastName.Trim(),
+                EmailAddress = EmailAddress.Trim(),
+                PhoneNumber = string.IsNullOrWhiteSpace(PhoneNumber) ? StateManager.Guest?.PhoneNumber : PhoneNumber.Trim()
+            };
+
+            await ContinueCheckoutAsync(CheckoutStep.SignIn);
+            return CommandSucceeded;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Windows.Input;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// A handoff mode offered for check-in or order setup, with its label.
+    /// </summary>
+    public class HandoffChoice
+    {
+        public HandoffChoice(DeliveryMode mode, string label)
+        {
+            Mode = mode;
+            Label = label;
+        }
+
+        public DeliveryMode Mode { get; }
+
+        public string Label { get; }
+
+        /// <summary>
+        /// Chooses this mode (set by the owning view model).
+        /// </summary>
+        public ICommand SelectCommand { get; set; }
+
+        public override string ToString() => Label;
+    }
+}

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// The signed-in user's rewards for this basket; applying or removing one changes the totals.
+    /// </summary>
+    public class LoyaltyRewardsViewModel : CheckoutViewModelBase
+    {
+        private IList<LoyaltyReward> _rewards = new List<LoyaltyReward>();
+
+        public LoyaltyRewardsViewModel()
+        {
+            ToggleRewardCommand = CreateCommand<LoyaltyReward>(ToggleRewardAsync);
+            CancelCommand = CreateSyncCommand(CloseSelf);
+            DoneCommand = CreateSyncCommand(CloseSelf);
+            ApplyRewardsCommand = DoneCommand;
+            LinkLoyaltyAccountCommand = CreateSyncCommand(() => ShowViewModel<LinkLoyaltyWebViewModel>());
+        }
+
+        public IList<LoyaltyReward> Rewards
+        {
+            get => _rewards;
+            private set
+            {
+                if (SetProperty(ref _rewards, value))
+                {
+                    RaisePropertyChanged(nameof(HasRewards));
+                }
+            }
+        }
+
+        public bool HasRewards => Rewards.Count > 0;
+
+        /// <summary>
+        /// The brand's loyalty site can be linked when it has one.
+        /// </summary>
+        public bool CanLinkLoyaltyAccount => !string.IsNullOrEmpty(Configuration?.ExternalLoyaltySiteUrl);
+
+        public IMvxCommand ToggleRewardCommand { get; }
+
+        public IMvxCommand CancelCommand { get; }
+
+        public IMvxCommand DoneCommand { get; }
+
+        /// <summary>
+        /// Goes back to the basket with the rewards as chosen.
+        /// </summary>
+        public IMvxCommand ApplyRewardsCommand { get; }
+
+        /// <summary>
+        /// The user's points, e.g. "120 points".
+        /// </summary>
+        public string LoyaltyBalance => CurrentUser == null ? null : GetText("LoyaltyRewards_Balance", CurrentUser.LoyaltyPoints);
+
+        public IMvxCommand LinkLoyaltyAccountCommand { get; }
+
+        protected override async Task<bool> LoadAsync()
+        {
+            if (CurrentBasket == null || !IsUserLoggedIn)
+            {
+                return false;
+            }
+
+            Rewards = await ApiClient.GetBasketRewardsAsync(CurrentBasket.Id);
+            return true;
+        }
+
+        private async Task<int> ToggleRewardAsync(LoyaltyReward reward)
+        {
+            if (reward == null)
+            {
+                return CommandSucceeded;
+            }
+
+            var basket = reward.Applied
+                ? await ApiClient.RemoveRewardAsync(CurrentBasket.Id, reward.Reference)
+                : await ApiClient.ApplyRewardAsync(CurrentBasket.Id, reward.Reference);
+            StateManager.CurrentBasket = basket;
+            Rewards = await ApiClient.GetBasketRewardsAsync(basket.Id);
+            RaiseBasketChanged();
+            return Rewards.ToList().FindIndex(r => r.Reference == reward.Reference);
+        }
+    }
+}

@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using AppCore.Extensions;
+using AppCore.Services;
+using AppCore.ViewModels.Adapters.Checkout;
+using AppCore.ViewModels.Base;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// Setting up an order before the menu: handoff mode, time wanted, and a saved or new
+    /// delivery address.
+    /// </summary>
+    public class OrderSetupViewModel : ViewModelBase
+    {
+        private long _restaurantId;
+        private Restaurant _vendor;
+        private DeliveryMode _deliveryMode = DeliveryMode.Pickup;
+        private TimeMode _timeMode = TimeMode.Asap;
+        private DateTime? _timeWanted;
+        private DeliveryAddressViewType _addressViewType = DeliveryAddressViewType.HomeView;
+        private IList<SelectableObject<DeliveryAddress>> _savedAddresses = new List<SelectableObject<DeliveryAddress>>();
+        private string _streetAddress;
+        private string _city;
+        private string _zipCode;
+
+        public OrderSetupViewModel()
+        {
+            SetTimeWantedCommand = CreateCommand(ChooseTimeAsync);
+            SetDeliveryModeCommand = CreateCommand(ChooseDeliveryModeAsync);
+            ManualFireTutorialCommand = CreateSyncCommand(() => ShowMessage(GetText("ManualFire_Tutorial")));
+            DeleteDeliveryAddressCommand = CreateCommand<SelectableObject<DeliveryAddress>>(DeleteAddressAsync);
+            SetDeliveryAddressViewTypeCommand = CreateSyncCommand<DeliveryAddressViewType>(type => AddressViewType = type);
+            SetSavedDeliveryAddressCommand = CreateSyncCommand<SelectableObject<DeliveryAddress>>(SelectAddress);
+            ContinueCommand = CreateCommand(ContinueAsync);
+        }
+
+        public Restaurant Vendor
+        {
+            get => _vendor;
+            private set => SetProperty(ref _vendor, value);
+        }
+
+        public DeliveryMode DeliveryMode
+        {
+            get => _deliveryMode;
+            private set
+            {
+                if (SetProperty(ref _deliveryMode, value))
+                {
+                    RaisePropertyChanged(nameof(RequiresAddress));
+                    RaisePropertyChanged(nameof(DeliveryModeDescription));
+                    RaisePropertyChanged(nameof(IsSavedAddressesVisible));
+                }
+            }
+        }
+
+        public string DeliveryModeDescription => Vendor == null ? null : DeliveryMode.GetFriendlyDescription(Language, Vendor);
+
+        public string TimeWantedDescription => Vendor == null
+            ? null
+            : TimeMode == TimeMode.AdvancedOrder && TimeWanted.HasValue
+                ? DisplayExtensions.FormatDay(TimeWanted.Value) + " " + DisplayExtensions.FormatTime(TimeWanted.Value)
+                : TimeMode.GetFriendlyDescription(Language, Vendor);
+
+        public bool IsManualFire => TimeMode == TimeMode.ManualFire;
+
+        /// <summary>
+        /// The saved addresses show (rather than the new-address form) for delivery with the saved tab chosen.
+        /// </summary>
+        public bool IsSavedAddressesVisible => RequiresAddress && AddressViewType == DeliveryAddressViewType.HomeView;
+
+        public bool RequiresAddress => DeliveryMode == DeliveryMode.Delivery || DeliveryMode == DeliveryMode.Dispatch;
+
+        public TimeMode TimeMode
+        {
+            get => _timeMode;
+            private set
+            {
+                if (SetProperty(ref _timeMode, value))
+                {
+                    RaisePropertyChanged(nameof(TimeWantedDescription));
+                    RaisePropertyChanged(nameof(IsManualFire));
+                }
+            }
+        }
+
+        public DateTime? TimeWanted
+        {
+            get => _timeWanted;
+            private set
+            {
+                if (SetProperty(ref _timeWanted, value))
+                {
+                    RaisePropertyChanged(nameof(TimeWantedDescription));
+                }
+            }
+        }
+
+        public DeliveryAddressViewType AddressViewType
+        {
+            get => _addressViewType;
+            private set
+            {
+                if (SetProperty(ref _addressViewType, value))
+                {
+                    RaisePropertyChanged(nameof(IsSavedAddressesVisible));
+                }
+            }
+        }
+
+        public IList<SelectableObject<DeliveryAddress>> SavedAddresses
+        {
+            get => _savedAddresses;
+            private set
+            {
+                if (SetProperty(ref _savedAddresses, value))
+                {
+                    RaisePropertyChanged(nameof(HasSavedAddresses));
+                }
+            }
+        }
+
+        public bool HasSavedAddresses => SavedAddresses.Count > 0;
+
+        public string StreetAddress
+        {
+            get => _streetAddress;
+            set => SetProperty(ref _streetAddress, value);
+        }
+
+        public string City
+        {
+            get => _city;
+            set => SetProperty(ref _city, value);
+        }
+
+        public string ZipCode
+        {
+            get => _zipCode;
+            set => SetProperty(ref _zipCode, value);
+        }
+
+        public IMvxCommand SetTimeWantedCommand { get; }
+
+        public IMvxCommand SetDeliveryModeCommand { get; }
+
+        public IMvxCommand ManualFireTutorialCommand { get; }
+
+        public IMvxCommand DeleteDeliveryAddressCommand { get; }
+
+        public IMvxCommand SetDeliveryAddressViewTypeCommand { get; }
+
+        public IMvxCommand SetSavedDeliveryAddressCommand { get; }
+
+        public IMvxCommand ContinueCommand { get; }
+
+        public void Init(long restaurantId)
+        {
+            _restaurantId = restaurantId;
+        }
+
+        protected override async Task<bool> LoadAsync()
+        {
+            Vendor = await ApiClient.GetRestaurantAsync(_restaurantId);
+            RaisePropertyChanged(nameof(TimeWantedDescription));
+            RaisePropertyChanged(nameof(DeliveryModeDescription));
+            DeliveryMode = Vendor.SupportedDeliveryModes.FirstOrDefault();
+            if (IsUserLoggedIn)
+            {
+                var addresses = await ApiClient.GetDeliveryAddressesAsync();
+                SavedAddresses = addresses.Select(a => new SelectableObject<DeliveryAddress>(a, a.IsDefault)).ToList();
+            }
+
+            AddressViewType = HasSavedAddresses ? DeliveryAddressViewType.HomeView : DeliveryAddressViewType.EnterDeliveryAddress;
+            return true;
+        }
+
+        private async Task<int> ChooseTimeAsync()
+        {
+            var dialogs = TryResolve<IDialogInputService>();
+            var modes = Vendor.SupportedTimeModes;
+            var index = await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters
+            {
+                Title = GetText("Basket_WantedTimePrompt"),
+                Choices = modes.Select(m => GetText("TimeMode_" + m)).ToList(),
+                SelectedIndex = modes.IndexOf(TimeMode)
+            });
+            if (!index.HasValue)
+            {
+                return CommandSucceeded;
+            }
+
+            TimeMode = modes[index.Value];
+            if (TimeMode == TimeMode.AdvancedOrder)
+            {
+                TimeWanted = await dialogs.GetDateTimeAsync(new DateTimeDialogParameters
+                {
+                    Title = GetText("Basket_WantedTimePrompt"),
+                    MinimumDate = DateTime.Now,
+                    MaximumDate = DateTime.Now.Date.AddDays(Math.Max(1, Vendor.AdvanceOrderDays)),
+                    InitialDate = DateTime.Now.AddMinutes(Vendor.LeadTimeMinutes)
+                });
+            }
+
+            return CommandSucceeded;
+        }
+
+        private async Task<int> ChooseDeliveryModeAsync()
+        {
+            var dialogs = TryResolve<IDialogInputService>();
+            var modes = Vendor.SupportedDeliveryModes;
+            var index = await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters
+            {
+                Title = GetText("Basket_PickupTypePrompt"),
+                Choices = modes.Select(m => GetText("DeliveryMode_" + m)).ToList(),
+                SelectedIndex = modes.IndexOf(DeliveryMode)
+            });
+            if (index.HasValue)
+            {
+                DeliveryMode = modes[index.Value];
+            }
+
+            return CommandSucceeded;
+        }
+
+        private async Task<int> DeleteAddressAsync(SelectableObject<DeliveryAddress> address)
+        {
+            var index = SavedAddresses.IndexOf(address);
+            if (address == null)
+            {
+                return CommandSucceeded;
+            }
+
+            await ApiClient.DeleteDeliveryAddressAsync(address.Item.Id);
+            SavedAddresses = SavedAddresses.Where(a => a != address).ToList();
+            return Math.Max(0, Math.Min(index, SavedAddresses.Count - 1));
+        }
+
+        private void SelectAddress(SelectableObject<DeliveryAddress> address)
+        {
+            foreach (var saved in SavedAddresses)
+            {
+                saved.IsSelected = saved == address;
+            }
+        }
+
+        private async Task<int> ContinueAsync()
+        {
+            DeliveryAddress address = null;
+            if (RequiresAddress)
+            {
+                address = AddressViewType == DeliveryAddressViewType.HomeView
+                    ? SavedAddresses.FirstOrDefault(a => a.IsSelected)?.Item
+                    : new DeliveryAddress { StreetAddress = StreetAddress, City = City, ZipCode = ZipCode };
+                if (address == null || string.IsNullOrWhiteSpace(address.StreetAddress) || string.IsNullOrWhiteSpace(address.City) || string.IsNullOrWhiteSpace(address.ZipCode))
+                {
+                    ShowMessage(GetText("OrderSetup_AddressRequired"));
+                    return CommandFailed;
+                }
+            }
+
+            var basket = StateManager.CurrentBasket;
+            if (basket == null || basket.RestaurantId != _restaurantId)
+            {
+                basket = await ApiClient.CreateBasketAsync(_restaurantId);
+            }
+
+            basket = await ApiClient.SetDeliveryModeAsync(basket.Id, DeliveryMode);
+            if (address != null)
+            {
+                basket = await ApiClient.SetDeliveryAddressAsync(basket.Id, address);
+            }
+
+            basket = await ApiClient.SetTimeWantedAsync(basket.Id, TimeMode, TimeMode == TimeMode.AdvancedOrder ? TimeWanted : null);
+            StateManager.CurrentRestaurant = Vendor;
+            StateManager.CurrentBasket = basket;
+            ShowViewModel<Vendor.VendorMenuViewModel>(new { restaurantId = _restaurantId });
+            return CommandSucceeded;
+        }
+    }
+}

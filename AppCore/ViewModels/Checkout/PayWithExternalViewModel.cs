@@ -1,0 +1,18 @@
+using System;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// Part of the total paid through an external payment provider.
+    /// </summary>
+    public class PayWithExternalViewModel : PaymentOptionViewModelBase
+    {
+        protected override PaymentType PaymentType => PaymentType.External;
+
+        protected override void FillPayment(PaymentMethod payment)
+        {
+            payment.ExternalReference = payment.ExternalReference ?? Guid.NewGuid().ToString("N");
+        }
+    }
+}

@@ -1,0 +1,227 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using AppCore.Services;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// Part of the total paid with a new card: number, expiry, CVV, zip and billing country,
+    /// typed or scanned with the camera.
+    /// </summary>
+    public class PayWithNewCreditCardViewModel : PaymentOptionViewModelBase
+    {
+        /// <summary>
+        /// What happened with a card scan (for analytics).
+        /// </summary>
+        public enum CardScanEventType
+        {
+            Success,
+            Cancel,
+            Prompt
+        }
+
+        private static readonly string[] Countries = { "United States", "Canada", "United Kingdom", "Australia", "Mexico" };
+
+        private string _cardNumber;
+        private string _expiryMonth;
+        private int? _expiryYear;
+        private string _cvv;
+        private string _zipCode;
+        private string _country = Countries[0];
+        private bool _saveOnFile;
+
+        public PayWithNewCreditCardViewModel()
+        {
+            SelectCountryCommand = CreateCommand(SelectCountryAsync);
+        }
+
+        public string CardNumber
+        {
+            get => _cardNumber;
+            set => SetProperty(ref _cardNumber, value);
+        }
+
+        public string ExpiryMonth
+        {
+            get => _expiryMonth;
+            set => SetProperty(ref _expiryMonth, value);
+        }
+
+        /// <summary>
+        /// Four digits (two are taken as 20xx); null while the field is empty.
+        /// </summary>
+        public int? ExpiryYear
+        {
+            get => _expiryYear;
+            set => SetProperty(ref _expiryYear, value);
+        }
+
+        public string CVV
+        {
+            get => _cvv;
+            set => SetProperty(ref _cvv, value);
+        }
+
+        public string ZipCode
+        {
+            get => _zipCode;
+            set => SetProperty(ref _zipCode, value);
+        }
+
+        public string Country
+        {
+            get => _country;
+            set => SetProperty(ref _country, value);
+        }
+
+        /// <summary>
+        /// Keep the card for later orders (signed-in users only).
+        /// </summary>
+        public bool SaveOnFile
+        {
+            get => _saveOnFile;
+            set => SetProperty(ref _saveOnFile, value);
+        }
+
+        public bool CanSaveOnFile => IsUserLoggedIn;
+
+        public IMvxCommand SelectCountryCommand { get; }
+
+        protected override PaymentType PaymentType => PaymentType.CreditCard;
+
+        public void LogCardScanEvent(CardScanEventType eventType)
+        {
+            LogEvent("CardScan", eventType.ToString(), string.Empty);
+        }
+
+        protected override async Task<bool> LoadAsync()
+        {
+            var loaded = await base.LoadAsync();
+            if (ExistingPayment != null)
+            {
+                CardNumber = ExistingPayment.CardNumber;
+                ExpiryMonth = ExistingPayment.ExpiryMonth.ToString("00");
+                ExpiryYear = ExistingPayment.ExpiryYear;
+                CVV = ExistingPayment.Cvv;
+                ZipCode = ExistingPayment.ZipCode;
+                Country = ExistingPayment.Country ?? Country;
+            }
+
+            return loaded;
+        }
+
+        protected override PaymentMethod FindExistingPayment(System.Collections.Generic.IList<PaymentMethod> payments)
+        {
+            return null;
+        }
+
+        protected override Task<int> ValidateAsync()
+        {
+            var number = Digits(CardNumber);
+            if (number.Length < 12 || number.Length > 19 || !LuhnValid(number))
+            {
+                ShowMessage(GetText("PaymentOptions_InvalidCardNumber"));
+                return Task.FromResult(FocusControl_CardNumber);
+            }
+
+            if (!int.TryParse(ExpiryMonth, out var month) || month < 1 || month > 12)
+            {
+                ShowMessage(GetText("PaymentOptions_InvalidExpiryMonth"));
+                return Task.FromResult(FocusControl_ExpiryMonth);
+            }
+
+            if (!ExpiryYear.HasValue)
+            {
+                ShowMessage(GetText("PaymentOptions_InvalidExpiryYear"));
+                return Task.FromResult(FocusControl_ExpiryYear);
+            }
+
+            var year = ExpiryYear.Value < 100 ? 2000 + ExpiryYear.Value : ExpiryYear.Value;
+            var now = DateTime.Now;
+            if (year < now.Year || (year == now.Year && month < now.Month))
+            {
+                ShowMessage(GetText("PaymentOptions_InvalidExpiryYear"));
+                return Task.FromResult(FocusControl_ExpiryYear);
+            }
+
+            var cvv = Digits(CVV);
+            if (cvv.Length < 3 || cvv.Length > 4)
+            {
+                ShowMessage(GetText("PaymentOptions_InvalidCvv"));
+                return Task.FromResult(FocusControl_Cvv);
+            }
+
+            if (string.IsNullOrWhiteSpace(ZipCode))
+            {
+                ShowMessage(GetText("PaymentOptions_InvalidZip"));
+                return Task.FromResult(FocusControl_ZipCode);
+            }
+
+            return Task.FromResult(CommandSucceeded);
+        }
+
+        protected override void FillPayment(PaymentMethod payment)
+        {
+            payment.CardNumber = Digits(CardNumber);
+            payment.ExpiryMonth = int.Parse(ExpiryMonth);
+            payment.ExpiryYear = ExpiryYear.Value < 100 ? 2000 + ExpiryYear.Value : ExpiryYear.Value;
+            payment.Cvv = Digits(CVV);
+            payment.ZipCode = ZipCode.Trim();
+            payment.Country = Country;
+            payment.SaveOnFile = SaveOnFile && IsUserLoggedIn;
+        }
+
+        private async Task<int> SelectCountryAsync()
+        {
+            var dialogs = TryResolve<IDialogInputService>();
+            if (dialogs == null)
+            {
+                return CommandSucceeded;
+            }
+
+            var index = await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters
+            {
+                Title = GetText("PaymentOptions_BillingCountry"),
+                Choices = Countries.ToList(),
+                SelectedIndex = Array.IndexOf(Countries, Country)
+            });
+            if (index.HasValue && index.Value >= 0 && index.Value < Countries.Length)
+            {
+                Country = Countries[index.Value];
+            }
+
+            return CommandSucceeded;
+        }
+
+        private static string Digits(string text)
+        {
+            return new string((text ?? string.Empty).Where(char.IsDigit).ToArray());
+        }
+
+        private static bool LuhnValid(string number)
+        {
+            var sum = 0;
+            var alternate = false;
+            for (var i = number.Length - 1; i >= 0; i--)
+            {
+                var digit = number[i] - '0';
+                if (alternate)
+                {
+                    digit *= 2;
+                    if (digit > 9)
+                    {
+                        digit -= 9;
+                    }
+                }
+
+                sum += digit;
+                alternate = !alternate;
+            }
+
+            return sum % 10 == 0;
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using OloApiClient;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// Part of the total paid with a gift card; its PIN is asked in a dialog and the card is
+    /// checked with the server.
+    /// </summary>
+    public class PayWithNewGiftCardViewModel : PaymentOptionViewModelBase
+    {
+        private string _cardNumber;
+        private string _pin;
+        private bool _accountIsValid;
+        private decimal? _balance;
+
+        /// <summary>
+        /// The view asks for the PIN.
+        /// </summary>
+        public event EventHandler OnPinRequested;
+
+        /// <summary>
+        /// AddPaymentCommand ended (see <see cref="AccountIsValid"/>).
+        /// </summary>
+        public event EventHandler OnAddPaymentCommandFinished;
+
+        public string CardNumber
+        {
+            get => _cardNumber;
+            set
+            {
+                if (SetProperty(ref _cardNumber, value))
+                {
+                    AccountIsValid = false;
+                }
+            }
+        }
+
+        public string Pin
+        {
+            get => _pin;
+            set => SetProperty(ref _pin, value);
+        }
+
+        public int MaxPinLength => 8;
+
+        /// <summary>
+        /// True once the server accepted the card number and PIN.
+        /// </summary>
+        public bool AccountIsValid
+        {
+            get => _accountIsValid;
+            private set => SetProperty(ref _accountIsValid, value);
+        }
+
+        public decimal? Balance
+        {
+            get => _balance;
+            private set => SetProperty(ref _balance, value);
+        }
+
+        protected override PaymentType PaymentType => PaymentType.GiftCard;
+
+        protected override PaymentMethod FindExistingPayment(IList<PaymentMethod> payments)
+        {
+            return null;
+        }
+
+        protected override async Task<int> AddPaymentAsync()
+        {
+            try
+            {
+                return await base.AddPaymentAsync();
+            }
+            finally
+            {
+                OnAddPaymentCommandFinished?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        protected override async Task<int> ValidateAsync()
+        {
+            var number = new string((CardNumber ?? string.Empty).Where(char.IsDigit).ToArray());
+            if (number.Length < 8)
+            {
+                ShowMessage(GetText("PaymentOptions_InvalidGiftCard"));
+                return FocusControl_CardNumber;
+            }
+
+            if (string.IsNullOrEmpty(Pin))
+            {
+                OnPinRequested?.Invoke(this, EventArgs.Empty);
+                return FocusControl_CardNumber;
+            }
+
+            try
+            {
+                var balance = await ApiClient.GetGiftCardBalanceAsync(number, Pin);
+                Balance = balance.Balance;
+                AccountIsValid = true;
+            }
+            catch (OloApiException)
+            {
+                AccountIsValid = false;
+                Pin = string.Empty;
+                throw;
+            }
+
+            if (Balance.HasValue && Amount > Balance.Value)
+            {
+                Amount = Balance.Value;
+            }
+
+            return CommandSucceeded;
+        }
+
+        protected override void FillPayment(PaymentMethod payment)
+        {
+            payment.GiftCardNumber = new string((CardNumber ?? string.Empty).Where(char.IsDigit).ToArray());
+            payment.Pin = Pin;
+        }
+    }
+}

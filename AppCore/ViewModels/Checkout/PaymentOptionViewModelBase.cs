@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// A screen that adds one payment of a given kind and amount to the order.
+    /// </summary>
+    public abstract class PaymentOptionViewModelBase : CheckoutViewModelBase
+    {
+        /// <summary>
+        /// Focus results of AddPaymentCommand: the field that failed.
+        /// </summary>
+        public const int FocusControl_Amount = 1;
+        public const int FocusControl_AmountExceedsBalance = 2;
+        public const int FocusControl_CardNumber = 3;
+        public const int FocusControl_ExpiryMonth = 4;
+        public const int FocusControl_ExpiryYear = 5;
+        public const int FocusControl_Cvv = 6;
+        public const int FocusControl_ZipCode = 7;
+
+        private decimal _amount;
+
+        protected PaymentOptionViewModelBase()
+        {
+            AddPaymentCommand = CreateCommand(AddPaymentAsync);
+        }
+
+        public decimal Amount
+        {
+            get => _amount;
+            set => SetProperty(ref _amount, value);
+        }
+
+        /// <summary>
+        /// The payment being changed, when the screen was opened from an added payment.
+        /// </summary>
+        protected PaymentMethod ExistingPayment { get; set; }
+
+        public IMvxCommand AddPaymentCommand { get; }
+
+        protected abstract PaymentType PaymentType { get; }
+
+        protected long BillingAccountId { get; private set; }
+
+        public void Init(long billingAccountId = 0)
+        {
+            BillingAccountId = billingAccountId;
+        }
+
+        protected override Task<bool> LoadAsync()
+        {
+            if (CurrentBasket == null || StateManager == null)
+            {
+                return Task.FromResult(false);
+            }
+
+            if (StateManager.Payments == null)
+            {
+                StateManager.Payments = new List<PaymentMethod>();
+            }
+
+            ExistingPayment = FindExistingPayment(StateManager.Payments);
+            Amount = ExistingPayment != null
+                ? ExistingPayment.Amount
+                : PaymentOptionsBuilder.RemainingBalance(StateManager);
+            return Task.FromResult(true);
+        }
+
+        /// <summary>
+        /// The added payment this screen changes, if any.
+        /// </summary>
+        protected virtual PaymentMethod FindExistingPayment(IList<PaymentMethod> payments)
+        {
+            return payments.FirstOrDefault(p => p.Type == PaymentType && p.BillingAccountId == null && p.Type != PaymentType.CreditCard && p.Type != PaymentType.GiftCard);
+        }
+
+        /// <summary>
+        /// Checks the kind's own fields; returns a FocusControl_* value for a failing one, or 0.
+        /// </summary>
+        protected virtual Task<int> ValidateAsync()
+        {
+            return Task.FromResult(CommandSucceeded);
+        }
+
+        /// <summary>
+        /// Fills the kind's own details into the payment.
+        /// </summary>
+        protected virtual void FillPayment(PaymentMethod payment)
+        {
+        }
+
+        protected virtual async Task<int> AddPaymentAsync()
+        {
+            if (Amount <= 0)
+            {
+                ShowMessage(GetText("PaymentOptions_AmountRequired"));
+                return FocusControl_Amount;
+            }
+
+            var otherPayments = StateManager.Payments.Where(p => p != ExistingPayment).Sum(p => p.Amount);
+            if (Amount > CurrentBasket.Total - otherPayments)
+            {
+                ShowMessage(GetText("PaymentOptions_AmountTooLarge"));
+                return FocusControl_AmountExceedsBalance;
+            }
+
+            var invalid = await ValidateAsync();
+            if (invalid != CommandSucceeded)
+            {
+                return invalid;
+            }
+
+            var payment = ExistingPayment ?? new PaymentMethod { Type = PaymentType };
+            payment.Amount = Amount;
+            FillPayment(payment);
+            if (ExistingPayment == null)
+            {
+                StateManager.Payments.Add(payment);
+            }
+
+            CloseSelf();
+            return CommandSucceeded;
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Checkout
+{
+    /// <summary>
+    /// The restaurant's suggested products before checkout; each can be added to the basket.
+    /// </summary>
+    public class UpsellViewModel : CheckoutViewModelBase
+    {
+        private IList<UpsellItem> _items = new List<UpsellItem>();
+
+        public UpsellViewModel()
+        {
+            AddProductCommand = CreateCommand<UpsellItem>(AddProductAsync);
+            AddUpsellProductCommand = AddProductCommand;
+            ContinueCheckoutCommand = CreateCommand(() => ContinueCheckoutAsync(CheckoutStep.Upsell));
+        }
+
+        public IList<UpsellItem> Items
+        {
+            get => _items;
+            private set
+            {
+                if (SetProperty(ref _items, value))
+                {
+                    RaisePropertyChanged(nameof(UpsellProducts));
+                }
+            }
+        }
+
+        public IList<UpsellItem> UpsellProducts => Items;
+
+        public IMvxCommand AddUpsellProductCommand { get; }
+
+        public IMvxCommand AddProductCommand { get; }
+
+        public IMvxCommand ContinueCheckoutCommand { get; }
+
+        protected override async Task<bool> LoadAsync()
+        {
+            if (CurrentBasket == null)
+            {
+                return false;
+            }
+
+            var products = await ApiClient.GetUpsellsAsync(CurrentBasket.Id);
+            Items = products.Select(p => new UpsellItem(p)).ToList();
+            return true;
+        }
+
+        private async Task<int> AddProductAsync(UpsellItem item)
+        {
+            if (item == null || item.IsAdded)
+            {
+                return CommandSucceeded;
+            }
+
+            var basket = await ApiClient.AddProductAsync(CurrentBasket.Id, new BasketProductRequest { ProductId = item.Product.Id, Quantity = 1 });
+            StateManager.CurrentBasket = basket;
+            AnalyticsEngine?.LogAddItemToBasket(basket, item.Product.Id);
+            item.IsAdded = true;
+            return CommandSucceeded;
+        }
+    }
+}

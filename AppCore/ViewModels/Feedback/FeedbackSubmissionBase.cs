@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using AppCore.Services;
+using AppCore.ViewModels.Base;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Feedback
+{
+    /// <summary>
+    /// Feedback, last step: the message (and, for a guest, name and e-mail) sent to the server.
+    /// </summary>
+    public abstract class FeedbackSubmissionBase : ViewModelBase
+    {
+        private string _target;
+        private string _category;
+        private string _context;
+        private string _feedbackText;
+
+        protected FeedbackSubmissionBase()
+        {
+            SubmitFeedbackCommand = CreateCommand(SubmitAsync);
+        }
+
+        /// <summary>
+        /// The message.
+        /// </summary>
+        public string FeedbackText
+        {
+            get => _feedbackText;
+            set
+            {
+                if (SetProperty(ref _feedbackText, value))
+                {
+                    RaisePropertyChanged(nameof(Feedback));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same as <see cref="FeedbackText"/>.
+        /// </summary>
+        public string Feedback
+        {
+            get => FeedbackText;
+            set => FeedbackText = value;
+        }
+
+        public string Target => _target;
+
+        public string Category => _category;
+
+        public string Context => _context;
+
+        /// <summary>
+        /// Its result names the field to fix (the subclass's focus options), 0 when sent.
+        /// </summary>
+        public IMvxCommand SubmitFeedbackCommand { get; }
+
+        public void Init(string target, string category, string context)
+        {
+            _target = target;
+            _category = category;
+            _context = context;
+        }
+
+        /// <summary>
+        /// Checks the fields; returns the focus option of a failing one, or 0.
+        /// </summary>
+        protected abstract int Validate();
+
+        protected abstract void Fill(FeedbackSubmission submission);
+
+        private async Task<int> SubmitAsync()
+        {
+            var invalid = Validate();
+            if (invalid != 0)
+            {
+                return invalid;
+            }
+
+            var submission = new FeedbackSubmission
+            {
+                Target = _target,
+                Category = _category,
+                Context = _context,
+                Text = FeedbackText.Trim()
+            };
+
+            if (_context == "Specific")
+            {
+                var order = StateManager?.LastOrder;
+                submission.OrderId = order?.Id ?? StateManager?.LastGuestOrderId;
+                submission.RestaurantId = order?.RestaurantId;
+            }
+
+            var device = TryResolve<IFeedbackDataProvider>()?.GetData();
+            if (device != null && device.Any())
+            {
+                submission.Text += "\n\n" + string.Join("\n", device.Select(pair => pair.Key + ": " + pair.Value));
+            }
+
+            Fill(submission);
+            await ApiClient.SubmitFeedbackAsync(submission);
+            ShowViewModel<FeedbackSubmittedViewModel>();
+            return CommandSucceeded;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System.Text.RegularExpressions;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Feedback
+{
+    /// <summary>
+    /// A guest's feedback: full name, e-mail and message.
+    /// </summary>
+    public class GuestFeedbackSubmissionViewModel : FeedbackSubmissionBase
+    {
+        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+
+        private string _fullName;
+        private string _emailAddress;
+
+        public string FullName
+        {
+            get => _fullName;
+            set => SetProperty(ref _fullName, value);
+        }
+
+        public string EmailAddress
+        {
+            get => _emailAddress;
+            set => SetProperty(ref _emailAddress, value);
+        }
+
+        protected override int Validate()
+        {
+            if (string.IsNullOrWhiteSpace(FullName))
+            {
+                ShowMessage(GetText("Feedback_NameRequired"));
+                return (int)GuestFeedbackFocusOptions.FullnameFocus;
+            }
+
+            if (string.IsNullOrWhiteSpace(EmailAddress) || !EmailPattern.IsMatch(EmailAddress.Trim()))
+            {
+                ShowMessage(GetText("Feedback_EmailRequired"));
+                return (int)GuestFeedbackFocusOptions.EmailFocus;
+            }
+
+            if (string.IsNullOrWhiteSpace(FeedbackText))
+            {
+                ShowMessage(GetText("Feedback_MessageRequired"));
+                return (int)GuestFeedbackFocusOptions.FeedbackFocus;
+            }
+
+            return 0;
+        }
+
+        protected override void Fill(FeedbackSubmission submission)
+        {
+            submission.FullName = FullName.Trim();
+            submission.EmailAddress = EmailAddress.Trim();
+        }
+    }
+}

@@ -1,0 +1,151 @@
+using System.Threading.Tasks;
+using AppCore.ViewModels.Base;
+using AppCore.ViewModels.Checkout;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.User
+{
+    /// <summary>
+    /// A new delivery address: street, building, city, zip, phone, instructions; used for the
+    /// basket (and kept for a signed-in user).
+    /// </summary>
+    public class AddNewDeliveryAddressViewModel : ViewModelBase
+    {
+        public const int StreetAddressMissing = 100;
+        public const int ZipCodeMissing = 200;
+        public const int CityMissing = 300;
+
+        private DeliveryMode _mode = DeliveryMode.Delivery;
+        private string _streetAddress;
+        private string _building;
+        private string _city;
+        private string _zipCode;
+        private string _phoneNumber;
+        private string _specialInstructions;
+        private bool _saveAddress = true;
+        private bool _bannerDisplayed;
+
+        public AddNewDeliveryAddressViewModel()
+        {
+            AddNewDeliveryAddressCommand = CreateCommand(AddAsync);
+            RegisterDeliveryBannerDisplayedCommand = CreateSyncCommand(() => BannerDisplayed = true);
+        }
+
+        public string StreetAddress
+        {
+            get => _streetAddress;
+            set => SetProperty(ref _streetAddress, value);
+        }
+
+        public string Building
+        {
+            get => _building;
+            set => SetProperty(ref _building, value);
+        }
+
+        public string City
+        {
+            get => _city;
+            set => SetProperty(ref _city, value);
+        }
+
+        public string ZipCode
+        {
+            get => _zipCode;
+            set => SetProperty(ref _zipCode, value);
+        }
+
+        public string PhoneNumber
+        {
+            get => _phoneNumber;
+            set => SetProperty(ref _phoneNumber, value);
+        }
+
+        public string SpecialInstructions
+        {
+            get => _specialInstructions;
+            set => SetProperty(ref _specialInstructions, value);
+        }
+
+        /// <summary>
+        /// Keep the address for later orders (signed-in users).
+        /// </summary>
+        public bool SaveAddress
+        {
+            get => _saveAddress;
+            set => SetProperty(ref _saveAddress, value);
+        }
+
+        public bool CanSaveAddress => IsUserLoggedIn;
+
+        public bool BannerDisplayed
+        {
+            get => _bannerDisplayed;
+            private set => SetProperty(ref _bannerDisplayed, value);
+        }
+
+        /// <summary>
+        /// Its result is 100, 200 or 300 for a missing street, zip or city.
+        /// </summary>
+        public IMvxCommand AddNewDeliveryAddressCommand { get; }
+
+        public IMvxCommand RegisterDeliveryBannerDisplayedCommand { get; }
+
+        public void Init(DeliveryMode mode = DeliveryMode.Delivery)
+        {
+            _mode = mode;
+        }
+
+        private async Task<int> AddAsync()
+        {
+            if (string.IsNullOrWhiteSpace(StreetAddress))
+            {
+                ShowMessage(GetText("AddNewDeliveryAddress_StreetRequired"));
+                return StreetAddressMissing;
+            }
+
+            if (string.IsNullOrWhiteSpace(ZipCode))
+            {
+                ShowMessage(GetText("AddNewDeliveryAddress_ZipRequired"));
+                return ZipCodeMissing;
+            }
+
+            if (string.IsNullOrWhiteSpace(City))
+            {
+                ShowMessage(GetText("AddNewDeliveryAddress_CityRequired"));
+                return CityMissing;
+            }
+
+            var address = new DeliveryAddress
+            {
+                StreetAddress = StreetAddress.Trim(),
+                Building = Building,
+                City = City.Trim(),
+                ZipCode = ZipCode.Trim(),
+                PhoneNumber = PhoneNumber,
+                SpecialInstructions = SpecialInstructions
+            };
+
+            if (IsUserLoggedIn && SaveAddress)
+            {
+                address = await ApiClient.AddDeliveryAddressAsync(address);
+            }
+
+            var basket = StateManager?.CurrentBasket;
+            if (basket != null)
+            {
+                basket = await ApiClient.SetDeliveryAddressAsync(basket.Id, address);
+                basket = await ApiClient.SetDeliveryModeAsync(basket.Id, _mode);
+                StateManager.CurrentBasket = basket;
+                NavigateBackTo<BasketViewModel>();
+            }
+            else
+            {
+                CloseSelf();
+            }
+
+            return CommandSucceeded;
+        }
+    }
+}

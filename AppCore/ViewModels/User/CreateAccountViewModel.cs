@@ -1,0 +1,182 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using AppCore.Services;
+using AppCore.ViewModels.Checkout;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.User
+{
+    /// <summary>
+    /// A new account: e-mail, password and its confirmation, names, country; signs the user in.
+    /// </summary>
+    public class CreateAccountViewModel : CheckoutViewModelBase
+    {
+        public const int EmailInvalid = 1;
+        public const int PasswordInvalid = 2;
+        public const int ConfirmationMismatch = 3;
+        public const int FirstNameMissing = 4;
+        public const int LastNameMissing = 5;
+
+        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+        private static readonly string[] Countries = { "United States", "Canada", "United Kingdom", "Australia", "Mexico" };
+
+        private bool _isCheckout;
+        private string _emailAddress;
+        private string _password;
+        private string _confirmPassword;
+        private string _firstName;
+        private string _lastName;
+        private string _phoneNumber;
+        private string _country = Countries[0];
+        private bool _emailOptIn;
+
+        public CreateAccountViewModel()
+        {
+            CreateAccountCommand = CreateCommand(CreateAccountAsync);
+            SelectCountryCommand = CreateCommand(SelectCountryAsync);
+        }
+
+        public string EmailAddress
+        {
+            get => _emailAddress;
+            set => SetProperty(ref _emailAddress, value);
+        }
+
+        public string Password
+        {
+            get => _password;
+            set => SetProperty(ref _password, value);
+        }
+
+        public string ConfirmPassword
+        {
+            get => _confirmPassword;
+            set => SetProperty(ref _confirmPassword, value);
+        }
+
+        public string FirstName
+        {
+            get => _firstName;
+            set => SetProperty(ref _firstName, value);
+        }
+
+        public string LastName
+        {
+            get => _lastName;
+            set => SetProperty(ref _lastName, value);
+        }
+
+        public string PhoneNumber
+        {
+            get => _phoneNumber;
+            set => SetProperty(ref _phoneNumber, value);
+        }
+
+        public string Country
+        {
+            get => _country;
+            set => SetProperty(ref _country, value);
+        }
+
+        public bool EmailOptIn
+        {
+            get => _emailOptIn;
+            set => SetProperty(ref _emailOptIn, value);
+        }
+
+        /// <summary>
+        /// Its result is 1 to 5 for a failing e-mail, password, confirmation, first or last name.
+        /// </summary>
+        public IMvxCommand CreateAccountCommand { get; }
+
+        public IMvxCommand SelectCountryCommand { get; }
+
+        public void Init(bool isCheckout = false)
+        {
+            _isCheckout = isCheckout;
+        }
+
+        private async Task<int> CreateAccountAsync()
+        {
+            if (string.IsNullOrWhiteSpace(EmailAddress) || !EmailPattern.IsMatch(EmailAddress.Trim()))
+            {
+                ShowMessage(GetText("CreateAccount_InvalidEmail"));
+                return EmailInvalid;
+            }
+
+            if (string.IsNullOrEmpty(Password) || Password.Length < 8)
+            {
+                ShowMessage(GetText("CreateAccount_InvalidPassword"));
+                return PasswordInvalid;
+            }
+
+            if (Password != ConfirmPassword)
+            {
+                ShowMessage(GetText("CreateAccount_PasswordMismatch"));
+                return ConfirmationMismatch;
+            }
+
+            if (string.IsNullOrWhiteSpace(FirstName))
+            {
+                ShowMessage(GetText("CreateAccount_FirstNameRequired"));
+                return FirstNameMissing;
+            }
+
+            if (string.IsNullOrWhiteSpace(LastName))
+            {
+                ShowMessage(GetText("CreateAccount_LastNameRequired"));
+                return LastNameMissing;
+            }
+
+            var user = await ApiClient.CreateUserAsync(new CreateUserRequest
+            {
+                EmailAddress = EmailAddress.Trim(),
+                Password = Password,
+                FirstName = FirstName.Trim(),
+                LastName = LastName.Trim(),
+                PhoneNumber = PhoneNumber,
+                Country = Country,
+                EmailOptIn = EmailOptIn
+            });
+
+            StateManager.CurrentUser = user;
+            StateManager.Guest = null;
+            Password = ConfirmPassword = string.Empty;
+            if (_isCheckout)
+            {
+                await ContinueCheckoutAsync(CheckoutStep.SignIn);
+            }
+            else
+            {
+                ShowHome();
+            }
+
+            return CommandSucceeded;
+        }
+
+        private async Task<int> SelectCountryAsync()
+        {
+            var dialogs = TryResolve<IDialogInputService>();
+            if (dialogs == null)
+            {
+                return CommandSucceeded;
+            }
+
+            var index = await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters
+            {
+                Title = GetText("CreateAccount_Country"),
+                Choices = Countries.ToList(),
+                SelectedIndex = Array.IndexOf(Countries, Country)
+            });
+            if (index.HasValue && index.Value >= 0 && index.Value < Countries.Length)
+            {
+                Country = Countries[index.Value];
+            }
+
+            return CommandSucceeded;
+        }
+    }
+}

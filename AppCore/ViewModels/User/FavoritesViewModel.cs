@@ -1,0 +1,83 @@
+using System.Linq;
+using System.Threading.Tasks;
+using AppCore.ViewModels.Base;
+using AppCore.ViewModels.Checkout;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.User
+{
+    /// <summary>
+    /// The signed-in user's favourite orders: a tap orders one again, a long press deletes it.
+    /// </summary>
+    public class FavoritesViewModel : ViewModelBase
+    {
+        private bool _noFavorites;
+
+        public FavoritesViewModel()
+        {
+            OrderFavoriteCommand = CreateCommand<Favorite>(OrderFavoriteAsync);
+            DeleteFavoriteCommand = CreateCommand<Favorite>(DeleteFavoriteAsync);
+        }
+
+        public MvxObservableCollection<Favorite> Faves { get; } = new MvxObservableCollection<Favorite>();
+
+        public bool NoFavorites
+        {
+            get => _noFavorites;
+            private set
+            {
+                if (SetProperty(ref _noFavorites, value))
+                {
+                    RaisePropertyChanged(nameof(HasNoFaves));
+                }
+            }
+        }
+
+        public bool HasNoFaves => NoFavorites;
+
+        public IMvxCommand OrderFavoriteCommand { get; }
+
+        public IMvxCommand DeleteFavoriteCommand { get; }
+
+        protected override async Task<bool> LoadAsync()
+        {
+            if (IsUserLoggedIn)
+            {
+                Faves.ReplaceWith(await ApiClient.GetFavoritesAsync());
+            }
+
+            NoFavorites = Faves.Count == 0;
+            return true;
+        }
+
+        private async Task<int> OrderFavoriteAsync(Favorite favorite)
+        {
+            if (favorite == null)
+            {
+                return CommandSucceeded;
+            }
+
+            var basket = await ApiClient.CreateBasketFromFavoriteAsync(favorite.Id);
+            StateManager.CurrentRestaurant = await ApiClient.GetRestaurantAsync(basket.RestaurantId);
+            StateManager.CurrentBasket = basket;
+            StateManager.Payments = null;
+            ShowViewModel<BasketViewModel>();
+            return Faves.IndexOf(favorite);
+        }
+
+        private async Task<int> DeleteFavoriteAsync(Favorite favorite)
+        {
+            if (favorite == null)
+            {
+                return CommandSucceeded;
+            }
+
+            var index = Faves.IndexOf(favorite);
+            await ApiClient.DeleteFavoriteAsync(favorite.Id);
+            Faves.Remove(favorite);
+            NoFavorites = Faves.Count == 0;
+            return index;
+        }
+    }
+}

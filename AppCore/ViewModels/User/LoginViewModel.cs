@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using AppCore.Configuration;
+using AppCore.ViewModels.Base;
+using AppCore.ViewModels.Checkout;
+using MvvmCross.Core.ViewModels;
+
+namespace AppCore.ViewModels.User
+{
+    /// <summary>
+    /// Signing in with e-mail and password or an external provider; in checkout, going on as a guest.
+    /// </summary>
+    public class LoginViewModel : CheckoutViewModelBase
+    {
+        public const int EmailMissing = 101;
+        public const int PasswordWrong = 201;
+
+        private string _emailAddress;
+        private string _password;
+        private Uri _externalAuthUri;
+        private bool _isCheckout;
+
+        public LoginViewModel()
+        {
+            LoginCommand = CreateCommand(LoginAsync);
+            StartExternalLoginCommand = CreateSyncCommand<AuthenticationProvider>(StartExternalLogin);
+            CreateAccountCommand = CreateSyncCommand(() => ShowViewModel<CreateAccountViewModel>(new { isCheckout = _isCheckout }));
+            ForgotPasswordCommand = CreateSyncCommand(() => ShowViewModel<ForgotPasswordViewModel>(new { emailAddress = EmailAddress }));
+            ContinueAsGuestCommand = CreateSyncCommand(() => ShowViewModel<GuestUserInfoViewModel>());
+        }
+
+        public string Title => GetText(IsCheckout ? "Login_Title_Checkout" : "Login_Title");
+
+        public bool IsCheckout
+        {
+            get => _isCheckout;
+            private set => SetProperty(ref _isCheckout, value);
+        }
+
+        /// <summary>
+        /// "Continue as guest" shows in checkout.
+        /// </summary>
+        public bool CanContinueAsGuest => IsCheckout && CurrentBasket != null;
+
+        public string EmailAddress
+        {
+            get => _emailAddress;
+            set => SetProperty(ref _emailAddress, value);
+        }
+
+        public string Password
+        {
+            get => _password;
+            set => SetProperty(ref _password, value);
+        }
+
+        /// <summary>
+        /// The external providers of the brand (not the native sign-in).
+        /// </summary>
+        public IList<AuthenticationProvider> ExternalAuthenticationProviders =>
+            (Configuration?.AuthenticationProviders ?? new List<AuthenticationProvider>())
+                .Where(p => p != AuthenticationProvider.Native)
+                .ToList();
+
+        public bool SupportsNativeLogin => Configuration?.AuthenticationProviders?.Contains(AuthenticationProvider.Native) ?? true;
+
+        /// <summary>
+        /// A provider's sign-in page the view opens in the browser (unused while the external
+        /// sign-in runs on its own screen).
+        /// </summary>
+        public Uri ExternalAuthUri
+        {
+            get => _externalAuthUri;
+            private set => SetProperty(ref _externalAuthUri, value);
+        }
+
+        /// <summary>
+        /// Its result is 101 for a missing e-mail and 201 for a missing or wrong password.
+        /// </summary>
+        public IMvxCommand LoginCommand { get; }
+
+        public IMvxCommand StartExternalLoginCommand { get; }
+
+        public IMvxCommand CreateAccountCommand { get; }
+
+        public IMvxCommand ForgotPasswordCommand { get; }
+
+        public IMvxCommand ContinueAsGuestCommand { get; }
+
+        public void Init(bool isCheckout = false)
+        {
+            IsCheckout = isCheckout;
+            RaisePropertyChanged(nameof(Title));
+            RaisePropertyChanged(nameof(CanContinueAsGuest));
+        }
+
+        private async Task<int> LoginAsync()
+        {
+            if (string.IsNullOrWhiteSpace(EmailAddress))
+            {
+                ShowMessage(GetText("Login_EmailRequired"));
+                return EmailMissing;
+            }
+
+            if (string.IsNullOrEmpty(Password))
+            {
+                ShowMessage(GetText("Login_PasswordRequired"));
+                return PasswordWrong;
+            }
+
+            OloApiClient.Entities.User user;
+            try
+            {
+                user = await ApiClient.SignInAsync(EmailAddress.Trim(), Password);
+            }
+            catch (OloApiClient.OloApiException ex)
+            {
+                Password = string.Empty;
+                ShowMessage(ex.Message);
+                return PasswordWrong;
+            }
+
+            Password = string.Empty;
+            SignedIn(user);
+            return CommandSucceeded;
+        }
+
+        private void SignedIn(OloApiClient.Entities.User user)
+        {
+            StateManager.CurrentUser = user;
+            StateManager.Guest = null;
+            if (IsCheckout)
+            {
+                _ = ContinueCheckoutAsync(CheckoutStep.SignIn);
+            }
+            else
+            {
+                CloseSelf();
+            }
+        }
+
+        private void StartExternalLogin(AuthenticationProvider provider)
+        {
+            ShowViewModel<ExternalLoginViewModel>(new { provider, isCheckout = IsCheckout });
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System.Threading.Tasks;
+using AppCore.ViewModels.Base;
+using AppCore.ViewModels.Checkout;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.User
+{
+    /// <summary>
+    /// The signed-in user's recent orders; a row opens the order, its button checks in.
+    /// </summary>
+    public class RecentOrdersViewModel : ViewModelBase
+    {
+        private bool _noRecents;
+
+        public RecentOrdersViewModel()
+        {
+            ViewOrderCommand = CreateSyncCommand<OrderStatus>(order =>
+            {
+                if (order != null)
+                {
+                    ShowViewModel<OrderDetailsViewModel>(new { orderId = order.Id });
+                }
+            });
+            ManualFireOrderCommand = CreateSyncCommand<OrderStatus>(order =>
+            {
+                if (order != null)
+                {
+                    ShowViewModel<ManualFireHandoffChoicesViewModel>(new { orderId = order.Id, origin = nameof(RecentOrdersViewModel) });
+                }
+            });
+        }
+
+        public MvxObservableCollection<OrderStatus> RecentOrders { get; } = new MvxObservableCollection<OrderStatus>();
+
+        public bool NoRecents
+        {
+            get => _noRecents;
+            private set
+            {
+                if (SetProperty(ref _noRecents, value))
+                {
+                    RaisePropertyChanged(nameof(HasNoRecentOrders));
+                }
+            }
+        }
+
+        public bool HasNoRecentOrders => NoRecents;
+
+        public IMvxCommand ViewOrderCommand { get; }
+
+        /// <summary>
+        /// Check-in of a row's manual-fire order.
+        /// </summary>
+        public IMvxCommand ManualFireOrderCommand { get; }
+
+        protected override async Task<bool> LoadAsync()
+        {
+            if (IsUserLoggedIn)
+            {
+                var orders = await ApiClient.GetRecentOrdersAsync();
+                RecentOrders.ReplaceWith(orders);
+            }
+
+            NoRecents = RecentOrders.Count == 0;
+            return true;
+        }
+    }
+}

@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using AppCore.Services;
+using AppCore.ViewModels.Adapters;
+using AppCore.ViewModels.Base;
+using AppCore.ViewModels.Checkout;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Plugins.Location;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Vendor
+{
+    /// <summary>
+    /// Finding restaurants by address or by the device's location, as a list or a map, filtered.
+    /// </summary>
+    public abstract class FindLocationsViewModelBase : ViewModelBase
+    {
+        private string _address;
+        private LocationViewType _locationViewType = LocationViewType.List;
+        private bool _isSearchingByLocation;
+        private bool _isSearching;
+        private bool _hasSearched;
+        private IList<BindableRestaurant> _restaurants = new List<BindableRestaurant>();
+        private IList<BindableRestaurant> _filteredRestaurants = new List<BindableRestaurant>();
+        private readonly LocationFilter _filter;
+
+        protected FindLocationsViewModelBase()
+        {
+            _filter = LocationFilter.Current;
+            _filter.Changed += OnFilterChanged;
+
+            SetLocationViewTypeCommand = CreateSyncCommand<LocationViewType>(type => LocationViewType = type);
+            SearchByAddressCommand = CreateCommand(SearchByAddressAsync);
+            SearchByLocationCommand = CreateCommand(SearchByLocationAsync);
+            SelectRestaurantCommand = CreateCommand<BindableRestaurant>(SelectRestaurantAsync);
+            ShowRestaurantInfoCommand = CreateSyncCommand<BindableRestaurant>(ShowRestaurantInfo);
+            FilterResultsCommand = CreateSyncCommand(() => ShowViewModel<LocationFilterViewModel>());
+        }
+
+        public OrderMode Mode { get; protected set; } = OrderMode.Carryout;
+
+        /// <summary>
+        /// The chosen restaurant takes over the current basket (basket transfer).
+        /// </summary>
+        public bool IsTransferringBasket { get; protected set; }
+
+        /// <summary>
+        /// The text of the search box.
+        /// </summary>
+        public string Address
+        {
+            get => _address;
+            set => SetProperty(ref _address, value);
+        }
+
+        public LocationViewType LocationViewType
+        {
+            get => _locationViewType;
+            private set
+            {
+                if (SetProperty(ref _locationViewType, value))
+                {
+                    RaisePropertyChanged(nameof(IsListVisible));
+                    RaisePropertyChanged(nameof(IsMapVisible));
+                }
+            }
+        }
+
+        public bool IsListVisible => LocationViewType == LocationViewType.List;
+
+        public bool IsMapVisible => LocationViewType == LocationViewType.Map;
+
+        public bool IsSearchingByLocation
+        {
+            get => _isSearchingByLocation;
+            private set => SetProperty(ref _isSearchingByLocation, value);
+        }
+
+        public bool IsSearching
+        {
+            get => _isSearching;
+            private set => SetProperty(ref _isSearching, value);
+        }
+
+        /// <summary>
+        /// Every restaurant the last search found, nearest first.
+        /// </summary>
+        public IList<BindableRestaurant> Restaurants
+        {
+            get => _restaurants;
+            private set => SetProperty(ref _restaurants, value);
+        }
+
+        /// <summary>
+        /// The found restaurants that pass the filter.
+        /// </summary>
+        public IList<BindableRestaurant> FilteredRestaurants
+        {
+            get => _filteredRestaurants;
+            private set
+            {
+                if (SetProperty(ref _filteredRestaurants, value))
+                {
+                    RaisePropertyChanged(nameof(HasResults));
+                    RaisePropertyChanged(nameof(NoResults));
+                    RaisePropertyChanged(nameof(HasNoResults));
+                }
+            }
+        }
+
+        public bool HasResults => FilteredRestaurants.Count > 0;
+
+        /// <summary>
+        /// True after a search that found nothing (or nothing that passes the filter).
+        /// </summary>
+        public bool NoResults => _hasSearched && FilteredRestaurants.Count == 0;
+
+        public bool HasNoResults => NoResults;
+
+        public IList<FilterOption> FilterOptions => _filter.Options;
+
+        public bool IsFilterable => _filter.Options.Count > 0;
+
+        public bool IsFilterActive => _filter.IsActive;
+
+        public IMvxCommand SetLocationViewTypeCommand { get; }
+
+        public IMvxCommand SearchByAddressCommand { get; }
+
+        public IMvxCommand SearchByLocationCommand { get; }
+
+        /// <summary>
+        /// Opens the restaurant's menu, or the notify-me screen when it takes no online orders;
+        /// its result is the restaurant's index in <see cref="FilteredRestaurants"/>.
+        /// </summary>
+        public IMvxCommand SelectRestaurantCommand { get; }
+
+        public IMvxCommand ShowRestaurantInfoCommand { get; }
+
+        public IMvxCommand FilterResultsCommand { get; }
+
+        protected override Task<bool> LoadAsync()
+        {
+            var location = CurrentLocation();
+            if (location != null)
+            {
+                _ = SearchNearAsync(location.Latitude, location.Longitude);
+            }
+
+            return Task.FromResult(true);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _filter.Changed -= OnFilterChanged;
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private async Task<int> SearchByAddressAsync()
+        {
+            var address = Address?.Trim();
+            if (string.IsNullOrEmpty(address))
+            {
+                return CommandSucceeded;
+            }
+
+            IsSearching = true;
+            try
+            {
+                var geocoder = TryResolve<IGeocoder>();
+                var found = geocoder == null ? null : await geocoder.GeocodeAddress(address);
+                var coordinates = found?.FirstOrDefault();
+                if (coordinates == null)
+                {
+                    ShowResults(new List<Restaurant>());
+                    return CommandSucceeded;
+                }
+
+                await SearchNearAsync(coordinates.Latitude, coordinates.Longitude);
+                return CommandSucceeded;
+            }
+            finally
+            {
+                IsSearching = false;
+            }
+        }
+
+        private async Task<int> SearchByLocationAsync()
+        {
+            IsSearchingByLocation = true;
+            try
+            {
+                var location = CurrentLocation();
+                if (location == null)
+                {
+                    ShowMessage(GetText("FindLocations_NoLocation"));
+                    return CommandFailed;
+                }
+
+                await SearchNearAsync(location.Latitude, location.Longitude);
+                return CommandSucceeded;
+            }
+            finally
+            {
+                IsSearchingByLocation = false;
+            }
+        }
+
+        private MvxCoordinates CurrentLocation()
+        {
+            var watcher = TryResolve<IMvxLocationWatcher>();
+            return watcher?.CurrentLocation?.Coordinates
+                ?? StateManager?.LastKnownLocation
+                ?? watcher?.LastSeenLocation?.Coordinates;
+        }
+
+        private async Task SearchNearAsync(double latitude, double longitude)
+        {
+            var restaurants = await ApiClient.GetRestaurantsNearAsync(latitude, longitude);
+            ShowResults(restaurants ?? new List<Restaurant>());
+        }
+
+        private void ShowResults(IList<Restaurant> restaurants)
+        {
+            _hasSearched = true;
+            Restaurants = restaurants.OrderBy(r => r.Distance)
+                .Select(r => new BindableRestaurant(r) { SelectCommand = SelectRestaurantCommand, InfoCommand = ShowRestaurantInfoCommand })
+                .ToList();
+            _filter.SetRestaurants(restaurants);
+        }
+
+        private void OnFilterChanged(object sender, EventArgs e)
+        {
+            FilteredRestaurants = Restaurants.Where(r => _filter.Matches(r.Restaurant)).ToList();
+            RaisePropertyChanged(nameof(NoResults));
+            RaisePropertyChanged(nameof(HasNoResults));
+            RaisePropertyChanged(nameof(IsFilterable));
+            RaisePropertyChanged(nameof(IsFilterActive));
+            RaisePropertyChanged(nameof(FilterOptions));
+        }
+
+        private async Task<int> SelectRestaurantAsync(BindableRestaurant restaurant)
+        {
+            if (restaurant == null)
+            {
+                return CommandSucceeded;
+            }
+
+            var index = FilteredRestaurants.IndexOf(restaurant);
+            foreach (var item in FilteredRestaurants)
+            {
+                item.IsSelected = item == restaurant;
+            }
+
+            var basket = StateManager?.CurrentBasket;
+            if (IsTransferringBasket && basket != null && restaurant.IsAvailable && basket.RestaurantId != restaurant.Id)
+            {
+                var transferred = await ApiClient.TransferBasketAsync(basket.Id, restaurant.Id);
+                StateManager.CurrentRestaurant = restaurant.Restaurant;
+                StateManager.CurrentMenu = null;
+                StateManager.CurrentBasket = transferred;
+                NavigateBackTo<BasketViewModel>();
+                return index;
+            }
+
+            if (restaurant.IsAvailable)
+            {
+                ShowViewModel<VendorMenuViewModel>(new { restaurantId = restaurant.Id });
+            }
+            else
+            {
+                ShowViewModel<NotifyOrderingAvailableViewModel>(new { restaurantId = restaurant.Id });
+            }
+
+            return index;
+        }
+
+        private void ShowRestaurantInfo(BindableRestaurant restaurant)
+        {
+            if (restaurant != null)
+            {
+                ShowViewModel<VendorInfoViewModel>(new { restaurantId = restaurant.Id });
+            }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using AppCore.Domain.Enums;
+using AppCore.ViewModels.Base;
+using AppCore.ViewModels.Behaviors.Interfaces;
+using MvvmCross.Core.ViewModels;
+using OloApiClient.Entities;
+
+namespace AppCore.ViewModels.Vendor
+{
+    /// <summary>
+    /// Asks for an e-mail address to be told when a restaurant starts taking online orders.
+    /// </summary>
+    public class NotifyOrderingAvailableViewModel : ViewModelBase, INotifySuccess
+    {
+        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+
+        private long _restaurantId;
+        private Restaurant _restaurant;
+        private string _emailAddress;
+
+        public NotifyOrderingAvailableViewModel()
+        {
+            NotifyCommand = CreateCommand(NotifyAsync);
+            CloseCommand = CreateSyncCommand(CloseSelf);
+        }
+
+        public event EventHandler OnNotifySuccess;
+
+        public Restaurant Restaurant
+        {
+            get => _restaurant;
+            private set => SetProperty(ref _restaurant, value);
+        }
+
+        public string EmailAddress
+        {
+            get => _emailAddress;
+            set => SetProperty(ref _emailAddress, value);
+        }
+
+        public IMvxCommand NotifyCommand { get; }
+
+        public IMvxCommand CloseCommand { get; }
+
+        public void Init(long restaurantId)
+        {
+            _restaurantId = restaurantId;
+        }
+
+        protected override async Task<bool> LoadAsync()
+        {
+            Restaurant = await ApiClient.GetRestaurantAsync(_restaurantId);
+            EmailAddress = CurrentUser?.EmailAddress;
+            return true;
+        }
+
+        private async Task<int> NotifyAsync()
+        {
+            var email = EmailAddress?.Trim();
+            if (string.IsNullOrEmpty(email) || !EmailPattern.IsMatch(email))
+            {
+                ShowMessage(GetText("Error_InvalidEmail"));
+                return ErrorCode.InValidated_EMailAddress;
+            }
+
+            await ApiClient.NotifyWhenOrderingAvailableAsync(_restaurantId, email);
+            OnNotifySuccess?.Invoke(this, EventArgs.Empty);
+            return CommandSucceeded;
+        }
+    }
+}
