@@ -9,9 +9,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>
-    /// The app start: the home menu, the basket shortcut and the location service.
-    /// </summary>
+    /// <summary>The app start: the home menu, the basket shortcut and the location service.</summary>
     public class HomeViewModel : MenuViewModelBase
     {
         private IList<IMenuItem> _menuItems;
@@ -27,29 +25,12 @@ namespace AppCore.ViewModels
             BuildMenu();
         }
 
-        public IList<IMenuItem> MenuItems
-        {
-            get => _menuItems;
-            private set => SetProperty(ref _menuItems, value);
-        }
-
+        public IList<IMenuItem> MenuItems { get => _menuItems; private set => SetProperty(ref _menuItems, value); }
         public Basket CurrentBasket => StateManager?.CurrentBasket;
-
-        /// <summary>
-        /// Location updates stop when the app's activity ends.
-        /// </summary>
         public bool LocationTracksInBackground => false;
-
         public IMvxCommand MenuItemSelectedCommand { get; }
-
         public IMvxCommand ViewCurrentBasketCommand { get; }
-
-        /// <summary>
-        /// Starts watching the device's location; runs at start and on every resume. Its first run
-        /// reports to the focus setter, which then handles the link the app was started with.
-        /// </summary>
         public IMvxCommand StartLocationServiceCommand { get; }
-
         public IMvxCommand StopLocationServiceCommand { get; }
 
         private void BuildMenu()

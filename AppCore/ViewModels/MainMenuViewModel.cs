@@ -7,10 +7,7 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>
-    /// The drawer: the user's entry (sign in, or the account menu), the configured main menu, and
-    /// the version info.
-    /// </summary>
+    /// <summary>The drawer: the user's entry (sign in, or the account menu), the configured main menu, and the version info.</summary>
     public class MainMenuViewModel : MenuViewModelBase
     {
         private IList<IMenuItem> _menuItems;
@@ -21,37 +18,17 @@ namespace AppCore.ViewModels
             MenuItemSelectedCommand = CreateSyncCommand<IMenuItem>(OpenMenuItem);
             ShowVersionInfoCommand = CreateSyncCommand(() => ShowsVersionInfo = true);
             HideVersionInfoCommand = CreateSyncCommand(() => ShowsVersionInfo = false);
-            ToggleVersionInfoCommand = CreateSyncCommand(() => ShowsVersionInfo = !ShowsVersionInfo);
             Subscribe<StateChangedMessage>(OnStateChanged);
             BuildMenu();
         }
 
-        public IList<IMenuItem> MenuItems
-        {
-            get => _menuItems;
-            private set => SetProperty(ref _menuItems, value);
-        }
-
-        public bool ShowsVersionInfo
-        {
-            get => _showsVersionInfo;
-            private set => SetProperty(ref _showsVersionInfo, value);
-        }
-
-        /// <summary>
-        /// E.g. "v57 #dc86407a8".
-        /// </summary>
+        public IList<IMenuItem> MenuItems { get => _menuItems; private set => SetProperty(ref _menuItems, value); }
+        public bool ShowsVersionInfo { get => _showsVersionInfo; private set => SetProperty(ref _showsVersionInfo, value); }
         public string VersionInfo => Configuration?.VersionLabel;
-
         public string ApplicationName => Configuration?.ApplicationName;
-
         public IMvxCommand MenuItemSelectedCommand { get; }
-
         public IMvxCommand ShowVersionInfoCommand { get; }
-
         public IMvxCommand HideVersionInfoCommand { get; }
-
-        public IMvxCommand ToggleVersionInfoCommand { get; }
 
         private void BuildMenu()
         {

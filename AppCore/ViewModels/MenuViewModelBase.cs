@@ -9,14 +9,9 @@ using AppCore.ViewModels.Vendor;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>
-    /// Shared by the home menu, the drawer and sub-menus: opens the screen a menu item stands for.
-    /// </summary>
+    /// <summary>Shared by the home menu, the drawer and sub-menus: opens the screen a menu item stands for.</summary>
     public abstract class MenuViewModelBase : ViewModelBase
     {
-        /// <summary>
-        /// Raised for an item no view model screen stands for (e.g. an image flipper); the view shows it.
-        /// </summary>
         public event EventHandler<IMenuItem> UnhandledMenuItem;
 
         protected void OpenMenuItem(IMenuItem item)
@@ -52,9 +47,6 @@ namespace AppCore.ViewModels
             }
         }
 
-        /// <summary>
-        /// The sub-menu of that title among the configured menus, searched depth first.
-        /// </summary>
         protected SubMenuItem FindSubMenu(string title)
         {
             var roots = (Configuration?.MainMenuItems ?? Enumerable.Empty<IMenuItem>())

@@ -5,37 +5,19 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>
-    /// The items of one sub-menu of the configuration (e.g. "Privacy &amp; Agreements").
-    /// </summary>
+    /// <summary>The items of one sub-menu of the configuration (e.g. "Privacy &amp; Agreements").</summary>
     public class SubMenuViewModel : MenuViewModelBase
     {
         private string _title;
         private IList<IMenuItem> _menuItems = new List<IMenuItem>();
 
-        public SubMenuViewModel()
-        {
-            MenuItemSelectedCommand = CreateSyncCommand<IMenuItem>(OpenMenuItem);
-        }
+        public SubMenuViewModel() => MenuItemSelectedCommand = CreateSyncCommand<IMenuItem>(OpenMenuItem);
 
-        public string Title
-        {
-            get => _title;
-            private set => SetProperty(ref _title, value);
-        }
-
-        public IList<IMenuItem> MenuItems
-        {
-            get => _menuItems;
-            private set => SetProperty(ref _menuItems, value);
-        }
-
+        public string Title { get => _title; private set => SetProperty(ref _title, value); }
+        public IList<IMenuItem> MenuItems { get => _menuItems; private set => SetProperty(ref _menuItems, value); }
         public IMvxCommand MenuItemSelectedCommand { get; }
 
-        public void Init(string title)
-        {
-            Title = title;
-        }
+        public void Init(string title) => Title = title;
 
         protected override Task<bool> LoadAsync()
         {

@@ -153,7 +153,18 @@ namespace Device
         }
 
         /// <summary>The screen as last printed: the top activity's views, menu, dialogs, toasts and what the last command started or reported.</summary>
-        public string Screen() => new ScreenPrinter(this).Print(_toasts, _external, _notes);
+        public string Screen()
+        {
+            try
+            {
+                return new ScreenPrinter(this).Print(_toasts, _external, _notes);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e);
+                return "! error printing the screen: " + e.GetType().Name + ": " + e.Message + Environment.NewLine;
+            }
+        }
 
         public void Dispose()
         {

@@ -12,8 +12,8 @@ using Android.Content;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Runtime;
+using Android.Support.Design.Widget;
 using Android.Support.V4.Widget;
-using Android.Support.V7.App;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Webkit;
@@ -117,9 +117,9 @@ namespace Device
                     map.PerformMarkerClick(target.Marker);
                 }
             }
-            else if (target.Spinner != null)
+            else if (target.Tab != null)
             {
-                target.Spinner.SetSelection(target.Position);
+                target.Tab.Select();
             }
             else if (!Touch(target.View, longTap))
             {
@@ -226,7 +226,7 @@ namespace Device
                     }
                     return longTap ? current.PerformLongClick() : current.PerformClick();
                 }
-                if (current.Parent is AdapterView list && !(list is Spinner))
+                if (current.Parent is AdapterView list)
                 {
                     var position = list.GetPositionForView(current);
                     if (position >= 0 && position < list.Count)
@@ -249,11 +249,10 @@ namespace Device
         private sealed class Target
         {
             public View View;
-            public Spinner Spinner;
-            public int Position;
             public Marker Marker;
             public GoogleMap Map;
             public IMenuItem MenuItem;
+            public TabLayout.Tab Tab;
         }
 
         private Target Find(string name, bool textField)
@@ -306,8 +305,8 @@ namespace Device
         {
             switch (list)
             {
-                case Spinner spinner:
-                    return position < spinner.Count ? new Target { Spinner = spinner, Position = position } : null;
+                case TabLayout tabs:
+                    return position < tabs.TabCount ? new Target { Tab = tabs.GetTabAt(position) } : null;
                 case AbsListView absList:
                     var itemView = absList.GetItemView(position);
                     return itemView == null ? null : new Target { View = itemView };
@@ -444,7 +443,7 @@ namespace Device
             {
                 return;
             }
-            var listName = IdName(view.Id, true);
+            var listName = IdName((view.Parent as TabLayout ?? view).Id, true);
             foreach (var child in group.Children.ToList())
             {
                 var position = ItemPosition(group, child);
@@ -464,8 +463,8 @@ namespace Device
         {
             switch (list)
             {
-                case Spinner _:
-                    return -1;
+                case ViewGroup strip when strip.Parent is TabLayout:
+                    return strip.IndexOfChild(child);
                 case AdapterView adapterView:
                     var position = adapterView.GetPositionForView(child);
                     return position < adapterView.Count ? position : -1;

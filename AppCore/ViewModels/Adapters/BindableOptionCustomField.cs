@@ -2,30 +2,15 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>
-    /// A text field to fill in: an option's (e.g. a name to print), the basket's or a check-in's custom field.
-    /// </summary>
+    /// <summary>A text field to fill in: an option's (e.g. a name to print), the basket's or a check-in's custom field.</summary>
     public class BindableOptionCustomField : MvxNotifyPropertyChanged
     {
         private string _value;
-
         public long Id { get; set; }
-
         public string Label { get; set; }
-
         public int? MaxLength { get; set; }
-
         public bool Required { get; set; }
-
-        /// <summary>
-        /// "Label" or "Label (required)" as the field's hint.
-        /// </summary>
         public string Hint => Required ? Label + " *" : Label;
-
-        public string Value
-        {
-            get => _value;
-            set => SetProperty(ref _value, value);
-        }
+        public string Value { get => _value; set => SetProperty(ref _value, value); }
     }
 }

@@ -6,9 +6,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>
-    /// One choice of a menu option group, chosen or not, with its nested groups.
-    /// </summary>
+    /// <summary>One choice of a menu option group, chosen or not, with its nested groups.</summary>
     public class MenuOption : MvxNotifyPropertyChanged, IMenuOption
     {
         private readonly ProductOption _option;
@@ -22,17 +20,11 @@ namespace AppCore.ViewModels.Adapters
         }
 
         public MenuOptionGroup Group { get; }
-
         public long Id => _option.Id;
-
         public string Name => _option.Name;
-
         public decimal Cost => _option.Cost;
-
         public string CostText => Cost > 0 ? "+" + Cost.ToString("C", CultureInfo.GetCultureInfo("en-US")) : string.Empty;
-
         public int? Calories => _option.Calories;
-
         public bool IsDefaultChoice => _option.IsDefault;
 
         public bool IsSelected
@@ -48,39 +40,19 @@ namespace AppCore.ViewModels.Adapters
         }
 
         public bool IsVisible => true;
-
         public string DisplayGroupName => _option.DisplayGroupName;
-
         public string ImageUrl => _option.ImageName;
-
         public SelectionStyle SelectionStyle => Group?.SelectionStyle ?? SelectionStyle.Ticked;
-
         public bool HasSubOptions => OptionGroups.Count > 0;
-
-        /// <summary>
-        /// The edit button shows for a chosen option with nested choices.
-        /// </summary>
         public bool ShowsEdit => IsSelected && HasSubOptions;
 
         public string SubOptionsDescription =>
             string.Join(", ", OptionGroups.OfType<MenuOptionGroup>().SelectMany(g => g.SelectedOptions()).Select(o => o.Name));
 
         public IList<IMenuOptionGroup> OptionGroups { get; }
-
         public IEnumerable<BindableOptionCustomField> Fields { get; } = new List<BindableOptionCustomField>();
 
-        /// <summary>
-        /// The cost of this choice and its chosen nested choices.
-        /// </summary>
-        public decimal TotalCost => Cost + OptionGroups.OfType<MenuOptionGroup>().SelectMany(g => g.SelectedOptions()).Sum(o => o.Cost);
-
-        /// <summary>
-        /// Raises the description of the chosen nested options after they changed.
-        /// </summary>
-        public void NotifySubOptionsChanged()
-        {
-            RaisePropertyChanged(nameof(SubOptionsDescription));
-        }
+        public void NotifySubOptionsChanged() => RaisePropertyChanged(nameof(SubOptionsDescription));
 
         public override string ToString() => Name;
     }

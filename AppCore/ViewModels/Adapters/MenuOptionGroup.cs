@@ -7,9 +7,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>
-    /// An option group of the menu with the choices the customer made in it.
-    /// </summary>
+    /// <summary>An option group of the menu with the choices the customer made in it.</summary>
     public class MenuOptionGroup : MvxNotifyPropertyChanged, IMenuOptionGroup
     {
         private readonly OptionGroup _group;
@@ -21,13 +19,8 @@ namespace AppCore.ViewModels.Adapters
             Options = group.Options.Select(option => (IMenuOption)new MenuOption(option, this)).ToList();
         }
 
-        /// <summary>
-        /// The option this group belongs to; null for a group of the product itself.
-        /// </summary>
         public MenuOption Parent { get; }
-
         public long Id => _group.Id;
-
         public string Description => _group.Description;
 
         public string SelectionDescription
@@ -45,29 +38,14 @@ namespace AppCore.ViewModels.Adapters
         }
 
         public IList<IMenuOption> Options { get; }
-
         public int MinSelects => _group.MinSelects;
-
         public int? MaxSelects => _group.MaxSelects;
-
         public bool IsMandatory => _group.Mandatory;
-
         public bool SupportsChoiceQuantities => _group.SupportsChoiceQuantities;
-
         public SelectionStyle SelectionStyle => MaxSelects == 1 ? SelectionStyle.Radio : SelectionStyle.Ticked;
 
-        public int SelectedCount => Options.Count(o => o.IsSelected);
+        public DisplayStyle GetDisplayStyle() => Enum.TryParse<DisplayStyle>(_group.DisplayStyle, true, out var style) ? style : DisplayStyle.List;
 
-        public bool IsValid => SelectedCount >= MinSelects && (!MaxSelects.HasValue || SelectedCount <= MaxSelects.Value);
-
-        public DisplayStyle GetDisplayStyle()
-        {
-            return Enum.TryParse<DisplayStyle>(_group.DisplayStyle, true, out var style) ? style : DisplayStyle.List;
-        }
-
-        /// <summary>
-        /// Flips an option; in a choose-one group choosing one clears the others.
-        /// </summary>
         public void Toggle(MenuOption option)
         {
             var select = !option.IsSelected;
@@ -80,13 +58,8 @@ namespace AppCore.ViewModels.Adapters
             }
 
             option.IsSelected = select;
-            RaisePropertyChanged(nameof(SelectedCount));
-            RaisePropertyChanged(nameof(IsValid));
         }
 
-        /// <summary>
-        /// The chosen options at every level below this group.
-        /// </summary>
         public IEnumerable<MenuOption> SelectedOptions()
         {
             foreach (var option in Options.OfType<MenuOption>().Where(o => o.IsSelected))

@@ -8,10 +8,8 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Base
 {
-    /// <summary>
-    /// A placed order and what can be done with it: save as favourite, turn a guest into an
-    /// account, cancel, reorder, check in, follow a delivery.
-    /// </summary>
+    /// <summary>A placed order and what can be done with it: save as favourite, turn a guest into an account, cancel, reorder,
+    /// check in, follow a delivery.</summary>
     public abstract class OrderDisplayViewModelBase : ViewModelBase
     {
         private string _orderId;
@@ -45,82 +43,34 @@ namespace AppCore.ViewModels.Base
             }
         }
 
-        public Restaurant Restaurant
-        {
-            get => _restaurant;
-            private set => SetProperty(ref _restaurant, value);
-        }
+        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
+        public string Password { get => _password; set => SetProperty(ref _password, value); }
+        public string FavoriteName { get => _favoriteName; set => SetProperty(ref _favoriteName, value); }
+        public bool IsCreatingAccount { get => _isCreatingAccount; private set => SetProperty(ref _isCreatingAccount, value); }
+        public bool IsSavingFavorite { get => _isSavingFavorite; private set => SetProperty(ref _isSavingFavorite, value); }
 
-        public string OrderId => _orderId;
-
-        public string Password
-        {
-            get => _password;
-            set => SetProperty(ref _password, value);
-        }
-
-        public string FavoriteName
-        {
-            get => _favoriteName;
-            set => SetProperty(ref _favoriteName, value);
-        }
-
-        public bool IsCreatingAccount
-        {
-            get => _isCreatingAccount;
-            private set => SetProperty(ref _isCreatingAccount, value);
-        }
-
-        public bool IsSavingFavorite
-        {
-            get => _isSavingFavorite;
-            private set => SetProperty(ref _isSavingFavorite, value);
-        }
-
-        /// <summary>
-        /// A curbside order waiting for the customer to say they have arrived.
-        /// </summary>
         public bool OrderNeedsOloCheckin => Order != null && Order.DeliveryMode == DeliveryMode.Curbside
             && Order.TimeMode != TimeMode.ManualFire && !Order.IsCheckedIn && Order.Status == OrderState.Received;
 
-        /// <summary>
-        /// A manual-fire order waiting for check-in.
-        /// </summary>
         public bool CanManualFire => Order != null && Order.TimeMode == TimeMode.ManualFire
             && !Order.IsCheckedIn && Order.Status == OrderState.Received;
 
         public bool IsPendingCheckIn => OrderNeedsOloCheckin || CanManualFire;
-
         public bool CanCancel => Order?.CanCancel ?? false;
-
         public bool CanSaveFavorite => IsUserLoggedIn && Order != null && Order.Status != OrderState.Cancelled;
-
         public bool CanConvertToAccount => !IsUserLoggedIn && (Order?.IsGuestOrder ?? false);
-
         public bool IsDispatch => Order?.DeliveryMode == DeliveryMode.Dispatch;
-
         public string OrderNumberText => Order == null ? null : GetText("OrderDisplay_OrderNumber", Order.OloId);
-
         public string ReadyTimeText => Order?.ReadyTime?.ToString("h:mm tt", CultureInfo.GetCultureInfo("en-US"));
-
         public IMvxCommand ConvertToAccountCommand { get; }
-
         public IMvxCommand SaveFavoriteCommand { get; }
-
         public IMvxCommand CancelOrderCommand { get; }
-
         public IMvxCommand ReOrderCommand { get; }
-
         public IMvxCommand ManualFireOrderCommand { get; }
-
         public IMvxCommand OloCurbisdeArrivedCommand { get; }
-
         public IMvxCommand TrackDeliveryCommand { get; }
 
-        public void Init(string orderId)
-        {
-            _orderId = orderId;
-        }
+        public void Init(string orderId) => _orderId = orderId;
 
         protected override async Task<bool> LoadAsync()
         {
@@ -141,9 +91,6 @@ namespace AppCore.ViewModels.Base
             return true;
         }
 
-        /// <summary>
-        /// Reads the order again so the check-in button follows its state.
-        /// </summary>
         public async Task UpdatePendingCheckInStatus()
         {
             if (string.IsNullOrEmpty(_orderId) || Order == null || ApiClient == null)
@@ -162,22 +109,13 @@ namespace AppCore.ViewModels.Base
             }
         }
 
-        public void LogStoreReviewEvent()
-        {
-            LogEvent("AppReview", "StartedFromOrder", string.Empty);
-        }
+        public void LogStoreReviewEvent() => LogEvent("AppReview", "StartedFromOrder", string.Empty);
 
         private void RaiseOrderChanged()
         {
-            RaisePropertyChanged(nameof(OrderNeedsOloCheckin));
-            RaisePropertyChanged(nameof(CanManualFire));
-            RaisePropertyChanged(nameof(IsPendingCheckIn));
-            RaisePropertyChanged(nameof(CanCancel));
-            RaisePropertyChanged(nameof(CanSaveFavorite));
-            RaisePropertyChanged(nameof(CanConvertToAccount));
-            RaisePropertyChanged(nameof(IsDispatch));
-            RaisePropertyChanged(nameof(OrderNumberText));
-            RaisePropertyChanged(nameof(ReadyTimeText));
+            RaisePropertiesChanged(nameof(OrderNeedsOloCheckin), nameof(CanManualFire), nameof(IsPendingCheckIn),
+                nameof(CanCancel), nameof(CanSaveFavorite), nameof(CanConvertToAccount), nameof(IsDispatch),
+                nameof(OrderNumberText), nameof(ReadyTimeText));
         }
 
         private async Task<int> ConvertToAccountAsync()

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using AppCore.Configuration;
@@ -11,33 +13,18 @@ using MvvmCross.Platform;
 using MvvmCross.Platform.Core;
 using MvvmCross.Plugins.Messenger;
 using OloApiClient;
-using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Base
 {
-    /// <summary>
-    /// Base of every view model: services, loading state, commands that report a result to the
-    /// focus setter, and navigation helpers over the presenter's presentation values.
-    /// </summary>
+    /// <summary>Base of every view model: services, loading state, commands that report a result to the focus setter, and
+    /// navigation helpers over the presenter's presentation values.</summary>
     public abstract class ViewModelBase : MvxViewModel, IDisposable
     {
-        /// <summary>
-        /// Result of a command that finished without anything to point at.
-        /// </summary>
         public const int CommandSucceeded = 0;
-
-        /// <summary>
-        /// Result of a command that failed (its message has been shown).
-        /// </summary>
         public const int CommandFailed = -1;
-
         public const string ClearStackKey = "__CLEAR_STACK__";
-        public const string InPlaceKey = "__IN_PLACE__";
         public const string NavigateBackClearStackKey = "_NAVIGATE_BACK_CLEAR_STACK_";
         public const string ClearModalStackKey = "__CLEAR_MODAL_STACK__";
-        public const string ClearModalStackAndContinueKey = "_CLEAR_MODAL_STACK_AND_CONTINUE_";
-        public const string StartModalStackKey = "__START_MODAL_STACK__";
-
         private readonly List<MvxSubscriptionToken> _subscriptions = new List<MvxSubscriptionToken>();
         private bool _isLoading;
         private bool _loadingSuccessful = true;
@@ -45,7 +32,6 @@ namespace AppCore.ViewModels.Base
         private bool _loadingIndicatorBound;
         private bool _indicatorShown;
         private bool _disposed;
-
         private IMvxMessenger _messenger;
         private ILogger _logger;
         private IAnalyticsEngine _analyticsEngine;
@@ -55,62 +41,23 @@ namespace AppCore.ViewModels.Base
         private IStateManager _stateManager;
         private IOloClient _apiClient;
 
-        protected ViewModelBase()
-        {
-            ClearModalStackCommand = new MvxCommand(ClearModalStack);
-        }
+        protected ViewModelBase() => ClearModalStackCommand = new MvxCommand(ClearModalStack);
 
-        /// <summary>
-        /// Raised when an operation run with <see cref="RunSafeOperationAsync"/> ends; the view
-        /// closes or keeps the dialog that started it.
-        /// </summary>
         public event EventHandler<SafeOperationCompletedEventArgs> SafeOperationCompleted;
-
-        /// <summary>
-        /// Raised once the initial load (see <see cref="LoadAsync"/>) has ended, successfully or not.
-        /// </summary>
         public event EventHandler LoadingComplete;
-
-        public bool IsLoading
-        {
-            get => _isLoading;
-            protected set => SetProperty(ref _isLoading, value);
-        }
-
-        /// <summary>
-        /// False when the initial load failed; the presenter then shows no screen for this view model.
-        /// </summary>
-        public bool LoadingSuccessful
-        {
-            get => _loadingSuccessful;
-            protected set => SetProperty(ref _loadingSuccessful, value);
-        }
-
-        /// <summary>
-        /// True while a command talks to the server; the loading indicator shows meanwhile.
-        /// </summary>
+        public bool IsLoading { get => _isLoading; protected set => SetProperty(ref _isLoading, value); }
+        public bool LoadingSuccessful { get => _loadingSuccessful; protected set => SetProperty(ref _loadingSuccessful, value); }
         public bool IsBusy => _busyCount > 0;
-
         public IMvxMessenger Messenger => _messenger ?? (_messenger = TryResolve<IMvxMessenger>());
-
         public ILogger Logger => _logger ?? (_logger = TryResolve<ILogger>());
-
         public IAnalyticsEngine AnalyticsEngine => _analyticsEngine ?? (_analyticsEngine = TryResolve<IAnalyticsDispatcher>());
-
         public IAccessibilityManager AccessibilityManager => _accessibilityManager ?? (_accessibilityManager = TryResolve<IAccessibilityManager>());
-
         public IAppConfiguration Configuration => _configuration ?? (_configuration = TryResolve<IAppConfiguration>());
-
         public IMvxLanguageBinder Language => _language ?? (_language = TryResolve<IMvxLanguageBinder>());
-
         public IStateManager StateManager => _stateManager ?? (_stateManager = TryResolve<IStateManager>());
-
         public IOloClient ApiClient => _apiClient ?? (_apiClient = TryResolve<IOloClient>());
-
         public OloApiClient.Entities.User CurrentUser => StateManager?.CurrentUser;
-
         public bool IsUserLoggedIn => StateManager?.IsUserLoggedIn ?? false;
-
         public IMvxCommand ClearModalStackCommand { get; }
 
         public override void Start()
@@ -119,24 +66,12 @@ namespace AppCore.ViewModels.Base
             RunInitialLoad();
         }
 
-        /// <summary>
-        /// Loads what the screen shows; the screen appears once this ends with true.
-        /// </summary>
-        protected virtual Task<bool> LoadAsync()
-        {
-            return Task.FromResult(true);
-        }
+        protected virtual Task<bool> LoadAsync() => Task.FromResult(true);
 
-        /// <summary>
-        /// Called by the screen on every resume.
-        /// </summary>
         public virtual void OnResume()
         {
         }
 
-        /// <summary>
-        /// Shows the loading indicator whenever a command of this view model is busy.
-        /// </summary>
         public void BindLoadingIndicator()
         {
             _loadingIndicatorBound = true;
@@ -174,19 +109,31 @@ namespace AppCore.ViewModels.Base
             _subscriptions.Clear();
         }
 
-        protected string GetText(string key)
+        protected string GetText(string key) => Language?.GetText(key) ?? key;
+
+        protected string GetText(string key, params object[] args) => Language?.GetText(key, args) ?? string.Format(key, args);
+
+        /// <summary>The billing and account countries offered.</summary>
+        protected static readonly string[] Countries = { "United States", "Canada", "United Kingdom", "Australia", "Mexico" };
+
+        /// <summary>Asks for one of <paramref name="choices"/>; the chosen index, or null when cancelled.</summary>
+        protected async Task<int?> ChooseAsync(string title, IList<string> choices, int selectedIndex)
         {
-            return Language?.GetText(key) ?? key;
+            var dialogs = TryResolve<IDialogInputService>();
+            var index = dialogs == null ? null : await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters { Title = title, Choices = choices, SelectedIndex = selectedIndex });
+            return index.HasValue && index.Value >= 0 && index.Value < choices.Count ? index : null;
         }
 
-        protected string GetText(string key, params object[] args)
+        protected void RaisePropertiesChanged(params string[] names)
         {
-            return Language?.GetText(key, args) ?? string.Format(key, args);
+            foreach (var name in names)
+            {
+                RaisePropertyChanged(name);
+            }
         }
 
-        /// <summary>
-        /// Subscribes to a message for the life of this view model; the handler runs on the main thread.
-        /// </summary>
+        protected static bool IsEmail(string text) => !string.IsNullOrWhiteSpace(text) && Regex.IsMatch(text.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+
         protected void Subscribe<TMessage>(Action<TMessage> handler) where TMessage : MvxMessage
         {
             var messenger = Messenger;
@@ -201,98 +148,40 @@ namespace AppCore.ViewModels.Base
             Messenger?.Publish(message);
         }
 
-        #region Commands
-
-        /// <summary>
-        /// A command that runs <paramref name="execute"/> with the busy indicator, shows a failure's
-        /// message, and hands its result to the focus setter.
-        /// </summary>
-        protected IMvxCommand CreateCommand(Func<Task<int>> execute, Func<bool> canExecute = null)
+        protected IMvxCommand CreateCommand(Func<Task<int>> execute)
         {
             MvxAsyncCommand command = null;
-            command = new MvxAsyncCommand(async () =>
-            {
-                var result = await RunSafeAsync(execute);
-                CommandFinished(command, result);
-            }, canExecute);
+            command = new MvxAsyncCommand(async () => CommandFinished(command, await RunSafeAsync(execute)));
             return command;
         }
 
-        protected IMvxCommand CreateCommand(Func<Task> execute, Func<bool> canExecute = null)
-        {
-            return CreateCommand(async () =>
-            {
-                await execute();
-                return CommandSucceeded;
-            }, canExecute);
-        }
+        protected IMvxCommand CreateCommand(Func<Task> execute) => CreateCommand(async () => { await execute(); return CommandSucceeded; });
 
-        protected IMvxCommand CreateCommand<T>(Func<T, Task<int>> execute, Func<T, bool> canExecute = null)
+        protected IMvxCommand CreateCommand<T>(Func<T, Task<int>> execute)
         {
             MvxAsyncCommand<T> command = null;
-            command = new MvxAsyncCommand<T>(async parameter =>
-            {
-                var result = await RunSafeAsync(() => execute(parameter));
-                CommandFinished(command, result);
-            }, canExecute);
+            command = new MvxAsyncCommand<T>(async parameter => CommandFinished(command, await RunSafeAsync(() => execute(parameter))));
             return command;
         }
 
-        protected IMvxCommand CreateCommand<T>(Func<T, Task> execute, Func<T, bool> canExecute = null)
-        {
-            return CreateCommand<T>(async parameter =>
-            {
-                await execute(parameter);
-                return CommandSucceeded;
-            }, canExecute);
-        }
+        protected IMvxCommand CreateCommand<T>(Func<T, Task> execute) => CreateCommand<T>(async parameter => { await execute(parameter); return CommandSucceeded; });
 
-        /// <summary>
-        /// A synchronous command that hands its result to the focus setter.
-        /// </summary>
-        protected IMvxCommand CreateSyncCommand(Func<int> execute, Func<bool> canExecute = null)
+        protected IMvxCommand CreateSyncCommand(Action execute)
         {
             MvxCommand command = null;
-            command = new MvxCommand(() =>
-            {
-                var result = execute();
-                CommandFinished(command, result);
-            }, canExecute);
+            command = new MvxCommand(() => { execute(); CommandFinished(command, CommandSucceeded); });
             return command;
         }
 
-        protected IMvxCommand CreateSyncCommand(Action execute, Func<bool> canExecute = null)
-        {
-            return CreateSyncCommand(() =>
-            {
-                execute();
-                return CommandSucceeded;
-            }, canExecute);
-        }
-
-        protected IMvxCommand CreateSyncCommand<T>(Action<T> execute, Func<T, bool> canExecute = null)
+        protected IMvxCommand CreateSyncCommand<T>(Action<T> execute)
         {
             MvxCommand<T> command = null;
-            command = new MvxCommand<T>(parameter =>
-            {
-                execute(parameter);
-                CommandFinished(command, CommandSucceeded);
-            }, canExecute);
+            command = new MvxCommand<T>(parameter => { execute(parameter); CommandFinished(command, CommandSucceeded); });
             return command;
         }
 
-        /// <summary>
-        /// A dialog opened for <paramref name="command"/> was cancelled: the focus goes back as if the command had run.
-        /// </summary>
-        public void DialogCanceledFromCommand(ICommand command)
-        {
-            CommandFinished(command, CommandSucceeded);
-        }
+        public void DialogCanceledFromCommand(ICommand command) => CommandFinished(command, CommandSucceeded);
 
-        /// <summary>
-        /// Runs an operation flagged by the bool property <paramref name="flagPropertyName"/> (set
-        /// through <paramref name="setFlag"/>) and raises <see cref="SafeOperationCompleted"/> after it.
-        /// </summary>
         protected async Task<int> RunSafeOperationAsync(string flagPropertyName, Action<bool> setFlag, Func<Task<int>> operation)
         {
             setFlag(true);
@@ -310,9 +199,6 @@ namespace AppCore.ViewModels.Base
             return result;
         }
 
-        /// <summary>
-        /// Tells the focus setter that <paramref name="command"/> ended with <paramref name="result"/>.
-        /// </summary>
         protected void CommandFinished(ICommand command, int result)
         {
             try
@@ -325,9 +211,6 @@ namespace AppCore.ViewModels.Base
             }
         }
 
-        /// <summary>
-        /// Runs server work with the busy indicator; a failure shows its message and gives <see cref="CommandFailed"/>.
-        /// </summary>
         protected async Task<int> RunSafeAsync(Func<Task<int>> work)
         {
             SetBusy(true);
@@ -346,9 +229,6 @@ namespace AppCore.ViewModels.Base
             }
         }
 
-        /// <summary>
-        /// Shows the server's message of a failed call (or a general one) and logs anything else.
-        /// </summary>
         protected void HandleError(Exception ex)
         {
             if (ex is OloApiException apiException)
@@ -361,9 +241,6 @@ namespace AppCore.ViewModels.Base
             ShowMessage(GetText("Error_General"));
         }
 
-        /// <summary>
-        /// Shows a message with an OK button; does not wait for it.
-        /// </summary>
         protected void ShowMessage(string message, Action afterClose = null)
         {
             var alert = TryResolve<IAlertDialogService>();
@@ -421,98 +298,25 @@ namespace AppCore.ViewModels.Base
             });
         }
 
-        #endregion
-
-        #region Navigation
-
         protected bool ShowViewModelClearingStack<TViewModel>(object parameters = null) where TViewModel : IMvxViewModel
-        {
-            return ShowViewModel<TViewModel>(parameters, Presentation(ClearStackKey));
-        }
+            => ShowViewModel<TViewModel>(parameters, Presentation(ClearStackKey));
 
-        /// <summary>
-        /// Goes back to the screen of <typeparamref name="TViewModel"/> if it is in the history, else replaces the top screen.
-        /// </summary>
-        protected bool ShowViewModelInPlace<TViewModel>(object parameters = null) where TViewModel : IMvxViewModel
-        {
-            return ShowViewModel<TViewModel>(parameters, Presentation(InPlaceKey));
-        }
+        protected bool NavigateBackTo<TViewModel>() where TViewModel : IMvxViewModel => NavigateBackTo(typeof(TViewModel));
 
-        /// <summary>
-        /// Goes back to the screen of <typeparamref name="TViewModel"/> in the history.
-        /// </summary>
-        protected bool NavigateBackTo<TViewModel>() where TViewModel : IMvxViewModel
-        {
-            return NavigateBackTo(typeof(TViewModel));
-        }
+        protected bool NavigateBackTo(Type viewModelType) => ShowViewModel(viewModelType, null, Presentation(NavigateBackClearStackKey));
 
-        protected bool NavigateBackTo(Type viewModelType)
-        {
-            return ShowViewModel(viewModelType, null, Presentation(NavigateBackClearStackKey));
-        }
+        protected static Type ViewModelTypeNamed(string name) => typeof(ViewModelBase).Assembly.GetTypes()
+            .FirstOrDefault(t => t.Name == name && typeof(ViewModelBase).IsAssignableFrom(t) && !t.IsAbstract);
 
-        /// <summary>
-        /// The view model type of this assembly with that name (e.g. "OrderPlacedViewModel"), or null.
-        /// </summary>
-        protected static Type ViewModelTypeNamed(string name)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                return null;
-            }
+        protected void CloseSelf() => RunOnMainThread(() => Close(this));
 
-            foreach (var type in typeof(ViewModelBase).Assembly.GetTypes())
-            {
-                if (type.Name == name && typeof(ViewModelBase).IsAssignableFrom(type) && !type.IsAbstract)
-                {
-                    return type;
-                }
-            }
+        protected void ShowHome() => ShowViewModel<HomeViewModel>();
 
-            return null;
-        }
+        private void ClearModalStack() => ShowViewModel(GetType(), null, Presentation(ClearModalStackKey));
 
-        protected bool ShowViewModelInModal<TViewModel>(object parameters = null) where TViewModel : IMvxViewModel
-        {
-            return ShowViewModel<TViewModel>(parameters, Presentation(StartModalStackKey));
-        }
+        protected static MvxBundle Presentation(string key) => new MvxBundle(new Dictionary<string, string> { { key, "true" } });
 
-        /// <summary>
-        /// Closes this screen.
-        /// </summary>
-        protected void CloseSelf()
-        {
-            RunOnMainThread(() => Close(this));
-        }
-
-        protected void ShowHome()
-        {
-            ShowViewModel<HomeViewModel>();
-        }
-
-        private void ClearModalStack()
-        {
-            ShowViewModel(GetType(), null, Presentation(ClearModalStackKey));
-        }
-
-        protected static MvxBundle Presentation(string key)
-        {
-            return new MvxBundle(new Dictionary<string, string> { { key, "true" } });
-        }
-
-        #endregion
-
-        protected void RunOnMainThread(Action action)
-        {
-            var dispatcher = TryResolve<IMvxMainThreadDispatcher>();
-            if (dispatcher == null)
-            {
-                action();
-                return;
-            }
-
-            dispatcher.RequestMainThreadAction(action);
-        }
+        protected void RunOnMainThread(Action action) => MvxMainThreadDispatcher.Current.RequestMainThreadAction(action);
 
         protected static T TryResolve<T>() where T : class
         {
@@ -526,9 +330,6 @@ namespace AppCore.ViewModels.Base
             }
         }
 
-        /// <summary>
-        /// Which flagged operation ended, and whether it succeeded.
-        /// </summary>
         public class SafeOperationCompletedEventArgs : EventArgs
         {
             public SafeOperationCompletedEventArgs(string propertyName, bool successful)
@@ -538,7 +339,6 @@ namespace AppCore.ViewModels.Base
             }
 
             public string PropertyName { get; }
-
             public bool Successful { get; }
         }
 

@@ -6,29 +6,15 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The restaurant's own order fields (for the basket's handoff mode).
-    /// </summary>
+    /// <summary>The restaurant's own order fields (for the basket's handoff mode).</summary>
     public class BasketCustomFieldsViewModel : CheckoutViewModelBase
     {
         public const int NoFailingField = -1;
-
         private IList<BindableOptionCustomField> _customFields = new List<BindableOptionCustomField>();
 
-        public BasketCustomFieldsViewModel()
-        {
-            ContinueCommand = CreateCommand(ContinueAsync);
-        }
+        public BasketCustomFieldsViewModel() => ContinueCommand = CreateCommand(ContinueAsync);
 
-        public IList<BindableOptionCustomField> CustomFields
-        {
-            get => _customFields;
-            private set => SetProperty(ref _customFields, value);
-        }
-
-        /// <summary>
-        /// Its result is the index of the first required field left empty, or -1.
-        /// </summary>
+        public IList<BindableOptionCustomField> CustomFields { get => _customFields; private set => SetProperty(ref _customFields, value); }
         public IMvxCommand ContinueCommand { get; }
 
         protected override Task<bool> LoadAsync()

@@ -11,10 +11,8 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The basket: items, totals, handoff mode, time wanted, delivery address, coupon, rewards,
-    /// and the way into checkout.
-    /// </summary>
+    /// <summary>The basket: items, totals, handoff mode, time wanted, delivery address, coupon, rewards, and the way into
+    /// checkout.</summary>
     public class BasketViewModel : CheckoutViewModelBase
     {
         private IList<LoyaltyReward> _loyaltyScheme;
@@ -45,13 +43,6 @@ namespace AppCore.ViewModels.Checkout
                     ShowViewModel<FindLocationsViewModel>(new { transferBasket = true });
                 }
             });
-            ShowVendorInfoCommand = CreateSyncCommand(() =>
-            {
-                if (Restaurant != null)
-                {
-                    ShowViewModel<VendorInfoViewModel>(new { restaurantId = Restaurant.Id });
-                }
-            });
             Subscribe<StateChangedMessage>(OnStateChanged);
         }
 
@@ -61,73 +52,33 @@ namespace AppCore.ViewModels.Checkout
         public bool CurrentDeliveryModeRequiresAddress =>
             CurrentBasket != null && (CurrentBasket.DeliveryMode == DeliveryMode.Delivery || CurrentBasket.DeliveryMode == DeliveryMode.Dispatch);
 
-        /// <summary>
-        /// True when applying a coupon replaces the rewards applied to the basket.
-        /// </summary>
         public bool WarnAboutCouponRedemption => CurrentBasket?.AppliedRewards?.Any() ?? false;
+        public IList<LoyaltyReward> LoyaltyScheme { get => _loyaltyScheme; private set => SetProperty(ref _loyaltyScheme, value); }
 
-        /// <summary>
-        /// The signed-in user's rewards for this basket; null without loyalty.
-        /// </summary>
-        public IList<LoyaltyReward> LoyaltyScheme
-        {
-            get => _loyaltyScheme;
-            private set => SetProperty(ref _loyaltyScheme, value);
-        }
-
-        /// <summary>
-        /// The latest time an advance order may be wanted for.
-        /// </summary>
         public DateTime LocalAdvanceOrderTimeMaximum =>
             DateTime.Now.Date.AddDays(Math.Max(1, Restaurant?.AdvanceOrderDays ?? 1)).AddMinutes(-1);
 
-        public bool HasProducts => CurrentBasket?.Products?.Any() ?? false;
-
-        public bool HasCoupon => CurrentBasket?.Coupon != null;
-
         public bool HasDiscount => (CurrentBasket?.Discount ?? 0m) != 0m;
-
         public bool HasDeliveryFee => (CurrentBasket?.CustomerHandoffCharge ?? 0m) != 0m;
-
-        public bool ShowsOffers => Configuration?.SupportsOffersInbox ?? false;
-
         public IMvxCommand SetPickupCommand { get; }
-
         public IMvxCommand SetCurbsideCommand { get; }
-
         public IMvxCommand SetDriveThruCommand { get; }
-
         public IMvxCommand SetDeliveryCommand { get; }
-
         public IMvxCommand SetDispatchCommand { get; }
-
         public IMvxCommand ListDeliveryAddressesCommand { get; }
-
         public IMvxCommand ListDispatchAddressesCommand { get; }
-
         public IMvxCommand SetWantedTimeCommand { get; }
-
         public IMvxCommand SetWantedAsapCommand { get; }
-
         public IMvxCommand SetWantedManualFireCommand { get; }
-
         public IMvxCommand ApplyCouponCommand { get; }
-
         public IMvxCommand RemoveCouponCommand { get; }
-
         public IMvxCommand LoyaltyCommand { get; }
-
         public IMvxCommand OffersCommand { get; }
-
+        public bool ShowsOffers => (Configuration?.SupportsOffersInbox ?? false) && IsUserLoggedIn;
         public IMvxCommand RemoveProductCommand { get; }
-
         public IMvxCommand EditProductCommand { get; }
-
         public IMvxCommand CheckoutCommand { get; }
-
         public IMvxCommand TransferBasketCommand { get; }
-
-        public IMvxCommand ShowVendorInfoCommand { get; }
 
         protected override async Task<bool> LoadAsync()
         {
@@ -178,7 +129,7 @@ namespace AppCore.ViewModels.Checkout
             }
             else if (message.PropertyName == nameof(IStateManager.CurrentUser))
             {
-                RaisePropertyChanged(nameof(CurrentUser));
+                RaisePropertiesChanged(nameof(CurrentUser), nameof(ShowsOffers));
                 _ = LoadLoyaltyAsync();
             }
         }
@@ -186,13 +137,8 @@ namespace AppCore.ViewModels.Checkout
         private void RaiseAll()
         {
             RaiseBasketChanged();
-            RaisePropertyChanged(nameof(SupportedDeliveryModes));
-            RaisePropertyChanged(nameof(CurrentDeliveryModeRequiresAddress));
-            RaisePropertyChanged(nameof(WarnAboutCouponRedemption));
-            RaisePropertyChanged(nameof(HasProducts));
-            RaisePropertyChanged(nameof(HasCoupon));
-            RaisePropertyChanged(nameof(HasDiscount));
-            RaisePropertyChanged(nameof(HasDeliveryFee));
+            RaisePropertiesChanged(nameof(SupportedDeliveryModes), nameof(CurrentDeliveryModeRequiresAddress),
+                nameof(WarnAboutCouponRedemption), nameof(HasDiscount), nameof(HasDeliveryFee));
         }
 
         private void Update(Basket basket)
@@ -209,9 +155,6 @@ namespace AppCore.ViewModels.Checkout
             return CommandSucceeded;
         }
 
-        /// <summary>
-        /// A signed-in user picks among the saved addresses; a guest enters one.
-        /// </summary>
         private void ListAddresses(DeliveryMode mode)
         {
             if (IsUserLoggedIn)

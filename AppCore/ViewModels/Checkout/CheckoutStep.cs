@@ -1,8 +1,6 @@
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The steps of checkout, in order.
-    /// </summary>
+    /// <summary>The steps of checkout, in order.</summary>
     public enum CheckoutStep
     {
         Basket,

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using AppCore.ViewModels.Adapters.Checkout;
 using MvvmCross.Core.ViewModels;
@@ -6,14 +7,13 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The tip (suggested percentages or a custom amount) and the payment options on one screen.
-    /// </summary>
+    /// <summary>The tip (suggested percentages or a custom amount) and the payment options on one screen.</summary>
     public class CheckoutTipViewModel : CheckoutViewModelBase
     {
         private decimal _tip;
         private IList<IPaymentOption> _paymentOptions = new List<IPaymentOption>();
         private IList<BillingAccount> _accounts = new List<BillingAccount>();
+        private string _paymentsSignature;
 
         public CheckoutTipViewModel()
         {
@@ -28,20 +28,9 @@ namespace AppCore.ViewModels.Checkout
             ContinueCommand = CreateCommand(ContinueAsync);
         }
 
-        public decimal Tip
-        {
-            get => _tip;
-            set => SetProperty(ref _tip, value);
-        }
-
-        public IList<IPaymentOption> PaymentOptions
-        {
-            get => _paymentOptions;
-            private set => SetProperty(ref _paymentOptions, value);
-        }
-
+        public decimal Tip { get => _tip; set => SetProperty(ref _tip, value); }
+        public IList<IPaymentOption> PaymentOptions { get => _paymentOptions; private set => SetProperty(ref _paymentOptions, value); }
         public IMvxCommand SelectPaymentOptionCommand { get; }
-
         public IMvxCommand ContinueCommand { get; }
 
         protected override async Task<bool> LoadAsync()
@@ -63,17 +52,22 @@ namespace AppCore.ViewModels.Checkout
             }
 
             PaymentOptions = PaymentOptionsBuilder.Build(StateManager, _accounts, GetText);
+            _paymentsSignature = PaymentsSignature();
             return true;
         }
 
         public override void OnResume()
         {
             base.OnResume();
-            if (StateManager?.Payments != null)
+            var signature = PaymentsSignature();
+            if (StateManager?.Payments != null && signature != _paymentsSignature)
             {
+                _paymentsSignature = signature;
                 PaymentOptions = PaymentOptionsBuilder.Build(StateManager, _accounts, GetText);
             }
         }
+
+        private string PaymentsSignature() => string.Join(";", (StateManager?.Payments ?? new List<PaymentMethod>()).Select(p => p.Type + ":" + p.Amount));
 
         private async Task<int> ContinueAsync()
         {

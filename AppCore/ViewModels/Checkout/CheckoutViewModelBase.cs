@@ -6,20 +6,12 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// A view model of a checkout step: moves on to the next step that applies.
-    /// </summary>
+    /// <summary>A view model of a checkout step: moves on to the next step that applies.</summary>
     public abstract class CheckoutViewModelBase : ViewModelBase
     {
         public Basket CurrentBasket => StateManager?.CurrentBasket;
-
         public Restaurant Restaurant => StateManager?.CurrentRestaurant;
 
-        /// <summary>
-        /// Opens the first step after <paramref name="completed"/> that applies: upsell (when the
-        /// restaurant suggests products), sign in or guest details, phone number, custom fields,
-        /// then the order review.
-        /// </summary>
         protected async Task ContinueCheckoutAsync(CheckoutStep completed)
         {
             var basket = CurrentBasket;
@@ -59,9 +51,6 @@ namespace AppCore.ViewModels.Checkout
             ShowViewModel<PlaceOrderViewModel>();
         }
 
-        /// <summary>
-        /// The restaurant's custom fields that apply to the basket's handoff mode.
-        /// </summary>
         protected System.Collections.Generic.IEnumerable<CustomField> CustomFieldsFor(Basket basket)
         {
             var fields = Restaurant?.CustomFields ?? new System.Collections.Generic.List<CustomField>();
@@ -70,8 +59,7 @@ namespace AppCore.ViewModels.Checkout
 
         protected void RaiseBasketChanged()
         {
-            RaisePropertyChanged(nameof(CurrentBasket));
-            RaisePropertyChanged(nameof(Restaurant));
+            RaisePropertiesChanged(nameof(CurrentBasket), nameof(Restaurant));
         }
     }
 }

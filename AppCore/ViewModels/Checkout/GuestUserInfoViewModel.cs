@@ -1,21 +1,15 @@
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// A guest's first name, last name and e-mail for the order.
-    /// </summary>
+    /// <summary>A guest's first name, last name and e-mail for the order.</summary>
     public class GuestUserInfoViewModel : CheckoutViewModelBase
     {
         public const int FirstNameMissing = 101;
         public const int LastNameMissing = 102;
         public const int EmailInvalid = 103;
-
-        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
-
         private string _firstName;
         private string _lastName;
         private string _emailAddress;
@@ -31,33 +25,10 @@ namespace AppCore.ViewModels.Checkout
             _phoneNumber = guest?.PhoneNumber;
         }
 
-        public string FirstName
-        {
-            get => _firstName;
-            set => SetProperty(ref _firstName, value);
-        }
-
-        public string LastName
-        {
-            get => _lastName;
-            set => SetProperty(ref _lastName, value);
-        }
-
-        public string EmailAddress
-        {
-            get => _emailAddress;
-            set => SetProperty(ref _emailAddress, value);
-        }
-
-        public string PhoneNumber
-        {
-            get => _phoneNumber;
-            set => SetProperty(ref _phoneNumber, value);
-        }
-
-        /// <summary>
-        /// Its result is 101, 102 or 103 for a missing first name, last name or e-mail.
-        /// </summary>
+        public string FirstName { get => _firstName; set => SetProperty(ref _firstName, value); }
+        public string LastName { get => _lastName; set => SetProperty(ref _lastName, value); }
+        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
+        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
         public IMvxCommand ContinueGuestCheckoutCommand { get; }
 
         private async Task<int> ContinueAsync()
@@ -74,7 +45,7 @@ namespace AppCore.ViewModels.Checkout
                 return LastNameMissing;
             }
 
-            if (string.IsNullOrWhiteSpace(EmailAddress) || !EmailPattern.IsMatch(EmailAddress.Trim()))
+            if (!IsEmail(EmailAddress))
             {
                 ShowMessage(GetText("GuestUserInfo_EmailRequired"));
                 return EmailInvalid;

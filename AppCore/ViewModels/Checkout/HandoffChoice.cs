@@ -3,9 +3,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// A handoff mode offered for check-in or order setup, with its label.
-    /// </summary>
+    /// <summary>A handoff mode offered for check-in or order setup, with its label.</summary>
     public class HandoffChoice
     {
         public HandoffChoice(DeliveryMode mode, string label)
@@ -15,14 +13,8 @@ namespace AppCore.ViewModels.Checkout
         }
 
         public DeliveryMode Mode { get; }
-
         public string Label { get; }
-
-        /// <summary>
-        /// Chooses this mode (set by the owning view model).
-        /// </summary>
         public ICommand SelectCommand { get; set; }
-
         public override string ToString() => Label;
     }
 }

@@ -6,9 +6,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The signed-in user's rewards for this basket; applying or removing one changes the totals.
-    /// </summary>
+    /// <summary>The signed-in user's rewards for this basket; applying or removing one changes the totals.</summary>
     public class LoyaltyRewardsViewModel : CheckoutViewModelBase
     {
         private IList<LoyaltyReward> _rewards = new List<LoyaltyReward>();
@@ -22,41 +20,14 @@ namespace AppCore.ViewModels.Checkout
             LinkLoyaltyAccountCommand = CreateSyncCommand(() => ShowViewModel<LinkLoyaltyWebViewModel>());
         }
 
-        public IList<LoyaltyReward> Rewards
-        {
-            get => _rewards;
-            private set
-            {
-                if (SetProperty(ref _rewards, value))
-                {
-                    RaisePropertyChanged(nameof(HasRewards));
-                }
-            }
-        }
+        public IList<LoyaltyReward> Rewards { get => _rewards; private set => SetProperty(ref _rewards, value); }
 
-        public bool HasRewards => Rewards.Count > 0;
-
-        /// <summary>
-        /// The brand's loyalty site can be linked when it has one.
-        /// </summary>
         public bool CanLinkLoyaltyAccount => !string.IsNullOrEmpty(Configuration?.ExternalLoyaltySiteUrl);
-
         public IMvxCommand ToggleRewardCommand { get; }
-
         public IMvxCommand CancelCommand { get; }
-
         public IMvxCommand DoneCommand { get; }
-
-        /// <summary>
-        /// Goes back to the basket with the rewards as chosen.
-        /// </summary>
         public IMvxCommand ApplyRewardsCommand { get; }
-
-        /// <summary>
-        /// The user's points, e.g. "120 points".
-        /// </summary>
         public string LoyaltyBalance => CurrentUser == null ? null : GetText("LoyaltyRewards_Balance", CurrentUser.LoyaltyPoints);
-
         public IMvxCommand LinkLoyaltyAccountCommand { get; }
 
         protected override async Task<bool> LoadAsync()

@@ -8,41 +8,21 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// Check-in, second step: the chosen mode's fields (such as the car), then the check-in itself.
-    /// </summary>
+    /// <summary>Check-in, second step: the chosen mode's fields (such as the car), then the check-in itself.</summary>
     public class ManualFireCustomFieldsViewModel : ViewModelBase
     {
         public const int NoFailingField = -1;
-
         private string _orderId;
         private string _origin;
         private HandoffChoice _mode;
         private IList<BindableOptionCustomField> _customFields = new List<BindableOptionCustomField>();
 
-        public ManualFireCustomFieldsViewModel()
-        {
-            ContinueCommand = CreateCommand(ContinueAsync);
-        }
+        public ManualFireCustomFieldsViewModel() => ContinueCommand = CreateCommand(ContinueAsync);
 
-        public HandoffChoice Mode
-        {
-            get => _mode;
-            private set => SetProperty(ref _mode, value);
-        }
-
-        public IList<BindableOptionCustomField> CustomFields
-        {
-            get => _customFields;
-            private set => SetProperty(ref _customFields, value);
-        }
-
-        /// <summary>
-        /// Its result is the index of the first required field left empty, or -1.
-        /// </summary>
+        public HandoffChoice Mode { get => _mode; private set => SetProperty(ref _mode, value); }
+        public IList<BindableOptionCustomField> CustomFields { get => _customFields; private set => SetProperty(ref _customFields, value); }
         public IMvxCommand ContinueCommand { get; }
 
-        /// <param name="origin">The name of the view model of the screen to go back to after the check-in.</param>
         public void Init(string orderId, DeliveryMode mode, string origin = null)
         {
             _orderId = orderId;

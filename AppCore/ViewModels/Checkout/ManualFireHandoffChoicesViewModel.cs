@@ -7,9 +7,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// Check-in, first step: how the customer wants to receive the order.
-    /// </summary>
+    /// <summary>Check-in, first step: how the customer wants to receive the order.</summary>
     public class ManualFireHandoffChoicesViewModel : ViewModelBase
     {
         private string _orderId;
@@ -18,8 +16,7 @@ namespace AppCore.ViewModels.Checkout
 
         public ManualFireHandoffChoicesViewModel()
         {
-            SelectChoiceCommand = CreateSyncCommand<HandoffChoice>(Select);
-            SelectHandoffCommand = SelectChoiceCommand;
+            SelectHandoffCommand = CreateSyncCommand<HandoffChoice>(Select);
         }
 
         public IList<HandoffChoice> Choices
@@ -35,12 +32,8 @@ namespace AppCore.ViewModels.Checkout
         }
 
         public IList<HandoffChoice> HandoffChoices => Choices;
-
         public IMvxCommand SelectHandoffCommand { get; }
 
-        public IMvxCommand SelectChoiceCommand { get; }
-
-        /// <param name="origin">The name of the view model of the screen to go back to after the check-in.</param>
         public void Init(string orderId, string origin = null)
         {
             _orderId = orderId;
@@ -59,7 +52,12 @@ namespace AppCore.ViewModels.Checkout
                 modes.Add(order.DeliveryMode);
             }
 
-            Choices = modes.Select(m => new HandoffChoice(m, GetText("DeliveryMode_" + m)) { SelectCommand = SelectChoiceCommand }).ToList();
+            Choices = modes.Select(m =>
+            {
+                var choice = new HandoffChoice(m, GetText("DeliveryMode_" + m));
+                choice.SelectCommand = new MvxCommand(() => Select(choice));
+                return choice;
+            }).ToList();
             return true;
         }
 

@@ -4,20 +4,11 @@ using MvvmCross.Plugins.Location;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The confirmation of the order just placed.
-    /// </summary>
+    /// <summary>The confirmation of the order just placed.</summary>
     public class OrderPlacedViewModel : OrderDisplayViewModelBase
     {
-        public OrderPlacedViewModel()
-        {
-            DisplayLocationPermissionPromptCommand = CreateSyncCommand(DisplayLocationPermissionPrompt);
-        }
+        public OrderPlacedViewModel() => DisplayLocationPermissionPromptCommand = CreateSyncCommand(DisplayLocationPermissionPrompt);
 
-        /// <summary>
-        /// For an order that needs a check-in, starts watching the location (which asks for the
-        /// permission) so arrival can be told.
-        /// </summary>
         public IMvxCommand DisplayLocationPermissionPromptCommand { get; }
 
         private void DisplayLocationPermissionPrompt()

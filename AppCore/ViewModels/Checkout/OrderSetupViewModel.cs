@@ -11,10 +11,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// Setting up an order before the menu: handoff mode, time wanted, and a saved or new
-    /// delivery address.
-    /// </summary>
+    /// <summary>Setting up an order before the menu: handoff mode, time wanted, and a saved or new delivery address.</summary>
     public class OrderSetupViewModel : ViewModelBase
     {
         private long _restaurantId;
@@ -39,11 +36,7 @@ namespace AppCore.ViewModels.Checkout
             ContinueCommand = CreateCommand(ContinueAsync);
         }
 
-        public Restaurant Vendor
-        {
-            get => _vendor;
-            private set => SetProperty(ref _vendor, value);
-        }
+        public Restaurant Vendor { get => _vendor; private set => SetProperty(ref _vendor, value); }
 
         public DeliveryMode DeliveryMode
         {
@@ -52,9 +45,8 @@ namespace AppCore.ViewModels.Checkout
             {
                 if (SetProperty(ref _deliveryMode, value))
                 {
-                    RaisePropertyChanged(nameof(RequiresAddress));
-                    RaisePropertyChanged(nameof(DeliveryModeDescription));
-                    RaisePropertyChanged(nameof(IsSavedAddressesVisible));
+                    RaisePropertiesChanged(nameof(RequiresAddress), nameof(DeliveryModeDescription),
+                        nameof(IsSavedAddressesVisible));
                 }
             }
         }
@@ -68,12 +60,7 @@ namespace AppCore.ViewModels.Checkout
                 : TimeMode.GetFriendlyDescription(Language, Vendor);
 
         public bool IsManualFire => TimeMode == TimeMode.ManualFire;
-
-        /// <summary>
-        /// The saved addresses show (rather than the new-address form) for delivery with the saved tab chosen.
-        /// </summary>
         public bool IsSavedAddressesVisible => RequiresAddress && AddressViewType == DeliveryAddressViewType.HomeView;
-
         public bool RequiresAddress => DeliveryMode == DeliveryMode.Delivery || DeliveryMode == DeliveryMode.Dispatch;
 
         public TimeMode TimeMode
@@ -83,8 +70,7 @@ namespace AppCore.ViewModels.Checkout
             {
                 if (SetProperty(ref _timeMode, value))
                 {
-                    RaisePropertyChanged(nameof(TimeWantedDescription));
-                    RaisePropertyChanged(nameof(IsManualFire));
+                    RaisePropertiesChanged(nameof(TimeWantedDescription), nameof(IsManualFire));
                 }
             }
         }
@@ -126,49 +112,23 @@ namespace AppCore.ViewModels.Checkout
         }
 
         public bool HasSavedAddresses => SavedAddresses.Count > 0;
-
-        public string StreetAddress
-        {
-            get => _streetAddress;
-            set => SetProperty(ref _streetAddress, value);
-        }
-
-        public string City
-        {
-            get => _city;
-            set => SetProperty(ref _city, value);
-        }
-
-        public string ZipCode
-        {
-            get => _zipCode;
-            set => SetProperty(ref _zipCode, value);
-        }
-
+        public string StreetAddress { get => _streetAddress; set => SetProperty(ref _streetAddress, value); }
+        public string City { get => _city; set => SetProperty(ref _city, value); }
+        public string ZipCode { get => _zipCode; set => SetProperty(ref _zipCode, value); }
         public IMvxCommand SetTimeWantedCommand { get; }
-
         public IMvxCommand SetDeliveryModeCommand { get; }
-
         public IMvxCommand ManualFireTutorialCommand { get; }
-
         public IMvxCommand DeleteDeliveryAddressCommand { get; }
-
         public IMvxCommand SetDeliveryAddressViewTypeCommand { get; }
-
         public IMvxCommand SetSavedDeliveryAddressCommand { get; }
-
         public IMvxCommand ContinueCommand { get; }
 
-        public void Init(long restaurantId)
-        {
-            _restaurantId = restaurantId;
-        }
+        public void Init(long restaurantId) => _restaurantId = restaurantId;
 
         protected override async Task<bool> LoadAsync()
         {
             Vendor = await ApiClient.GetRestaurantAsync(_restaurantId);
-            RaisePropertyChanged(nameof(TimeWantedDescription));
-            RaisePropertyChanged(nameof(DeliveryModeDescription));
+            RaisePropertiesChanged(nameof(TimeWantedDescription), nameof(DeliveryModeDescription));
             DeliveryMode = Vendor.SupportedDeliveryModes.FirstOrDefault();
             if (IsUserLoggedIn)
             {
@@ -182,14 +142,8 @@ namespace AppCore.ViewModels.Checkout
 
         private async Task<int> ChooseTimeAsync()
         {
-            var dialogs = TryResolve<IDialogInputService>();
             var modes = Vendor.SupportedTimeModes;
-            var index = await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters
-            {
-                Title = GetText("Basket_WantedTimePrompt"),
-                Choices = modes.Select(m => GetText("TimeMode_" + m)).ToList(),
-                SelectedIndex = modes.IndexOf(TimeMode)
-            });
+            var index = await ChooseAsync(GetText("Basket_WantedTimePrompt"), modes.Select(m => GetText("TimeMode_" + m)).ToList(), modes.IndexOf(TimeMode));
             if (!index.HasValue)
             {
                 return CommandSucceeded;
@@ -198,7 +152,7 @@ namespace AppCore.ViewModels.Checkout
             TimeMode = modes[index.Value];
             if (TimeMode == TimeMode.AdvancedOrder)
             {
-                TimeWanted = await dialogs.GetDateTimeAsync(new DateTimeDialogParameters
+                TimeWanted = await TryResolve<IDialogInputService>().GetDateTimeAsync(new DateTimeDialogParameters
                 {
                     Title = GetText("Basket_WantedTimePrompt"),
                     MinimumDate = DateTime.Now,
@@ -212,14 +166,8 @@ namespace AppCore.ViewModels.Checkout
 
         private async Task<int> ChooseDeliveryModeAsync()
         {
-            var dialogs = TryResolve<IDialogInputService>();
             var modes = Vendor.SupportedDeliveryModes;
-            var index = await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters
-            {
-                Title = GetText("Basket_PickupTypePrompt"),
-                Choices = modes.Select(m => GetText("DeliveryMode_" + m)).ToList(),
-                SelectedIndex = modes.IndexOf(DeliveryMode)
-            });
+            var index = await ChooseAsync(GetText("Basket_PickupTypePrompt"), modes.Select(m => GetText("DeliveryMode_" + m)).ToList(), modes.IndexOf(DeliveryMode));
             if (index.HasValue)
             {
                 DeliveryMode = modes[index.Value];

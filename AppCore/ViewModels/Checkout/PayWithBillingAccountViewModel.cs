@@ -5,21 +5,12 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// Part of the total paid with a saved card or account of the signed-in user.
-    /// </summary>
+    /// <summary>Part of the total paid with a saved card or account of the signed-in user.</summary>
     public class PayWithBillingAccountViewModel : PaymentOptionViewModelBase
     {
         private BillingAccount _account;
-
-        public BillingAccount Account
-        {
-            get => _account;
-            private set => SetProperty(ref _account, value);
-        }
-
+        public BillingAccount Account { get => _account; private set => SetProperty(ref _account, value); }
         public string Description => Account?.Description;
-
         protected override PaymentType PaymentType => PaymentType.BillingAccount;
 
         protected override async Task<bool> LoadAsync()
@@ -30,14 +21,8 @@ namespace AppCore.ViewModels.Checkout
             return Account != null && await base.LoadAsync();
         }
 
-        protected override PaymentMethod FindExistingPayment(IList<PaymentMethod> payments)
-        {
-            return payments.FirstOrDefault(p => p.BillingAccountId == BillingAccountId);
-        }
+        protected override PaymentMethod FindExistingPayment(IList<PaymentMethod> payments) => payments.FirstOrDefault(p => p.BillingAccountId == BillingAccountId);
 
-        protected override void FillPayment(PaymentMethod payment)
-        {
-            payment.BillingAccountId = BillingAccountId;
-        }
+        protected override void FillPayment(PaymentMethod payment) => payment.BillingAccountId = BillingAccountId;
     }
 }

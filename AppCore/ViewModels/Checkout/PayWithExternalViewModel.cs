@@ -3,16 +3,11 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// Part of the total paid through an external payment provider.
-    /// </summary>
+    /// <summary>Part of the total paid through an external payment provider.</summary>
     public class PayWithExternalViewModel : PaymentOptionViewModelBase
     {
         protected override PaymentType PaymentType => PaymentType.External;
 
-        protected override void FillPayment(PaymentMethod payment)
-        {
-            payment.ExternalReference = payment.ExternalReference ?? Guid.NewGuid().ToString("N");
-        }
+        protected override void FillPayment(PaymentMethod payment) => payment.ExternalReference = payment.ExternalReference ?? Guid.NewGuid().ToString("N");
     }
 }

@@ -7,23 +7,16 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// Part of the total paid with a new card: number, expiry, CVV, zip and billing country,
-    /// typed or scanned with the camera.
-    /// </summary>
+    /// <summary>Part of the total paid with a new card: number, expiry, CVV, zip and billing country, typed or scanned with
+    /// the camera.</summary>
     public class PayWithNewCreditCardViewModel : PaymentOptionViewModelBase
     {
-        /// <summary>
-        /// What happened with a card scan (for analytics).
-        /// </summary>
         public enum CardScanEventType
         {
             Success,
             Cancel,
             Prompt
         }
-
-        private static readonly string[] Countries = { "United States", "Canada", "United Kingdom", "Australia", "Mexico" };
 
         private string _cardNumber;
         private string _expiryMonth;
@@ -33,69 +26,19 @@ namespace AppCore.ViewModels.Checkout
         private string _country = Countries[0];
         private bool _saveOnFile;
 
-        public PayWithNewCreditCardViewModel()
-        {
-            SelectCountryCommand = CreateCommand(SelectCountryAsync);
-        }
+        public PayWithNewCreditCardViewModel() => SelectCountryCommand = CreateCommand(SelectCountryAsync);
 
-        public string CardNumber
-        {
-            get => _cardNumber;
-            set => SetProperty(ref _cardNumber, value);
-        }
-
-        public string ExpiryMonth
-        {
-            get => _expiryMonth;
-            set => SetProperty(ref _expiryMonth, value);
-        }
-
-        /// <summary>
-        /// Four digits (two are taken as 20xx); null while the field is empty.
-        /// </summary>
-        public int? ExpiryYear
-        {
-            get => _expiryYear;
-            set => SetProperty(ref _expiryYear, value);
-        }
-
-        public string CVV
-        {
-            get => _cvv;
-            set => SetProperty(ref _cvv, value);
-        }
-
-        public string ZipCode
-        {
-            get => _zipCode;
-            set => SetProperty(ref _zipCode, value);
-        }
-
-        public string Country
-        {
-            get => _country;
-            set => SetProperty(ref _country, value);
-        }
-
-        /// <summary>
-        /// Keep the card for later orders (signed-in users only).
-        /// </summary>
-        public bool SaveOnFile
-        {
-            get => _saveOnFile;
-            set => SetProperty(ref _saveOnFile, value);
-        }
-
-        public bool CanSaveOnFile => IsUserLoggedIn;
-
+        public string CardNumber { get => _cardNumber; set => SetProperty(ref _cardNumber, value); }
+        public string ExpiryMonth { get => _expiryMonth; set => SetProperty(ref _expiryMonth, value); }
+        public int? ExpiryYear { get => _expiryYear; set => SetProperty(ref _expiryYear, value); }
+        public string CVV { get => _cvv; set => SetProperty(ref _cvv, value); }
+        public string ZipCode { get => _zipCode; set => SetProperty(ref _zipCode, value); }
+        public string Country { get => _country; set => SetProperty(ref _country, value); }
+        public bool SaveOnFile { get => _saveOnFile; set => SetProperty(ref _saveOnFile, value); }
         public IMvxCommand SelectCountryCommand { get; }
-
         protected override PaymentType PaymentType => PaymentType.CreditCard;
 
-        public void LogCardScanEvent(CardScanEventType eventType)
-        {
-            LogEvent("CardScan", eventType.ToString(), string.Empty);
-        }
+        public void LogCardScanEvent(CardScanEventType eventType) => LogEvent("CardScan", eventType.ToString(), string.Empty);
 
         protected override async Task<bool> LoadAsync()
         {
@@ -113,10 +56,7 @@ namespace AppCore.ViewModels.Checkout
             return loaded;
         }
 
-        protected override PaymentMethod FindExistingPayment(System.Collections.Generic.IList<PaymentMethod> payments)
-        {
-            return null;
-        }
+        protected override PaymentMethod FindExistingPayment(System.Collections.Generic.IList<PaymentMethod> payments) => null;
 
         protected override Task<int> ValidateAsync()
         {
@@ -176,19 +116,8 @@ namespace AppCore.ViewModels.Checkout
 
         private async Task<int> SelectCountryAsync()
         {
-            var dialogs = TryResolve<IDialogInputService>();
-            if (dialogs == null)
-            {
-                return CommandSucceeded;
-            }
-
-            var index = await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters
-            {
-                Title = GetText("PaymentOptions_BillingCountry"),
-                Choices = Countries.ToList(),
-                SelectedIndex = Array.IndexOf(Countries, Country)
-            });
-            if (index.HasValue && index.Value >= 0 && index.Value < Countries.Length)
+            var index = await ChooseAsync(GetText("PaymentOptions_BillingCountry"), Countries, Array.IndexOf(Countries, Country));
+            if (index.HasValue)
             {
                 Country = Countries[index.Value];
             }
@@ -196,10 +125,7 @@ namespace AppCore.ViewModels.Checkout
             return CommandSucceeded;
         }
 
-        private static string Digits(string text)
-        {
-            return new string((text ?? string.Empty).Where(char.IsDigit).ToArray());
-        }
+        private static string Digits(string text) => new string((text ?? string.Empty).Where(char.IsDigit).ToArray());
 
         private static bool LuhnValid(string number)
         {

@@ -7,25 +7,14 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// Part of the total paid with a gift card; its PIN is asked in a dialog and the card is
-    /// checked with the server.
-    /// </summary>
+    /// <summary>Part of the total paid with a gift card; its PIN is asked in a dialog and the card is checked with the server.</summary>
     public class PayWithNewGiftCardViewModel : PaymentOptionViewModelBase
     {
         private string _cardNumber;
         private string _pin;
         private bool _accountIsValid;
         private decimal? _balance;
-
-        /// <summary>
-        /// The view asks for the PIN.
-        /// </summary>
         public event EventHandler OnPinRequested;
-
-        /// <summary>
-        /// AddPaymentCommand ended (see <see cref="AccountIsValid"/>).
-        /// </summary>
         public event EventHandler OnAddPaymentCommandFinished;
 
         public string CardNumber
@@ -40,35 +29,13 @@ namespace AppCore.ViewModels.Checkout
             }
         }
 
-        public string Pin
-        {
-            get => _pin;
-            set => SetProperty(ref _pin, value);
-        }
-
+        public string Pin { get => _pin; set => SetProperty(ref _pin, value); }
         public int MaxPinLength => 8;
-
-        /// <summary>
-        /// True once the server accepted the card number and PIN.
-        /// </summary>
-        public bool AccountIsValid
-        {
-            get => _accountIsValid;
-            private set => SetProperty(ref _accountIsValid, value);
-        }
-
-        public decimal? Balance
-        {
-            get => _balance;
-            private set => SetProperty(ref _balance, value);
-        }
-
+        public bool AccountIsValid { get => _accountIsValid; private set => SetProperty(ref _accountIsValid, value); }
+        public decimal? Balance { get => _balance; private set => SetProperty(ref _balance, value); }
         protected override PaymentType PaymentType => PaymentType.GiftCard;
 
-        protected override PaymentMethod FindExistingPayment(IList<PaymentMethod> payments)
-        {
-            return null;
-        }
+        protected override PaymentMethod FindExistingPayment(IList<PaymentMethod> payments) => null;
 
         protected override async Task<int> AddPaymentAsync()
         {

@@ -6,14 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// A screen that adds one payment of a given kind and amount to the order.
-    /// </summary>
+    /// <summary>A screen that adds one payment of a given kind and amount to the order.</summary>
     public abstract class PaymentOptionViewModelBase : CheckoutViewModelBase
     {
-        /// <summary>
-        /// Focus results of AddPaymentCommand: the field that failed.
-        /// </summary>
         public const int FocusControl_Amount = 1;
         public const int FocusControl_AmountExceedsBalance = 2;
         public const int FocusControl_CardNumber = 3;
@@ -21,35 +16,17 @@ namespace AppCore.ViewModels.Checkout
         public const int FocusControl_ExpiryYear = 5;
         public const int FocusControl_Cvv = 6;
         public const int FocusControl_ZipCode = 7;
-
         private decimal _amount;
 
-        protected PaymentOptionViewModelBase()
-        {
-            AddPaymentCommand = CreateCommand(AddPaymentAsync);
-        }
+        protected PaymentOptionViewModelBase() => AddPaymentCommand = CreateCommand(AddPaymentAsync);
 
-        public decimal Amount
-        {
-            get => _amount;
-            set => SetProperty(ref _amount, value);
-        }
-
-        /// <summary>
-        /// The payment being changed, when the screen was opened from an added payment.
-        /// </summary>
+        public decimal Amount { get => _amount; set => SetProperty(ref _amount, value); }
         protected PaymentMethod ExistingPayment { get; set; }
-
         public IMvxCommand AddPaymentCommand { get; }
-
         protected abstract PaymentType PaymentType { get; }
-
         protected long BillingAccountId { get; private set; }
 
-        public void Init(long billingAccountId = 0)
-        {
-            BillingAccountId = billingAccountId;
-        }
+        public void Init(long billingAccountId = 0) => BillingAccountId = billingAccountId;
 
         protected override Task<bool> LoadAsync()
         {
@@ -70,25 +47,10 @@ namespace AppCore.ViewModels.Checkout
             return Task.FromResult(true);
         }
 
-        /// <summary>
-        /// The added payment this screen changes, if any.
-        /// </summary>
-        protected virtual PaymentMethod FindExistingPayment(IList<PaymentMethod> payments)
-        {
-            return payments.FirstOrDefault(p => p.Type == PaymentType && p.BillingAccountId == null && p.Type != PaymentType.CreditCard && p.Type != PaymentType.GiftCard);
-        }
+        protected virtual PaymentMethod FindExistingPayment(IList<PaymentMethod> payments) => payments.FirstOrDefault(p => p.Type == PaymentType && p.BillingAccountId == null && p.Type != PaymentType.CreditCard && p.Type != PaymentType.GiftCard);
 
-        /// <summary>
-        /// Checks the kind's own fields; returns a FocusControl_* value for a failing one, or 0.
-        /// </summary>
-        protected virtual Task<int> ValidateAsync()
-        {
-            return Task.FromResult(CommandSucceeded);
-        }
+        protected virtual Task<int> ValidateAsync() => Task.FromResult(CommandSucceeded);
 
-        /// <summary>
-        /// Fills the kind's own details into the payment.
-        /// </summary>
         protected virtual void FillPayment(PaymentMethod payment)
         {
         }

@@ -7,10 +7,8 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The rows of a payment options list: the payments added to the order, the user's saved
-    /// accounts, and the ways to add a payment the restaurant accepts.
-    /// </summary>
+    /// <summary>The rows of a payment options list: the payments added to the order, the user's saved accounts, and the ways
+    /// to add a payment the restaurant accepts.</summary>
     public static class PaymentOptionsBuilder
     {
         public static IList<IPaymentOption> Build(IStateManager state, IList<BillingAccount> accounts, Func<string, string> text)
@@ -58,9 +56,6 @@ namespace AppCore.ViewModels.Checkout
             return options;
         }
 
-        /// <summary>
-        /// The amount of the total that no payment covers yet.
-        /// </summary>
         public static decimal RemainingBalance(IStateManager state)
         {
             var total = state.CurrentBasket?.Total ?? 0m;

@@ -7,9 +7,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The payments of the order: saved accounts, added cards, the ways to add one, and what is left to pay.
-    /// </summary>
+    /// <summary>The payments of the order: saved accounts, added cards, the ways to add one, and what is left to pay.</summary>
     public class PaymentOptionsViewModel : CheckoutViewModelBase
     {
         private IList<IPaymentOption> _paymentOptions = new List<IPaymentOption>();
@@ -22,20 +20,11 @@ namespace AppCore.ViewModels.Checkout
             ContinueCommand = CreateSyncCommand(Continue);
         }
 
-        public IList<IPaymentOption> PaymentOptions
-        {
-            get => _paymentOptions;
-            private set => SetProperty(ref _paymentOptions, value);
-        }
-
+        public IList<IPaymentOption> PaymentOptions { get => _paymentOptions; private set => SetProperty(ref _paymentOptions, value); }
         public decimal RemainingBalance => PaymentOptionsBuilder.RemainingBalance(StateManager);
-
         public decimal Total => CurrentBasket?.Total ?? 0m;
-
         public IMvxCommand SelectPaymentOptionCommand { get; }
-
         public IMvxCommand DeleteBillingAccountCommand { get; }
-
         public IMvxCommand ContinueCommand { get; }
 
         protected override async Task<bool> LoadAsync()
@@ -73,8 +62,7 @@ namespace AppCore.ViewModels.Checkout
             }
 
             PaymentOptions = PaymentOptionsBuilder.Build(StateManager, _accounts, GetText);
-            RaisePropertyChanged(nameof(RemainingBalance));
-            RaisePropertyChanged(nameof(Total));
+            RaisePropertiesChanged(nameof(RemainingBalance), nameof(Total));
         }
 
         private void SelectPaymentOption(IPaymentOption option)
@@ -107,9 +95,6 @@ namespace AppCore.ViewModels.Checkout
             return index;
         }
 
-        private void Continue()
-        {
-            CloseSelf();
-        }
+        private void Continue() => CloseSelf();
     }
 }

@@ -10,9 +10,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The order review: summary, totals, tip and payments, and placing the order.
-    /// </summary>
+    /// <summary>The order review: summary, totals, tip and payments, and placing the order.</summary>
     public class PlaceOrderViewModel : CheckoutViewModelBase
     {
         private static readonly CultureInfo Money = CultureInfo.GetCultureInfo("en-US");
@@ -32,23 +30,15 @@ namespace AppCore.ViewModels.Checkout
         }
 
         public bool IsManualFire => CurrentBasket?.TimeMode == TimeMode.ManualFire;
-
         public bool IsDispatch => CurrentBasket?.DeliveryMode == DeliveryMode.Dispatch;
 
-        /// <summary>
-        /// E.g. "Pickup, ASAP".
-        /// </summary>
         public string HandoffDescription => CurrentBasket == null || Restaurant == null
             ? null
             : CurrentBasket.DeliveryMode.GetFriendlyDescription(Language, Restaurant) + ", " + CurrentBasket.GetFriendlyTimeDescription(Language, Restaurant);
 
         public bool AllowsTip => CurrentBasket?.AllowsTip ?? false;
-
         public decimal RemainingBalance => PaymentOptionsBuilder.RemainingBalance(StateManager);
 
-        /// <summary>
-        /// The added payments in one line, e.g. "Card ending in 1111 $10.00, Pay in store $5.00".
-        /// </summary>
         public string PaymentsDescription
         {
             get
@@ -63,14 +53,8 @@ namespace AppCore.ViewModels.Checkout
             }
         }
 
-        public string CustomerName => IsUserLoggedIn
-            ? CurrentUser.FirstName + " " + CurrentUser.LastName
-            : StateManager?.Guest == null ? null : StateManager.Guest.FirstName + " " + StateManager.Guest.LastName;
-
         public IMvxCommand SetTipCommand { get; }
-
         public IMvxCommand SelectPaymentCommand { get; }
-
         public IMvxCommand PlaceOrderCommand { get; }
 
         protected override Task<bool> LoadAsync()
@@ -97,13 +81,8 @@ namespace AppCore.ViewModels.Checkout
         private void RaiseAll()
         {
             RaiseBasketChanged();
-            RaisePropertyChanged(nameof(IsManualFire));
-            RaisePropertyChanged(nameof(IsDispatch));
-            RaisePropertyChanged(nameof(AllowsTip));
-            RaisePropertyChanged(nameof(HandoffDescription));
-            RaisePropertyChanged(nameof(RemainingBalance));
-            RaisePropertyChanged(nameof(PaymentsDescription));
-            RaisePropertyChanged(nameof(CustomerName));
+            RaisePropertiesChanged(nameof(IsManualFire), nameof(IsDispatch), nameof(AllowsTip), nameof(HandoffDescription),
+                nameof(RemainingBalance), nameof(PaymentsDescription));
         }
 
         private string Describe(PaymentMethod payment)
@@ -123,10 +102,7 @@ namespace AppCore.ViewModels.Checkout
             }
         }
 
-        private static string Last4(string number)
-        {
-            return string.IsNullOrEmpty(number) || number.Length <= 4 ? number : "..." + number.Substring(number.Length - 4);
-        }
+        private static string Last4(string number) => string.IsNullOrEmpty(number) || number.Length <= 4 ? number : "..." + number.Substring(number.Length - 4);
 
         private async Task<int> PlaceOrderAsync()
         {
@@ -159,9 +135,6 @@ namespace AppCore.ViewModels.Checkout
             return CommandSucceeded;
         }
 
-        private void ShowPaymentOptions()
-        {
-            ShowViewModel<PaymentOptionsViewModel>();
-        }
+        private void ShowPaymentOptions() => ShowViewModel<PaymentOptionsViewModel>();
     }
 }

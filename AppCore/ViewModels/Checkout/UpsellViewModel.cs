@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
@@ -7,17 +6,14 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>
-    /// The restaurant's suggested products before checkout; each can be added to the basket.
-    /// </summary>
+    /// <summary>The restaurant's suggested products before checkout; each can be added to the basket.</summary>
     public class UpsellViewModel : CheckoutViewModelBase
     {
         private IList<UpsellItem> _items = new List<UpsellItem>();
 
         public UpsellViewModel()
         {
-            AddProductCommand = CreateCommand<UpsellItem>(AddProductAsync);
-            AddUpsellProductCommand = AddProductCommand;
+            AddUpsellProductCommand = CreateCommand<UpsellItem>(AddProductAsync);
             ContinueCheckoutCommand = CreateCommand(() => ContinueCheckoutAsync(CheckoutStep.Upsell));
         }
 
@@ -34,11 +30,7 @@ namespace AppCore.ViewModels.Checkout
         }
 
         public IList<UpsellItem> UpsellProducts => Items;
-
         public IMvxCommand AddUpsellProductCommand { get; }
-
-        public IMvxCommand AddProductCommand { get; }
-
         public IMvxCommand ContinueCheckoutCommand { get; }
 
         protected override async Task<bool> LoadAsync()

@@ -3,10 +3,8 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>
-    /// Feedback, third step: in general, or about a specific (the last) order; then the form of a
-    /// guest or of the signed-in user.
-    /// </summary>
+    /// <summary>Feedback, third step: in general, or about a specific (the last) order; then the form of a guest or of the
+    /// signed-in user.</summary>
     public class FeedbackContextViewModel : ViewModelBase
     {
         private string _target;
@@ -14,26 +12,11 @@ namespace AppCore.ViewModels.Feedback
 
         public FeedbackContextViewModel()
         {
-            SelectContextCommand = CreateSyncCommand<string>(Select);
-            SelectGeneralCommand = CreateSyncCommand(() => Select("General"));
-            SelectSpecificCommand = CreateSyncCommand(() => Select("Specific"));
-            GeneralCommand = SelectGeneralCommand;
-            SpecificCommand = SelectSpecificCommand;
+            GeneralCommand = CreateSyncCommand(() => Select("General"));
+            SpecificCommand = CreateSyncCommand(() => Select("Specific"));
         }
 
-        /// <summary>
-        /// A specific order can be named when there is one to name.
-        /// </summary>
-        public bool HasRecentOrder => StateManager?.LastOrder != null || !string.IsNullOrEmpty(StateManager?.LastGuestOrderId);
-
-        public IMvxCommand SelectContextCommand { get; }
-
-        public IMvxCommand SelectGeneralCommand { get; }
-
-        public IMvxCommand SelectSpecificCommand { get; }
-
         public IMvxCommand GeneralCommand { get; }
-
         public IMvxCommand SpecificCommand { get; }
 
         public void Init(string target, string category)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using AppCore.Services;
@@ -8,54 +7,20 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>
-    /// Feedback, last step: the message (and, for a guest, name and e-mail) sent to the server.
-    /// </summary>
+    /// <summary>Feedback, last step: the message (and, for a guest, name and e-mail) sent to the server.</summary>
     public abstract class FeedbackSubmissionBase : ViewModelBase
     {
         private string _target;
         private string _category;
         private string _context;
-        private string _feedbackText;
+        private string _feedback;
 
-        protected FeedbackSubmissionBase()
-        {
-            SubmitFeedbackCommand = CreateCommand(SubmitAsync);
-        }
+        protected FeedbackSubmissionBase() => SubmitFeedbackCommand = CreateCommand(SubmitAsync);
 
-        /// <summary>
-        /// The message.
-        /// </summary>
-        public string FeedbackText
-        {
-            get => _feedbackText;
-            set
-            {
-                if (SetProperty(ref _feedbackText, value))
-                {
-                    RaisePropertyChanged(nameof(Feedback));
-                }
-            }
-        }
-
-        /// <summary>
-        /// Same as <see cref="FeedbackText"/>.
-        /// </summary>
-        public string Feedback
-        {
-            get => FeedbackText;
-            set => FeedbackText = value;
-        }
-
+        public string Feedback { get => _feedback; set => SetProperty(ref _feedback, value); }
         public string Target => _target;
-
         public string Category => _category;
-
         public string Context => _context;
-
-        /// <summary>
-        /// Its result names the field to fix (the subclass's focus options), 0 when sent.
-        /// </summary>
         public IMvxCommand SubmitFeedbackCommand { get; }
 
         public void Init(string target, string category, string context)
@@ -65,11 +30,7 @@ namespace AppCore.ViewModels.Feedback
             _context = context;
         }
 
-        /// <summary>
-        /// Checks the fields; returns the focus option of a failing one, or 0.
-        /// </summary>
         protected abstract int Validate();
-
         protected abstract void Fill(FeedbackSubmission submission);
 
         private async Task<int> SubmitAsync()
@@ -85,7 +46,7 @@ namespace AppCore.ViewModels.Feedback
                 Target = _target,
                 Category = _category,
                 Context = _context,
-                Text = FeedbackText.Trim()
+                Text = Feedback.Trim()
             };
 
             if (_context == "Specific")

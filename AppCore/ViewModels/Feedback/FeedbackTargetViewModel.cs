@@ -3,40 +3,20 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>
-    /// Feedback, first step: what it is about (the app, the food, the service, something else).
-    /// </summary>
+    /// <summary>Feedback, first step: what it is about (the app, the food, the service, something else).</summary>
     public class FeedbackTargetViewModel : ViewModelBase
     {
         public FeedbackTargetViewModel()
         {
-            SelectTargetCommand = CreateSyncCommand<string>(Select);
-            SelectAppCommand = CreateSyncCommand(() => Select("App"));
-            SelectFoodCommand = CreateSyncCommand(() => Select("Food"));
-            SelectServiceCommand = CreateSyncCommand(() => Select("Service"));
-            SelectOtherCommand = CreateSyncCommand(() => Select("Other"));
-            AppCommand = SelectAppCommand;
-            FoodCommand = SelectFoodCommand;
-            ServiceCommand = SelectServiceCommand;
-            OtherCommand = SelectOtherCommand;
+            AppCommand = CreateSyncCommand(() => Select("App"));
+            FoodCommand = CreateSyncCommand(() => Select("Food"));
+            ServiceCommand = CreateSyncCommand(() => Select("Service"));
+            OtherCommand = CreateSyncCommand(() => Select("Other"));
         }
 
-        public IMvxCommand SelectTargetCommand { get; }
-
-        public IMvxCommand SelectAppCommand { get; }
-
-        public IMvxCommand SelectFoodCommand { get; }
-
-        public IMvxCommand SelectServiceCommand { get; }
-
-        public IMvxCommand SelectOtherCommand { get; }
-
         public IMvxCommand AppCommand { get; }
-
         public IMvxCommand FoodCommand { get; }
-
         public IMvxCommand ServiceCommand { get; }
-
         public IMvxCommand OtherCommand { get; }
 
         private void Select(string target)

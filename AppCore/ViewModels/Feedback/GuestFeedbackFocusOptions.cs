@@ -1,8 +1,6 @@
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>
-    /// Results of the guest feedback's submit command: the field to fix (None when sent).
-    /// </summary>
+    /// <summary>Results of the guest feedback's submit command: the field to fix (None when sent).</summary>
     public enum GuestFeedbackFocusOptions
     {
         None = 0,

@@ -1,29 +1,14 @@
-using System.Text.RegularExpressions;
 using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>
-    /// A guest's feedback: full name, e-mail and message.
-    /// </summary>
+    /// <summary>A guest's feedback: full name, e-mail and message.</summary>
     public class GuestFeedbackSubmissionViewModel : FeedbackSubmissionBase
     {
-        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
-
         private string _fullName;
         private string _emailAddress;
-
-        public string FullName
-        {
-            get => _fullName;
-            set => SetProperty(ref _fullName, value);
-        }
-
-        public string EmailAddress
-        {
-            get => _emailAddress;
-            set => SetProperty(ref _emailAddress, value);
-        }
+        public string FullName { get => _fullName; set => SetProperty(ref _fullName, value); }
+        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
 
         protected override int Validate()
         {
@@ -33,13 +18,13 @@ namespace AppCore.ViewModels.Feedback
                 return (int)GuestFeedbackFocusOptions.FullnameFocus;
             }
 
-            if (string.IsNullOrWhiteSpace(EmailAddress) || !EmailPattern.IsMatch(EmailAddress.Trim()))
+            if (!IsEmail(EmailAddress))
             {
                 ShowMessage(GetText("Feedback_EmailRequired"));
                 return (int)GuestFeedbackFocusOptions.EmailFocus;
             }
 
-            if (string.IsNullOrWhiteSpace(FeedbackText))
+            if (string.IsNullOrWhiteSpace(Feedback))
             {
                 ShowMessage(GetText("Feedback_MessageRequired"));
                 return (int)GuestFeedbackFocusOptions.FeedbackFocus;

@@ -1,8 +1,6 @@
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>
-    /// Results of the signed-in user's feedback submit command: the field to fix (None when sent).
-    /// </summary>
+    /// <summary>Results of the signed-in user's feedback submit command: the field to fix (None when sent).</summary>
     public enum UserFeedbackFocusOptions
     {
         None = 0,

@@ -2,18 +2,15 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>
-    /// The signed-in user's feedback: the message (name and e-mail come from the account).
-    /// </summary>
+    /// <summary>The signed-in user's feedback: the message (name and e-mail come from the account).</summary>
     public class UserFeedbackSubmissionViewModel : FeedbackSubmissionBase
     {
         public string FullName => CurrentUser == null ? null : CurrentUser.FirstName + " " + CurrentUser.LastName;
-
         public string EmailAddress => CurrentUser?.EmailAddress;
 
         protected override int Validate()
         {
-            if (string.IsNullOrWhiteSpace(FeedbackText))
+            if (string.IsNullOrWhiteSpace(Feedback))
             {
                 ShowMessage(GetText("Feedback_MessageRequired"));
                 return (int)UserFeedbackFocusOptions.FeedbackFocus;

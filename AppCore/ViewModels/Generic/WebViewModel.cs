@@ -7,44 +7,18 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Generic
 {
-    /// <summary>
-    /// A web page inside the app (or a file shipped with it, "local://name").
-    /// </summary>
+    /// <summary>A web page inside the app (or a file shipped with it, "local://name").</summary>
     public class WebViewModel : ViewModelBase
     {
         private string _url;
         private string _title;
         private bool _hideActions;
 
-        public WebViewModel()
-        {
-            ProcessUrlCommand = CreateSyncCommand<string>(ProcessUrl);
-        }
+        public WebViewModel() => ProcessUrlCommand = CreateSyncCommand<string>(ProcessUrl);
 
-        public string Url
-        {
-            get => _url;
-            protected set => SetProperty(ref _url, value);
-        }
-
-        public string Title
-        {
-            get => _title;
-            protected set => SetProperty(ref _title, value);
-        }
-
-        /// <summary>
-        /// Hides the back, next and refresh buttons.
-        /// </summary>
-        public bool HideActions
-        {
-            get => _hideActions;
-            protected set => SetProperty(ref _hideActions, value);
-        }
-
-        /// <summary>
-        /// Runs a link of the app's own scheme inside the app.
-        /// </summary>
+        public string Url { get => _url; protected set => SetProperty(ref _url, value); }
+        public string Title { get => _title; protected set => SetProperty(ref _title, value); }
+        public bool HideActions { get => _hideActions; protected set => SetProperty(ref _hideActions, value); }
         public IMvxCommand ProcessUrlCommand { get; }
 
         public void Init(string url, string title, bool hideActions = false)
@@ -54,14 +28,8 @@ namespace AppCore.ViewModels.Generic
             HideActions = hideActions;
         }
 
-        protected override Task<bool> LoadAsync()
-        {
-            return Task.FromResult(!string.IsNullOrEmpty(Url));
-        }
+        protected override Task<bool> LoadAsync() => Task.FromResult(!string.IsNullOrEmpty(Url));
 
-        /// <summary>
-        /// True for links of the app's own scheme (e.g. "dalvedex://..."), which the app handles itself.
-        /// </summary>
         public virtual bool ShouldHandleUrlInApp(string url)
         {
             var scheme = Configuration?.UrlScheme;
@@ -69,9 +37,6 @@ namespace AppCore.ViewModels.Generic
                 && url.StartsWith(scheme + ":", StringComparison.OrdinalIgnoreCase);
         }
 
-        protected virtual void ProcessUrl(string url)
-        {
-            UrlProcessor.HandleNavigationResult(url, TryResolve<IPresenter>());
-        }
+        protected virtual void ProcessUrl(string url) => UrlProcessor.HandleNavigationResult(url, TryResolve<IPresenter>());
     }
 }

@@ -6,16 +6,13 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// A new delivery address: street, building, city, zip, phone, instructions; used for the
-    /// basket (and kept for a signed-in user).
-    /// </summary>
+    /// <summary>A new delivery address: street, building, city, zip, phone, instructions; used for the basket (and kept for a
+    /// signed-in user).</summary>
     public class AddNewDeliveryAddressViewModel : ViewModelBase
     {
         public const int StreetAddressMissing = 100;
         public const int ZipCodeMissing = 200;
         public const int CityMissing = 300;
-
         private DeliveryMode _mode = DeliveryMode.Delivery;
         private string _streetAddress;
         private string _building;
@@ -23,7 +20,6 @@ namespace AppCore.ViewModels.User
         private string _zipCode;
         private string _phoneNumber;
         private string _specialInstructions;
-        private bool _saveAddress = true;
         private bool _bannerDisplayed;
 
         public AddNewDeliveryAddressViewModel()
@@ -32,70 +28,17 @@ namespace AppCore.ViewModels.User
             RegisterDeliveryBannerDisplayedCommand = CreateSyncCommand(() => BannerDisplayed = true);
         }
 
-        public string StreetAddress
-        {
-            get => _streetAddress;
-            set => SetProperty(ref _streetAddress, value);
-        }
-
-        public string Building
-        {
-            get => _building;
-            set => SetProperty(ref _building, value);
-        }
-
-        public string City
-        {
-            get => _city;
-            set => SetProperty(ref _city, value);
-        }
-
-        public string ZipCode
-        {
-            get => _zipCode;
-            set => SetProperty(ref _zipCode, value);
-        }
-
-        public string PhoneNumber
-        {
-            get => _phoneNumber;
-            set => SetProperty(ref _phoneNumber, value);
-        }
-
-        public string SpecialInstructions
-        {
-            get => _specialInstructions;
-            set => SetProperty(ref _specialInstructions, value);
-        }
-
-        /// <summary>
-        /// Keep the address for later orders (signed-in users).
-        /// </summary>
-        public bool SaveAddress
-        {
-            get => _saveAddress;
-            set => SetProperty(ref _saveAddress, value);
-        }
-
-        public bool CanSaveAddress => IsUserLoggedIn;
-
-        public bool BannerDisplayed
-        {
-            get => _bannerDisplayed;
-            private set => SetProperty(ref _bannerDisplayed, value);
-        }
-
-        /// <summary>
-        /// Its result is 100, 200 or 300 for a missing street, zip or city.
-        /// </summary>
+        public string StreetAddress { get => _streetAddress; set => SetProperty(ref _streetAddress, value); }
+        public string Building { get => _building; set => SetProperty(ref _building, value); }
+        public string City { get => _city; set => SetProperty(ref _city, value); }
+        public string ZipCode { get => _zipCode; set => SetProperty(ref _zipCode, value); }
+        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
+        public string SpecialInstructions { get => _specialInstructions; set => SetProperty(ref _specialInstructions, value); }
+        public bool BannerDisplayed { get => _bannerDisplayed; private set => SetProperty(ref _bannerDisplayed, value); }
         public IMvxCommand AddNewDeliveryAddressCommand { get; }
-
         public IMvxCommand RegisterDeliveryBannerDisplayedCommand { get; }
 
-        public void Init(DeliveryMode mode = DeliveryMode.Delivery)
-        {
-            _mode = mode;
-        }
+        public void Init(DeliveryMode mode = DeliveryMode.Delivery) => _mode = mode;
 
         private async Task<int> AddAsync()
         {
@@ -127,7 +70,7 @@ namespace AppCore.ViewModels.User
                 SpecialInstructions = SpecialInstructions
             };
 
-            if (IsUserLoggedIn && SaveAddress)
+            if (IsUserLoggedIn)
             {
                 address = await ApiClient.AddDeliveryAddressAsync(address);
             }

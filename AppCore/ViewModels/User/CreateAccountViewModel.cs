@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using AppCore.Services;
 using AppCore.ViewModels.Checkout;
@@ -9,9 +8,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// A new account: e-mail, password and its confirmation, names, country; signs the user in.
-    /// </summary>
+    /// <summary>A new account: e-mail, password and its confirmation, names, country; signs the user in.</summary>
     public class CreateAccountViewModel : CheckoutViewModelBase
     {
         public const int EmailInvalid = 1;
@@ -19,10 +16,6 @@ namespace AppCore.ViewModels.User
         public const int ConfirmationMismatch = 3;
         public const int FirstNameMissing = 4;
         public const int LastNameMissing = 5;
-
-        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
-        private static readonly string[] Countries = { "United States", "Canada", "United Kingdom", "Australia", "Mexico" };
-
         private bool _isCheckout;
         private string _emailAddress;
         private string _password;
@@ -39,69 +32,22 @@ namespace AppCore.ViewModels.User
             SelectCountryCommand = CreateCommand(SelectCountryAsync);
         }
 
-        public string EmailAddress
-        {
-            get => _emailAddress;
-            set => SetProperty(ref _emailAddress, value);
-        }
-
-        public string Password
-        {
-            get => _password;
-            set => SetProperty(ref _password, value);
-        }
-
-        public string ConfirmPassword
-        {
-            get => _confirmPassword;
-            set => SetProperty(ref _confirmPassword, value);
-        }
-
-        public string FirstName
-        {
-            get => _firstName;
-            set => SetProperty(ref _firstName, value);
-        }
-
-        public string LastName
-        {
-            get => _lastName;
-            set => SetProperty(ref _lastName, value);
-        }
-
-        public string PhoneNumber
-        {
-            get => _phoneNumber;
-            set => SetProperty(ref _phoneNumber, value);
-        }
-
-        public string Country
-        {
-            get => _country;
-            set => SetProperty(ref _country, value);
-        }
-
-        public bool EmailOptIn
-        {
-            get => _emailOptIn;
-            set => SetProperty(ref _emailOptIn, value);
-        }
-
-        /// <summary>
-        /// Its result is 1 to 5 for a failing e-mail, password, confirmation, first or last name.
-        /// </summary>
+        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
+        public string Password { get => _password; set => SetProperty(ref _password, value); }
+        public string ConfirmPassword { get => _confirmPassword; set => SetProperty(ref _confirmPassword, value); }
+        public string FirstName { get => _firstName; set => SetProperty(ref _firstName, value); }
+        public string LastName { get => _lastName; set => SetProperty(ref _lastName, value); }
+        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
+        public string Country { get => _country; set => SetProperty(ref _country, value); }
+        public bool EmailOptIn { get => _emailOptIn; set => SetProperty(ref _emailOptIn, value); }
         public IMvxCommand CreateAccountCommand { get; }
-
         public IMvxCommand SelectCountryCommand { get; }
 
-        public void Init(bool isCheckout = false)
-        {
-            _isCheckout = isCheckout;
-        }
+        public void Init(bool isCheckout = false) => _isCheckout = isCheckout;
 
         private async Task<int> CreateAccountAsync()
         {
-            if (string.IsNullOrWhiteSpace(EmailAddress) || !EmailPattern.IsMatch(EmailAddress.Trim()))
+            if (!IsEmail(EmailAddress))
             {
                 ShowMessage(GetText("CreateAccount_InvalidEmail"));
                 return EmailInvalid;
@@ -159,19 +105,8 @@ namespace AppCore.ViewModels.User
 
         private async Task<int> SelectCountryAsync()
         {
-            var dialogs = TryResolve<IDialogInputService>();
-            if (dialogs == null)
-            {
-                return CommandSucceeded;
-            }
-
-            var index = await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters
-            {
-                Title = GetText("CreateAccount_Country"),
-                Choices = Countries.ToList(),
-                SelectedIndex = Array.IndexOf(Countries, Country)
-            });
-            if (index.HasValue && index.Value >= 0 && index.Value < Countries.Length)
+            var index = await ChooseAsync(GetText("CreateAccount_Country"), Countries, Array.IndexOf(Countries, Country));
+            if (index.HasValue)
             {
                 Country = Countries[index.Value];
             }

@@ -1,15 +1,11 @@
-using System.Linq;
 using System.Threading.Tasks;
 using AppCore.ViewModels.Base;
-using AppCore.ViewModels.Checkout;
 using MvvmCross.Core.ViewModels;
 using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// The signed-in user's delivery addresses: pick one for the basket, delete one, or add one.
-    /// </summary>
+    /// <summary>The signed-in user's delivery addresses: pick one for the basket, delete one, or add one.</summary>
     public class DeliveryAddressesViewModel : ViewModelBase
     {
         private DeliveryMode _mode = DeliveryMode.Delivery;
@@ -24,35 +20,13 @@ namespace AppCore.ViewModels.User
         }
 
         public MvxObservableCollection<DeliveryAddress> DeliveryAddresses { get; } = new MvxObservableCollection<DeliveryAddress>();
-
-        public bool HasAddresses => DeliveryAddresses.Count > 0;
-
-        /// <summary>
-        /// Whether the basket is being set up (a tap picks the address for it).
-        /// </summary>
-        public bool IsForBasket => StateManager?.CurrentBasket != null;
-
-        /// <summary>
-        /// The delivery notice has been shown on this screen.
-        /// </summary>
-        public bool BannerDisplayed
-        {
-            get => _bannerDisplayed;
-            private set => SetProperty(ref _bannerDisplayed, value);
-        }
-
+        public bool BannerDisplayed { get => _bannerDisplayed; private set => SetProperty(ref _bannerDisplayed, value); }
         public IMvxCommand SelectDeliveryAddressCommand { get; }
-
         public IMvxCommand DeleteDeliveryAddressCommand { get; }
-
         public IMvxCommand AddNewDeliveryAddressCommand { get; }
-
         public IMvxCommand RegisterDeliveryBannerDisplayedCommand { get; }
 
-        public void Init(DeliveryMode mode = DeliveryMode.Delivery)
-        {
-            _mode = mode;
-        }
+        public void Init(DeliveryMode mode = DeliveryMode.Delivery) => _mode = mode;
 
         protected override async Task<bool> LoadAsync()
         {
@@ -61,15 +35,10 @@ namespace AppCore.ViewModels.User
                 DeliveryAddresses.ReplaceWith(await ApiClient.GetDeliveryAddressesAsync());
             }
 
-            RaisePropertyChanged(nameof(HasAddresses));
             return true;
         }
 
-        public override void OnResume()
-        {
-            base.OnResume();
-            RaisePropertyChanged(nameof(IsForBasket));
-        }
+        public override void OnResume() => base.OnResume();
 
         private async Task<int> SelectAsync(DeliveryAddress address)
         {
@@ -96,7 +65,6 @@ namespace AppCore.ViewModels.User
             var index = DeliveryAddresses.IndexOf(address);
             await ApiClient.DeleteDeliveryAddressAsync(address.Id);
             DeliveryAddresses.Remove(address);
-            RaisePropertyChanged(nameof(HasAddresses));
             return DeliveryAddresses.Count == 0 ? 0 : System.Math.Min(index, DeliveryAddresses.Count - 1);
         }
     }

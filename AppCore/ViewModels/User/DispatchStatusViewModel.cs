@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using AppCore.ViewModels.Base;
 using MvvmCross.Core.ViewModels;
@@ -6,10 +5,8 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// The tracker of a delivery order (preparing, out for delivery, delivered), following the
-    /// server's status (read on every return to the screen and by UpdateStatusCommand).
-    /// </summary>
+    /// <summary>The tracker of a delivery order (preparing, out for delivery, delivered), following the server's status (read
+    /// on every return to the screen and by UpdateStatusCommand).</summary>
     public class DispatchStatusViewModel : ViewModelBase
     {
         private string _orderId;
@@ -23,31 +20,13 @@ namespace AppCore.ViewModels.User
             SummaryCommand = CreateSyncCommand(() => ShowViewModel<DispatchSummaryViewModel>(new { orderId = _orderId }));
         }
 
-        public OrderStatus Order
-        {
-            get => _order;
-            private set => SetProperty(ref _order, value);
-        }
-
+        public OrderStatus Order { get => _order; private set => SetProperty(ref _order, value); }
         public DeliveryState DeliveryState => Order?.DeliveryState ?? DeliveryState.Unknown;
-
-        /// <summary>
-        /// Changes whenever a new status arrives; the tracker's bindings follow it.
-        /// </summary>
-        public int DispatchStatusUpdated
-        {
-            get => _dispatchStatusUpdated;
-            private set => SetProperty(ref _dispatchStatusUpdated, value);
-        }
-
+        public int DispatchStatusUpdated { get => _dispatchStatusUpdated; private set => SetProperty(ref _dispatchStatusUpdated, value); }
         public IMvxCommand UpdateStatusCommand { get; }
-
         public IMvxCommand SummaryCommand { get; }
 
-        public void Init(string orderId)
-        {
-            _orderId = orderId;
-        }
+        public void Init(string orderId) => _orderId = orderId;
 
         protected override async Task<bool> LoadAsync()
         {
@@ -55,9 +34,6 @@ namespace AppCore.ViewModels.User
             return true;
         }
 
-        /// <summary>
-        /// The status is read again whenever the screen comes back.
-        /// </summary>
         public override void OnResume()
         {
             base.OnResume();

@@ -1,8 +1,6 @@
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// The bars between the delivery tracker's steps.
-    /// </summary>
+    /// <summary>The bars between the delivery tracker's steps.</summary>
     public enum DispatchStepTransition
     {
         PrepareToPickup,

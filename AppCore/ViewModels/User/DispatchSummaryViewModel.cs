@@ -6,18 +6,13 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// A delivery order's summary: status, estimated delivery time and address.
-    /// </summary>
+    /// <summary>A delivery order's summary: status, estimated delivery time and address.</summary>
     public class DispatchSummaryViewModel : ViewModelBase
     {
         private string _orderId;
         private OrderStatus _order;
 
-        public DispatchSummaryViewModel()
-        {
-            RefreshCommand = CreateCommand(RefreshAsync);
-        }
+        public DispatchSummaryViewModel() => RefreshCommand = CreateCommand(RefreshAsync);
 
         public OrderStatus Order
         {
@@ -26,22 +21,16 @@ namespace AppCore.ViewModels.User
             {
                 if (SetProperty(ref _order, value))
                 {
-                    RaisePropertyChanged(nameof(EstimatedDeliveryText));
-                    RaisePropertyChanged(nameof(StatusText));
+                    RaisePropertiesChanged(nameof(EstimatedDeliveryText), nameof(StatusText));
                 }
             }
         }
 
         public string StatusText => Order == null ? null : GetText("DeliveryState_" + Order.DeliveryState);
-
         public string EstimatedDeliveryText => Order?.EstimatedDeliveryTime?.ToString("h:mm tt", CultureInfo.GetCultureInfo("en-US"));
-
         public IMvxCommand RefreshCommand { get; }
 
-        public void Init(string orderId)
-        {
-            _orderId = orderId;
-        }
+        public void Init(string orderId) => _orderId = orderId;
 
         protected override async Task<bool> LoadAsync()
         {

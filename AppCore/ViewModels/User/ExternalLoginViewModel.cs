@@ -6,44 +6,19 @@ using MvvmCross.Platform;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// Signing in through an external provider's page (in the web view, or in the browser, whose
-    /// redirect comes back as a link of the app's scheme).
-    /// </summary>
+    /// <summary>Signing in through an external provider's page (in the web view, or in the browser, whose redirect comes back
+    /// as a link of the app's scheme).</summary>
     public class ExternalLoginViewModel : CheckoutViewModelBase
     {
         private static WeakReference<ExternalLoginViewModel> _pending;
-
         private AuthenticationProvider _provider;
         private bool _isCheckout;
         private Uri _externalAuthUri;
         private bool _externalLoginInProcess;
-
         public string Title => GetText("ExternalLogin_Title");
-
-        /// <summary>
-        /// Show the provider's page in the app's web view rather than the browser.
-        /// </summary>
         public bool ForceWebView => Configuration?.ForceWebViewLogin ?? false;
-
-        public Uri ExternalAuthUri
-        {
-            get => _externalAuthUri;
-            private set => SetProperty(ref _externalAuthUri, value);
-        }
-
-        /// <summary>
-        /// True while the browser is open for the sign-in; still true on return means it failed.
-        /// </summary>
-        public bool ExternalLoginInProcess
-        {
-            get => _externalLoginInProcess;
-            set => SetProperty(ref _externalLoginInProcess, value);
-        }
-
-        /// <summary>
-        /// Where the provider's page sends the result ("dalvedex://externallogin?token=...").
-        /// </summary>
+        public Uri ExternalAuthUri { get => _externalAuthUri; private set => SetProperty(ref _externalAuthUri, value); }
+        public bool ExternalLoginInProcess { get => _externalLoginInProcess; set => SetProperty(ref _externalLoginInProcess, value); }
         public string ReturnUri => (Configuration?.UrlScheme ?? "dalvedex") + "://externallogin";
 
         public void Init(AuthenticationProvider provider, bool isCheckout = false)
@@ -60,9 +35,6 @@ namespace AppCore.ViewModels.User
             return Task.FromResult(true);
         }
 
-        /// <summary>
-        /// Signs in the user of the token the provider returned, then leaves the screen.
-        /// </summary>
         public async Task CompleteExternalLoginAsync(string token)
         {
             ExternalLoginInProcess = false;
@@ -94,19 +66,12 @@ namespace AppCore.ViewModels.User
             }
         }
 
-        /// <summary>
-        /// The provider reported a failure: the screen offers to try again.
-        /// </summary>
         public void ExternalLoginFailed(string error)
         {
             ExternalLoginInProcess = true;
             ShowMessage(string.IsNullOrEmpty(error) ? GetText("ExternalLogin_Failed") : error);
         }
 
-        /// <summary>
-        /// Completes the sign-in of the external-login screen that is open (a redirect that came
-        /// back as a link); without one, signs the token's user in directly.
-        /// </summary>
         public static async Task CompletePendingLoginAsync(string token)
         {
             if (_pending != null && _pending.TryGetTarget(out var viewModel))

@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Threading.Tasks;
 using AppCore.ViewModels.Base;
 using AppCore.ViewModels.Checkout;
@@ -7,9 +6,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// The signed-in user's favourite orders: a tap orders one again, a long press deletes it.
-    /// </summary>
+    /// <summary>The signed-in user's favourite orders: a tap orders one again, a long press deletes it.</summary>
     public class FavoritesViewModel : ViewModelBase
     {
         private bool _noFavorites;
@@ -29,15 +26,11 @@ namespace AppCore.ViewModels.User
             {
                 if (SetProperty(ref _noFavorites, value))
                 {
-                    RaisePropertyChanged(nameof(HasNoFaves));
                 }
             }
         }
 
-        public bool HasNoFaves => NoFavorites;
-
         public IMvxCommand OrderFavoriteCommand { get; }
-
         public IMvxCommand DeleteFavoriteCommand { get; }
 
         protected override async Task<bool> LoadAsync()

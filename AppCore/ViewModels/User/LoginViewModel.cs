@@ -3,20 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using AppCore.Configuration;
-using AppCore.ViewModels.Base;
 using AppCore.ViewModels.Checkout;
 using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// Signing in with e-mail and password or an external provider; in checkout, going on as a guest.
-    /// </summary>
+    /// <summary>Signing in with e-mail and password or an external provider; in checkout, going on as a guest.</summary>
     public class LoginViewModel : CheckoutViewModelBase
     {
         public const int EmailMissing = 101;
         public const int PasswordWrong = 201;
-
         private string _emailAddress;
         private string _password;
         private Uri _externalAuthUri;
@@ -32,68 +28,26 @@ namespace AppCore.ViewModels.User
         }
 
         public string Title => GetText(IsCheckout ? "Login_Title_Checkout" : "Login_Title");
+        public bool IsCheckout { get => _isCheckout; private set => SetProperty(ref _isCheckout, value); }
+        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
+        public string Password { get => _password; set => SetProperty(ref _password, value); }
 
-        public bool IsCheckout
-        {
-            get => _isCheckout;
-            private set => SetProperty(ref _isCheckout, value);
-        }
-
-        /// <summary>
-        /// "Continue as guest" shows in checkout.
-        /// </summary>
-        public bool CanContinueAsGuest => IsCheckout && CurrentBasket != null;
-
-        public string EmailAddress
-        {
-            get => _emailAddress;
-            set => SetProperty(ref _emailAddress, value);
-        }
-
-        public string Password
-        {
-            get => _password;
-            set => SetProperty(ref _password, value);
-        }
-
-        /// <summary>
-        /// The external providers of the brand (not the native sign-in).
-        /// </summary>
         public IList<AuthenticationProvider> ExternalAuthenticationProviders =>
             (Configuration?.AuthenticationProviders ?? new List<AuthenticationProvider>())
                 .Where(p => p != AuthenticationProvider.Native)
                 .ToList();
 
-        public bool SupportsNativeLogin => Configuration?.AuthenticationProviders?.Contains(AuthenticationProvider.Native) ?? true;
-
-        /// <summary>
-        /// A provider's sign-in page the view opens in the browser (unused while the external
-        /// sign-in runs on its own screen).
-        /// </summary>
-        public Uri ExternalAuthUri
-        {
-            get => _externalAuthUri;
-            private set => SetProperty(ref _externalAuthUri, value);
-        }
-
-        /// <summary>
-        /// Its result is 101 for a missing e-mail and 201 for a missing or wrong password.
-        /// </summary>
+        public Uri ExternalAuthUri { get => _externalAuthUri; private set => SetProperty(ref _externalAuthUri, value); }
         public IMvxCommand LoginCommand { get; }
-
         public IMvxCommand StartExternalLoginCommand { get; }
-
         public IMvxCommand CreateAccountCommand { get; }
-
         public IMvxCommand ForgotPasswordCommand { get; }
-
         public IMvxCommand ContinueAsGuestCommand { get; }
 
         public void Init(bool isCheckout = false)
         {
             IsCheckout = isCheckout;
             RaisePropertyChanged(nameof(Title));
-            RaisePropertyChanged(nameof(CanContinueAsGuest));
         }
 
         private async Task<int> LoginAsync()

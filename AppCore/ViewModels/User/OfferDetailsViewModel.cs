@@ -6,40 +6,20 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// One offer; applying it to the basket replaces an applied reward (the view asks first).
-    /// </summary>
+    /// <summary>One offer; applying it to the basket replaces an applied reward (the view asks first).</summary>
     public class OfferDetailsViewModel : ViewModelBase
     {
         private string _reference;
         private LoyaltyReward _offer;
 
-        public OfferDetailsViewModel()
-        {
-            ApplyOfferCommand = CreateCommand(ApplyAsync);
-        }
+        public OfferDetailsViewModel() => ApplyOfferCommand = CreateCommand(ApplyAsync);
 
-        public LoyaltyReward Offer
-        {
-            get => _offer;
-            private set => SetProperty(ref _offer, value);
-        }
-
-        /// <summary>
-        /// The reward already applied to the basket, if any.
-        /// </summary>
+        public LoyaltyReward Offer { get => _offer; private set => SetProperty(ref _offer, value); }
         public AppliedReward CurrentlyAppliedReward => StateManager?.CurrentBasket?.AppliedRewards?.FirstOrDefault();
-
         public bool IsCouponApplied => StateManager?.CurrentBasket?.Coupon != null;
-
-        public bool CanApply => StateManager?.CurrentBasket != null;
-
         public IMvxCommand ApplyOfferCommand { get; }
 
-        public void Init(string reference)
-        {
-            _reference = reference;
-        }
+        public void Init(string reference) => _reference = reference;
 
         protected override async Task<bool> LoadAsync()
         {
@@ -74,8 +54,7 @@ namespace AppCore.ViewModels.User
             }
 
             StateManager.CurrentBasket = basket;
-            RaisePropertyChanged(nameof(CurrentlyAppliedReward));
-            RaisePropertyChanged(nameof(IsCouponApplied));
+            RaisePropertiesChanged(nameof(CurrentlyAppliedReward), nameof(IsCouponApplied));
             CloseSelf();
             return CommandSucceeded;
         }

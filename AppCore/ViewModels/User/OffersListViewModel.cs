@@ -6,9 +6,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// The signed-in user's offers; one opens its details.
-    /// </summary>
+    /// <summary>The signed-in user's offers; one opens its details.</summary>
     public class OffersListViewModel : ViewModelBase
     {
         private IList<LoyaltyReward> _offers = new List<LoyaltyReward>();
@@ -24,19 +22,7 @@ namespace AppCore.ViewModels.User
             });
         }
 
-        public IList<LoyaltyReward> Offers
-        {
-            get => _offers;
-            private set
-            {
-                if (SetProperty(ref _offers, value))
-                {
-                    RaisePropertyChanged(nameof(HasOffers));
-                }
-            }
-        }
-
-        public bool HasOffers => Offers.Count > 0;
+        public IList<LoyaltyReward> Offers { get => _offers; private set => SetProperty(ref _offers, value); }
 
         public IMvxCommand ViewOfferCommand { get; }
 

@@ -6,9 +6,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// The signed-in user's recent orders; a row opens the order, its button checks in.
-    /// </summary>
+    /// <summary>The signed-in user's recent orders; a row opens the order, its button checks in.</summary>
     public class RecentOrdersViewModel : ViewModelBase
     {
         private bool _noRecents;
@@ -40,18 +38,11 @@ namespace AppCore.ViewModels.User
             {
                 if (SetProperty(ref _noRecents, value))
                 {
-                    RaisePropertyChanged(nameof(HasNoRecentOrders));
                 }
             }
         }
 
-        public bool HasNoRecentOrders => NoRecents;
-
         public IMvxCommand ViewOrderCommand { get; }
-
-        /// <summary>
-        /// Check-in of a row's manual-fire order.
-        /// </summary>
         public IMvxCommand ManualFireOrderCommand { get; }
 
         protected override async Task<bool> LoadAsync()

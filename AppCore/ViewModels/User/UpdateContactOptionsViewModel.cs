@@ -5,45 +5,19 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// The signed-in user's contact (or ordering) preferences.
-    /// </summary>
+    /// <summary>The signed-in user's contact (or ordering) preferences.</summary>
     public class UpdateContactOptionsViewModel : ViewModelBase
     {
         private bool _emailOptIn;
         private bool _smsOptIn;
         private bool _orderStatusSms;
 
-        public UpdateContactOptionsViewModel()
-        {
-            UpdateOptionsCommand = CreateCommand(UpdateAsync);
-        }
+        public UpdateContactOptionsViewModel() => UpdateOptionsCommand = CreateCommand(UpdateAsync);
 
-        public bool EmailOptIn
-        {
-            get => _emailOptIn;
-            set => SetProperty(ref _emailOptIn, value);
-        }
-
-        public bool SmsOptIn
-        {
-            get => _smsOptIn;
-            set => SetProperty(ref _smsOptIn, value);
-        }
-
-        public bool OrderStatusSms
-        {
-            get => _orderStatusSms;
-            set => SetProperty(ref _orderStatusSms, value);
-        }
-
+        public bool EmailOptIn { get => _emailOptIn; set => SetProperty(ref _emailOptIn, value); }
+        public bool SmsOptIn { get => _smsOptIn; set => SetProperty(ref _smsOptIn, value); }
+        public bool OrderStatusSms { get => _orderStatusSms; set => SetProperty(ref _orderStatusSms, value); }
         public bool SupportsOnlyThirdPartyAuthentication => CurrentUser?.IsExternal ?? false;
-
-        /// <summary>
-        /// Marketing choices are hidden where the brand turns contact preferences off.
-        /// </summary>
-        public bool ShowsContactPreferences => !(Configuration?.DisableContactPreferences ?? false);
-
         public IMvxCommand UpdateOptionsCommand { get; }
 
         protected override async Task<bool> LoadAsync()

@@ -5,52 +5,25 @@ using OloApiClient;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// Changes the signed-in user's password (the current one is checked by the server).
-    /// </summary>
+    /// <summary>Changes the signed-in user's password (the current one is checked by the server).</summary>
     public class UpdatePasswordViewModel : ViewModelBase
     {
         public const int CurrentPasswordWrong = 0;
         public const int NewPasswordInvalid = 1;
         public const int ConfirmationMismatch = 2;
         public const int Saved = -1;
-
         private string _password;
         private string _newPassword;
         private string _confirmNewPassword;
 
-        public UpdatePasswordViewModel()
-        {
-            UpdatePasswordCommand = CreateCommand(UpdateAsync);
-        }
+        public UpdatePasswordViewModel() => UpdatePasswordCommand = CreateCommand(UpdateAsync);
 
-        public string Password
-        {
-            get => _password;
-            set => SetProperty(ref _password, value);
-        }
-
-        public string NewPassword
-        {
-            get => _newPassword;
-            set => SetProperty(ref _newPassword, value);
-        }
-
-        public string ConfirmNewPassword
-        {
-            get => _confirmNewPassword;
-            set => SetProperty(ref _confirmNewPassword, value);
-        }
-
-        /// <summary>
-        /// Its result is 0, 1 or 2 for a failing current, new or confirmed password; -1 when saved.
-        /// </summary>
+        public string Password { get => _password; set => SetProperty(ref _password, value); }
+        public string NewPassword { get => _newPassword; set => SetProperty(ref _newPassword, value); }
+        public string ConfirmNewPassword { get => _confirmNewPassword; set => SetProperty(ref _confirmNewPassword, value); }
         public IMvxCommand UpdatePasswordCommand { get; }
 
-        protected override Task<bool> LoadAsync()
-        {
-            return Task.FromResult(IsUserLoggedIn);
-        }
+        protected override Task<bool> LoadAsync() => Task.FromResult(IsUserLoggedIn);
 
         private async Task<int> UpdateAsync()
         {

@@ -1,59 +1,27 @@
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using AppCore.ViewModels.Base;
 using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>
-    /// The signed-in user's names and e-mail.
-    /// </summary>
+    /// <summary>The signed-in user's names and e-mail.</summary>
     public class UpdateUserInfoViewModel : ViewModelBase
     {
         public const int FirstNameMissing = 0;
         public const int LastNameMissing = 1;
         public const int EmailInvalid = 2;
         public const int Saved = -1;
-
-        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
-
         private string _firstName;
         private string _lastName;
         private string _emailAddress;
         private string _phoneNumber;
 
-        public UpdateUserInfoViewModel()
-        {
-            UpdateInfoCommand = CreateCommand(UpdateAsync);
-        }
+        public UpdateUserInfoViewModel() => UpdateInfoCommand = CreateCommand(UpdateAsync);
 
-        public string FirstName
-        {
-            get => _firstName;
-            set => SetProperty(ref _firstName, value);
-        }
-
-        public string LastName
-        {
-            get => _lastName;
-            set => SetProperty(ref _lastName, value);
-        }
-
-        public string EmailAddress
-        {
-            get => _emailAddress;
-            set => SetProperty(ref _emailAddress, value);
-        }
-
-        public string PhoneNumber
-        {
-            get => _phoneNumber;
-            set => SetProperty(ref _phoneNumber, value);
-        }
-
-        /// <summary>
-        /// Its result is 0, 1 or 2 for a failing first name, last name or e-mail; -1 when saved.
-        /// </summary>
+        public string FirstName { get => _firstName; set => SetProperty(ref _firstName, value); }
+        public string LastName { get => _lastName; set => SetProperty(ref _lastName, value); }
+        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
+        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
         public IMvxCommand UpdateInfoCommand { get; }
 
         protected override async Task<bool> LoadAsync()
@@ -85,7 +53,7 @@ namespace AppCore.ViewModels.User
                 return LastNameMissing;
             }
 
-            if (string.IsNullOrWhiteSpace(EmailAddress) || !EmailPattern.IsMatch(EmailAddress.Trim()))
+            if (!IsEmail(EmailAddress))
             {
                 ShowMessage(GetText("UpdateUserInfo_InvalidEmail"));
                 return EmailInvalid;

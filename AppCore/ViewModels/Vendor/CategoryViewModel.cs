@@ -7,9 +7,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// A category's products, with the menu's legend and disclaimers.
-    /// </summary>
+    /// <summary>A category's products, with the menu's legend and disclaimers.</summary>
     public class CategoryViewModel : ViewModelBase
     {
         private long _restaurantId;
@@ -17,28 +15,11 @@ namespace AppCore.ViewModels.Vendor
         private Category _category;
         private IReadOnlyList<MenuItemLabelDisclaimer> _disclaimers = new List<MenuItemLabelDisclaimer>();
 
-        public CategoryViewModel()
-        {
-            SelectProductCommand = CreateSyncCommand<Product>(SelectProduct);
-        }
+        public CategoryViewModel() => SelectProductCommand = CreateSyncCommand<Product>(SelectProduct);
 
-        public Category Category
-        {
-            get => _category;
-            private set => SetProperty(ref _category, value);
-        }
-
-        public IReadOnlyList<MenuItemLabelDisclaimer> Disclaimers
-        {
-            get => _disclaimers;
-            private set => SetProperty(ref _disclaimers, value);
-        }
-
+        public Category Category { get => _category; private set => SetProperty(ref _category, value); }
+        public IReadOnlyList<MenuItemLabelDisclaimer> Disclaimers { get => _disclaimers; private set => SetProperty(ref _disclaimers, value); }
         public bool HasDisclaimers => Disclaimers != null && Disclaimers.Any();
-
-        /// <summary>
-        /// Opens the product to choose its options and add it to the basket.
-        /// </summary>
         public IMvxCommand SelectProductCommand { get; }
 
         public void Init(long restaurantId, long categoryId)

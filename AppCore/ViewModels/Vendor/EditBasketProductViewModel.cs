@@ -12,24 +12,17 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// Configures a product (or a chosen option's nested choices): option groups, quantity and
-    /// special instructions; adds the product to the basket or saves the changes of a basket item.
-    /// </summary>
+    /// <summary>Configures a product (or a chosen option's nested choices): option groups, quantity and special instructions;
+    /// adds the product to the basket or saves the changes of a basket item.</summary>
     public class EditBasketProductViewModel : ViewModelBase
     {
-        /// <summary>
-        /// Options whose nested choices are being edited on a screen of their own, by key.
-        /// </summary>
         private static readonly ConcurrentDictionary<string, MenuOption> OptionsInEdit = new ConcurrentDictionary<string, MenuOption>();
-
         private long _restaurantId;
         private long _productId;
         private long _basketProductId;
         private string _optionKey;
         private MenuOption _editedOption;
         private string _createdBasketId;
-
         private Product _product;
         private Restaurant _restaurant;
         private IList<IMenuOptionGroup> _optionGroups = new List<IMenuOptionGroup>();
@@ -42,43 +35,14 @@ namespace AppCore.ViewModels.Vendor
             EditOptionCommand = CreateSyncCommand<IMenuOption>(EditOption);
             ContinueCommand = CreateCommand(ContinueAsync);
             RemoveProductCommand = CreateCommand(RemoveProductAsync);
-            IncrementQuantityCommand = CreateSyncCommand(() => Quantity++);
-            DecrementQuantityCommand = CreateSyncCommand(() => Quantity = Math.Max(0, Quantity - 1));
             Subscribe<SelectedSubOptionsChangedMessage>(OnSubOptionsChanged);
         }
 
-        /// <summary>
-        /// The product; for nested choices, a product named after the option being edited.
-        /// </summary>
-        public Product Product
-        {
-            get => _product;
-            private set => SetProperty(ref _product, value);
-        }
-
-        public Restaurant Restaurant
-        {
-            get => _restaurant;
-            private set => SetProperty(ref _restaurant, value);
-        }
-
-        public IList<IMenuOptionGroup> OptionGroups
-        {
-            get => _optionGroups;
-            private set => SetProperty(ref _optionGroups, value);
-        }
-
-        /// <summary>
-        /// True when a basket item is being changed rather than a product added.
-        /// </summary>
+        public Product Product { get => _product; private set => SetProperty(ref _product, value); }
+        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
+        public IList<IMenuOptionGroup> OptionGroups { get => _optionGroups; private set => SetProperty(ref _optionGroups, value); }
         public bool IsEditing => _basketProductId != 0;
-
-        /// <summary>
-        /// True on the screen of an option's nested choices.
-        /// </summary>
         public bool IsEditingOption => _editedOption != null;
-
-        public bool ShowsQuantity => !IsEditingOption;
 
         public int Quantity
         {
@@ -92,18 +56,9 @@ namespace AppCore.ViewModels.Vendor
             }
         }
 
-        public string SpecialInstructions
-        {
-            get => _specialInstructions;
-            set => SetProperty(ref _specialInstructions, value);
-        }
-
+        public string SpecialInstructions { get => _specialInstructions; set => SetProperty(ref _specialInstructions, value); }
         public int? SpecialInstructionsMaxLength => Restaurant?.SpecialInstructionsMaxLength;
-
-        public bool AllowsSpecialInstructions => !IsEditingOption && (SpecialInstructionsMaxLength ?? 1) > 0;
-
         public string Description => IsEditingOption ? null : Product?.Description;
-
         public string ImageUrl => Product?.ImageName;
 
         public string Calories => Product?.BaseCalories == null
@@ -126,26 +81,13 @@ namespace AppCore.ViewModels.Vendor
             }
         }
 
+        public string ContinueText => GetText(IsEditingOption ? "EditBasketProduct_Done" : IsEditing ? "EditBasketProduct_Save" : "EditBasketProduct_AddToBasket");
         public string TotalCostText => TotalCost.ToString("C", CultureInfo.GetCultureInfo("en-US"));
 
-        /// <summary>
-        /// "Add to Basket", "Save Changes" or, for nested choices, "Done".
-        /// </summary>
-        public string ContinueText => IsEditingOption
-            ? GetText("EditBasketProduct_Done")
-            : IsEditing ? GetText("EditBasketProduct_Save") : GetText("EditBasketProduct_AddToBasket");
-
         public IMvxCommand ToggleOptionCommand { get; }
-
         public IMvxCommand EditOptionCommand { get; }
-
         public IMvxCommand ContinueCommand { get; }
-
         public IMvxCommand RemoveProductCommand { get; }
-
-        public IMvxCommand IncrementQuantityCommand { get; }
-
-        public IMvxCommand DecrementQuantityCommand { get; }
 
         public void Init(long restaurantId, long productId, long basketProductId = 0, string optionKey = null)
         {
@@ -363,23 +305,14 @@ namespace AppCore.ViewModels.Vendor
 
         private void RaiseCostChanged()
         {
-            RaisePropertyChanged(nameof(TotalCost));
-            RaisePropertyChanged(nameof(TotalCostText));
+            RaisePropertiesChanged(nameof(TotalCost), nameof(TotalCostText));
         }
 
         private void RaiseAll()
         {
-            RaisePropertyChanged(nameof(IsEditing));
-            RaisePropertyChanged(nameof(IsEditingOption));
-            RaisePropertyChanged(nameof(ShowsQuantity));
-            RaisePropertyChanged(nameof(Quantity));
-            RaisePropertyChanged(nameof(SpecialInstructions));
-            RaisePropertyChanged(nameof(SpecialInstructionsMaxLength));
-            RaisePropertyChanged(nameof(AllowsSpecialInstructions));
-            RaisePropertyChanged(nameof(Description));
-            RaisePropertyChanged(nameof(ImageUrl));
-            RaisePropertyChanged(nameof(Calories));
-            RaisePropertyChanged(nameof(ContinueText));
+            RaisePropertiesChanged(nameof(ContinueText), nameof(IsEditing), nameof(IsEditingOption), nameof(Quantity),
+                nameof(SpecialInstructions), nameof(SpecialInstructionsMaxLength), nameof(Description), nameof(ImageUrl),
+                nameof(Calories));
             RaiseCostChanged();
         }
     }

@@ -12,15 +12,12 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// Finding restaurants by address or by the device's location, as a list or a map, filtered.
-    /// </summary>
+    /// <summary>Finding restaurants by address or by the device's location, as a list or a map, filtered.</summary>
     public abstract class FindLocationsViewModelBase : ViewModelBase
     {
         private string _address;
         private LocationViewType _locationViewType = LocationViewType.List;
         private bool _isSearchingByLocation;
-        private bool _isSearching;
         private bool _hasSearched;
         private IList<BindableRestaurant> _restaurants = new List<BindableRestaurant>();
         private IList<BindableRestaurant> _filteredRestaurants = new List<BindableRestaurant>();
@@ -40,20 +37,8 @@ namespace AppCore.ViewModels.Vendor
         }
 
         public OrderMode Mode { get; protected set; } = OrderMode.Carryout;
-
-        /// <summary>
-        /// The chosen restaurant takes over the current basket (basket transfer).
-        /// </summary>
         public bool IsTransferringBasket { get; protected set; }
-
-        /// <summary>
-        /// The text of the search box.
-        /// </summary>
-        public string Address
-        {
-            get => _address;
-            set => SetProperty(ref _address, value);
-        }
+        public string Address { get => _address; set => SetProperty(ref _address, value); }
 
         public LocationViewType LocationViewType
         {
@@ -62,40 +47,16 @@ namespace AppCore.ViewModels.Vendor
             {
                 if (SetProperty(ref _locationViewType, value))
                 {
-                    RaisePropertyChanged(nameof(IsListVisible));
-                    RaisePropertyChanged(nameof(IsMapVisible));
+                    RaisePropertiesChanged(nameof(IsListVisible), nameof(IsMapVisible));
                 }
             }
         }
 
         public bool IsListVisible => LocationViewType == LocationViewType.List;
-
         public bool IsMapVisible => LocationViewType == LocationViewType.Map;
+        public bool IsSearchingByLocation { get => _isSearchingByLocation; private set => SetProperty(ref _isSearchingByLocation, value); }
+        public IList<BindableRestaurant> Restaurants { get => _restaurants; private set => SetProperty(ref _restaurants, value); }
 
-        public bool IsSearchingByLocation
-        {
-            get => _isSearchingByLocation;
-            private set => SetProperty(ref _isSearchingByLocation, value);
-        }
-
-        public bool IsSearching
-        {
-            get => _isSearching;
-            private set => SetProperty(ref _isSearching, value);
-        }
-
-        /// <summary>
-        /// Every restaurant the last search found, nearest first.
-        /// </summary>
-        public IList<BindableRestaurant> Restaurants
-        {
-            get => _restaurants;
-            private set => SetProperty(ref _restaurants, value);
-        }
-
-        /// <summary>
-        /// The found restaurants that pass the filter.
-        /// </summary>
         public IList<BindableRestaurant> FilteredRestaurants
         {
             get => _filteredRestaurants;
@@ -103,42 +64,21 @@ namespace AppCore.ViewModels.Vendor
             {
                 if (SetProperty(ref _filteredRestaurants, value))
                 {
-                    RaisePropertyChanged(nameof(HasResults));
-                    RaisePropertyChanged(nameof(NoResults));
-                    RaisePropertyChanged(nameof(HasNoResults));
+                    RaisePropertiesChanged(nameof(NoResults), nameof(HasNoResults));
                 }
             }
         }
 
-        public bool HasResults => FilteredRestaurants.Count > 0;
-
-        /// <summary>
-        /// True after a search that found nothing (or nothing that passes the filter).
-        /// </summary>
         public bool NoResults => _hasSearched && FilteredRestaurants.Count == 0;
-
         public bool HasNoResults => NoResults;
-
         public IList<FilterOption> FilterOptions => _filter.Options;
-
         public bool IsFilterable => _filter.Options.Count > 0;
-
         public bool IsFilterActive => _filter.IsActive;
-
         public IMvxCommand SetLocationViewTypeCommand { get; }
-
         public IMvxCommand SearchByAddressCommand { get; }
-
         public IMvxCommand SearchByLocationCommand { get; }
-
-        /// <summary>
-        /// Opens the restaurant's menu, or the notify-me screen when it takes no online orders;
-        /// its result is the restaurant's index in <see cref="FilteredRestaurants"/>.
-        /// </summary>
         public IMvxCommand SelectRestaurantCommand { get; }
-
         public IMvxCommand ShowRestaurantInfoCommand { get; }
-
         public IMvxCommand FilterResultsCommand { get; }
 
         protected override Task<bool> LoadAsync()
@@ -146,7 +86,7 @@ namespace AppCore.ViewModels.Vendor
             var location = CurrentLocation();
             if (location != null)
             {
-                _ = SearchNearAsync(location.Latitude, location.Longitude);
+                _ = RunSafeAsync(async () => { await SearchNearAsync(location.Latitude, location.Longitude); return CommandSucceeded; });
             }
 
             return Task.FromResult(true);
@@ -170,25 +110,17 @@ namespace AppCore.ViewModels.Vendor
                 return CommandSucceeded;
             }
 
-            IsSearching = true;
-            try
+            var geocoder = TryResolve<IGeocoder>();
+            var found = geocoder == null ? null : await geocoder.GeocodeAddress(address);
+            var coordinates = found?.FirstOrDefault();
+            if (coordinates == null)
             {
-                var geocoder = TryResolve<IGeocoder>();
-                var found = geocoder == null ? null : await geocoder.GeocodeAddress(address);
-                var coordinates = found?.FirstOrDefault();
-                if (coordinates == null)
-                {
-                    ShowResults(new List<Restaurant>());
-                    return CommandSucceeded;
-                }
-
-                await SearchNearAsync(coordinates.Latitude, coordinates.Longitude);
+                ShowResults(new List<Restaurant>());
                 return CommandSucceeded;
             }
-            finally
-            {
-                IsSearching = false;
-            }
+
+            await SearchNearAsync(coordinates.Latitude, coordinates.Longitude);
+            return CommandSucceeded;
         }
 
         private async Task<int> SearchByLocationAsync()
@@ -229,20 +161,22 @@ namespace AppCore.ViewModels.Vendor
         private void ShowResults(IList<Restaurant> restaurants)
         {
             _hasSearched = true;
-            Restaurants = restaurants.OrderBy(r => r.Distance)
-                .Select(r => new BindableRestaurant(r) { SelectCommand = SelectRestaurantCommand, InfoCommand = ShowRestaurantInfoCommand })
-                .ToList();
+            Restaurants = restaurants.OrderBy(r => r.Distance).Select(ToBindable).ToList();
             _filter.SetRestaurants(restaurants);
+        }
+
+        private BindableRestaurant ToBindable(Restaurant restaurant)
+        {
+            var bindable = new BindableRestaurant(restaurant);
+            bindable.InfoCommand = new MvxCommand(() => ShowRestaurantInfoCommand.Execute(bindable));
+            return bindable;
         }
 
         private void OnFilterChanged(object sender, EventArgs e)
         {
             FilteredRestaurants = Restaurants.Where(r => _filter.Matches(r.Restaurant)).ToList();
-            RaisePropertyChanged(nameof(NoResults));
-            RaisePropertyChanged(nameof(HasNoResults));
-            RaisePropertyChanged(nameof(IsFilterable));
-            RaisePropertyChanged(nameof(IsFilterActive));
-            RaisePropertyChanged(nameof(FilterOptions));
+            RaisePropertiesChanged(nameof(NoResults), nameof(HasNoResults), nameof(IsFilterable), nameof(IsFilterActive),
+                nameof(FilterOptions));
         }
 
         private async Task<int> SelectRestaurantAsync(BindableRestaurant restaurant)

@@ -6,17 +6,11 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// The location filter shared by the find-locations screen and the filter screen (one per app
-    /// start, kept in the IoC container).
-    /// </summary>
+    /// <summary>The location filter shared by the find-locations screen and the filter screen (one per app start, kept in the
+    /// IoC container).</summary>
     public class LocationFilter
     {
         private List<FilterOption> _options = new List<FilterOption>();
-
-        /// <summary>
-        /// Raised when the options or their selection change.
-        /// </summary>
         public event EventHandler Changed;
 
         public static LocationFilter Current
@@ -35,12 +29,8 @@ namespace AppCore.ViewModels.Vendor
         }
 
         public IList<FilterOption> Options => _options;
-
         public bool IsActive => _options.Any(option => option.IsSelected);
 
-        /// <summary>
-        /// Offers the attributes of these restaurants, keeping the selection of those still offered.
-        /// </summary>
         public void SetRestaurants(IEnumerable<Restaurant> restaurants)
         {
             var selected = new HashSet<string>(_options.Where(o => o.IsSelected).Select(o => o.Name));
@@ -73,9 +63,6 @@ namespace AppCore.ViewModels.Vendor
             Changed?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>
-        /// A restaurant passes when it has every selected attribute.
-        /// </summary>
         public bool Matches(Restaurant restaurant)
         {
             var attributes = restaurant.Attributes ?? new List<string>();

@@ -4,9 +4,7 @@ using AppCore.ViewModels.Base;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// The attributes the found restaurants can be narrowed to; choices apply at once.
-    /// </summary>
+    /// <summary>The attributes the found restaurants can be narrowed to; choices apply at once.</summary>
     public class LocationFilterViewModel : ViewModelBase
     {
         private readonly LocationFilter _filter;
@@ -28,13 +26,9 @@ namespace AppCore.ViewModels.Vendor
         }
 
         public IList<FilterOption> FilterOptions => _filter.Options;
-
         public bool IsFilterActive => _filter.IsActive;
-
         public IMvxCommand ToggleOptionCommand { get; }
-
         public IMvxCommand ResetFilterCommand { get; }
-
         public IMvxCommand CloseCommand { get; }
     }
 }

@@ -1,8 +1,6 @@
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// How found restaurants are shown.
-    /// </summary>
+    /// <summary>How found restaurants are shown.</summary>
     public enum LocationViewType
     {
         List,

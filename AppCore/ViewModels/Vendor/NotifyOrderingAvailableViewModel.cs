@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using AppCore.Domain.Enums;
 using AppCore.ViewModels.Base;
@@ -9,13 +8,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// Asks for an e-mail address to be told when a restaurant starts taking online orders.
-    /// </summary>
+    /// <summary>Asks for an e-mail address to be told when a restaurant starts taking online orders.</summary>
     public class NotifyOrderingAvailableViewModel : ViewModelBase, INotifySuccess
     {
-        private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
-
         private long _restaurantId;
         private Restaurant _restaurant;
         private string _emailAddress;
@@ -27,27 +22,12 @@ namespace AppCore.ViewModels.Vendor
         }
 
         public event EventHandler OnNotifySuccess;
-
-        public Restaurant Restaurant
-        {
-            get => _restaurant;
-            private set => SetProperty(ref _restaurant, value);
-        }
-
-        public string EmailAddress
-        {
-            get => _emailAddress;
-            set => SetProperty(ref _emailAddress, value);
-        }
-
+        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
+        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
         public IMvxCommand NotifyCommand { get; }
-
         public IMvxCommand CloseCommand { get; }
 
-        public void Init(long restaurantId)
-        {
-            _restaurantId = restaurantId;
-        }
+        public void Init(long restaurantId) => _restaurantId = restaurantId;
 
         protected override async Task<bool> LoadAsync()
         {
@@ -59,7 +39,7 @@ namespace AppCore.ViewModels.Vendor
         private async Task<int> NotifyAsync()
         {
             var email = EmailAddress?.Trim();
-            if (string.IsNullOrEmpty(email) || !EmailPattern.IsMatch(email))
+            if (!IsEmail(email))
             {
                 ShowMessage(GetText("Error_InvalidEmail"));
                 return ErrorCode.InValidated_EMailAddress;

@@ -3,9 +3,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// The opening hours of one handoff mode (or the business), as rows of day and hour ranges.
-    /// </summary>
+    /// <summary>The opening hours of one handoff mode (or the business), as rows of day and hour ranges.</summary>
     public class VendorCalendar
     {
         public VendorCalendar(CalendarType type, string label, IList<KeyValuePair<string, IEnumerable<string>>> days)
@@ -16,12 +14,7 @@ namespace AppCore.ViewModels.Vendor
         }
 
         public CalendarType Type { get; }
-
         public string Label { get; }
-
-        /// <summary>
-        /// Weekday name and its hour ranges ("11:00 AM - 9:00 PM").
-        /// </summary>
         public IList<KeyValuePair<string, IEnumerable<string>>> Days { get; }
     }
 }

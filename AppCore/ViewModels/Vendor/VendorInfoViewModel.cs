@@ -11,9 +11,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// A restaurant's address, phone and opening hours per handoff mode, and the favourite toggle.
-    /// </summary>
+    /// <summary>A restaurant's address, phone and opening hours per handoff mode, and the favourite toggle.</summary>
     public class VendorInfoViewModel : ViewModelBase
     {
         private static readonly CalendarType[] ShownCalendars =
@@ -31,57 +29,24 @@ namespace AppCore.ViewModels.Vendor
         {
             UpdateFavoriteLocationCommand = CreateCommand(UpdateFavoriteLocationAsync);
             ShowLocationCommand = CreateSyncCommand(() => ShowViewModel<VendorLocationViewModel>(new { restaurantId = _restaurantId }));
-            ShowMenuCommand = CreateSyncCommand(() => ShowViewModel<VendorMenuViewModel>(new { restaurantId = _restaurantId }));
+            ViewMenuCommand = CreateSyncCommand(() => ShowViewModel<VendorMenuViewModel>(new { restaurantId = _restaurantId }));
             CallCommand = CreateSyncCommand(Call);
-            ViewMenuCommand = ShowMenuCommand;
         }
 
-        public Restaurant Restaurant
-        {
-            get => _restaurant;
-            private set => SetProperty(ref _restaurant, value);
-        }
+        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
 
         public string Address => Restaurant == null ? null
             : Restaurant.StreetAddress + Environment.NewLine + Restaurant.City + ", " + Restaurant.State + " " + Restaurant.Zip;
 
-        public IList<VendorCalendar> Hours
-        {
-            get => _hours;
-            private set => SetProperty(ref _hours, value);
-        }
-
-        public CalendarType SelectedCalendarType
-        {
-            get => _selectedCalendarType;
-            set => SetProperty(ref _selectedCalendarType, value);
-        }
-
-        public bool IsFavorite
-        {
-            get => _isFavorite;
-            private set => SetProperty(ref _isFavorite, value);
-        }
-
-        /// <summary>
-        /// The favourite toggle shows for a signed-in user only.
-        /// </summary>
-        public bool CanFavorite => IsUserLoggedIn;
-
+        public IList<VendorCalendar> Hours { get => _hours; private set => SetProperty(ref _hours, value); }
+        public CalendarType SelectedCalendarType { get => _selectedCalendarType; set => SetProperty(ref _selectedCalendarType, value); }
+        public bool IsFavorite { get => _isFavorite; private set => SetProperty(ref _isFavorite, value); }
         public IMvxCommand UpdateFavoriteLocationCommand { get; }
-
         public IMvxCommand ShowLocationCommand { get; }
-
-        public IMvxCommand ShowMenuCommand { get; }
-
         public IMvxCommand CallCommand { get; }
-
         public IMvxCommand ViewMenuCommand { get; }
 
-        public void Init(long restaurantId)
-        {
-            _restaurantId = restaurantId;
-        }
+        public void Init(long restaurantId) => _restaurantId = restaurantId;
 
         protected override async Task<bool> LoadAsync()
         {

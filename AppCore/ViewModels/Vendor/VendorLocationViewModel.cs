@@ -4,24 +4,14 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// A restaurant on the map; the view starts the maps app for directions.
-    /// </summary>
+    /// <summary>A restaurant on the map; the view starts the maps app for directions.</summary>
     public class VendorLocationViewModel : ViewModelBase
     {
         private long _restaurantId;
         private Restaurant _restaurant;
+        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
 
-        public Restaurant Restaurant
-        {
-            get => _restaurant;
-            private set => SetProperty(ref _restaurant, value);
-        }
-
-        public void Init(long restaurantId)
-        {
-            _restaurantId = restaurantId;
-        }
+        public void Init(long restaurantId) => _restaurantId = restaurantId;
 
         protected override async Task<bool> LoadAsync()
         {

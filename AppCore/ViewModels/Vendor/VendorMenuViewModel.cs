@@ -12,9 +12,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>
-    /// A restaurant's menu: its categories, its message, and the way to the basket.
-    /// </summary>
+    /// <summary>A restaurant's menu: its categories, its message, and the way to the basket.</summary>
     public class VendorMenuViewModel : ViewModelBase
     {
         private long _restaurantId;
@@ -26,34 +24,18 @@ namespace AppCore.ViewModels.Vendor
             SelectCategoryCommand = CreateSyncCommand<Category>(SelectCategory);
             CheckoutCommand = CreateSyncCommand(() => ShowViewModel<BasketViewModel>());
             ReviewBasketCommand = CheckoutCommand;
-            ShowVendorInfoCommand = CreateSyncCommand(() => ShowViewModel<VendorInfoViewModel>(new { restaurantId = _restaurantId }));
             Subscribe<StateChangedMessage>(OnStateChanged);
         }
 
-        public Restaurant Restaurant
-        {
-            get => _restaurant;
-            private set => SetProperty(ref _restaurant, value);
-        }
+        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
+        public IList<Category> Categories { get => _categories; private set => SetProperty(ref _categories, value); }
 
-        public IList<Category> Categories
-        {
-            get => _categories;
-            private set => SetProperty(ref _categories, value);
-        }
-
-        /// <summary>
-        /// Categories as a list or as tiles, after the brand's DisplayGroupStyle.
-        /// </summary>
         public DisplayStyle CategoryDisplayStyle =>
             string.Equals(Configuration?.DisplayGroupStyle, "tile", StringComparison.OrdinalIgnoreCase)
             || string.Equals(Configuration?.DisplayGroupStyle, "tiles", StringComparison.OrdinalIgnoreCase)
                 ? DisplayStyle.Tile
                 : DisplayStyle.List;
 
-        /// <summary>
-        /// The basket when it is for this restaurant.
-        /// </summary>
         public Basket CurrentBasket
         {
             get
@@ -63,27 +45,16 @@ namespace AppCore.ViewModels.Vendor
             }
         }
 
-        public bool HasBasket => CurrentBasket != null;
 
-        /// <summary>
-        /// The basket's total without tip, e.g. "$12.34".
-        /// </summary>
         public string TiplessTotal => CurrentBasket == null
             ? string.Empty
             : (CurrentBasket.Total - CurrentBasket.Tip).ToString("C", CultureInfo.GetCultureInfo("en-US"));
 
         public IMvxCommand SelectCategoryCommand { get; }
-
         public IMvxCommand CheckoutCommand { get; }
-
         public IMvxCommand ReviewBasketCommand { get; }
 
-        public IMvxCommand ShowVendorInfoCommand { get; }
-
-        public void Init(long restaurantId)
-        {
-            _restaurantId = restaurantId;
-        }
+        public void Init(long restaurantId) => _restaurantId = restaurantId;
 
         protected override async Task<bool> LoadAsync()
         {
@@ -119,9 +90,7 @@ namespace AppCore.ViewModels.Vendor
 
         private void RaiseBasketChanged()
         {
-            RaisePropertyChanged(nameof(CurrentBasket));
-            RaisePropertyChanged(nameof(HasBasket));
-            RaisePropertyChanged(nameof(TiplessTotal));
+            RaisePropertiesChanged(nameof(CurrentBasket), nameof(TiplessTotal));
         }
     }
 }

@@ -8,411 +8,254 @@ using Android.Content.PM;
 using Android.Content.Res;
 using Android.Runtime;
 using Android.Views;
-
-namespace Android.App
+namespace Android.App;
+internal sealed class ContextImpl : Context
 {
-    /// <summary>The one real context: everything else wraps it.</summary>
-    internal sealed class ContextImpl : Context
+    private static readonly Resources _resources = new Resources();
+    private static readonly AssetManager _assets = new AssetManager();
+    private static readonly PackageManager _packageManager = new PackageManager();
+    private static readonly ContentResolver _contentResolver = new ContentResolver();
+    private static readonly Dictionary<string, SharedPreferences> _preferences = new Dictionary<string, SharedPreferences>();
+    private static readonly Dictionary<string, Java.Lang.Object> _services = new Dictionary<string, Java.Lang.Object>();
+    private readonly Context _application;
+    private Context _outer;
+    private Resources.Theme _theme;
+    private int _themeResource;
+    private LayoutInflater _inflater;
+    public ContextImpl(Context application) => _application = application;
+    public void SetOuterContext(Context outer) => _outer = outer;
+    internal static void ResetShared()
     {
-        private static readonly Resources _resources = new Resources();
-        private static readonly AssetManager _assets = new AssetManager();
-        private static readonly PackageManager _packageManager = new PackageManager();
-        private static readonly ContentResolver _contentResolver = new ContentResolver();
-        private static readonly Dictionary<string, SharedPreferences> _preferences = new Dictionary<string, SharedPreferences>();
-        private static readonly Dictionary<string, Java.Lang.Object> _services = new Dictionary<string, Java.Lang.Object>();
-
-        private readonly Context _application;
-        private Context _outer;
-        private Resources.Theme _theme;
-        private int _themeResource;
-        private LayoutInflater _inflater;
-
-        public ContextImpl(Context application)
+        lock (_preferences) { _preferences.Clear(); }
+        lock (_services) { _services.Clear(); }
+    }
+    public override Context ApplicationContext => _application ?? Application.Context;
+    public override AssetManager Assets => _assets;
+    public override ContentResolver ContentResolver => _contentResolver;
+    public override Java.IO.File FilesDir
+    {
+        get
         {
-            _application = application;
-        }
-
-        /// <summary>The context that wraps this one (application or activity), for the inflater.</summary>
-        public void SetOuterContext(Context outer) => _outer = outer;
-
-        internal static void ResetShared()
-        {
-            lock (_preferences)
-            {
-                _preferences.Clear();
-            }
-            lock (_services)
-            {
-                _services.Clear();
-            }
-        }
-
-        public override Context ApplicationContext => _application ?? Application.Context;
-
-        public override AssetManager Assets => _assets;
-
-        public override ContentResolver ContentResolver => _contentResolver;
-
-        public override Java.IO.File FilesDir
-        {
-            get
-            {
-                var dir = AndroidHost.FilesDirectory;
-                Directory.CreateDirectory(dir);
-                return new Java.IO.File(dir);
-            }
-        }
-
-        public override Java.IO.File CacheDir
-        {
-            get
-            {
-                var dir = Path.Combine(AndroidHost.FilesDirectory, "cache");
-                Directory.CreateDirectory(dir);
-                return new Java.IO.File(dir);
-            }
-        }
-
-        public override PackageManager PackageManager => _packageManager;
-
-        public override string PackageName => AndroidHost.PackageName;
-
-        public override Resources Resources => _resources;
-
-        public override ClassLoader ClassLoader { get; } = new ClassLoader();
-
-        public override Resources.Theme Theme
-        {
-            get
-            {
-                if (_theme == null)
-                {
-                    _theme = _resources.NewTheme();
-                    var manifestTheme = ManifestTheme();
-                    if (manifestTheme != null)
-                    {
-                        _theme.ApplyStyle(manifestTheme);
-                    }
-                    if (_themeResource != 0)
-                    {
-                        _theme.ApplyStyle(_themeResource, true);
-                    }
-                }
-                return _theme;
-            }
-        }
-
-        public override void SetTheme(int resid)
-        {
-            _themeResource = resid;
-            if (_theme != null && resid != 0)
-            {
-                _theme.ApplyStyle(resid, true);
-            }
-        }
-
-        public override ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
-        {
-            lock (_preferences)
-            {
-                var path = Path.Combine(AndroidHost.FilesDirectory, "shared_prefs", (name ?? "null") + ".json");
-                if (!_preferences.TryGetValue(path, out var prefs))
-                {
-                    prefs = new SharedPreferences(path);
-                    _preferences[path] = prefs;
-                }
-                return prefs;
-            }
-        }
-
-        public override Java.IO.File GetDir(string name, FileCreationMode mode)
-        {
-            var dir = Path.Combine(AndroidHost.FilesDirectory, "app_" + name);
+            var dir = AndroidHost.FilesDirectory;
             Directory.CreateDirectory(dir);
             return new Java.IO.File(dir);
         }
-
-        public override Java.Lang.Object GetSystemService(string name)
+    }
+    public override PackageManager PackageManager => _packageManager;
+    public override string PackageName => AndroidHost.PackageName;
+    public override Resources Resources => _resources;
+    public override ClassLoader ClassLoader { get; } = new ClassLoader();
+    public override Resources.Theme Theme
+    {
+        get
         {
-            if (name == LayoutInflaterService)
+            if (_theme == null)
             {
-                return _inflater ?? (_inflater = new PhoneLayoutInflater(_outer ?? this));
+                _theme = _resources.NewTheme();
+                var manifestTheme = ManifestTheme();
+                if (manifestTheme != null) { _theme.ApplyStyle(manifestTheme); }
+                if (_themeResource != 0) { _theme.ApplyStyle(_themeResource, true); }
             }
-            lock (_services)
-            {
-                if (_services.TryGetValue(name, out var service))
-                {
-                    return service;
-                }
-                switch (name)
-                {
-                    case InputMethodService:
-                        service = new Android.Views.InputMethods.InputMethodManager();
-                        break;
-                    case AccessibilityService:
-                        service = new Android.Views.Accessibility.AccessibilityManager();
-                        break;
-                    case LocationService:
-                        service = new Android.Locations.LocationManager();
-                        break;
-                    case WindowService:
-                        service = new WindowManager();
-                        break;
-                    case ConnectivityService:
-                        service = new Android.Net.ConnectivityManager();
-                        break;
-                    default:
-                        return null;
-                }
-                _services[name] = service;
-                return service;
-            }
+            return _theme;
         }
-
-        public override void StartActivity(Intent intent) => ActivityLauncher.Start(_outer ?? this, intent, -1);
-
-        /// <summary>The theme style named by the manifest's application element (android:theme) in the app's manifest.</summary>
-        private static string ManifestTheme()
+    }
+    public override void SetTheme(int resid)
+    {
+        _themeResource = resid;
+        if (_theme != null && resid != 0) { _theme.ApplyStyle(resid, true); }
+    }
+    public override ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
+    {
+        lock (_preferences)
         {
-            try
+            var path = Path.Combine(AndroidHost.FilesDirectory, "shared_prefs", (name ?? "null") + ".json");
+            if (!_preferences.TryGetValue(path, out var prefs))
             {
-                var manifest = AndroidHost.ManifestPath;
-                if (manifest == null)
-                {
+                prefs = new SharedPreferences(path);
+                _preferences[path] = prefs;
+            }
+            return prefs;
+        }
+    }
+    public override Java.Lang.Object GetSystemService(string name)
+    {
+        if (name == LayoutInflaterService) { return _inflater ?? (_inflater = new PhoneLayoutInflater(_outer ?? this)); }
+        lock (_services)
+        {
+            if (_services.TryGetValue(name, out var service)) { return service; }
+            switch (name)
+            {
+                case InputMethodService:
+                    service = new Android.Views.InputMethods.InputMethodManager();
+                    break;
+                case AccessibilityService:
+                    service = new Android.Views.Accessibility.AccessibilityManager();
+                    break;
+                case LocationService:
+                    service = new Android.Locations.LocationManager();
+                    break;
+                    break;
+                    break;
+                default:
                     return null;
-                }
-                var doc = System.Xml.Linq.XDocument.Load(manifest);
-                var app = doc.Root?.Element("application");
-                var theme = app?.Attribute(System.Xml.Linq.XName.Get("theme", ResourceStore.AndroidNamespace))?.Value;
-                return theme == null ? null : ResourceStore.StripReference(theme);
             }
-            catch (Exception)
-            {
-                return null;
-            }
-        }
-
-        private sealed class WindowManager : Java.Lang.Object, IWindowManager
-        {
-            public Display DefaultDisplay { get; } = new Display();
-
-            public void AddView(View view, ViewGroup.LayoutParams @params)
-            {
-            }
-
-            public void RemoveView(View view)
-            {
-            }
-
-            public void UpdateViewLayout(View view, ViewGroup.LayoutParams @params)
-            {
-            }
+            _services[name] = service;
+            return service;
         }
     }
-
-    /// <summary>Starts activities through the host (the device's starter), else records the intent as an external app.</summary>
-    internal static class ActivityLauncher
+    public override void StartActivity(Intent intent) => ActivityLauncher.Start(_outer ?? this, intent, -1);
+    private static string ManifestTheme()
     {
-        public static void Start(Context context, Intent intent, int requestCode)
+        try
         {
-            if (intent == null)
-            {
-                throw new Java.Lang.NullPointerException("intent");
-            }
-            var starter = AndroidHost.ActivityStarter;
-            if (starter != null && starter(context, intent, requestCode))
-            {
-                return;
-            }
-            lock (AndroidHost.StartedExternalActivities)
-            {
-                AndroidHost.StartedExternalActivities.Add(intent);
-            }
+            var manifest = AndroidHost.ManifestPath;
+            if (manifest == null) { return null; }
+            var doc = System.Xml.Linq.XDocument.Load(manifest);
+            var app = doc.Root?.Element("application");
+            var theme = app?.Attribute(System.Xml.Linq.XName.Get("theme", ResourceStore.AndroidNamespace))?.Value;
+            return theme == null ? null : ResourceStore.StripReference(theme);
+        }
+        catch (Exception)
+        {
+            return null;
         }
     }
-
-    /// <summary>Preferences kept in memory and written as a JSON file on Apply/Commit.</summary>
-    internal sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
+}
+internal static class ActivityLauncher
+{
+    public static void Start(Context context, Intent intent, int requestCode)
     {
-        private readonly string _path;
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>(StringComparer.Ordinal);
-
-        public SharedPreferences(string path)
+        if (intent == null) { throw new Java.Lang.NullPointerException("intent"); }
+        var starter = AndroidHost.ActivityStarter;
+        if (starter != null && starter(context, intent, requestCode)) { return; }
+        lock (AndroidHost.StartedExternalActivities) { AndroidHost.StartedExternalActivities.Add(intent); }
+    }
+}
+internal sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
+{
+    private readonly string _path;
+    private readonly Dictionary<string, object> _values = new Dictionary<string, object>(StringComparer.Ordinal);
+    public SharedPreferences(string path)
+    {
+        _path = path;
+        Load();
+    }
+    public IDictionary<string, object> All
+    {
+        get
         {
-            _path = path;
-            Load();
+            lock (_values) { return new Dictionary<string, object>(_values); }
         }
-
-        public IDictionary<string, object> All
+    }
+    public bool Contains(string key)
+    {
+        lock (_values) { return key != null && _values.ContainsKey(key); }
+    }
+    public ISharedPreferencesEditor Edit() => new Editor(this);
+    public bool GetBoolean(string key, bool defValue) => Get(key) is bool v ? v : defValue;
+    public float GetFloat(string key, float defValue) => Get(key) is float v ? v : Get(key) is double d ? (float)d : defValue;
+    public int GetInt(string key, int defValue) => Get(key) is int v ? v : Get(key) is long l ? (int)l : defValue;
+    public long GetLong(string key, long defValue) => Get(key) is long v ? v : Get(key) is int i ? i : defValue;
+    public string GetString(string key, string defValue) => Get(key) is string v ? v : defValue;
+    public ICollection<string> GetStringSet(string key, ICollection<string> defValues) => Get(key) is List<string> v ? new List<string>(v) : defValues;
+    private object Get(string key)
+    {
+        lock (_values) { return key != null && _values.TryGetValue(key, out var value) ? value : null; }
+    }
+    private void Save(Dictionary<string, object> changes, HashSet<string> removals, bool clear)
+    {
+        Dictionary<string, object> snapshot;
+        lock (_values)
         {
-            get
-            {
-                lock (_values)
-                {
-                    return new Dictionary<string, object>(_values);
-                }
-            }
+            if (clear) { _values.Clear(); }
+            foreach (var key in removals) { _values.Remove(key); }
+            foreach (var pair in changes) { _values[pair.Key] = pair.Value; }
+            snapshot = new Dictionary<string, object>(_values);
         }
-
-        public bool Contains(string key)
+        var json = new Dictionary<string, Dictionary<string, object>>();
+        foreach (var pair in snapshot)
         {
-            lock (_values)
+            var type = pair.Value switch
             {
-                return key != null && _values.ContainsKey(key);
-            }
+                bool _ => "boolean",
+                int _ => "int",
+                long _ => "long",
+                float _ => "float",
+                List<string> _ => "set",
+                _ => "string",
+            };
+            json[pair.Key] = new Dictionary<string, object> { ["type"] = type, ["value"] = pair.Value };
         }
-
-        public ISharedPreferencesEditor Edit() => new Editor(this);
-
-        public bool GetBoolean(string key, bool defValue) => Get(key) is bool v ? v : defValue;
-
-        public float GetFloat(string key, float defValue) => Get(key) is float v ? v : Get(key) is double d ? (float)d : defValue;
-
-        public int GetInt(string key, int defValue) => Get(key) is int v ? v : Get(key) is long l ? (int)l : defValue;
-
-        public long GetLong(string key, long defValue) => Get(key) is long v ? v : Get(key) is int i ? i : defValue;
-
-        public string GetString(string key, string defValue) => Get(key) is string v ? v : defValue;
-
-        public ICollection<string> GetStringSet(string key, ICollection<string> defValues) => Get(key) is List<string> v ? new List<string>(v) : defValues;
-
-        private object Get(string key)
+        Directory.CreateDirectory(Path.GetDirectoryName(_path));
+        lock (this) { File.WriteAllText(_path, JsonSerializer.Serialize(json, new JsonSerializerOptions { WriteIndented = true })); }
+    }
+    private void Load()
+    {
+        if (!File.Exists(_path)) { return; }
+        try
         {
-            lock (_values)
+            using (var doc = JsonDocument.Parse(File.ReadAllText(_path)))
             {
-                return key != null && _values.TryGetValue(key, out var value) ? value : null;
-            }
-        }
-
-        private void Save(Dictionary<string, object> changes, HashSet<string> removals, bool clear)
-        {
-            Dictionary<string, object> snapshot;
-            lock (_values)
-            {
-                if (clear)
+                foreach (var property in doc.RootElement.EnumerateObject())
                 {
-                    _values.Clear();
-                }
-                foreach (var key in removals)
-                {
-                    _values.Remove(key);
-                }
-                foreach (var pair in changes)
-                {
-                    _values[pair.Key] = pair.Value;
-                }
-                snapshot = new Dictionary<string, object>(_values);
-            }
-            var json = new Dictionary<string, Dictionary<string, object>>();
-            foreach (var pair in snapshot)
-            {
-                var type = pair.Value switch
-                {
-                    bool _ => "boolean",
-                    int _ => "int",
-                    long _ => "long",
-                    float _ => "float",
-                    List<string> _ => "set",
-                    _ => "string",
-                };
-                json[pair.Key] = new Dictionary<string, object> { ["type"] = type, ["value"] = pair.Value };
-            }
-            Directory.CreateDirectory(Path.GetDirectoryName(_path));
-            lock (this)
-            {
-                File.WriteAllText(_path, JsonSerializer.Serialize(json, new JsonSerializerOptions { WriteIndented = true }));
-            }
-        }
-
-        private void Load()
-        {
-            if (!File.Exists(_path))
-            {
-                return;
-            }
-            try
-            {
-                using (var doc = JsonDocument.Parse(File.ReadAllText(_path)))
-                {
-                    foreach (var property in doc.RootElement.EnumerateObject())
+                    var type = property.Value.GetProperty("type").GetString();
+                    var value = property.Value.GetProperty("value");
+                    object parsed;
+                    switch (type)
                     {
-                        var type = property.Value.GetProperty("type").GetString();
-                        var value = property.Value.GetProperty("value");
-                        object parsed;
-                        switch (type)
-                        {
-                            case "boolean": parsed = value.GetBoolean(); break;
-                            case "int": parsed = value.GetInt32(); break;
-                            case "long": parsed = value.GetInt64(); break;
-                            case "float": parsed = value.GetSingle(); break;
-                            case "set":
-                                var list = new List<string>();
-                                foreach (var item in value.EnumerateArray())
-                                {
-                                    list.Add(item.GetString());
-                                }
-                                parsed = list;
-                                break;
-                            default: parsed = value.ValueKind == JsonValueKind.Null ? null : value.GetString(); break;
-                        }
-                        if (parsed != null)
-                        {
-                            _values[property.Name] = parsed;
-                        }
+                        case "boolean": parsed = value.GetBoolean(); break;
+                        case "int": parsed = value.GetInt32(); break;
+                        case "long": parsed = value.GetInt64(); break;
+                        case "float": parsed = value.GetSingle(); break;
+                        case "set":
+                            var list = new List<string>();
+                            foreach (var item in value.EnumerateArray()) { list.Add(item.GetString()); }
+                            parsed = list;
+                            break;
+                        default: parsed = value.ValueKind == JsonValueKind.Null ? null : value.GetString(); break;
                     }
+                    if (parsed != null) { _values[property.Name] = parsed; }
                 }
             }
-            catch (Exception)
-            {
-            }
         }
-
-        private sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
+        catch (Exception)
         {
-            private readonly SharedPreferences _owner;
-            private readonly Dictionary<string, object> _changes = new Dictionary<string, object>(StringComparer.Ordinal);
-            private readonly HashSet<string> _removals = new HashSet<string>(StringComparer.Ordinal);
-            private bool _clear;
-
-            public Editor(SharedPreferences owner)
-            {
-                _owner = owner;
-            }
-
-            public void Apply() => _owner.Save(_changes, _removals, _clear);
-
-            public bool Commit()
-            {
-                _owner.Save(_changes, _removals, _clear);
-                return true;
-            }
-
-            public ISharedPreferencesEditor Clear()
-            {
-                _clear = true;
-                return this;
-            }
-
-            public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
-            public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
-            public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
-            public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
-            public ISharedPreferencesEditor PutString(string key, string value) => value == null ? Remove(key) : Put(key, value);
-            public ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values) => values == null ? Remove(key) : Put(key, new List<string>(values));
-
-            public ISharedPreferencesEditor Remove(string key)
-            {
-                _changes.Remove(key);
-                _removals.Add(key);
-                return this;
-            }
-
-            private ISharedPreferencesEditor Put(string key, object value)
-            {
-                _removals.Remove(key);
-                _changes[key] = value;
-                return this;
-            }
+        }
+    }
+    private sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
+    {
+        private readonly SharedPreferences _owner;
+        private readonly Dictionary<string, object> _changes = new Dictionary<string, object>(StringComparer.Ordinal);
+        private readonly HashSet<string> _removals = new HashSet<string>(StringComparer.Ordinal);
+        private bool _clear;
+        public Editor(SharedPreferences owner) => _owner = owner;
+        public void Apply() => _owner.Save(_changes, _removals, _clear);
+        public bool Commit()
+        {
+            _owner.Save(_changes, _removals, _clear);
+            return true;
+        }
+        public ISharedPreferencesEditor Clear()
+        {
+            _clear = true;
+            return this;
+        }
+        public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
+        public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
+        public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
+        public ISharedPreferencesEditor PutString(string key, string value) => value == null ? Remove(key) : Put(key, value);
+        public ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values) => values == null ? Remove(key) : Put(key, new List<string>(values));
+        public ISharedPreferencesEditor Remove(string key)
+        {
+            _changes.Remove(key);
+            _removals.Add(key);
+            return this;
+        }
+        private ISharedPreferencesEditor Put(string key, object value)
+        {
+            _removals.Remove(key);
+            _changes[key] = value;
+            return this;
         }
     }
 }

@@ -3,250 +3,102 @@ using System;
 using System.Collections.Generic;
 using Android.Content.Res;
 using Android.Views;
-
-namespace Android.Graphics.Drawables
+namespace Android.Graphics.Drawables;
+public abstract class Drawable : Java.Lang.Object
 {
-    /// <summary>Something drawable; here it only keeps bounds, tint and state.</summary>
-    public abstract class Drawable : Java.Lang.Object
+    private Rect _bounds = new Rect();
+    public string ResourceName { get; set; }
+    public virtual int IntrinsicWidth => -1;
+    public virtual int IntrinsicHeight => -1;
+    public Rect Bounds
     {
-        private Rect _bounds = new Rect();
-
-        /// <summary>The resource name it was loaded from (stand-in only, for printing), or null.</summary>
-        public string ResourceName { get; set; }
-
-        public virtual int IntrinsicWidth => -1;
-        public virtual int IntrinsicHeight => -1;
-        public Rect Bounds
-        {
-            get => _bounds;
-            set => _bounds = value ?? new Rect();
-        }
-        public int Alpha { get; set; } = 255;
-        public ColorFilter ColorFilter { get; private set; }
-        public ColorStateList TintList { get; private set; }
-        public int[] State { get; private set; } = new int[0];
-        public bool IsVisible { get; private set; } = true;
-        public int Level { get; private set; }
-
-        public virtual void Draw(Canvas canvas)
-        {
-        }
-
-        public virtual Drawable Mutate() => this;
-
-        public void SetBounds(int left, int top, int right, int bottom) => _bounds = new Rect(left, top, right, bottom);
-
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
-
-        public void SetColorFilter(ColorFilter filter) => ColorFilter = filter;
-
-        public void ClearColorFilter() => ColorFilter = null;
-
-        public virtual void SetTint(int tintColor) => TintList = ColorStateList.ValueOf(new Color(tintColor));
-
-        public virtual void SetTintList(ColorStateList tint) => TintList = tint;
-
-        public virtual void SetAlpha(int alpha) => Alpha = alpha;
-
-        public virtual bool SetState(int[] stateSet)
-        {
-            State = stateSet ?? new int[0];
-            return true;
-        }
-
-        public bool SetLevel(int level)
-        {
-            Level = level;
-            return true;
-        }
-
-        public bool SetVisible(bool visible, bool restart)
-        {
-            var changed = IsVisible != visible;
-            IsVisible = visible;
-            return changed;
-        }
-
-        public void InvalidateSelf()
-        {
-        }
-
-        public override string ToString() => GetType().Name + (ResourceName != null ? "(" + ResourceName + ")" : string.Empty);
+        get => _bounds;
+        set => _bounds = value ?? new Rect();
     }
-
-    public class ColorDrawable : Drawable
+    public int Alpha { get; set; } = 255;
+    public ColorFilter ColorFilter { get; private set; }
+    public ColorStateList TintList { get; private set; }
+    public int[] State { get; private set; } = new int[0];
+    public bool IsVisible { get; private set; } = true;
+    public virtual void Draw(Canvas canvas) { }
+    public virtual Drawable Mutate() => this;
+    public void SetBounds(int left, int top, int right, int bottom) => _bounds = new Rect(left, top, right, bottom);
+    public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
+    public void SetColorFilter(ColorFilter filter) => ColorFilter = filter;
+    public virtual void SetTint(int tintColor) => TintList = ColorStateList.ValueOf(new Color(tintColor));
+    public virtual void SetTintList(ColorStateList tint) => TintList = tint;
+    public virtual void SetAlpha(int alpha) => Alpha = alpha;
+    public virtual bool SetState(int[] stateSet)
     {
-        public ColorDrawable()
-        {
-        }
-
-        public ColorDrawable(Color color)
-        {
-            Color = color;
-        }
-
-        public Color Color { get; set; }
-
-        public override string ToString() => "ColorDrawable(" + Color + ")";
+        State = stateSet ?? new int[0];
+        return true;
     }
-
-    public class BitmapDrawable : Drawable
+    public bool SetVisible(bool visible, bool restart)
     {
-        public BitmapDrawable()
-        {
-        }
-
-        public BitmapDrawable(Bitmap bitmap)
-        {
-            Bitmap = bitmap;
-        }
-
-        public BitmapDrawable(Resources res, Bitmap bitmap)
-        {
-            Bitmap = bitmap;
-        }
-
-        public Bitmap Bitmap { get; }
-        public GravityFlags Gravity { get; set; }
-        public override int IntrinsicWidth => Bitmap?.Width ?? -1;
-        public override int IntrinsicHeight => Bitmap?.Height ?? -1;
+        var changed = IsVisible != visible;
+        IsVisible = visible;
+        return changed;
     }
-
-    public class GradientDrawable : Drawable
+    public override string ToString() => GetType().Name + (ResourceName != null ? "(" + ResourceName + ")" : string.Empty);
+}
+public class ColorDrawable : Drawable
+{
+    public ColorDrawable() { }
+    public ColorDrawable(Color color) => Color = color;
+    public Color Color { get; set; }
+    public override string ToString() => "ColorDrawable(" + Color + ")";
+}
+public class BitmapDrawable : Drawable
+{
+    public BitmapDrawable() { }
+    public BitmapDrawable(Bitmap bitmap) => Bitmap = bitmap;
+    public BitmapDrawable(Resources res, Bitmap bitmap) => Bitmap = bitmap;
+    public Bitmap Bitmap { get; }
+    public GravityFlags Gravity { get; set; }
+    public override int IntrinsicWidth => Bitmap?.Width ?? -1;
+    public override int IntrinsicHeight => Bitmap?.Height ?? -1;
+}
+public class GradientDrawable : Drawable
+{
+    public GradientDrawable() { }
+    public Color Color { get; private set; }
+    public void SetColor(int argb) => Color = new Color(argb);
+    public void SetColor(ColorStateList colorStateList) => Color = new Color(colorStateList?.DefaultColor ?? 0);
+    public void SetStroke(int width, Color color) { }
+    public void SetStroke(int width, int color) { }
+}
+public class LayerDrawable : Drawable
+{
+    private readonly Drawable[] _layers;
+    private readonly int[] _ids;
+    public LayerDrawable(Drawable[] layers)
     {
-        public GradientDrawable()
-        {
-        }
-
-        public Color Color { get; private set; }
-        public float CornerRadius { get; private set; }
-
-        public void SetColor(int argb) => Color = new Color(argb);
-
-        public void SetColor(ColorStateList colorStateList) => Color = new Color(colorStateList?.DefaultColor ?? 0);
-
-        public void SetCornerRadius(float radius) => CornerRadius = radius;
-
-        public void SetStroke(int width, Color color)
-        {
-        }
-
-        public void SetStroke(int width, int color)
-        {
-        }
-
-        public void SetShape(ShapeType shape)
-        {
-        }
+        _layers = layers ?? new Drawable[0];
+        _ids = new int[_layers.Length];
     }
-
-    public enum ShapeType
+    public Drawable GetDrawable(int index) => _layers[index];
+    public Drawable FindDrawableByLayerId(int id)
     {
-        Rectangle = 0,
-        Oval = 1,
-        Line = 2,
-        Ring = 3,
-    }
-
-    public class LayerDrawable : Drawable
-    {
-        private readonly Drawable[] _layers;
-        private readonly int[] _ids;
-
-        public LayerDrawable(Drawable[] layers)
+        for (var i = _layers.Length - 1; i >= 0; i--)
         {
-            _layers = layers ?? new Drawable[0];
-            _ids = new int[_layers.Length];
+            if (_ids[i] == id) { return _layers[i]; }
         }
-
-        public int NumberOfLayers => _layers.Length;
-
-        public Drawable GetDrawable(int index) => _layers[index];
-
-        public void SetId(int index, int id) => _ids[index] = id;
-
-        public Drawable FindDrawableByLayerId(int id)
-        {
-            for (var i = _layers.Length - 1; i >= 0; i--)
-            {
-                if (_ids[i] == id)
-                {
-                    return _layers[i];
-                }
-            }
-            return null;
-        }
-    }
-
-    public class ShapeDrawable : Drawable
-    {
-        public ShapeDrawable()
-        {
-        }
-
-        public ShapeDrawable(Shapes.Shape shape)
-        {
-            Shape = shape;
-        }
-
-        public Shapes.Shape Shape { get; set; }
-        public Paint Paint { get; } = new Paint();
-        public Rect Padding { get; private set; } = new Rect();
-        public int IntrinsicWidthValue { get; set; } = -1;
-        public int IntrinsicHeightValue { get; set; } = -1;
-
-        public void SetPadding(Rect padding) => Padding = padding ?? new Rect();
-
-        public void SetPadding(int left, int top, int right, int bottom) => Padding = new Rect(left, top, right, bottom);
-    }
-
-    public class DrawableContainer : Drawable
-    {
-    }
-
-    public class StateListDrawable : DrawableContainer
-    {
-        private readonly List<KeyValuePair<int[], Drawable>> _states = new List<KeyValuePair<int[], Drawable>>();
-
-        public int StateCount => _states.Count;
-
-        public void AddState(int[] stateSet, Drawable drawable) => _states.Add(new KeyValuePair<int[], Drawable>(stateSet ?? new int[0], drawable));
-
-        public int[] GetStateSet(int index) => _states[index].Key;
-
-        public Drawable GetStateDrawable(int index) => _states[index].Value;
-    }
-
-    public class AnimationDrawable : DrawableContainer
-    {
-        public void Start()
-        {
-        }
-
-        public void Stop()
-        {
-        }
+        return null;
     }
 }
-
-namespace Android.Graphics.Drawables.Shapes
+public class ShapeDrawable : Drawable
 {
-    public abstract class Shape : Java.Lang.Object
-    {
-    }
-
-    public class RectShape : Shape
-    {
-    }
-
-    public class OvalShape : RectShape
-    {
-    }
-
-    public class RoundRectShape : RectShape
-    {
-        public RoundRectShape(float[] outerRadii, RectF inset, float[] innerRadii)
-        {
-        }
-    }
+    public ShapeDrawable() { }
+    public ShapeDrawable(Shapes.Shape shape) => Shape = shape;
+    public Shapes.Shape Shape { get; set; }
+    public Paint Paint { get; } = new Paint();
+    public Rect Padding { get; private set; } = new Rect();
+    public void SetPadding(Rect padding) => Padding = padding ?? new Rect();
+    public void SetPadding(int left, int top, int right, int bottom) => Padding = new Rect(left, top, right, bottom);
+}
+public class DrawableContainer : Drawable { }
+public class StateListDrawable : DrawableContainer
+{
+    private readonly List<KeyValuePair<int[], Drawable>> _states = new List<KeyValuePair<int[], Drawable>>();
+    public void AddState(int[] stateSet, Drawable drawable) => _states.Add(new KeyValuePair<int[], Drawable>(stateSet ?? new int[0], drawable));
 }

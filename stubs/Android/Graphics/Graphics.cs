@@ -3,433 +3,210 @@ using System;
 using System.Globalization;
 using System.IO;
 using Android.Content.Res;
-
-namespace Android.Graphics
+namespace Android.Graphics;
+public struct Color : IEquatable<Color>
 {
-    /// <summary>An ARGB colour.</summary>
-    public struct Color : IEquatable<Color>
+    private readonly int _argb;
+    public Color(int argb) => _argb = argb;
+    public Color(byte r, byte g, byte b) : this(255, r, g, b) { }
+    public Color(int r, int g, int b) : this(255, r, g, b) { }
+    public Color(int r, int g, int b, int a) => _argb = ((a & 0xff) << 24) | ((r & 0xff) << 16) | ((g & 0xff) << 8) | (b & 0xff);
+    public byte A => (byte)((_argb >> 24) & 0xff);
+    public byte R => (byte)((_argb >> 16) & 0xff);
+    public byte G => (byte)((_argb >> 8) & 0xff);
+    public byte B => (byte)(_argb & 0xff);
+    public static Color Transparent => new Color(0);
+    public static Color Black => new Color(unchecked((int)0xFF000000));
+    public static Color Red => new Color(unchecked((int)0xFFFF0000));
+    public static Color Blue => new Color(unchecked((int)0xFF0000FF));
+    public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
+    public static int GetAlphaComponent(int color) => (color >> 24) & 0xff;
+    public static int GetRedComponent(int color) => (color >> 16) & 0xff;
+    public static int GetGreenComponent(int color) => (color >> 8) & 0xff;
+    public static int GetBlueComponent(int color) => color & 0xff;
+    public int ToArgb() => _argb;
+    public static implicit operator int(Color color) => color._argb;
+    public static bool operator ==(Color left, Color right) => left._argb == right._argb;
+    public static bool operator !=(Color left, Color right) => left._argb != right._argb;
+    public bool Equals(Color other) => _argb == other._argb;
+    public override bool Equals(object obj) => obj is Color other && other._argb == _argb;
+    public override int GetHashCode() => _argb;
+    public override string ToString() => "#" + _argb.ToString("X8", CultureInfo.InvariantCulture);
+}
+public sealed class Bitmap : Java.Lang.Object
+{
+    private Bitmap(int width, int height)
     {
-        private readonly int _argb;
-
-        public Color(int argb)
-        {
-            _argb = argb;
-        }
-
-        public Color(byte r, byte g, byte b)
-            : this(255, r, g, b)
-        {
-        }
-
-        public Color(int r, int g, int b)
-            : this(255, r, g, b)
-        {
-        }
-
-        public Color(int r, int g, int b, int a)
-        {
-            _argb = ((a & 0xff) << 24) | ((r & 0xff) << 16) | ((g & 0xff) << 8) | (b & 0xff);
-        }
-
-        public byte A => (byte)((_argb >> 24) & 0xff);
-        public byte R => (byte)((_argb >> 16) & 0xff);
-        public byte G => (byte)((_argb >> 8) & 0xff);
-        public byte B => (byte)(_argb & 0xff);
-
-        public static Color Transparent => new Color(0);
-        public static Color Black => new Color(unchecked((int)0xFF000000));
-        public static Color White => new Color(unchecked((int)0xFFFFFFFF));
-        public static Color Gray => new Color(unchecked((int)0xFF888888));
-        public static Color DarkGray => new Color(unchecked((int)0xFF444444));
-        public static Color LightGray => new Color(unchecked((int)0xFFCCCCCC));
-        public static Color Red => new Color(unchecked((int)0xFFFF0000));
-        public static Color Green => new Color(unchecked((int)0xFF00FF00));
-        public static Color Blue => new Color(unchecked((int)0xFF0000FF));
-        public static Color Yellow => new Color(unchecked((int)0xFFFFFF00));
-
-        public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
-        public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue, 255);
-        public static int GetAlphaComponent(int color) => (color >> 24) & 0xff;
-        public static int GetRedComponent(int color) => (color >> 16) & 0xff;
-        public static int GetGreenComponent(int color) => (color >> 8) & 0xff;
-        public static int GetBlueComponent(int color) => color & 0xff;
-
-        public static Color ParseColor(string colorString)
-        {
-            if (ResourceStore.TryParseColor(colorString, out var argb))
-            {
-                return new Color(argb);
-            }
-            throw new ArgumentException("Unknown color: " + colorString);
-        }
-
-        public int ToArgb() => _argb;
-
-        public static implicit operator int(Color color) => color._argb;
-
-        public static bool operator ==(Color left, Color right) => left._argb == right._argb;
-        public static bool operator !=(Color left, Color right) => left._argb != right._argb;
-
-        public bool Equals(Color other) => _argb == other._argb;
-        public override bool Equals(object obj) => obj is Color other && other._argb == _argb;
-        public override int GetHashCode() => _argb;
-        public override string ToString() => "#" + _argb.ToString("X8", CultureInfo.InvariantCulture);
+        Width = width;
+        Height = height;
     }
-
-    /// <summary>An image of a size; no pixels.</summary>
-    public sealed class Bitmap : Java.Lang.Object
+    public int Width { get; }
+    public int Height { get; }
+    public bool IsRecycled { get; private set; }
+    public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height);
+    public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight);
+    public void Recycle() => IsRecycled = true;
+    public sealed class Config : Java.Lang.Object
     {
-        private Bitmap(int width, int height)
-        {
-            Width = width;
-            Height = height;
-        }
-
-        public int Width { get; }
-        public int Height { get; }
-        public bool IsRecycled { get; private set; }
-        public int ByteCount => Width * Height * 4;
-
-        public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height);
-
-        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight);
-
-        public void Recycle() => IsRecycled = true;
-
-        public bool Compress(CompressFormat format, int quality, Stream stream) => true;
-
-        public sealed class Config : Java.Lang.Object
-        {
-            private Config()
-            {
-            }
-
-            public static Config Argb8888 { get; } = new Config();
-            public static Config Rgb565 { get; } = new Config();
-        }
-
-        public sealed class CompressFormat : Java.Lang.Object
-        {
-            private CompressFormat()
-            {
-            }
-
-            public static CompressFormat Png { get; } = new CompressFormat();
-            public static CompressFormat Jpeg { get; } = new CompressFormat();
-        }
-
-        internal static Bitmap OfSize(int width, int height) => new Bitmap(width, height);
+        private Config() { }
+        public static Config Argb8888 { get; } = new Config();
     }
-
-    /// <summary>Decodes images by reading their size (PNG/JPEG headers when present; else a fixed size).</summary>
-    public class BitmapFactory : Java.Lang.Object
+    internal static Bitmap OfSize(int width, int height) => new Bitmap(width, height);
+}
+public class BitmapFactory : Java.Lang.Object
+{
+    public static Bitmap DecodeResource(Resources res, int id) => DecodeResource(res, id, null);
+    public static Bitmap DecodeResource(Resources res, int id, Options opts)
     {
-        public static Bitmap DecodeResource(Resources res, int id) => DecodeResource(res, id, null);
-
-        public static Bitmap DecodeResource(Resources res, int id, Options opts)
+        var width = 480;
+        var height = 320;
+        var file = ResourceStore.FindFile(id, "drawable");
+        if (file != null)
         {
-            var width = 480;
-            var height = 320;
-            var file = ResourceStore.FindFile(id, "drawable");
-            if (file != null)
-            {
-                using (var stream = File.OpenRead(file))
-                {
-                    ReadSize(stream, ref width, ref height);
-                }
-            }
-            return Decode(width, height, opts);
+            using (var stream = File.OpenRead(file)) { ReadSize(stream, ref width, ref height); }
         }
-
-        public static Bitmap DecodeStream(Stream stream) => DecodeStream(stream, null, null);
-
-        public static Bitmap DecodeStream(Stream stream, Rect outPadding, Options opts)
+        return Decode(width, height, opts);
+    }
+    public static Bitmap DecodeStream(Stream stream) => DecodeStream(stream, null, null);
+    public static Bitmap DecodeStream(Stream stream, Rect outPadding, Options opts)
+    {
+        var width = 480;
+        var height = 320;
+        if (stream != null) { ReadSize(stream, ref width, ref height); }
+        return Decode(width, height, opts);
+    }
+    private static Bitmap Decode(int width, int height, Options opts)
+    {
+        var sample = Math.Max(1, opts?.InSampleSize ?? 1);
+        if (opts != null)
         {
-            var width = 480;
-            var height = 320;
-            if (stream != null)
-            {
-                ReadSize(stream, ref width, ref height);
-            }
-            return Decode(width, height, opts);
+            opts.OutWidth = width / sample;
+            opts.OutHeight = height / sample;
+            if (opts.InJustDecodeBounds) { return null; }
         }
-
-        public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
+        return Bitmap.OfSize(Math.Max(1, width / sample), Math.Max(1, height / sample));
+    }
+    private static void ReadSize(Stream stream, ref int width, ref int height)
+    {
+        try
         {
-            using (var stream = new MemoryStream(data, offset, length))
+            var header = new byte[24];
+            var read = stream.Read(header, 0, header.Length);
+            if (read >= 24 && header[0] == 0x89 && header[1] == (byte)'P' && header[2] == (byte)'N' && header[3] == (byte)'G')
             {
-                return DecodeStream(stream);
+                width = (header[16] << 24) | (header[17] << 16) | (header[18] << 8) | header[19];
+                height = (header[20] << 24) | (header[21] << 16) | (header[22] << 8) | header[23];
             }
         }
-
-        public static Bitmap DecodeFile(string pathName)
+        catch (IOException)
         {
-            using (var stream = File.OpenRead(pathName))
-            {
-                return DecodeStream(stream);
-            }
-        }
-
-        private static Bitmap Decode(int width, int height, Options opts)
-        {
-            var sample = Math.Max(1, opts?.InSampleSize ?? 1);
-            if (opts != null)
-            {
-                opts.OutWidth = width / sample;
-                opts.OutHeight = height / sample;
-                if (opts.InJustDecodeBounds)
-                {
-                    return null;
-                }
-            }
-            return Bitmap.OfSize(Math.Max(1, width / sample), Math.Max(1, height / sample));
-        }
-
-        private static void ReadSize(Stream stream, ref int width, ref int height)
-        {
-            try
-            {
-                var header = new byte[24];
-                var read = stream.Read(header, 0, header.Length);
-                if (read >= 24 && header[0] == 0x89 && header[1] == (byte)'P' && header[2] == (byte)'N' && header[3] == (byte)'G')
-                {
-                    width = (header[16] << 24) | (header[17] << 16) | (header[18] << 8) | header[19];
-                    height = (header[20] << 24) | (header[21] << 16) | (header[22] << 8) | header[23];
-                }
-            }
-            catch (IOException)
-            {
-            }
-        }
-
-        public class Options : Java.Lang.Object
-        {
-            public bool InJustDecodeBounds;
-            public int InSampleSize;
-            public int OutWidth;
-            public int OutHeight;
-            public Bitmap.Config InPreferredConfig;
         }
     }
-
-    /// <summary>Draws nothing.</summary>
-    public class Canvas : Java.Lang.Object
+    public class Options : Java.Lang.Object
     {
-        public Canvas()
-        {
-        }
-
-        public Canvas(Bitmap bitmap)
-        {
-        }
-
-        public int Width => 1080;
-        public int Height => 1920;
-        public void DrawColor(Color color) { }
-        public void DrawRect(Rect r, Paint paint) { }
-        public void DrawRect(float left, float top, float right, float bottom, Paint paint) { }
-        public void DrawText(string text, float x, float y, Paint paint) { }
-        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
-        public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) { }
-        public int Save() => 1;
-        public void Restore() { }
-        public void Translate(float dx, float dy) { }
+        public bool InJustDecodeBounds;
+        public int InSampleSize;
+        public int OutWidth;
+        public int OutHeight;
     }
-
-    [Flags]
-    public enum PaintFlags
+}
+public class Canvas : Java.Lang.Object
+{
+    public Canvas() { }
+    public Canvas(Bitmap bitmap) { }
+    public int Width => 1080;
+    public int Height => 1920;
+}
+[Flags]
+public enum PaintFlags
+{
+    AntiAlias = 1,
+    SubpixelText = 128,
+}
+public class Paint : Java.Lang.Object
+{
+    public Paint() { }
+    public Paint(PaintFlags flags) => Flags = flags;
+    public Color Color { get; set; } = Color.Black;
+    public PaintFlags Flags { get; set; }
+    public float TextSize { get; set; } = 12f;
+    public Typeface Typeface { get; private set; }
+    public Typeface SetTypeface(Typeface typeface)
     {
-        AntiAlias = 1,
-        FilterBitmap = 2,
-        Dither = 4,
-        UnderlineText = 8,
-        StrikeThruText = 16,
-        FakeBoldText = 32,
-        LinearText = 64,
-        SubpixelText = 128,
+        Typeface = typeface;
+        return typeface;
     }
-
-    public class Paint : Java.Lang.Object
+    public sealed class Style : Java.Lang.Object
     {
-        public Paint()
-        {
-        }
-
-        public Paint(PaintFlags flags)
-        {
-            Flags = flags;
-        }
-
-        public Color Color { get; set; } = Color.Black;
-        public PaintFlags Flags { get; set; }
-        public float TextSize { get; set; } = 12f;
-        public float StrokeWidth { get; set; }
-        public bool AntiAlias { get; set; }
-        public Typeface Typeface { get; private set; }
-        public float TextSkewX { get; set; }
-        public bool FakeBoldText { get; set; }
-        public Style PaintStyle { get; set; }
-
-        public Typeface SetTypeface(Typeface typeface)
-        {
-            Typeface = typeface;
-            return typeface;
-        }
-
-        public void SetStyle(Style style) => PaintStyle = style;
-
-        public float MeasureText(string text) => (text?.Length ?? 0) * TextSize * 0.5f;
-
-        public sealed class Style : Java.Lang.Object
-        {
-            private Style()
-            {
-            }
-
-            public static Style Fill { get; } = new Style();
-            public static Style Stroke { get; } = new Style();
-            public static Style FillAndStroke { get; } = new Style();
-        }
+        private Style() { }
+        public static Style Fill { get; } = new Style();
     }
-
-    public class PorterDuff : Java.Lang.Object
+}
+public class PorterDuff : Java.Lang.Object
+{
+    public sealed class Mode : Java.Lang.Object
     {
-        public sealed class Mode : Java.Lang.Object
-        {
-            private readonly string _name;
-
-            private Mode(string name)
-            {
-                _name = name;
-            }
-
-            public static Mode SrcIn { get; } = new Mode("SRC_IN");
-            public static Mode SrcAtop { get; } = new Mode("SRC_ATOP");
-            public static Mode SrcOver { get; } = new Mode("SRC_OVER");
-            public static Mode Multiply { get; } = new Mode("MULTIPLY");
-            public static Mode Clear { get; } = new Mode("CLEAR");
-
-            public override string ToString() => _name;
-        }
+        private readonly string _name;
+        private Mode(string name) => _name = name;
+        public static Mode SrcIn { get; } = new Mode("SRC_IN");
+        public static Mode Clear { get; } = new Mode("CLEAR");
+        public override string ToString() => _name;
     }
-
-    public class ColorFilter : Java.Lang.Object
+}
+public class ColorFilter : Java.Lang.Object { }
+public class PorterDuffColorFilter : ColorFilter
+{
+    public PorterDuffColorFilter(Color color, PorterDuff.Mode mode)
     {
+        Color = color;
+        Mode = mode;
     }
-
-    public class PorterDuffColorFilter : ColorFilter
+    public Color Color { get; }
+    public PorterDuff.Mode Mode { get; }
+}
+public sealed class Rect : Java.Lang.Object
+{
+    public Rect() { }
+    public Rect(int left, int top, int right, int bottom)
     {
-        public PorterDuffColorFilter(Color color, PorterDuff.Mode mode)
-        {
-            Color = color;
-            Mode = mode;
-        }
-
-        public Color Color { get; }
-        public PorterDuff.Mode Mode { get; }
+        Left = left;
+        Top = top;
+        Right = right;
+        Bottom = bottom;
     }
-
-    public sealed class Rect : Java.Lang.Object
+    public int Left;
+    public int Top;
+    public int Right;
+    public int Bottom;
+    public int Width() => Right - Left;
+    public int Height() => Bottom - Top;
+    public void Set(int left, int top, int right, int bottom)
     {
-        public Rect()
-        {
-        }
-
-        public Rect(int left, int top, int right, int bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
-
-        public int Left;
-        public int Top;
-        public int Right;
-        public int Bottom;
-
-        public int Width() => Right - Left;
-        public int Height() => Bottom - Top;
-
-        public void Set(int left, int top, int right, int bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
+        Left = left;
+        Top = top;
+        Right = right;
+        Bottom = bottom;
     }
-
-    public sealed class RectF : Java.Lang.Object
+}
+public enum TypefaceStyle
+{
+    Normal = 0,
+    Bold = 1,
+    Italic = 2,
+    BoldItalic = 3,
+}
+public class Typeface : Java.Lang.Object
+{
+    private Typeface(string name, TypefaceStyle style)
     {
-        public RectF()
-        {
-        }
-
-        public RectF(float left, float top, float right, float bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
-
-        public float Left;
-        public float Top;
-        public float Right;
-        public float Bottom;
+        Name = name;
+        Style = style;
     }
-
-    public enum TypefaceStyle
-    {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldItalic = 3,
-    }
-
-    /// <summary>A font by name (asset path or family) and style.</summary>
-    public class Typeface : Java.Lang.Object
-    {
-        private Typeface(string name, TypefaceStyle style)
-        {
-            Name = name;
-            Style = style;
-        }
-
-        public string Name { get; }
-        public TypefaceStyle Style { get; }
-        public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
-        public bool IsItalic => (Style & TypefaceStyle.Italic) != 0;
-
-        public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
-        public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
-        public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
-        public static Typeface Serif { get; } = new Typeface("serif", TypefaceStyle.Normal);
-        public static Typeface Monospace { get; } = new Typeface("monospace", TypefaceStyle.Normal);
-
-        public static Typeface CreateFromAsset(AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
-
-        public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Name ?? "sans-serif", style);
-
-        public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
-
-        public override string ToString() => Name + (Style != TypefaceStyle.Normal ? " " + Style : string.Empty);
-    }
-
-    public class Point : Java.Lang.Object
-    {
-        public int X;
-        public int Y;
-
-        public Point()
-        {
-        }
-
-        public Point(int x, int y)
-        {
-            X = x;
-            Y = y;
-        }
-    }
+    public string Name { get; }
+    public TypefaceStyle Style { get; }
+    public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
+    public static Typeface CreateFromAsset(AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
+    public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Name ?? "sans-serif", style);
+    public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
+    public override string ToString() => Name + (Style != TypefaceStyle.Normal ? " " + Style : string.Empty);
 }

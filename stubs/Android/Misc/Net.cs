@@ -4,316 +4,125 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
 using Android.Runtime;
-
-namespace Android.Net
+namespace Android.Net;
+public abstract class Uri : Java.Lang.Object, IParcelable
 {
-    /// <summary>An immutable URI: scheme, authority, path segments, query parameters.</summary>
-    public abstract class Uri : Java.Lang.Object, IParcelable, IComparable
+    public abstract string Scheme { get; }
+    public abstract string SchemeSpecificPart { get; }
+    public abstract string Authority { get; }
+    public abstract string Host { get; }
+    public abstract int Port { get; }
+    public abstract string Path { get; }
+    public abstract IList<string> PathSegments { get; }
+    public abstract string LastPathSegment { get; }
+    public abstract string Query { get; }
+    public abstract string Fragment { get; }
+    public abstract string UserInfo { get; }
+    public abstract bool IsHierarchical { get; }
+    public static Uri Empty { get; } = Parse(string.Empty);
+    public static Uri Parse(string uriString) => new StringUri(uriString ?? throw new Java.Lang.NullPointerException("uriString"));
+    public static string Decode(string s) => s == null ? null : System.Uri.UnescapeDataString(s.Replace('+', ' '));
+    public ICollection<string> QueryParameterNames
     {
-        public abstract string Scheme { get; }
-        public abstract string SchemeSpecificPart { get; }
-        public abstract string Authority { get; }
-        public abstract string Host { get; }
-        public abstract int Port { get; }
-        public abstract string Path { get; }
-        public abstract IList<string> PathSegments { get; }
-        public abstract string LastPathSegment { get; }
-        public abstract string Query { get; }
-        public abstract string Fragment { get; }
-        public abstract string UserInfo { get; }
-        public abstract bool IsHierarchical { get; }
-        public bool IsOpaque => !IsHierarchical;
-        public bool IsAbsolute => Scheme != null;
-        public bool IsRelative => Scheme == null;
-
-        public static Uri Empty { get; } = Parse(string.Empty);
-
-        public static Uri Parse(string uriString) => new StringUri(uriString ?? throw new Java.Lang.NullPointerException("uriString"));
-
-        public static Uri FromParts(string scheme, string ssp, string fragment) => Parse(scheme + ":" + ssp + (fragment != null ? "#" + fragment : string.Empty));
-
-        public static Uri WithAppendedPath(Uri baseUri, string pathSegment) => Parse(baseUri.ToString().TrimEnd('/') + "/" + System.Uri.EscapeDataString(pathSegment));
-
-        public static string Encode(string s) => s == null ? null : System.Uri.EscapeDataString(s);
-
-        public static string Decode(string s) => s == null ? null : System.Uri.UnescapeDataString(s.Replace('+', ' '));
-
-        public string GetQueryParameter(string key) => GetQueryParameters(key).FirstOrDefault();
-
-        public IList<string> GetQueryParameters(string key)
+        get
         {
-            var result = new List<string>();
             var query = RawQuery;
-            if (string.IsNullOrEmpty(query))
-            {
-                return result;
-            }
-            foreach (var part in query.Split('&'))
-            {
-                var eq = part.IndexOf('=');
-                var name = Decode(eq >= 0 ? part.Substring(0, eq) : part);
-                if (name == key)
-                {
-                    result.Add(eq >= 0 ? Decode(part.Substring(eq + 1)) : string.Empty);
-                }
-            }
-            return result;
+            if (string.IsNullOrEmpty(query)) { return new List<string>(); }
+            return query.Split('&').Select(p => Decode(p.Split('=')[0])).Distinct().ToList();
         }
-
-        public ICollection<string> QueryParameterNames
+    }
+    public override bool Equals(object obj) => obj is Uri other && other.ToString() == ToString();
+    public override int GetHashCode() => ToString().GetHashCode();
+    internal abstract string RawQuery { get; }
+    private sealed class StringUri : Uri
+    {
+        private readonly string _text;
+        private readonly string _scheme;
+        private readonly string _ssp;
+        private readonly string _fragment;
+        private readonly string _authority;
+        private readonly string _path;
+        private readonly string _query;
+        public StringUri(string text)
+        {
+            _text = text;
+            var rest = text;
+            var hash = rest.IndexOf('#');
+            if (hash >= 0)
+            {
+                _fragment = Decode(rest.Substring(hash + 1));
+                rest = rest.Substring(0, hash);
+            }
+            var colon = rest.IndexOf(':');
+            var slash = rest.IndexOf('/');
+            var question = rest.IndexOf('?');
+            if (colon > 0 && (slash < 0 || colon < slash) && (question < 0 || colon < question))
+            {
+                _scheme = rest.Substring(0, colon);
+                rest = rest.Substring(colon + 1);
+            }
+            _ssp = rest;
+            if (_scheme != null && !rest.StartsWith("/", StringComparison.Ordinal))
+            {
+                var q = rest.IndexOf('?');
+                _query = q >= 0 ? rest.Substring(q + 1) : null;
+                return;
+            }
+            if (rest.StartsWith("//", StringComparison.Ordinal))
+            {
+                rest = rest.Substring(2);
+                var end = rest.IndexOfAny(new[] { '/', '?' });
+                _authority = end >= 0 ? rest.Substring(0, end) : rest;
+                rest = end >= 0 ? rest.Substring(end) : string.Empty;
+            }
+            var qm = rest.IndexOf('?');
+            if (qm >= 0)
+            {
+                _query = rest.Substring(qm + 1);
+                rest = rest.Substring(0, qm);
+            }
+            _path = rest;
+        }
+        public override string Scheme => _scheme;
+        public override string SchemeSpecificPart => Decode(_ssp);
+        public override string Authority => _authority == null ? null : Decode(_authority);
+        public override string Host
         {
             get
             {
-                var query = RawQuery;
-                if (string.IsNullOrEmpty(query))
-                {
-                    return new List<string>();
-                }
-                return query.Split('&').Select(p => Decode(p.Split('=')[0])).Distinct().ToList();
+                if (_authority == null) { return null; }
+                var host = _authority;
+                var at = host.LastIndexOf('@');
+                if (at >= 0) { host = host.Substring(at + 1); }
+                var colon = host.LastIndexOf(':');
+                if (colon >= 0 && !host.EndsWith("]", StringComparison.Ordinal)) { host = host.Substring(0, colon); }
+                return Decode(host);
             }
         }
-
-        public bool GetBooleanQueryParameter(string key, bool defaultValue)
+        public override int Port
         {
-            var value = GetQueryParameter(key);
-            return value == null ? defaultValue : value != "false" && value != "0";
+            get
+            {
+                if (_authority == null) { return -1; }
+                var colon = _authority.LastIndexOf(':');
+                return colon >= 0 && int.TryParse(_authority.Substring(colon + 1), out var port) ? port : -1;
+            }
         }
-
-        public Builder BuildUpon() => new Builder(ToString());
-
-        public int CompareTo(object obj) => string.CompareOrdinal(ToString(), obj?.ToString());
-
-        public override bool Equals(object obj) => obj is Uri other && other.ToString() == ToString();
-
-        public override int GetHashCode() => ToString().GetHashCode();
-
-        internal abstract string RawQuery { get; }
-
-        /// <summary>Builds a URI from parts.</summary>
-        public sealed class Builder : Java.Lang.Object
+        public override string UserInfo
         {
-            private string _scheme;
-            private string _authority;
-            private string _path = string.Empty;
-            private readonly List<string> _query = new List<string>();
-            private string _fragment;
-
-            public Builder()
+            get
             {
-            }
-
-            internal Builder(string uri)
-            {
-                var parsed = (StringUri)Parse(uri);
-                _scheme = parsed.Scheme;
-                _authority = parsed.Authority;
-                _path = parsed.Path ?? string.Empty;
-                if (!string.IsNullOrEmpty(parsed.RawQuery))
-                {
-                    _query.AddRange(parsed.RawQuery.Split('&'));
-                }
-                _fragment = parsed.Fragment;
-            }
-
-            public Builder Scheme(string scheme)
-            {
-                _scheme = scheme;
-                return this;
-            }
-
-            public Builder Authority(string authority)
-            {
-                _authority = authority;
-                return this;
-            }
-
-            public Builder Path(string path)
-            {
-                _path = path ?? string.Empty;
-                return this;
-            }
-
-            public Builder AppendPath(string newSegment)
-            {
-                _path = _path.TrimEnd('/') + "/" + Encode(newSegment);
-                return this;
-            }
-
-            public Builder AppendEncodedPath(string newSegment)
-            {
-                _path = _path.TrimEnd('/') + "/" + newSegment.TrimStart('/');
-                return this;
-            }
-
-            public Builder AppendQueryParameter(string key, string value)
-            {
-                _query.Add(Encode(key) + "=" + Encode(value));
-                return this;
-            }
-
-            public Builder ClearQuery()
-            {
-                _query.Clear();
-                return this;
-            }
-
-            public Builder Fragment(string fragment)
-            {
-                _fragment = fragment;
-                return this;
-            }
-
-            public Uri Build()
-            {
-                var text = string.Empty;
-                if (_scheme != null)
-                {
-                    text += _scheme + ":";
-                }
-                if (_authority != null)
-                {
-                    text += "//" + _authority;
-                }
-                text += _path;
-                if (_query.Count > 0)
-                {
-                    text += "?" + string.Join("&", _query);
-                }
-                if (_fragment != null)
-                {
-                    text += "#" + _fragment;
-                }
-                return Parse(text);
+                var at = _authority?.LastIndexOf('@') ?? -1;
+                return at >= 0 ? Decode(_authority.Substring(0, at)) : null;
             }
         }
-
-        private sealed class StringUri : Uri
-        {
-            private readonly string _text;
-            private readonly string _scheme;
-            private readonly string _ssp;
-            private readonly string _fragment;
-            private readonly string _authority;
-            private readonly string _path;
-            private readonly string _query;
-
-            public StringUri(string text)
-            {
-                _text = text;
-                var rest = text;
-                var hash = rest.IndexOf('#');
-                if (hash >= 0)
-                {
-                    _fragment = Decode(rest.Substring(hash + 1));
-                    rest = rest.Substring(0, hash);
-                }
-                var colon = rest.IndexOf(':');
-                var slash = rest.IndexOf('/');
-                var question = rest.IndexOf('?');
-                if (colon > 0 && (slash < 0 || colon < slash) && (question < 0 || colon < question))
-                {
-                    _scheme = rest.Substring(0, colon);
-                    rest = rest.Substring(colon + 1);
-                }
-                _ssp = rest;
-                if (_scheme != null && !rest.StartsWith("/", StringComparison.Ordinal))
-                {
-                    var q = rest.IndexOf('?');
-                    _query = q >= 0 ? rest.Substring(q + 1) : null;
-                    return;
-                }
-                if (rest.StartsWith("//", StringComparison.Ordinal))
-                {
-                    rest = rest.Substring(2);
-                    var end = rest.IndexOfAny(new[] { '/', '?' });
-                    _authority = end >= 0 ? rest.Substring(0, end) : rest;
-                    rest = end >= 0 ? rest.Substring(end) : string.Empty;
-                }
-                var qm = rest.IndexOf('?');
-                if (qm >= 0)
-                {
-                    _query = rest.Substring(qm + 1);
-                    rest = rest.Substring(0, qm);
-                }
-                _path = rest;
-            }
-
-            public override string Scheme => _scheme;
-            public override string SchemeSpecificPart => Decode(_ssp);
-            public override string Authority => _authority == null ? null : Decode(_authority);
-            public override string Host
-            {
-                get
-                {
-                    if (_authority == null)
-                    {
-                        return null;
-                    }
-                    var host = _authority;
-                    var at = host.LastIndexOf('@');
-                    if (at >= 0)
-                    {
-                        host = host.Substring(at + 1);
-                    }
-                    var colon = host.LastIndexOf(':');
-                    if (colon >= 0 && !host.EndsWith("]", StringComparison.Ordinal))
-                    {
-                        host = host.Substring(0, colon);
-                    }
-                    return Decode(host);
-                }
-            }
-
-            public override int Port
-            {
-                get
-                {
-                    if (_authority == null)
-                    {
-                        return -1;
-                    }
-                    var colon = _authority.LastIndexOf(':');
-                    return colon >= 0 && int.TryParse(_authority.Substring(colon + 1), out var port) ? port : -1;
-                }
-            }
-
-            public override string UserInfo
-            {
-                get
-                {
-                    var at = _authority?.LastIndexOf('@') ?? -1;
-                    return at >= 0 ? Decode(_authority.Substring(0, at)) : null;
-                }
-            }
-
-            public override string Path => IsHierarchical ? Decode(_path) : null;
-            public override IList<string> PathSegments => IsHierarchical && !string.IsNullOrEmpty(_path) ? _path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Decode).ToList() : new List<string>();
-            public override string LastPathSegment => PathSegments.LastOrDefault();
-            public override string Query => _query == null ? null : Decode(_query);
-            internal override string RawQuery => _query;
-            public override string Fragment => _fragment;
-            public override bool IsHierarchical => _scheme == null || _ssp.StartsWith("/", StringComparison.Ordinal);
-            public override string ToString() => _text;
-        }
-    }
-
-    /// <summary>Network state: always connected (Wi-Fi).</summary>
-    public class ConnectivityManager : Java.Lang.Object
-    {
-        public NetworkInfo ActiveNetworkInfo { get; } = new NetworkInfo();
-    }
-
-    public class NetworkInfo : Java.Lang.Object
-    {
-        public bool IsConnected => true;
-        public bool IsConnectedOrConnecting => true;
-        public bool IsAvailable => true;
-        public ConnectivityType Type => ConnectivityType.Wifi;
-    }
-
-    public enum ConnectivityType
-    {
-        Mobile = 0,
-        Wifi = 1,
+        public override string Path => IsHierarchical ? Decode(_path) : null;
+        public override IList<string> PathSegments => IsHierarchical && !string.IsNullOrEmpty(_path) ? _path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Decode).ToList() : new List<string>();
+        public override string LastPathSegment => PathSegments.LastOrDefault();
+        public override string Query => _query == null ? null : Decode(_query);
+        internal override string RawQuery => _query;
+        public override string Fragment => _fragment;
+        public override bool IsHierarchical => _scheme == null || _ssp.StartsWith("/", StringComparison.Ordinal);
+        public override string ToString() => _text;
     }
 }

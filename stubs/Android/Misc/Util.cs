@@ -4,329 +4,196 @@ using System.Collections.Generic;
 using System.Globalization;
 using Android.Content.Res;
 using Android.Runtime;
-
-namespace Android.Util
+namespace Android.Util;
+public interface IAttributeSet : IJavaObject
 {
-    public interface IAttributeSet : IJavaObject
+    int AttributeCount { get; }
+    string GetAttributeName(int index);
+    string GetAttributeValue(int index);
+    string GetAttributeValue(string namespaceURI, string name);
+    int GetAttributeResourceValue(string namespaceURI, string attribute, int defaultValue);
+    int GetAttributeResourceValue(int index, int defaultValue);
+}
+public class XmlAttributeSet : Java.Lang.Object, IAttributeSet
+{
+    private readonly List<(string Namespace, string Name, string Value)> _attributes = new List<(string, string, string)>();
+    public XmlAttributeSet(string elementName, string fileName = null, int line = 0)
     {
-        int AttributeCount { get; }
-        string ClassAttribute { get; }
-        string IdAttribute { get; }
-        string PositionDescription { get; }
-        int StyleAttribute { get; }
-        string GetAttributeName(int index);
-        string GetAttributeValue(int index);
-        string GetAttributeValue(string namespaceURI, string name);
-        int GetAttributeNameResource(int index);
-        int GetAttributeResourceValue(string namespaceURI, string attribute, int defaultValue);
-        int GetAttributeResourceValue(int index, int defaultValue);
-        int GetAttributeIntValue(string namespaceURI, string attribute, int defaultValue);
-        bool GetAttributeBooleanValue(string namespaceURI, string attribute, bool defaultValue);
-        float GetAttributeFloatValue(string namespaceURI, string attribute, float defaultValue);
-        int GetIdAttributeResourceValue(int defaultValue);
+        ElementName = elementName;
     }
-
-    /// <summary>The attributes of one layout element: (namespace, name, value) in document order.</summary>
-    public class XmlAttributeSet : Java.Lang.Object, IAttributeSet
+    public string ElementName { get; }
+    public void Add(string namespaceUri, string name, string value) => _attributes.Add((namespaceUri ?? string.Empty, name, value));
+    public int AttributeCount => _attributes.Count;
+    public string GetAttributeName(int index) => _attributes[index].Name;
+    public string GetAttributeValue(int index) => _attributes[index].Value;
+    public string GetAttributeValue(string namespaceURI, string name)
     {
-        private readonly List<(string Namespace, string Name, string Value)> _attributes = new List<(string, string, string)>();
-
-        public XmlAttributeSet(string elementName, string fileName = null, int line = 0)
+        foreach (var attribute in _attributes)
         {
-            ElementName = elementName;
-            PositionDescription = "Binary XML file " + (fileName ?? "?") + " line #" + line;
+            if (attribute.Name == name && NamespaceMatches(namespaceURI, attribute.Namespace)) { return attribute.Value; }
         }
-
-        /// <summary>The element's tag ("TextView", "android.support.v7.widget.Toolbar").</summary>
-        public string ElementName { get; }
-
-        public void Add(string namespaceUri, string name, string value) => _attributes.Add((namespaceUri ?? string.Empty, name, value));
-
-        public int AttributeCount => _attributes.Count;
-
-        public string ClassAttribute => GetAttributeValue(null, "class");
-
-        public string IdAttribute => GetAttributeValue(ResourceStore.AndroidNamespace, "id");
-
-        public string PositionDescription { get; }
-
-        public int StyleAttribute => ResourceStore.ReferenceId(GetAttributeValue(null, "style"));
-
-        public string GetAttributeName(int index) => _attributes[index].Name;
-
-        public string GetAttributeNamespace(int index) => _attributes[index].Namespace;
-
-        public string GetAttributeValue(int index) => _attributes[index].Value;
-
-        /// <summary>By namespace and local name; the app namespaces (res-auto, res/package) are one; a null namespace matches attributes without one.</summary>
-        public string GetAttributeValue(string namespaceURI, string name)
+        if (namespaceURI != null && IsAppNamespace(namespaceURI))
         {
             foreach (var attribute in _attributes)
             {
-                if (attribute.Name == name && NamespaceMatches(namespaceURI, attribute.Namespace))
+                if (string.Equals(attribute.Name, name, StringComparison.OrdinalIgnoreCase) && IsAppNamespace(attribute.Namespace))
                 {
                     return attribute.Value;
                 }
             }
-            if (namespaceURI != null && IsAppNamespace(namespaceURI))
-            {
-                foreach (var attribute in _attributes)
-                {
-                    if (string.Equals(attribute.Name, name, StringComparison.OrdinalIgnoreCase) && IsAppNamespace(attribute.Namespace))
-                    {
-                        return attribute.Value;
-                    }
-                }
-            }
-            return null;
         }
-
-        public int GetAttributeNameResource(int index)
+        return null;
+    }
+    public int GetAttributeResourceValue(string namespaceURI, string attribute, int defaultValue)
+    {
+        var id = ResourceStore.ReferenceId(GetAttributeValue(namespaceURI, attribute));
+        return id == 0 ? defaultValue : id;
+    }
+    public int GetAttributeResourceValue(int index, int defaultValue)
+    {
+        var id = ResourceStore.ReferenceId(GetAttributeValue(index));
+        return id == 0 ? defaultValue : id;
+    }
+    private static bool IsAppNamespace(string ns) =>
+        ns == ResourceStore.AutoNamespace || (ns.StartsWith("http://schemas.android.com/apk/res/", StringComparison.Ordinal) && ns != ResourceStore.AndroidNamespace);
+    private static bool NamespaceMatches(string wanted, string actual)
+    {
+        if (wanted == null) { return actual.Length == 0; }
+        if (wanted == actual) { return true; }
+        return IsAppNamespace(wanted) && IsAppNamespace(actual);
+    }
+}
+public enum DataType
+{
+    Null = 0,
+    Reference = 1,
+    Attribute = 2,
+    String = 3,
+    Float = 4,
+    Dimension = 5,
+    Fraction = 6,
+    IntDec = 16,
+    IntHex = 17,
+    IntBoolean = 18,
+    IntColorArgb8 = 28,
+    IntColorRgb8 = 29,
+    IntColorArgb4 = 30,
+    IntColorRgb4 = 31,
+}
+public enum ComplexUnitType
+{
+    Px = 0,
+    Dip = 1,
+    Sp = 2,
+    Pt = 3,
+    In = 4,
+    Mm = 5,
+}
+public class TypedValue : Java.Lang.Object
+{
+    public int ResourceId { get; set; }
+    public int Data { get; set; }
+    public DataType Type { get; set; }
+    public Java.Lang.ICharSequence String { get; set; }
+    public int Density { get; set; }
+    public string CoerceToString() => String?.ToString() ?? (Type == DataType.Null ? null : Data.ToString(CultureInfo.InvariantCulture));
+    public float GetDimension(DisplayMetrics metrics) => Data;
+    public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
+    {
+        switch (unit)
         {
-            var attribute = _attributes[index];
-            return attribute.Namespace == ResourceStore.AndroidNamespace
-                ? Android.Resource.GetFrameworkId("attr", attribute.Name)
-                : AndroidHost.GetResourceId("Attribute", attribute.Name);
-        }
-
-        public int GetAttributeResourceValue(string namespaceURI, string attribute, int defaultValue)
-        {
-            var id = ResourceStore.ReferenceId(GetAttributeValue(namespaceURI, attribute));
-            return id == 0 ? defaultValue : id;
-        }
-
-        public int GetAttributeResourceValue(int index, int defaultValue)
-        {
-            var id = ResourceStore.ReferenceId(GetAttributeValue(index));
-            return id == 0 ? defaultValue : id;
-        }
-
-        public int GetAttributeIntValue(string namespaceURI, string attribute, int defaultValue)
-        {
-            var value = GetAttributeValue(namespaceURI, attribute);
-            return value != null && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var n) ? n : defaultValue;
-        }
-
-        public bool GetAttributeBooleanValue(string namespaceURI, string attribute, bool defaultValue)
-        {
-            var value = GetAttributeValue(namespaceURI, attribute);
-            return value == null ? defaultValue : string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
-        }
-
-        public float GetAttributeFloatValue(string namespaceURI, string attribute, float defaultValue)
-        {
-            var value = GetAttributeValue(namespaceURI, attribute);
-            return value != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var n) ? n : defaultValue;
-        }
-
-        public int GetIdAttributeResourceValue(int defaultValue)
-        {
-            var id = ResourceStore.ReferenceId(IdAttribute);
-            return id == 0 ? defaultValue : id;
-        }
-
-        private static bool IsAppNamespace(string ns) =>
-            ns == ResourceStore.AutoNamespace || (ns.StartsWith("http://schemas.android.com/apk/res/", StringComparison.Ordinal) && ns != ResourceStore.AndroidNamespace);
-
-        private static bool NamespaceMatches(string wanted, string actual)
-        {
-            if (wanted == null)
-            {
-                return actual.Length == 0;
-            }
-            if (wanted == actual)
-            {
-                return true;
-            }
-            return IsAppNamespace(wanted) && IsAppNamespace(actual);
+            case ComplexUnitType.Dip: return value * metrics.Density;
+            case ComplexUnitType.Sp: return value * metrics.ScaledDensity;
+            case ComplexUnitType.Pt: return value * metrics.Xdpi / 72f;
+            case ComplexUnitType.In: return value * metrics.Xdpi;
+            case ComplexUnitType.Mm: return value * metrics.Xdpi / 25.4f;
+            default: return value;
         }
     }
-
-    public enum DataType
+    internal void Fill(string raw, Resources.Theme theme, bool resolveRefs, Resources resources)
     {
-        Null = 0,
-        Reference = 1,
-        Attribute = 2,
-        String = 3,
-        Float = 4,
-        Dimension = 5,
-        Fraction = 6,
-        IntDec = 16,
-        IntHex = 17,
-        IntBoolean = 18,
-        IntColorArgb8 = 28,
-        IntColorRgb8 = 29,
-        IntColorArgb4 = 30,
-        IntColorRgb4 = 31,
-    }
-
-    public enum ComplexUnitType
-    {
-        Px = 0,
-        Dip = 1,
-        Sp = 2,
-        Pt = 3,
-        In = 4,
-        Mm = 5,
-    }
-
-    /// <summary>A resolved resource value: its type, data, string and resource id.</summary>
-    public class TypedValue : Java.Lang.Object
-    {
-        public int ResourceId { get; set; }
-        public int Data { get; set; }
-        public DataType Type { get; set; }
-        public Java.Lang.ICharSequence String { get; set; }
-        public int AssetCookie { get; set; }
-        public int Density { get; set; }
-
-        public string CoerceToString() => String?.ToString() ?? (Type == DataType.Null ? null : Data.ToString(CultureInfo.InvariantCulture));
-
-        public float GetDimension(DisplayMetrics metrics) => Data;
-
-        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
+        var value = raw;
+        var depth = 0;
+        while (value != null && value.StartsWith("?", StringComparison.Ordinal) && depth++ < 10)
         {
-            switch (unit)
-            {
-                case ComplexUnitType.Dip: return value * metrics.Density;
-                case ComplexUnitType.Sp: return value * metrics.ScaledDensity;
-                case ComplexUnitType.Pt: return value * metrics.Xdpi / 72f;
-                case ComplexUnitType.In: return value * metrics.Xdpi;
-                case ComplexUnitType.Mm: return value * metrics.Xdpi / 25.4f;
-                default: return value;
-            }
+            ResourceStore.TryParseReference(value, out var type, out var name);
+            value = theme?.GetItem(type == "?android:attr" ? "android:" + name : name);
         }
-
-        internal void Fill(string raw, Resources.Theme theme, bool resolveRefs, Resources resources)
+        ResourceId = 0;
+        String = null;
+        Data = 0;
+        Type = DataType.Null;
+        if (value == null) { return; }
+        if (ResourceStore.TryParseReference(value, out _, out _))
         {
-            var value = raw;
-            var depth = 0;
-            while (value != null && value.StartsWith("?", StringComparison.Ordinal) && depth++ < 10)
+            ResourceId = ResourceStore.ReferenceId(value);
+            if (!resolveRefs)
             {
-                ResourceStore.TryParseReference(value, out var type, out var name);
-                value = theme?.GetItem(type == "?android:attr" ? "android:" + name : name);
-            }
-            ResourceId = 0;
-            String = null;
-            Data = 0;
-            Type = DataType.Null;
-            if (value == null)
-            {
+                Type = DataType.Reference;
+                Data = ResourceId;
                 return;
             }
+            var resolved = ResourceStore.ResolveValue(value, theme);
+            value = resolved ?? value;
             if (ResourceStore.TryParseReference(value, out _, out _))
             {
-                ResourceId = ResourceStore.ReferenceId(value);
-                if (!resolveRefs)
-                {
-                    Type = DataType.Reference;
-                    Data = ResourceId;
-                    return;
-                }
-                var resolved = ResourceStore.ResolveValue(value, theme);
-                value = resolved ?? value;
-                if (ResourceStore.TryParseReference(value, out _, out _))
-                {
-                    Type = DataType.Reference;
-                    Data = ResourceId;
-                    String = new Java.Lang.String(value);
-                    return;
-                }
+                Type = DataType.Reference;
+                Data = ResourceId;
+                String = new Java.Lang.String(value);
+                return;
             }
-            if (ResourceStore.TryParseColor(value, out var color))
-            {
-                Type = DataType.IntColorArgb8;
-                Data = color;
-            }
-            else if (ResourceStore.TryParseDimension(value, resources.DisplayMetrics, out var pixels) && !int.TryParse(value, out _) && !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
-            {
-                Type = DataType.Dimension;
-                Data = (int)pixels;
-            }
-            else if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var number))
-            {
-                Type = DataType.IntDec;
-                Data = number;
-            }
-            else if (value == "true" || value == "false")
-            {
-                Type = DataType.IntBoolean;
-                Data = value == "true" ? 1 : 0;
-            }
-            else
-            {
-                Type = DataType.String;
-            }
-            String = new Java.Lang.String(ResourceStore.UnescapeString(value));
         }
-    }
-
-    /// <summary>Screen size and density of the stand-in phone (1080x1920 at 2.625).</summary>
-    public class DisplayMetrics : Java.Lang.Object
-    {
-        public float Density { get; set; } = 2.625f;
-        public DisplayMetricsDensity DensityDpi { get; set; } = (DisplayMetricsDensity)420;
-        public float ScaledDensity { get; set; } = 2.625f;
-        public int WidthPixels { get; set; } = 1080;
-        public int HeightPixels { get; set; } = 1920;
-        public float Xdpi { get; set; } = 420f;
-        public float Ydpi { get; set; } = 420f;
-    }
-
-    public enum DisplayMetricsDensity
-    {
-        Low = 120,
-        Medium = 160,
-        High = 240,
-        Xhigh = 320,
-        Xxhigh = 480,
-        Xxxhigh = 640,
-    }
-
-    public class AndroidException : Java.Lang.Exception
-    {
-        public AndroidException()
+        if (ResourceStore.TryParseColor(value, out var color))
         {
+            Type = DataType.IntColorArgb8;
+            Data = color;
         }
-
-        public AndroidException(string message)
-            : base(message)
+        else if (ResourceStore.TryParseDimension(value, resources.DisplayMetrics, out var pixels) && !int.TryParse(value, out _) && !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
         {
+            Type = DataType.Dimension;
+            Data = (int)pixels;
         }
+        else if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var number))
+        {
+            Type = DataType.IntDec;
+            Data = number;
+        }
+        else if (value == "true" || value == "false")
+        {
+            Type = DataType.IntBoolean;
+            Data = value == "true" ? 1 : 0;
+        }
+        else { Type = DataType.String; }
+        String = new Java.Lang.String(ResourceStore.UnescapeString(value));
     }
-
-    public class AndroidRuntimeException : Java.Lang.RuntimeException
+}
+public class DisplayMetrics : Java.Lang.Object
+{
+    public float Density { get; set; } = 2.625f;
+    public float ScaledDensity { get; set; } = 2.625f;
+    public int WidthPixels { get; set; } = 1080;
+    public int HeightPixels { get; set; } = 1920;
+    public float Xdpi { get; set; } = 420f;
+}
+public class AndroidException : Java.Lang.Exception
+{
+    public AndroidException() { }
+    public AndroidException(string message) : base(message) { }
+}
+public class AndroidRuntimeException : Java.Lang.RuntimeException
+{
+    public AndroidRuntimeException() { }
+    public AndroidRuntimeException(string message) : base(message) { }
+}
+public abstract class Property : Java.Lang.Object
+{
+    protected Property(Type type, string name)
     {
-        public AndroidRuntimeException()
-        {
-        }
-
-        public AndroidRuntimeException(string message)
-            : base(message)
-        {
-        }
+        PropertyType = type;
+        Name = name;
     }
-
-    /// <summary>Log lines go to standard error when the environment variable ANDROID_LOG is 1; else they are dropped.</summary>
-    public static class Log
-    {
-        public static int Debug(string tag, string msg) => Write("D", tag, msg);
-        public static int Info(string tag, string msg) => Write("I", tag, msg);
-        public static int Warn(string tag, string msg) => Write("W", tag, msg);
-        public static int Error(string tag, string msg) => Write("E", tag, msg);
-        public static int Verbose(string tag, string msg) => Write("V", tag, msg);
-        public static int Debug(string tag, string format, params object[] args) => Write("D", tag, string.Format(format, args));
-        public static int Info(string tag, string format, params object[] args) => Write("I", tag, string.Format(format, args));
-        public static int Warn(string tag, string format, params object[] args) => Write("W", tag, string.Format(format, args));
-        public static int Error(string tag, string format, params object[] args) => Write("E", tag, string.Format(format, args));
-
-        private static int Write(string level, string tag, string msg)
-        {
-            if (Environment.GetEnvironmentVariable("ANDROID_LOG") == "1")
-            {
-                Console.Error.WriteLine(level + "/" + tag + ": " + msg);
-            }
-            return 0;
-        }
-    }
+    public string Name { get; }
+    public Type PropertyType { get; }
+    public abstract Java.Lang.Object Get(Java.Lang.Object @object);
+    public virtual void Set(Java.Lang.Object @object, Java.Lang.Object value) { }
 }

@@ -3,28 +3,21 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Runtime;
-
-namespace Xamarin.Android.Net
+namespace Xamarin.Android.Net;
+public class AndroidClientHandler : HttpClientHandler
 {
-    /// <summary>Sends requests with the .NET handler; AndroidHost.OutstandingHttpRequests counts those not yet answered (body read).</summary>
-    public class AndroidClientHandler : HttpClientHandler
+    protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
-        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        AndroidHost.HttpStarted();
+        try
         {
-            AndroidHost.HttpStarted();
-            try
-            {
-                var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
-                if (response.Content != null)
-                {
-                    await response.Content.LoadIntoBufferAsync().ConfigureAwait(false);
-                }
-                return response;
-            }
-            finally
-            {
-                AndroidHost.HttpEnded();
-            }
+            var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
+            if (response.Content != null) { await response.Content.LoadIntoBufferAsync().ConfigureAwait(false); }
+            return response;
+        }
+        finally
+        {
+            AndroidHost.HttpEnded();
         }
     }
 }

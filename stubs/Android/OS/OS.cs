@@ -3,247 +3,130 @@ using System;
 using System.Collections.Generic;
 using Android.Runtime;
 using Java.IO;
-
-namespace Android.OS
+namespace Android.OS;
+public interface IParcelable : IJavaObject { }
+public interface IBinder : IJavaObject { }
+public class Binder : Java.Lang.Object, IBinder { }
+public enum BuildVersionCodes
 {
-    public interface IParcelable : IJavaObject
+    Kitkat = 19,
+    Lollipop = 21,
+    M = 23,
+    N = 24,
+    O = 26,
+    P = 28,
+    Q = 29,
+}
+public class Build : Java.Lang.Object
+{
+    public static string Model { get; } = "Android SDK built for x86";
+    public static string Device { get; } = "generic";
+    public static string Product { get; } = "sdk";
+    public class VERSION : Java.Lang.Object
     {
+        public static BuildVersionCodes SdkInt => (BuildVersionCodes)AndroidHost.SdkInt;
     }
-
-    public interface IBinder : IJavaObject
+}
+public class BaseBundle : Java.Lang.Object
+{
+    protected readonly Dictionary<string, object> Values = new Dictionary<string, object>(StringComparer.Ordinal);
+    public ICollection<string> KeySet() => Values.Keys;
+    public bool ContainsKey(string key) => key != null && Values.ContainsKey(key);
+    public bool IsEmpty => Values.Count == 0;
+    public int Size() => Values.Count;
+    public void Clear() => Values.Clear();
+    public void Remove(string key) => Values.Remove(key);
+    public object Get(string key) => key != null && Values.TryGetValue(key, out var v) ? v : null;
+    public void PutString(string key, string value) => Values[key] = value;
+    public void PutInt(string key, int value) => Values[key] = value;
+    public void PutLong(string key, long value) => Values[key] = value;
+    public void PutDouble(string key, double value) => Values[key] = value;
+    public void PutBoolean(string key, bool value) => Values[key] = value;
+    public void PutStringArray(string key, string[] value) => Values[key] = value;
+    public string GetString(string key) => Get(key) as string;
+    public string GetString(string key, string defaultValue) => Get(key) as string ?? defaultValue;
+    public int GetInt(string key) => GetInt(key, 0);
+    public int GetInt(string key, int defaultValue) => Get(key) is int v ? v : defaultValue;
+    public long GetLong(string key) => GetLong(key, 0L);
+    public long GetLong(string key, long defaultValue) => Get(key) is long v ? v : defaultValue;
+    public float GetFloat(string key) => GetFloat(key, 0f);
+    public float GetFloat(string key, float defaultValue) => Get(key) is float v ? v : defaultValue;
+    public bool GetBoolean(string key) => GetBoolean(key, false);
+    public bool GetBoolean(string key, bool defaultValue) => Get(key) is bool v ? v : defaultValue;
+    public string[] GetStringArray(string key) => Get(key) as string[];
+}
+public sealed class Bundle : BaseBundle, IParcelable
+{
+    public Bundle() { }
+    public Bundle(Bundle other)
     {
-    }
-
-    public class Binder : Java.Lang.Object, IBinder
-    {
-    }
-
-    public enum BuildVersionCodes
-    {
-        Base = 1,
-        Base11 = 2,
-        Cupcake = 3,
-        Donut = 4,
-        Eclair = 5,
-        Eclair01 = 6,
-        EclairMr1 = 7,
-        Froyo = 8,
-        Gingerbread = 9,
-        GingerbreadMr1 = 10,
-        Honeycomb = 11,
-        HoneycombMr1 = 12,
-        HoneycombMr2 = 13,
-        IceCreamSandwich = 14,
-        IceCreamSandwichMr1 = 15,
-        JellyBean = 16,
-        JellyBeanMr1 = 17,
-        JellyBeanMr2 = 18,
-        Kitkat = 19,
-        KitkatWatch = 20,
-        Lollipop = 21,
-        LollipopMr1 = 22,
-        M = 23,
-        N = 24,
-        NMr1 = 25,
-        O = 26,
-        OMr1 = 27,
-        P = 28,
-        Q = 29,
-        R = 30,
-        S = 31,
-    }
-
-    public class Build : Java.Lang.Object
-    {
-        public static string Manufacturer { get; } = "Generic";
-        public static string Model { get; } = "Android SDK built for x86";
-        public static string Brand { get; } = "generic";
-        public static string Device { get; } = "generic";
-        public static string Product { get; } = "sdk";
-
-        public class VERSION : Java.Lang.Object
+        if (other != null)
         {
-            public static BuildVersionCodes SdkInt => (BuildVersionCodes)AndroidHost.SdkInt;
-            public static int Sdk => AndroidHost.SdkInt;
-            public static string Release => AndroidHost.SdkInt >= 28 ? "9" : AndroidHost.SdkInt >= 26 ? "8.0" : AndroidHost.SdkInt >= 24 ? "7.0" : "6.0";
+            foreach (var pair in other.Values) { Values[pair.Key] = pair.Value; }
         }
     }
-
-    /// <summary>A typed key/value store kept in memory.</summary>
-    public class BaseBundle : Java.Lang.Object
+    public void PutParcelable(string key, IParcelable value) => Values[key] = value;
+    public IParcelable GetParcelable(string key) => Get(key) as IParcelable;
+    public void PutSerializable(string key, ISerializable value) => Values[key] = value;
+    public void PutParcelableArrayList(string key, IList<IParcelable> value) => Values[key] = value;
+    public void PutStringArrayList(string key, IList<string> value) => Values[key] = value;
+    public ISerializable GetSerializable(string key) => Get(key) as ISerializable;
+    public IList<string> GetStringArrayList(string key) => Get(key) as IList<string>;
+    public override string ToString() => "Bundle[" + string.Join(", ", Values.Keys) + "]";
+}
+public sealed class Looper : Java.Lang.Object
+{
+    private Looper() { }
+    public static Looper MainLooper { get; } = new Looper();
+    public static Looper MyLooper() => AndroidHost.IsMainThread ? MainLooper : null;
+    public static void Prepare() { }
+}
+public class Handler : Java.Lang.Object
+{
+    private readonly Dictionary<Java.Lang.IRunnable, Action> _runnables = new Dictionary<Java.Lang.IRunnable, Action>();
+    public Handler() : this(Looper.MainLooper) { }
+    public Handler(Looper looper) => Looper = looper ?? Looper.MainLooper;
+    public Handler(IntPtr javaReference, JniHandleOwnership transfer)
+        : base(javaReference, transfer)
     {
-        protected readonly Dictionary<string, object> Values = new Dictionary<string, object>(StringComparer.Ordinal);
-
-        public ICollection<string> KeySet() => Values.Keys;
-        public bool ContainsKey(string key) => key != null && Values.ContainsKey(key);
-        public bool IsEmpty => Values.Count == 0;
-        public int Size() => Values.Count;
-        public void Clear() => Values.Clear();
-        public void Remove(string key) => Values.Remove(key);
-        public object Get(string key) => key != null && Values.TryGetValue(key, out var v) ? v : null;
-
-        public void PutString(string key, string value) => Values[key] = value;
-        public void PutInt(string key, int value) => Values[key] = value;
-        public void PutLong(string key, long value) => Values[key] = value;
-        public void PutDouble(string key, double value) => Values[key] = value;
-        public void PutFloat(string key, float value) => Values[key] = value;
-        public void PutBoolean(string key, bool value) => Values[key] = value;
-        public void PutStringArray(string key, string[] value) => Values[key] = value;
-        public void PutIntArray(string key, int[] value) => Values[key] = value;
-
-        public string GetString(string key) => Get(key) as string;
-        public string GetString(string key, string defaultValue) => Get(key) as string ?? defaultValue;
-        public int GetInt(string key) => GetInt(key, 0);
-        public int GetInt(string key, int defaultValue) => Get(key) is int v ? v : defaultValue;
-        public long GetLong(string key) => GetLong(key, 0L);
-        public long GetLong(string key, long defaultValue) => Get(key) is long v ? v : defaultValue;
-        public double GetDouble(string key) => GetDouble(key, 0d);
-        public double GetDouble(string key, double defaultValue) => Get(key) is double v ? v : defaultValue;
-        public float GetFloat(string key) => GetFloat(key, 0f);
-        public float GetFloat(string key, float defaultValue) => Get(key) is float v ? v : defaultValue;
-        public bool GetBoolean(string key) => GetBoolean(key, false);
-        public bool GetBoolean(string key, bool defaultValue) => Get(key) is bool v ? v : defaultValue;
-        public string[] GetStringArray(string key) => Get(key) as string[];
-        public int[] GetIntArray(string key) => Get(key) as int[];
+        Looper = Looper.MainLooper;
     }
-
-    public sealed class Bundle : BaseBundle, IParcelable
+    public Looper Looper { get; }
+    public bool Post(Action action)
     {
-        public Bundle()
+        AndroidHost.Post(action);
+        return true;
+    }
+    public bool Post(Java.Lang.IRunnable runnable) => PostDelayed(runnable, 0);
+    public bool PostDelayed(Action action, long delayMillis)
+    {
+        AndroidHost.PostDelayed(action, delayMillis);
+        return true;
+    }
+    public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis)
+    {
+        Action action;
+        lock (_runnables)
         {
-        }
-
-        public Bundle(Bundle other)
-        {
-            if (other != null)
+            if (!_runnables.TryGetValue(runnable, out action))
             {
-                foreach (var pair in other.Values)
-                {
-                    Values[pair.Key] = pair.Value;
-                }
+                action = runnable.Run;
+                _runnables[runnable] = action;
             }
         }
-
-        public void PutAll(Bundle other)
-        {
-            foreach (var pair in other.Values)
-            {
-                Values[pair.Key] = pair.Value;
-            }
-        }
-
-        public void PutBundle(string key, Bundle value) => Values[key] = value;
-        public void PutSerializable(string key, ISerializable value) => Values[key] = value;
-        public void PutParcelable(string key, IParcelable value) => Values[key] = value;
-        public void PutParcelableArrayList(string key, IList<IParcelable> value) => Values[key] = value;
-        public void PutStringArrayList(string key, IList<string> value) => Values[key] = value;
-        public void PutIntegerArrayList(string key, IList<Java.Lang.Integer> value) => Values[key] = value;
-        public void PutCharSequence(string key, Java.Lang.ICharSequence value) => Values[key] = value;
-
-        public Bundle GetBundle(string key) => Get(key) as Bundle;
-        public ISerializable GetSerializable(string key) => Get(key) as ISerializable;
-        public IParcelable GetParcelable(string key) => Get(key) as IParcelable;
-        public IList<IParcelable> GetParcelableArrayList(string key) => Get(key) as IList<IParcelable>;
-        public IList<string> GetStringArrayList(string key) => Get(key) as IList<string>;
-        public Java.Lang.ICharSequence GetCharSequence(string key) => Get(key) as Java.Lang.ICharSequence;
-
-        public override string ToString() => "Bundle[" + string.Join(", ", Values.Keys) + "]";
+        AndroidHost.PostDelayed(action, delayMillis);
+        return true;
     }
-
-    /// <summary>The message queue of a thread; only the main looper exists, run by the host.</summary>
-    public sealed class Looper : Java.Lang.Object
+    public void RemoveCallbacks(Action action) => AndroidHost.RemoveCallbacks(action);
+    public void RemoveCallbacks(Java.Lang.IRunnable runnable)
     {
-        private Looper()
+        lock (_runnables)
         {
-        }
-
-        public static Looper MainLooper { get; } = new Looper();
-
-        public static Looper MyLooper() => AndroidHost.IsMainThread ? MainLooper : null;
-
-        public Java.Lang.Thread Thread => null;
-
-        public static void Prepare()
-        {
+            if (_runnables.TryGetValue(runnable, out var action)) { AndroidHost.RemoveCallbacks(action); }
         }
     }
-
-    /// <summary>Posts work on the host's main queue.</summary>
-    public class Handler : Java.Lang.Object
-    {
-        private readonly Dictionary<Java.Lang.IRunnable, Action> _runnables = new Dictionary<Java.Lang.IRunnable, Action>();
-
-        public Handler()
-            : this(Looper.MainLooper)
-        {
-        }
-
-        public Handler(Looper looper)
-        {
-            Looper = looper ?? Looper.MainLooper;
-        }
-
-        public Handler(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-            Looper = Looper.MainLooper;
-        }
-
-        public Looper Looper { get; }
-
-        public bool Post(Action action)
-        {
-            AndroidHost.Post(action);
-            return true;
-        }
-
-        public bool Post(Java.Lang.IRunnable runnable) => PostDelayed(runnable, 0);
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            AndroidHost.PostDelayed(action, delayMillis);
-            return true;
-        }
-
-        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis)
-        {
-            Action action;
-            lock (_runnables)
-            {
-                if (!_runnables.TryGetValue(runnable, out action))
-                {
-                    action = runnable.Run;
-                    _runnables[runnable] = action;
-                }
-            }
-            AndroidHost.PostDelayed(action, delayMillis);
-            return true;
-        }
-
-        public void RemoveCallbacks(Action action) => AndroidHost.RemoveCallbacks(action);
-
-        public void RemoveCallbacks(Java.Lang.IRunnable runnable)
-        {
-            lock (_runnables)
-            {
-                if (_runnables.TryGetValue(runnable, out var action))
-                {
-                    AndroidHost.RemoveCallbacks(action);
-                }
-            }
-        }
-
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token)
-        {
-        }
-    }
-
-    public sealed class Message : Java.Lang.Object
-    {
-        public int What { get; set; }
-        public Java.Lang.Object Obj { get; set; }
-        public void SendToTarget()
-        {
-        }
-    }
+}
+public sealed class Message : Java.Lang.Object
+{
+    public int What { get; set; }
 }

@@ -8,455 +8,308 @@ using Android.App;
 using Android.Content;
 using Android.Locations;
 using Activity = Android.App.Activity;
-
-namespace Android.Runtime
+namespace Android.Runtime;
+public static class AndroidHost
 {
-    /// <summary>What the device stand-in sets and reads: folders, API level, resource ids, the main-thread queue, the shown dialogs/toasts.</summary>
-    public static class AndroidHost
+    private static readonly object _lock = new object();
+    private static readonly List<QueuedWork> _queue = new List<QueuedWork>();
+    private static readonly Stopwatch _clock = Stopwatch.StartNew();
+    private static readonly Dictionary<string, Dictionary<string, int>> _ids = new Dictionary<string, Dictionary<string, int>>(StringComparer.Ordinal);
+    private static readonly Dictionary<int, KeyValuePair<string, string>> _names = new Dictionary<int, KeyValuePair<string, string>>();
+    private static long _sequence;
+    private static int _mainThreadId;
+    private static int _outstandingHttp;
+    private static Location _currentLocation;
+    private static string _packageName;
+    private static string _versionName;
+    private static int? _versionCode;
+    public static string ResourcesDirectory { get; set; }
+    public static string AssetsDirectory { get; set; }
+    public static string FilesDirectory { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-files");
+    public static int SdkInt { get; set; } = 28;
+    public static string PackageName
     {
-        private static readonly object _lock = new object();
-        private static readonly List<QueuedWork> _queue = new List<QueuedWork>();
-        private static readonly Stopwatch _clock = Stopwatch.StartNew();
-        private static readonly Dictionary<string, Dictionary<string, int>> _ids = new Dictionary<string, Dictionary<string, int>>(StringComparer.Ordinal);
-        private static readonly Dictionary<int, KeyValuePair<string, string>> _names = new Dictionary<int, KeyValuePair<string, string>>();
-        private static long _sequence;
-        private static int _mainThreadId;
-        private static int _outstandingHttp;
-        private static Location _currentLocation;
-        private static string _packageName;
-        private static string _versionName;
-        private static int? _versionCode;
-
-        /// <summary>The app's Resources folder (layout/, values/, menu/, ...).</summary>
-        public static string ResourcesDirectory { get; set; }
-
-        /// <summary>The app's Assets folder (AssetManager reads it).</summary>
-        public static string AssetsDirectory { get; set; }
-
-        /// <summary>The app's private files folder (Context.FilesDir, shared preferences); created on first use.</summary>
-        public static string FilesDirectory { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-files");
-
-        /// <summary>The Android API level Build.VERSION.SdkInt reports.</summary>
-        public static int SdkInt { get; set; } = 28;
-
-        /// <summary>The app's package name (Context.PackageName); by default the manifest's (see ManifestPath).</summary>
-        public static string PackageName
+        get => _packageName ?? ManifestAttribute("package") ?? "com.example.app";
+        set => _packageName = value;
+    }
+    public static string VersionName
+    {
+        get => _versionName ?? ManifestAttribute("versionName") ?? "1.0";
+        set => _versionName = value;
+    }
+    public static int VersionCode
+    {
+        get => _versionCode ?? (int.TryParse(ManifestAttribute("versionCode"), out var code) ? code : 1);
+        set => _versionCode = value;
+    }
+    public static Func<Context, Intent, int, bool> ActivityStarter { get; set; }
+    public static List<Intent> StartedExternalActivities { get; } = new List<Intent>();
+    public static List<Dialog> ShowingDialogs { get; } = new List<Dialog>();
+    public static List<string> Toasts { get; } = new List<string>();
+    public static Location CurrentLocation
+    {
+        get => _currentLocation;
+        set
         {
-            get => _packageName ?? ManifestAttribute("package") ?? "com.example.app";
-            set => _packageName = value;
+            _currentLocation = value;
+            if (value != null) { LocationManager.NotifyAll(value); }
         }
-
-        /// <summary>The app's version name (PackageManager.GetPackageInfo); by default the manifest's.</summary>
-        public static string VersionName
+    }
+    public static int OutstandingHttpRequests => Volatile.Read(ref _outstandingHttp);
+    public static bool IsMainThread
+    {
+        get
         {
-            get => _versionName ?? ManifestAttribute("versionName") ?? "1.0";
-            set => _versionName = value;
+            EnsureMainThread();
+            return Volatile.Read(ref _mainThreadId) == Environment.CurrentManagedThreadId;
         }
-
-        /// <summary>The app's version code; by default the manifest's.</summary>
-        public static int VersionCode
+    }
+    public static Application CreateApplication(Type applicationType)
+    {
+        BecomeMainThread();
+        var app = (Application)CreateJavaObject(applicationType ?? typeof(Application));
+        app.AttachAsCurrent();
+        return app;
+    }
+    public static Activity CreateActivity(Type activityType, Intent intent)
+    {
+        var activity = (Activity)CreateJavaObject(activityType);
+        var impl = new ContextImpl(Application.Context as Application);
+        impl.SetOuterContext(activity);
+        activity.AttachBaseContextInternal(impl);
+        activity.Intent = intent ?? new Intent(Intent.ActionMain);
+        var theme = ManifestActivityTheme(activityType);
+        if (theme != null) { activity.ApplyThemeStyle(theme); }
+        return activity;
+    }
+    public static void RegisterResourceClass(Type resourceClass)
+    {
+        for (var type = resourceClass; type != null && type != typeof(object); type = type.BaseType)
         {
-            get => _versionCode ?? (int.TryParse(ManifestAttribute("versionCode"), out var code) ? code : 1);
-            set => _versionCode = value;
-        }
-
-        /// <summary>Set by the device to start the app's own activities (context, intent, request code); null or false: recorded as external.</summary>
-        public static Func<Context, Intent, int, bool> ActivityStarter { get; set; }
-
-        /// <summary>Intents started that no activity of the app handled (browser, dialer, maps...), for printing.</summary>
-        public static List<Intent> StartedExternalActivities { get; } = new List<Intent>();
-
-        /// <summary>Dialogs now showing, oldest first.</summary>
-        public static List<Dialog> ShowingDialogs { get; } = new List<Dialog>();
-
-        /// <summary>Toast texts shown, in order (the device prints and clears them).</summary>
-        public static List<string> Toasts { get; } = new List<string>();
-
-        /// <summary>The device's location for the location services (null: unknown).</summary>
-        public static Location CurrentLocation
-        {
-            get => _currentLocation;
-            set
+            foreach (var nested in type.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic))
             {
-                _currentLocation = value;
-                if (value != null)
+                foreach (var field in nested.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
                 {
-                    LocationManager.NotifyAll(value);
+                    RegisterField(nested.Name, field);
                 }
             }
         }
-
-        /// <summary>HTTP requests sent through AndroidClientHandler and not yet answered.</summary>
-        public static int OutstandingHttpRequests => Volatile.Read(ref _outstandingHttp);
-
-        /// <summary>True on the main (UI) thread: the thread that last ran the queue, or the first one that asked.</summary>
-        public static bool IsMainThread
+    }
+    public static int GetResourceId(string kind, string name)
+    {
+        lock (_ids)
         {
-            get
+            if (name != null && _ids.TryGetValue(kind, out var map))
             {
-                EnsureMainThread();
-                return Volatile.Read(ref _mainThreadId) == Environment.CurrentManagedThreadId;
-            }
-        }
-
-        /// <summary>Creates the app's Application of this type (via its (IntPtr, JniHandleOwnership) or parameterless constructor) with a base context and makes it Application.Context; OnCreate is left to the caller.</summary>
-        public static Application CreateApplication(Type applicationType)
-        {
-            BecomeMainThread();
-            var app = (Application)CreateJavaObject(applicationType ?? typeof(Application));
-            app.AttachAsCurrent();
-            return app;
-        }
-
-        /// <summary>Creates an activity of this type with its base context (AttachBaseContext runs) and intent; the caller drives its lifecycle (Perform* methods).</summary>
-        public static Activity CreateActivity(Type activityType, Intent intent)
-        {
-            var activity = (Activity)CreateJavaObject(activityType);
-            var impl = new ContextImpl(Application.Context as Application);
-            impl.SetOuterContext(activity);
-            activity.AttachBaseContextInternal(impl);
-            activity.Intent = intent ?? new Intent(Intent.ActionMain);
-            var theme = ManifestActivityTheme(activityType);
-            if (theme != null)
-            {
-                activity.ApplyThemeStyle(theme);
-            }
-            return activity;
-        }
-
-        /// <summary>Reads the nested classes (Layout, Id, String, Styleable, ...) of the app's generated Resource class and its bases.</summary>
-        public static void RegisterResourceClass(Type resourceClass)
-        {
-            for (var type = resourceClass; type != null && type != typeof(object); type = type.BaseType)
-            {
-                foreach (var nested in type.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic))
+                if (map.TryGetValue(name, out var id)) { return id; }
+                foreach (var pair in map)
                 {
-                    foreach (var field in nested.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+                    if (string.Equals(pair.Key, name, StringComparison.OrdinalIgnoreCase) || string.Equals(pair.Key.Replace('_', '.'), name, StringComparison.OrdinalIgnoreCase))
                     {
-                        RegisterField(nested.Name, field);
+                        return pair.Value;
                     }
                 }
             }
+            return 0;
         }
-
-        /// <summary>The id of a resource by kind (the nested class name: "Layout", "Id", "String", ...) and name; 0 when unknown.</summary>
-        public static int GetResourceId(string kind, string name)
+    }
+    public static string GetResourceName(int id) => GetResourceEntry(id)?.Value;
+    public static KeyValuePair<string, string>? GetResourceEntry(int id)
+    {
+        lock (_ids) { return _names.TryGetValue(id, out var entry) ? entry : (KeyValuePair<string, string>?)null; }
+    }
+    public static void Post(Action action) => PostDelayed(action, 0);
+    public static void PostDelayed(Action action, long delayMillis)
+    {
+        if (action == null) { return; }
+        lock (_lock)
         {
-            lock (_ids)
-            {
-                if (name != null && _ids.TryGetValue(kind, out var map))
-                {
-                    if (map.TryGetValue(name, out var id))
-                    {
-                        return id;
-                    }
-                    foreach (var pair in map)
-                    {
-                        if (string.Equals(pair.Key, name, StringComparison.OrdinalIgnoreCase) || string.Equals(pair.Key.Replace('_', '.'), name, StringComparison.OrdinalIgnoreCase))
-                        {
-                            return pair.Value;
-                        }
-                    }
-                }
-                return 0;
-            }
+            var work = new QueuedWork(_clock.ElapsedMilliseconds + Math.Max(0, delayMillis), ++_sequence, action);
+            var index = _queue.FindIndex(w => w.Due > work.Due);
+            _queue.Insert(index < 0 ? _queue.Count : index, work);
+            Monitor.PulseAll(_lock);
         }
-
-        /// <summary>The name of a resource id ("Checkout_Basket"), or null when unknown.</summary>
-        public static string GetResourceName(int id) => GetResourceEntry(id)?.Value;
-
-        /// <summary>The kind ("Layout", "Id", ...) and name of a resource id, or null.</summary>
-        public static KeyValuePair<string, string>? GetResourceEntry(int id)
+    }
+    public static void RemoveCallbacks(Action action)
+    {
+        lock (_lock) { _queue.RemoveAll(w => w.Action == action); }
+    }
+    public static void RunOnMainThread(Action action)
+    {
+        if (IsMainThread) { action(); }
+        else { Post(action); }
+    }
+    public static bool RunPending()
+    {
+        BecomeMainThread();
+        var ran = false;
+        while (true)
         {
-            lock (_ids)
-            {
-                return _names.TryGetValue(id, out var entry) ? entry : (KeyValuePair<string, string>?)null;
-            }
-        }
-
-        /// <summary>Queues work on the main thread.</summary>
-        public static void Post(Action action) => PostDelayed(action, 0);
-
-        /// <summary>Queues work on the main thread to run after the delay.</summary>
-        public static void PostDelayed(Action action, long delayMillis)
-        {
-            if (action == null)
-            {
-                return;
-            }
+            QueuedWork next;
             lock (_lock)
             {
-                var work = new QueuedWork(_clock.ElapsedMilliseconds + Math.Max(0, delayMillis), ++_sequence, action);
-                var index = _queue.FindIndex(w => w.Due > work.Due);
-                _queue.Insert(index < 0 ? _queue.Count : index, work);
-                Monitor.PulseAll(_lock);
+                if (_queue.Count == 0 || _queue[0].Due > _clock.ElapsedMilliseconds) { return ran; }
+                next = _queue[0];
+                _queue.RemoveAt(0);
             }
+            ran = true;
+            next.Action();
         }
-
-        /// <summary>Drops queued work of this action (Handler.RemoveCallbacks).</summary>
-        public static void RemoveCallbacks(Action action)
+    }
+    public static void RunUntilIdle(TimeSpan settle)
+    {
+        var settleMillis = Math.Max(1L, (long)settle.TotalMilliseconds);
+        var giveUp = _clock.ElapsedMilliseconds + 60000;
+        while (_clock.ElapsedMilliseconds < giveUp)
         {
+            if (RunPending()) { continue; }
             lock (_lock)
             {
-                _queue.RemoveAll(w => w.Action == action);
-            }
-        }
-
-        /// <summary>Runs on the main thread: at once when called on it, else queued.</summary>
-        public static void RunOnMainThread(Action action)
-        {
-            if (IsMainThread)
-            {
-                action();
-            }
-            else
-            {
-                Post(action);
-            }
-        }
-
-        /// <summary>Runs the queued work that is due now (the caller becomes the main thread); true if something ran.</summary>
-        public static bool RunPending()
-        {
-            BecomeMainThread();
-            var ran = false;
-            while (true)
-            {
-                QueuedWork next;
-                lock (_lock)
+                var now = _clock.ElapsedMilliseconds;
+                if (_queue.Count > 0 && _queue[0].Due <= now + settleMillis)
                 {
-                    if (_queue.Count == 0 || _queue[0].Due > _clock.ElapsedMilliseconds)
-                    {
-                        return ran;
-                    }
-                    next = _queue[0];
-                    _queue.RemoveAt(0);
-                }
-                ran = true;
-                next.Action();
-            }
-        }
-
-        /// <summary>Runs the queue until nothing is queued and no delayed work or HTTP call is due within the settle time (at most a minute).</summary>
-        public static void RunUntilIdle(TimeSpan settle)
-        {
-            var settleMillis = Math.Max(1L, (long)settle.TotalMilliseconds);
-            var giveUp = _clock.ElapsedMilliseconds + 60000;
-            while (_clock.ElapsedMilliseconds < giveUp)
-            {
-                if (RunPending())
-                {
+                    Monitor.Wait(_lock, (int)Math.Max(1, _queue[0].Due - now));
                     continue;
                 }
-                lock (_lock)
+                if (OutstandingHttpRequests > 0)
                 {
-                    var now = _clock.ElapsedMilliseconds;
-                    if (_queue.Count > 0 && _queue[0].Due <= now + settleMillis)
-                    {
-                        Monitor.Wait(_lock, (int)Math.Max(1, _queue[0].Due - now));
-                        continue;
-                    }
-                    if (OutstandingHttpRequests > 0)
-                    {
-                        Monitor.Wait(_lock, 20);
-                        continue;
-                    }
-                    var posted = Monitor.Wait(_lock, (int)settleMillis);
-                    if (posted || OutstandingHttpRequests > 0)
-                    {
-                        continue;
-                    }
-                    now = _clock.ElapsedMilliseconds;
-                    if (_queue.Count > 0 && _queue[0].Due <= now + settleMillis)
-                    {
-                        continue;
-                    }
-                    return;
+                    Monitor.Wait(_lock, 20);
+                    continue;
                 }
+                var posted = Monitor.Wait(_lock, (int)settleMillis);
+                if (posted || OutstandingHttpRequests > 0) { continue; }
+                now = _clock.ElapsedMilliseconds;
+                if (_queue.Count > 0 && _queue[0].Due <= now + settleMillis) { continue; }
+                return;
             }
         }
-
-        /// <summary>Clears the queue, the shown lists, the resource ids and the main thread (for a fresh start in the same process).</summary>
-        public static void Reset()
+    }
+    public static void Reset()
+    {
+        lock (_lock) { _queue.Clear(); }
+        lock (_ids)
         {
-            lock (_lock)
-            {
-                _queue.Clear();
-            }
-            lock (_ids)
-            {
-                _ids.Clear();
-                _names.Clear();
-            }
-            ShowingDialogs.Clear();
-            Toasts.Clear();
-            StartedExternalActivities.Clear();
-            ActivityStarter = null;
-            _currentLocation = null;
-            _packageName = null;
-            _versionName = null;
-            _versionCode = null;
-            LocationManager.Reset();
-            Volatile.Write(ref _mainThreadId, 0);
-            Android.App.Application.ResetForHost();
+            _ids.Clear();
+            _names.Clear();
         }
-
-        internal static void HttpStarted() => Interlocked.Increment(ref _outstandingHttp);
-
-        internal static void HttpEnded()
+        ShowingDialogs.Clear();
+        Toasts.Clear();
+        StartedExternalActivities.Clear();
+        ActivityStarter = null;
+        _currentLocation = null;
+        _packageName = null;
+        _versionName = null;
+        _versionCode = null;
+        LocationManager.Reset();
+        Volatile.Write(ref _mainThreadId, 0);
+        Android.App.Application.ResetForHost();
+    }
+    internal static void HttpStarted() => Interlocked.Increment(ref _outstandingHttp);
+    internal static void HttpEnded()
+    {
+        Interlocked.Decrement(ref _outstandingHttp);
+        lock (_lock) { Monitor.PulseAll(_lock); }
+    }
+    internal static void BecomeMainThread()
+    {
+        Volatile.Write(ref _mainThreadId, Environment.CurrentManagedThreadId);
+        if (!(SynchronizationContext.Current is Android.App.MainThreadSynchronizationContext))
         {
-            Interlocked.Decrement(ref _outstandingHttp);
-            lock (_lock)
+            SynchronizationContext.SetSynchronizationContext(Android.App.Application.SynchronizationContext);
+        }
+    }
+    internal static void RegisterGeneratedId(string name, int id)
+    {
+        lock (_ids)
+        {
+            if (!_names.ContainsKey(id)) { _names[id] = new KeyValuePair<string, string>("Id", name); }
+        }
+    }
+    private static string ManifestAttribute(string name)
+    {
+        var root = Manifest();
+        return root?.Attribute(name)?.Value ?? root?.Attribute(System.Xml.Linq.XName.Get(name, AndroidXmlNamespace))?.Value;
+    }
+    private static string ManifestActivityTheme(Type activityType)
+    {
+        var app = Manifest()?.Element("application");
+        if (app == null) { return null; }
+        foreach (var element in app.Elements("activity"))
+        {
+            var name = element.Attribute(System.Xml.Linq.XName.Get("name", AndroidXmlNamespace))?.Value;
+            if (name != null && (string.Equals(name, activityType.FullName, StringComparison.OrdinalIgnoreCase) || name.EndsWith("." + activityType.Name, StringComparison.OrdinalIgnoreCase)))
             {
-                Monitor.PulseAll(_lock);
+                var theme = element.Attribute(System.Xml.Linq.XName.Get("theme", AndroidXmlNamespace))?.Value;
+                return theme == null ? null : Android.Content.Res.ResourceStore.StripReference(theme);
             }
         }
-
-        internal static void BecomeMainThread()
+        return null;
+    }
+    private static System.Xml.Linq.XElement Manifest()
+    {
+        try
         {
-            Volatile.Write(ref _mainThreadId, Environment.CurrentManagedThreadId);
-            if (!(SynchronizationContext.Current is Android.App.MainThreadSynchronizationContext))
-            {
-                SynchronizationContext.SetSynchronizationContext(Android.App.Application.SynchronizationContext);
-            }
+            if (ResourcesDirectory == null) { return null; }
+            var manifest = ManifestPath;
+            return manifest != null ? System.Xml.Linq.XDocument.Load(manifest).Root : null;
         }
-
-        /// <summary>Registers a name for an id made up for an "@+id/x" the Resource class lacks.</summary>
-        internal static void RegisterGeneratedId(string name, int id)
+        catch (Exception)
         {
-            lock (_ids)
-            {
-                if (!_names.ContainsKey(id))
-                {
-                    _names[id] = new KeyValuePair<string, string>("Id", name);
-                }
-            }
+            return null;
         }
-
-        private static string ManifestAttribute(string name)
+    }
+    internal static string ManifestPath
+    {
+        get
         {
-            var root = Manifest();
-            return root?.Attribute(name)?.Value ?? root?.Attribute(System.Xml.Linq.XName.Get(name, AndroidXmlNamespace))?.Value;
-        }
-
-        /// <summary>The android:theme style name of the manifest's activity element for this type, or null.</summary>
-        private static string ManifestActivityTheme(Type activityType)
-        {
-            var app = Manifest()?.Element("application");
-            if (app == null)
+            if (ResourcesDirectory == null) { return null; }
+            var parent = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(ResourcesDirectory).TrimEnd(System.IO.Path.DirectorySeparatorChar));
+            foreach (var candidate in new[] { System.IO.Path.Combine(parent, "AndroidManifest.xml"), System.IO.Path.Combine(parent, "Properties", "AndroidManifest.xml") })
             {
-                return null;
-            }
-            foreach (var element in app.Elements("activity"))
-            {
-                var name = element.Attribute(System.Xml.Linq.XName.Get("name", AndroidXmlNamespace))?.Value;
-                if (name != null && (string.Equals(name, activityType.FullName, StringComparison.OrdinalIgnoreCase) || name.EndsWith("." + activityType.Name, StringComparison.OrdinalIgnoreCase)))
-                {
-                    var theme = element.Attribute(System.Xml.Linq.XName.Get("theme", AndroidXmlNamespace))?.Value;
-                    return theme == null ? null : Android.Content.Res.ResourceStore.StripReference(theme);
-                }
+                if (System.IO.File.Exists(candidate)) { return candidate; }
             }
             return null;
         }
-
-        private static System.Xml.Linq.XElement Manifest()
+    }
+    private const string AndroidXmlNamespace = "http://schemas.android.com/apk/res/android";
+    private static object CreateJavaObject(Type type)
+    {
+        const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+        var ctor = type.GetConstructor(flags, null, Type.EmptyTypes, null);
+        if (ctor != null) { return ctor.Invoke(null); }
+        ctor = type.GetConstructor(flags, null, new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null);
+        if (ctor != null) { return ctor.Invoke(new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }); }
+        throw new MissingMethodException(type.FullName + " has no parameterless or (IntPtr, JniHandleOwnership) constructor");
+    }
+    private static void EnsureMainThread()
+    {
+        if (Volatile.Read(ref _mainThreadId) == 0) { Interlocked.CompareExchange(ref _mainThreadId, Environment.CurrentManagedThreadId, 0); }
+    }
+    private static void RegisterField(string kind, FieldInfo field)
+    {
+        var value = field.IsLiteral ? field.GetRawConstantValue() : field.GetValue(null);
+        lock (_ids)
         {
-            try
+            if (!(value is int id)) { return; }
+            if (!_ids.TryGetValue(kind, out var map))
             {
-                if (ResourcesDirectory == null)
-                {
-                    return null;
-                }
-                var manifest = ManifestPath;
-                return manifest != null ? System.Xml.Linq.XDocument.Load(manifest).Root : null;
+                map = new Dictionary<string, int>(StringComparer.Ordinal);
+                _ids[kind] = map;
             }
-            catch (Exception)
-            {
-                return null;
-            }
+            map[field.Name] = id;
+            if (kind != "Styleable" && !_names.ContainsKey(id)) { _names[id] = new KeyValuePair<string, string>(kind, field.Name); }
         }
-
-        /// <summary>The app's AndroidManifest.xml: beside the Resources folder's parent (build output) or in its Properties folder (source); null if none.</summary>
-        internal static string ManifestPath
+    }
+    private sealed class QueuedWork
+    {
+        public QueuedWork(long due, long sequence, Action action)
         {
-            get
-            {
-                if (ResourcesDirectory == null)
-                {
-                    return null;
-                }
-                var parent = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(ResourcesDirectory).TrimEnd(System.IO.Path.DirectorySeparatorChar));
-                foreach (var candidate in new[] { System.IO.Path.Combine(parent, "AndroidManifest.xml"), System.IO.Path.Combine(parent, "Properties", "AndroidManifest.xml") })
-                {
-                    if (System.IO.File.Exists(candidate))
-                    {
-                        return candidate;
-                    }
-                }
-                return null;
-            }
+            Due = due;
+            Sequence = sequence;
+            Action = action;
         }
-
-        private const string AndroidXmlNamespace = "http://schemas.android.com/apk/res/android";
-
-        private static object CreateJavaObject(Type type)
-        {
-            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-            var ctor = type.GetConstructor(flags, null, Type.EmptyTypes, null);
-            if (ctor != null)
-            {
-                return ctor.Invoke(null);
-            }
-            ctor = type.GetConstructor(flags, null, new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null);
-            if (ctor != null)
-            {
-                return ctor.Invoke(new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer });
-            }
-            throw new MissingMethodException(type.FullName + " has no parameterless or (IntPtr, JniHandleOwnership) constructor");
-        }
-
-        private static void EnsureMainThread()
-        {
-            if (Volatile.Read(ref _mainThreadId) == 0)
-            {
-                Interlocked.CompareExchange(ref _mainThreadId, Environment.CurrentManagedThreadId, 0);
-            }
-        }
-
-        private static void RegisterField(string kind, FieldInfo field)
-        {
-            var value = field.IsLiteral ? field.GetRawConstantValue() : field.GetValue(null);
-            lock (_ids)
-            {
-                if (!(value is int id))
-                {
-                    return;
-                }
-                if (!_ids.TryGetValue(kind, out var map))
-                {
-                    map = new Dictionary<string, int>(StringComparer.Ordinal);
-                    _ids[kind] = map;
-                }
-                map[field.Name] = id;
-                if (kind != "Styleable" && !_names.ContainsKey(id))
-                {
-                    _names[id] = new KeyValuePair<string, string>(kind, field.Name);
-                }
-            }
-        }
-
-        private sealed class QueuedWork
-        {
-            public QueuedWork(long due, long sequence, Action action)
-            {
-                Due = due;
-                Sequence = sequence;
-                Action = action;
-            }
-
-            public long Due { get; }
-            public long Sequence { get; }
-            public Action Action { get; }
-        }
+        public long Due { get; }
+        public long Sequence { get; }
+        public Action Action { get; }
     }
 }

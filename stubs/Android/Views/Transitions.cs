@@ -9,573 +9,268 @@ using Android.Content.Res;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
-
-namespace Android.Transitions
+namespace Android.Transitions;
+public class TransitionValues : Java.Lang.Object
 {
-    /// <summary>Captured property values of a view.</summary>
-    public class TransitionValues : Java.Lang.Object
+    public TransitionValues() { }
+    public TransitionValues(View view) => View = view;
+    public IDictionary<string, Java.Lang.Object> Values { get; set; } = new Dictionary<string, Java.Lang.Object>();
+    public View View { get; set; }
+}
+public abstract class Transition : Java.Lang.Object
+{
+    private readonly List<ITransitionListener> _listeners = new List<ITransitionListener>();
+    private readonly List<int> _targetIds = new List<int>();
+    private readonly List<View> _targets = new List<View>();
+    private readonly HashSet<int> _excludedIds = new HashSet<int>();
+    protected Transition() { }
+    protected Transition(Context context, IAttributeSet attrs)
     {
-        public TransitionValues()
-        {
-        }
-
-        public TransitionValues(View view)
-        {
-            View = view;
-        }
-
-        public IDictionary<string, Java.Lang.Object> Values { get; set; } = new Dictionary<string, Java.Lang.Object>();
-
-        public View View { get; set; }
+        var duration = attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "duration");
+        if (duration != null && long.TryParse(ResourceStore.ResolveValue(duration, null), out var millis)) { Duration = millis; }
     }
-
-    /// <summary>A scene change animation: targets, duration, listeners; run at once by TransitionManager.</summary>
-    public abstract class Transition : Java.Lang.Object
+    protected Transition(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public long Duration { get; set; } = -1;
+    public long StartDelay { get; set; }
+    public ITimeInterpolator Interpolator { get; private set; }
+    public string Name => GetType().Name;
+    public IList<View> Targets => _targets.ToList();
+    public virtual Transition AddListener(ITransitionListener listener)
     {
-        private readonly List<ITransitionListener> _listeners = new List<ITransitionListener>();
-        private readonly List<int> _targetIds = new List<int>();
-        private readonly List<View> _targets = new List<View>();
-        private readonly HashSet<int> _excludedIds = new HashSet<int>();
-
-        protected Transition()
+        _listeners.Add(listener);
+        return this;
+    }
+    public virtual Transition RemoveListener(ITransitionListener listener)
+    {
+        _listeners.Remove(listener);
+        return this;
+    }
+    public virtual Transition AddTarget(View target)
+    {
+        _targets.Add(target);
+        return this;
+    }
+    public virtual Transition AddTarget(int targetId)
+    {
+        _targetIds.Add(targetId);
+        return this;
+    }
+    public virtual Transition AddTarget(string targetName) => this;
+    public virtual Transition AddTarget(Type targetType) => this;
+    public virtual Transition ExcludeTarget(int targetId, bool exclude)
+    {
+        if (exclude) { _excludedIds.Add(targetId); }
+        else { _excludedIds.Remove(targetId); }
+        return this;
+    }
+    public virtual Transition ExcludeTarget(View target, bool exclude) => this;
+    public virtual Transition ExcludeTarget(Type type, bool exclude) => this;
+    public virtual Transition SetDuration(long duration)
+    {
+        Duration = duration;
+        return this;
+    }
+    public virtual Transition SetStartDelay(long startDelay)
+    {
+        StartDelay = startDelay;
+        return this;
+    }
+    public virtual Transition SetInterpolator(ITimeInterpolator interpolator)
+    {
+        Interpolator = interpolator;
+        return this;
+    }
+    public abstract void CaptureStartValues(TransitionValues transitionValues);
+    public abstract void CaptureEndValues(TransitionValues transitionValues);
+    internal virtual void RunAtOnce()
+    {
+        foreach (var listener in _listeners.ToList()) { listener.OnTransitionStart(this); }
+        AndroidHost.Post(() =>
         {
+            foreach (var listener in _listeners.ToList()) { listener.OnTransitionEnd(this); }
+        });
+    }
+    public interface ITransitionListener : IJavaObject
+    {
+        void OnTransitionCancel(Transition transition);
+        void OnTransitionEnd(Transition transition);
+        void OnTransitionPause(Transition transition);
+        void OnTransitionResume(Transition transition);
+        void OnTransitionStart(Transition transition);
+    }
+}
+[Flags]
+public enum VisibilityMode
+{
+    In = 1,
+    Out = 2,
+}
+public abstract class Visibility : Transition
+{
+    protected Visibility() { }
+    protected Visibility(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    protected Visibility(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public VisibilityMode Mode { get; set; } = VisibilityMode.In | VisibilityMode.Out;
+    public override void CaptureStartValues(TransitionValues transitionValues)
+    {
+        if (transitionValues?.View != null) { transitionValues.Values["android:visibility:visibility"] = (int)transitionValues.View.Visibility; }
+    }
+    public override void CaptureEndValues(TransitionValues transitionValues) => CaptureStartValues(transitionValues);
+    public virtual Animator OnAppear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
+    public virtual Animator OnDisappear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
+}
+public class Fade : Visibility
+{
+    public const int In = 1;
+    public const int Out = 2;
+    public Fade() { }
+    public Fade(int fadingMode) { }
+    public Fade(Context context, IAttributeSet attrs) : base(context, attrs) { }
+}
+public class Slide : Visibility
+{
+    public Slide() { }
+    public Slide(GravityFlags slideEdge) { }
+    public Slide(Context context, IAttributeSet attrs) : base(context, attrs) { }
+}
+public class ChangeBounds : Transition
+{
+    public ChangeBounds() { }
+    public ChangeBounds(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    public override void CaptureStartValues(TransitionValues transitionValues) { }
+    public override void CaptureEndValues(TransitionValues transitionValues) { }
+}
+public enum TransitionOrdering
+{
+    Together = 0,
+    Sequential = 1,
+}
+public class TransitionSet : Transition
+{
+    private readonly List<Transition> _transitions = new List<Transition>();
+    public TransitionSet() { }
+    public TransitionSet(Context context, IAttributeSet attrs)
+        : base(context, attrs)
+    {
+        var ordering = attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "transitionOrdering");
+        Ordering = ordering == "sequential" ? TransitionOrdering.Sequential : TransitionOrdering.Together;
+    }
+    public TransitionOrdering Ordering { get; private set; }
+    public TransitionSet AddTransition(Transition transition)
+    {
+        _transitions.Add(transition);
+        return this;
+    }
+    public new TransitionSet AddListener(ITransitionListener listener)
+    {
+        base.AddListener(listener);
+        return this;
+    }
+    public override Transition SetDuration(long duration)
+    {
+        base.SetDuration(duration);
+        foreach (var child in _transitions) { child.SetDuration(duration); }
+        return this;
+    }
+    public override void CaptureStartValues(TransitionValues transitionValues) { }
+    public override void CaptureEndValues(TransitionValues transitionValues) { }
+    internal override void RunAtOnce()
+    {
+        foreach (var child in _transitions) { child.RunAtOnce(); }
+        base.RunAtOnce();
+    }
+}
+public class AutoTransition : TransitionSet
+{
+    public AutoTransition() { }
+    public AutoTransition(Context context, IAttributeSet attrs) : base(context, attrs) { }
+}
+public class TransitionInflater : Java.Lang.Object
+{
+    private readonly Context _context;
+    private TransitionInflater(Context context) => _context = context;
+    public static TransitionInflater From(Context context) => new TransitionInflater(context);
+    public Transition InflateTransition(int resource)
+    {
+        var file = ResourceStore.FindFile(resource, "transition");
+        if (file == null)
+        {
+            throw new Resources.NotFoundException("Transition resource ID #0x" + resource.ToString("x") + " (" + AndroidHost.GetResourceName(resource) + ")");
         }
-
-        protected Transition(Context context, IAttributeSet attrs)
+        return Create(XDocument.Load(file).Root);
+    }
+    private Transition Create(XElement element)
+    {
+        var attrs = new XmlAttributeSet(element.Name.LocalName);
+        foreach (var attribute in element.Attributes().Where(a => !a.IsNamespaceDeclaration))
         {
-            var duration = attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "duration");
-            if (duration != null && long.TryParse(ResourceStore.ResolveValue(duration, null), out var millis))
+            attrs.Add(attribute.Name.NamespaceName, attribute.Name.LocalName, attribute.Value);
+        }
+        Transition transition;
+        switch (element.Name.LocalName)
+        {
+            case "transitionSet":
+                var set = new TransitionSet(_context, attrs);
+                foreach (var child in element.Elements().Where(e => e.Name.LocalName != "targets")) { set.AddTransition(Create(child)); }
+                transition = set;
+                break;
+            case "fade":
+                transition = new Fade(_context, attrs);
+                break;
+            case "slide":
+                transition = new Slide(_context, attrs);
+                break;
+            case "changeBounds":
+                transition = new ChangeBounds(_context, attrs);
+                break;
+            case "autoTransition":
+                transition = new AutoTransition(_context, attrs);
+                break;
+            case "transition":
+                transition = CreateByClass(element.Attribute("class")?.Value, attrs);
+                break;
+            default:
+                transition = CreateByClass(element.Name.LocalName, attrs);
+                break;
+        }
+        var targets = element.Element("targets");
+        if (targets != null)
+        {
+            foreach (var target in targets.Elements("target"))
             {
-                Duration = millis;
+                var id = target.Attribute(XName.Get("targetId", ResourceStore.AndroidNamespace))?.Value;
+                if (id != null) { transition.AddTarget(LayoutInflater.ResolveIdReference(id)); }
             }
         }
-
-        protected Transition(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public long Duration { get; set; } = -1;
-
-        public long StartDelay { get; set; }
-
-        public ITimeInterpolator Interpolator { get; private set; }
-
-        public string Name => GetType().Name;
-
-        public IList<int> TargetIds => _targetIds.ToList();
-
-        public IList<View> Targets => _targets.ToList();
-
-        public virtual Transition AddListener(ITransitionListener listener)
-        {
-            _listeners.Add(listener);
-            return this;
-        }
-
-        public virtual Transition RemoveListener(ITransitionListener listener)
-        {
-            _listeners.Remove(listener);
-            return this;
-        }
-
-        public virtual Transition AddTarget(View target)
-        {
-            _targets.Add(target);
-            return this;
-        }
-
-        public virtual Transition AddTarget(int targetId)
-        {
-            _targetIds.Add(targetId);
-            return this;
-        }
-
-        public virtual Transition AddTarget(string targetName) => this;
-
-        public virtual Transition AddTarget(Type targetType) => this;
-
-        public virtual Transition RemoveTarget(View target)
-        {
-            _targets.Remove(target);
-            return this;
-        }
-
-        public virtual Transition RemoveTarget(int targetId)
-        {
-            _targetIds.Remove(targetId);
-            return this;
-        }
-
-        public virtual Transition ExcludeTarget(int targetId, bool exclude)
-        {
-            if (exclude)
-            {
-                _excludedIds.Add(targetId);
-            }
-            else
-            {
-                _excludedIds.Remove(targetId);
-            }
-            return this;
-        }
-
-        public virtual Transition ExcludeTarget(View target, bool exclude) => this;
-
-        public virtual Transition ExcludeTarget(Type type, bool exclude) => this;
-
-        public virtual Transition ExcludeChildren(int targetId, bool exclude) => this;
-
-        public virtual Transition SetDuration(long duration)
-        {
-            Duration = duration;
-            return this;
-        }
-
-        public virtual Transition SetStartDelay(long startDelay)
-        {
-            StartDelay = startDelay;
-            return this;
-        }
-
-        public virtual Transition SetInterpolator(ITimeInterpolator interpolator)
-        {
-            Interpolator = interpolator;
-            return this;
-        }
-
-        public abstract void CaptureStartValues(TransitionValues transitionValues);
-
-        public abstract void CaptureEndValues(TransitionValues transitionValues);
-
-        public virtual Animator CreateAnimator(ViewGroup sceneRoot, TransitionValues startValues, TransitionValues endValues) => null;
-
-        public virtual string[] GetTransitionProperties() => null;
-
-        /// <summary>Runs at once: start then end to every listener (posted so the change lands first).</summary>
-        internal virtual void RunAtOnce()
-        {
-            foreach (var listener in _listeners.ToList())
-            {
-                listener.OnTransitionStart(this);
-            }
-            AndroidHost.Post(() =>
-            {
-                foreach (var listener in _listeners.ToList())
-                {
-                    listener.OnTransitionEnd(this);
-                }
-            });
-        }
-
-        public interface ITransitionListener : IJavaObject
-        {
-            void OnTransitionCancel(Transition transition);
-            void OnTransitionEnd(Transition transition);
-            void OnTransitionPause(Transition transition);
-            void OnTransitionResume(Transition transition);
-            void OnTransitionStart(Transition transition);
-        }
+        return transition;
     }
-
-    [Flags]
-    public enum VisibilityMode
+    private Transition CreateByClass(string className, IAttributeSet attrs)
     {
-        In = 1,
-        Out = 2,
-    }
-
-    /// <summary>A transition of appearing and disappearing views.</summary>
-    public abstract class Visibility : Transition
-    {
-        protected Visibility()
+        if (className == null) { throw new InflateException("transition without class"); }
+        var key = className.Replace('$', '.').ToLowerInvariant();
+        foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
         {
-        }
-
-        protected Visibility(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        protected Visibility(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public VisibilityMode Mode { get; set; } = VisibilityMode.In | VisibilityMode.Out;
-
-        public override void CaptureStartValues(TransitionValues transitionValues)
-        {
-            if (transitionValues?.View != null)
+            Type[] types;
+            try
             {
-                transitionValues.Values["android:visibility:visibility"] = (int)transitionValues.View.Visibility;
+                types = assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            var type = types.FirstOrDefault(t => typeof(Transition).IsAssignableFrom(t) && !t.IsAbstract && t.FullName != null && t.FullName.Replace('+', '.').ToLowerInvariant() == key);
+            if (type != null)
+            {
+                var ctor = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
+                return ctor != null ? (Transition)ctor.Invoke(new object[] { _context, attrs }) : (Transition)Activator.CreateInstance(type);
             }
         }
-
-        public override void CaptureEndValues(TransitionValues transitionValues) => CaptureStartValues(transitionValues);
-
-        public virtual Animator OnAppear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
-
-        public virtual Animator OnDisappear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
+        throw new InflateException("Could not instantiate transition class " + className);
     }
-
-    public class Fade : Visibility
-    {
-        public const int In = 1;
-        public const int Out = 2;
-
-        public Fade()
-        {
-        }
-
-        public Fade(int fadingMode)
-        {
-        }
-
-        public Fade(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-    }
-
-    public class Slide : Visibility
-    {
-        public Slide()
-        {
-        }
-
-        public Slide(GravityFlags slideEdge)
-        {
-            SlideEdge = slideEdge;
-        }
-
-        public Slide(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        public GravityFlags SlideEdge { get; set; } = GravityFlags.Bottom;
-    }
-
-    public class Explode : Visibility
-    {
-        public Explode()
-        {
-        }
-
-        public Explode(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-    }
-
-    public class ChangeBounds : Transition
-    {
-        public ChangeBounds()
-        {
-        }
-
-        public ChangeBounds(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        public override void CaptureStartValues(TransitionValues transitionValues)
-        {
-        }
-
-        public override void CaptureEndValues(TransitionValues transitionValues)
-        {
-        }
-    }
-
-    public class ChangeTransform : ChangeBounds
-    {
-        public ChangeTransform()
-        {
-        }
-
-        public ChangeTransform(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-    }
-
-    public class ChangeImageTransform : ChangeBounds
-    {
-        public ChangeImageTransform()
-        {
-        }
-
-        public ChangeImageTransform(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-    }
-
-    public class ChangeClipBounds : ChangeBounds
-    {
-        public ChangeClipBounds()
-        {
-        }
-
-        public ChangeClipBounds(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-    }
-
-    public enum TransitionOrdering
-    {
-        Together = 0,
-        Sequential = 1,
-    }
-
-    /// <summary>Several transitions as one.</summary>
-    public class TransitionSet : Transition
-    {
-        private readonly List<Transition> _transitions = new List<Transition>();
-
-        public TransitionSet()
-        {
-        }
-
-        public TransitionSet(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-            var ordering = attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "transitionOrdering");
-            Ordering = ordering == "sequential" ? TransitionOrdering.Sequential : TransitionOrdering.Together;
-        }
-
-        public TransitionOrdering Ordering { get; private set; }
-
-        public int TransitionCount => _transitions.Count;
-
-        public Transition GetTransitionAt(int index) => _transitions[index];
-
-        public TransitionSet AddTransition(Transition transition)
-        {
-            _transitions.Add(transition);
-            return this;
-        }
-
-        public TransitionSet RemoveTransition(Transition transition)
-        {
-            _transitions.Remove(transition);
-            return this;
-        }
-
-        public TransitionSet SetOrdering(TransitionOrdering ordering)
-        {
-            Ordering = ordering;
-            return this;
-        }
-
-        public new TransitionSet AddListener(ITransitionListener listener)
-        {
-            base.AddListener(listener);
-            return this;
-        }
-
-        public override Transition SetDuration(long duration)
-        {
-            base.SetDuration(duration);
-            foreach (var child in _transitions)
-            {
-                child.SetDuration(duration);
-            }
-            return this;
-        }
-
-        public override void CaptureStartValues(TransitionValues transitionValues)
-        {
-        }
-
-        public override void CaptureEndValues(TransitionValues transitionValues)
-        {
-        }
-
-        internal override void RunAtOnce()
-        {
-            foreach (var child in _transitions)
-            {
-                child.RunAtOnce();
-            }
-            base.RunAtOnce();
-        }
-    }
-
-    public class AutoTransition : TransitionSet
-    {
-        public AutoTransition()
-        {
-        }
-
-        public AutoTransition(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-    }
-
-    /// <summary>Reads transitions from the app's transition folder: framework tags by name, others by class.</summary>
-    public class TransitionInflater : Java.Lang.Object
-    {
-        private readonly Context _context;
-
-        private TransitionInflater(Context context)
-        {
-            _context = context;
-        }
-
-        public static TransitionInflater From(Context context) => new TransitionInflater(context);
-
-        public Transition InflateTransition(int resource)
-        {
-            var file = ResourceStore.FindFile(resource, "transition");
-            if (file == null)
-            {
-                throw new Resources.NotFoundException("Transition resource ID #0x" + resource.ToString("x") + " (" + AndroidHost.GetResourceName(resource) + ")");
-            }
-            return Create(XDocument.Load(file).Root);
-        }
-
-        public TransitionManager InflateTransitionManager(int resource, ViewGroup sceneRoot) => new TransitionManager();
-
-        private Transition Create(XElement element)
-        {
-            var attrs = new XmlAttributeSet(element.Name.LocalName);
-            foreach (var attribute in element.Attributes().Where(a => !a.IsNamespaceDeclaration))
-            {
-                attrs.Add(attribute.Name.NamespaceName, attribute.Name.LocalName, attribute.Value);
-            }
-            Transition transition;
-            switch (element.Name.LocalName)
-            {
-                case "transitionSet":
-                    var set = new TransitionSet(_context, attrs);
-                    foreach (var child in element.Elements().Where(e => e.Name.LocalName != "targets"))
-                    {
-                        set.AddTransition(Create(child));
-                    }
-                    transition = set;
-                    break;
-                case "fade":
-                    transition = new Fade(_context, attrs);
-                    break;
-                case "slide":
-                    transition = new Slide(_context, attrs);
-                    break;
-                case "explode":
-                    transition = new Explode(_context, attrs);
-                    break;
-                case "changeBounds":
-                    transition = new ChangeBounds(_context, attrs);
-                    break;
-                case "changeTransform":
-                    transition = new ChangeTransform(_context, attrs);
-                    break;
-                case "changeImageTransform":
-                    transition = new ChangeImageTransform(_context, attrs);
-                    break;
-                case "changeClipBounds":
-                    transition = new ChangeClipBounds(_context, attrs);
-                    break;
-                case "autoTransition":
-                    transition = new AutoTransition(_context, attrs);
-                    break;
-                case "transition":
-                    transition = CreateByClass(element.Attribute("class")?.Value, attrs);
-                    break;
-                default:
-                    transition = CreateByClass(element.Name.LocalName, attrs);
-                    break;
-            }
-            var targets = element.Element("targets");
-            if (targets != null)
-            {
-                foreach (var target in targets.Elements("target"))
-                {
-                    var id = target.Attribute(XName.Get("targetId", ResourceStore.AndroidNamespace))?.Value;
-                    if (id != null)
-                    {
-                        transition.AddTarget(LayoutInflater.ResolveIdReference(id));
-                    }
-                }
-            }
-            return transition;
-        }
-
-        private Transition CreateByClass(string className, IAttributeSet attrs)
-        {
-            if (className == null)
-            {
-                throw new InflateException("transition without class");
-            }
-            var key = className.Replace('$', '.').ToLowerInvariant();
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try
-                {
-                    types = assembly.GetTypes();
-                }
-                catch (System.Reflection.ReflectionTypeLoadException e)
-                {
-                    types = e.Types.Where(t => t != null).ToArray();
-                }
-                var type = types.FirstOrDefault(t => typeof(Transition).IsAssignableFrom(t) && !t.IsAbstract && t.FullName != null && t.FullName.Replace('+', '.').ToLowerInvariant() == key);
-                if (type != null)
-                {
-                    var ctor = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
-                    return ctor != null ? (Transition)ctor.Invoke(new object[] { _context, attrs }) : (Transition)Activator.CreateInstance(type);
-                }
-            }
-            throw new InflateException("Could not instantiate transition class " + className);
-        }
-    }
-
-    /// <summary>Runs transitions: at once, telling the listeners.</summary>
-    public class TransitionManager : Java.Lang.Object
-    {
-        public static void BeginDelayedTransition(ViewGroup sceneRoot) => BeginDelayedTransition(sceneRoot, new AutoTransition());
-
-        public static void BeginDelayedTransition(ViewGroup sceneRoot, Transition transition) => (transition ?? new AutoTransition()).RunAtOnce();
-
-        public static void EndTransitions(ViewGroup sceneRoot)
-        {
-        }
-
-        public static void Go(Scene scene, Transition transition)
-        {
-            transition?.RunAtOnce();
-            scene?.Enter();
-        }
-
-        public void SetTransition(Scene scene, Transition transition)
-        {
-        }
-    }
-
-    public sealed class Scene : Java.Lang.Object
-    {
-        private readonly ViewGroup _sceneRoot;
-        private readonly View _layout;
-
-        public Scene(ViewGroup sceneRoot, View layout)
-        {
-            _sceneRoot = sceneRoot;
-            _layout = layout;
-        }
-
-        public ViewGroup SceneRoot => _sceneRoot;
-
-        public void Enter()
-        {
-            _sceneRoot.RemoveAllViews();
-            if (_layout != null)
-            {
-                _sceneRoot.AddView(_layout);
-            }
-        }
-    }
+}
+public class TransitionManager : Java.Lang.Object
+{
+    public static void BeginDelayedTransition(ViewGroup sceneRoot) => BeginDelayedTransition(sceneRoot, new AutoTransition());
+    public static void BeginDelayedTransition(ViewGroup sceneRoot, Transition transition) => (transition ?? new AutoTransition()).RunAtOnce();
 }

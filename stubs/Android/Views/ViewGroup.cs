@@ -7,457 +7,215 @@ using Android.Content;
 using Android.Content.Res;
 using Android.Runtime;
 using Android.Util;
-
-namespace Android.Views
+namespace Android.Views;
+public abstract class ViewGroup : View, IViewParent
 {
-    /// <summary>A view holding child views.</summary>
-    public abstract class ViewGroup : View, IViewParent, IViewManager
+    private readonly List<View> _children = new List<View>();
+    protected ViewGroup(Context context) : base(context) { }
+    protected ViewGroup(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+    protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+    protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+        : base(context, attrs, defStyleAttr, defStyleRes)
     {
-        private readonly List<View> _children = new List<View>();
-
-        protected ViewGroup(Context context)
-            : base(context)
+        if (attrs != null)
         {
-        }
-
-        protected ViewGroup(Context context, IAttributeSet attrs)
-            : this(context, attrs, 0)
-        {
-        }
-
-        protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr)
-            : this(context, attrs, defStyleAttr, 0)
-        {
-        }
-
-        protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
-            : base(context, attrs, defStyleAttr, defStyleRes)
-        {
-            if (attrs != null)
+            var descendant = AttrString(attrs, "descendantFocusability");
+            if (descendant != null)
             {
-                var descendant = AttrString(attrs, "descendantFocusability");
-                if (descendant != null)
-                {
-                    DescendantFocusability = descendant == "blocksDescendants" ? DescendantFocusability.BlockDescendants : descendant == "afterDescendants" ? DescendantFocusability.AfterDescendants : DescendantFocusability.BeforeDescendants;
-                }
-            }
-        }
-
-        protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        /// <summary>The children in order (stand-in convenience, a copy-safe view for walking the tree).</summary>
-        public IReadOnlyList<View> Children => _children;
-
-        public int ChildCount => _children.Count;
-
-        public LayoutTransition LayoutTransition { get; set; }
-
-        public DescendantFocusability DescendantFocusability { get; set; } = DescendantFocusability.BeforeDescendants;
-
-        public bool ClipChildren { get; set; } = true;
-
-        public bool ClipToPadding { get; set; } = true;
-
-        public bool MotionEventSplittingEnabled { get; set; } = true;
-
-        public View FocusedChild => _children.FirstOrDefault(c => c.FindFocus() != null);
-
-        public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
-
-        public int IndexOfChild(View child) => _children.IndexOf(child);
-
-        public virtual void AddView(View child) => AddView(child, -1);
-
-        public virtual void AddView(View child, int index)
-        {
-            if (child == null)
-            {
-                throw new Java.Lang.IllegalArgumentException("Cannot add a null child view to a ViewGroup");
-            }
-            var lp = child.LayoutParametersOrNull ?? GenerateDefaultLayoutParams();
-            AddView(child, index, lp);
-        }
-
-        public virtual void AddView(View child, int width, int height)
-        {
-            var lp = GenerateDefaultLayoutParams();
-            lp.Width = width;
-            lp.Height = height;
-            AddView(child, -1, lp);
-        }
-
-        public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
-
-        public virtual void AddView(View child, int index, LayoutParams @params)
-        {
-            if (child == null)
-            {
-                throw new Java.Lang.IllegalArgumentException("Cannot add a null child view to a ViewGroup");
-            }
-            if (child.Parent != null)
-            {
-                throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
-            }
-            if (@params != null && !CheckLayoutParams(@params))
-            {
-                @params = GenerateLayoutParams(@params);
-            }
-            if (@params != null)
-            {
-                child.LayoutParametersInternal = @params;
-            }
-            if (index < 0 || index > _children.Count)
-            {
-                index = _children.Count;
-            }
-            _children.Insert(index, child);
-            child.Parent = this;
-            OnViewAdded(child);
-            ChildViewAdded?.Invoke(this, new ChildViewAddedEventArgs(this, child));
-            if (AttachInfoInternal != null)
-            {
-                child.DispatchAttachedToWindow(AttachInfoInternal);
-            }
-            RequestLayout();
-        }
-
-        public virtual void UpdateViewLayout(View view, LayoutParams @params)
-        {
-            view.LayoutParameters = @params;
-        }
-
-        protected bool AddViewInLayout(View child, int index, LayoutParams @params)
-        {
-            AddView(child, index, @params);
-            return true;
-        }
-
-        public virtual void RemoveView(View view)
-        {
-            var index = _children.IndexOf(view);
-            if (index >= 0)
-            {
-                RemoveViewAt(index);
-            }
-        }
-
-        public virtual void RemoveViewAt(int index)
-        {
-            var child = _children[index];
-            if (child.FindFocus() != null)
-            {
-                child.FindFocus().ClearFocus();
-            }
-            _children.RemoveAt(index);
-            child.DispatchDetachedFromWindow();
-            child.Parent = null;
-            OnViewRemoved(child);
-            ChildViewRemoved?.Invoke(this, new ChildViewRemovedEventArgs(this, child));
-            RequestLayout();
-        }
-
-        public virtual void RemoveViews(int start, int count)
-        {
-            for (var i = start + count - 1; i >= start; i--)
-            {
-                RemoveViewAt(i);
-            }
-        }
-
-        public virtual void RemoveAllViews()
-        {
-            for (var i = _children.Count - 1; i >= 0; i--)
-            {
-                RemoveViewAt(i);
-            }
-        }
-
-        public void RemoveAllViewsInLayout() => RemoveAllViews();
-
-        public void RemoveViewInLayout(View view) => RemoveView(view);
-
-        public void BringChildToFront(View child)
-        {
-            if (_children.Remove(child))
-            {
-                _children.Add(child);
-            }
-        }
-
-        public virtual void OnViewAdded(View child)
-        {
-        }
-
-        public virtual void OnViewRemoved(View child)
-        {
-        }
-
-        public virtual bool ShouldDelayChildPressedState() => true;
-
-        public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
-        {
-        }
-
-        public virtual bool OnInterceptTouchEvent(Android.Views.MotionEvent ev) => false;
-
-        public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new MarginLayoutParams(Context, attrs);
-
-        protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => p;
-
-        protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
-
-        protected virtual bool CheckLayoutParams(LayoutParams p) => p != null;
-
-        public event EventHandler<ChildViewAddedEventArgs> ChildViewAdded;
-
-        public event EventHandler<ChildViewRemovedEventArgs> ChildViewRemoved;
-
-        internal override View FindViewTraversal(int id)
-        {
-            if (Id == id)
-            {
-                return this;
-            }
-            foreach (var child in _children)
-            {
-                var found = child.FindViewTraversal(id);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
-        internal override View FindViewWithTagTraversal(Java.Lang.Object tag)
-        {
-            var self = base.FindViewWithTagTraversal(tag);
-            if (self != null)
-            {
-                return self;
-            }
-            foreach (var child in _children)
-            {
-                var found = child.FindViewWithTagTraversal(tag);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
-        internal override int LayoutTree(int left, int top, int availableWidth, int availableHeight)
-        {
-            var lp = LayoutParametersOrNull;
-            var width = Math.Max(1, lp != null && lp.Width > 0 ? lp.Width : availableWidth);
-            var innerWidth = Math.Max(1, width - PaddingLeft - PaddingRight);
-            var offset = PaddingTop;
-            foreach (var child in _children)
-            {
-                if (child.Visibility == ViewStates.Gone)
-                {
-                    continue;
-                }
-                var childAvailable = availableHeight > 0 ? Math.Max(View.DefaultItemHeight, availableHeight - offset) : View.DefaultItemHeight;
-                var used = child.LayoutTree(PaddingLeft, offset, innerWidth, childAvailable);
-                offset += used;
-            }
-            offset += PaddingBottom;
-            int height;
-            if (lp != null && lp.Height > 0)
-            {
-                height = lp.Height;
-            }
-            else if (lp == null || lp.Height == LayoutParams.MatchParent)
-            {
-                height = availableHeight > 0 ? availableHeight : Math.Max(offset, View.DefaultItemHeight);
-            }
-            else
-            {
-                height = Math.Max(Math.Max(offset, MinimumHeight), View.DefaultItemHeight);
-            }
-            Layout(left, top, left + width, top + height);
-            return height;
-        }
-
-        public class ChildViewAddedEventArgs : EventArgs
-        {
-            public ChildViewAddedEventArgs(View parent, View child)
-            {
-                Parent = parent;
-                Child = child;
-            }
-
-            public View Parent { get; }
-            public View Child { get; }
-        }
-
-        public class ChildViewRemovedEventArgs : EventArgs
-        {
-            public ChildViewRemovedEventArgs(View parent, View child)
-            {
-                Parent = parent;
-                Child = child;
-            }
-
-            public View Parent { get; }
-            public View Child { get; }
-        }
-
-        /// <summary>Width and height a child asks of its parent.</summary>
-        public class LayoutParams : Java.Lang.Object
-        {
-            public const int MatchParent = -1;
-            public const int FillParent = -1;
-            public const int WrapContent = -2;
-
-            public LayoutParams(int width, int height)
-            {
-                Width = width;
-                Height = height;
-            }
-
-            public LayoutParams(LayoutParams source)
-            {
-                Width = source?.Width ?? WrapContent;
-                Height = source?.Height ?? WrapContent;
-            }
-
-            public LayoutParams(Context c, IAttributeSet attrs)
-            {
-                Width = ReadSize(c, attrs, "layout_width");
-                Height = ReadSize(c, attrs, "layout_height");
-            }
-
-            protected LayoutParams(IntPtr javaReference, JniHandleOwnership transfer)
-                : base(javaReference, transfer)
-            {
-            }
-
-            public int Width { get; set; }
-
-            public int Height { get; set; }
-
-            /// <summary>An android:* attribute of the element, references resolved; null if absent.</summary>
-            internal static string Read(Context c, IAttributeSet attrs, string name)
-            {
-                var raw = attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, name);
-                if (raw == null)
-                {
-                    return null;
-                }
-                Resources.Theme theme = null;
-                try
-                {
-                    theme = c?.Theme;
-                }
-                catch (Exception)
-                {
-                }
-                return ResourceStore.ResolveValue(raw, theme);
-            }
-
-            internal static int? ReadDimension(Context c, IAttributeSet attrs, string name)
-            {
-                var value = Read(c, attrs, name);
-                if (value != null && ResourceStore.TryParseDimension(value, (c?.Resources ?? Resources.System).DisplayMetrics, out var pixels))
-                {
-                    return (int)pixels;
-                }
-                return null;
-            }
-
-            private static int ReadSize(Context c, IAttributeSet attrs, string name)
-            {
-                var value = Read(c, attrs, name);
-                if (value == null || value == "wrap_content")
-                {
-                    return WrapContent;
-                }
-                if (value == "match_parent" || value == "fill_parent")
-                {
-                    return MatchParent;
-                }
-                return ReadDimension(c, attrs, name) ?? WrapContent;
-            }
-        }
-
-        /// <summary>Layout params with margins.</summary>
-        public class MarginLayoutParams : LayoutParams
-        {
-            public MarginLayoutParams(int width, int height)
-                : base(width, height)
-            {
-            }
-
-            public MarginLayoutParams(LayoutParams source)
-                : base(source)
-            {
-                if (source is MarginLayoutParams margins)
-                {
-                    LeftMargin = margins.LeftMargin;
-                    TopMargin = margins.TopMargin;
-                    RightMargin = margins.RightMargin;
-                    BottomMargin = margins.BottomMargin;
-                }
-            }
-
-            public MarginLayoutParams(MarginLayoutParams source)
-                : this((LayoutParams)source)
-            {
-            }
-
-            public MarginLayoutParams(Context c, IAttributeSet attrs)
-                : base(c, attrs)
-            {
-                var margin = ReadDimension(c, attrs, "layout_margin");
-                var horizontal = ReadDimension(c, attrs, "layout_marginHorizontal") ?? margin;
-                var vertical = ReadDimension(c, attrs, "layout_marginVertical") ?? margin;
-                LeftMargin = ReadDimension(c, attrs, "layout_marginLeft") ?? ReadDimension(c, attrs, "layout_marginStart") ?? horizontal ?? 0;
-                RightMargin = ReadDimension(c, attrs, "layout_marginRight") ?? ReadDimension(c, attrs, "layout_marginEnd") ?? horizontal ?? 0;
-                TopMargin = ReadDimension(c, attrs, "layout_marginTop") ?? vertical ?? 0;
-                BottomMargin = ReadDimension(c, attrs, "layout_marginBottom") ?? vertical ?? 0;
-            }
-
-            protected MarginLayoutParams(IntPtr javaReference, JniHandleOwnership transfer)
-                : base(javaReference, transfer)
-            {
-            }
-
-            public int LeftMargin { get; set; }
-            public int TopMargin { get; set; }
-            public int RightMargin { get; set; }
-            public int BottomMargin { get; set; }
-            public int MarginStart { get => LeftMargin; set => LeftMargin = value; }
-            public int MarginEnd { get => RightMargin; set => RightMargin = value; }
-
-            public void SetMargins(int left, int top, int right, int bottom)
-            {
-                LeftMargin = left;
-                TopMargin = top;
-                RightMargin = right;
-                BottomMargin = bottom;
+                DescendantFocusability = descendant == "blocksDescendants" ? DescendantFocusability.BlockDescendants : descendant == "afterDescendants" ? DescendantFocusability.AfterDescendants : DescendantFocusability.BeforeDescendants;
             }
         }
     }
-
-    public interface IViewManager : IJavaObject
+    protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public IReadOnlyList<View> Children => _children;
+    public int ChildCount => _children.Count;
+    public LayoutTransition LayoutTransition { get; set; }
+    public DescendantFocusability DescendantFocusability { get; set; } = DescendantFocusability.BeforeDescendants;
+    public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
+    public int IndexOfChild(View child) => _children.IndexOf(child);
+    public virtual void AddView(View child) => AddView(child, -1);
+    public virtual void AddView(View child, int index)
     {
-        void AddView(View view, ViewGroup.LayoutParams @params);
-        void RemoveView(View view);
-        void UpdateViewLayout(View view, ViewGroup.LayoutParams @params);
+        if (child == null) { throw new Java.Lang.IllegalArgumentException("Cannot add a null child view to a ViewGroup"); }
+        var lp = child.LayoutParametersOrNull ?? GenerateDefaultLayoutParams();
+        AddView(child, index, lp);
     }
-
-    public partial class View
+    public virtual void AddView(View child, int width, int height)
     {
-        /// <summary>Sets the layout params without requesting a layout (used when adding to a parent).</summary>
-        internal ViewGroup.LayoutParams LayoutParametersInternal
+        var lp = GenerateDefaultLayoutParams();
+        lp.Width = width;
+        lp.Height = height;
+        AddView(child, -1, lp);
+    }
+    public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
+    public virtual void AddView(View child, int index, LayoutParams @params)
+    {
+        if (child == null) { throw new Java.Lang.IllegalArgumentException("Cannot add a null child view to a ViewGroup"); }
+        if (child.Parent != null)
         {
-            set => SetLayoutParamsSilently(value);
+            throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
         }
+        if (@params != null && !CheckLayoutParams(@params)) { @params = GenerateLayoutParams(@params); }
+        if (@params != null) { child.LayoutParametersInternal = @params; }
+        if (index < 0 || index > _children.Count) { index = _children.Count; }
+        _children.Insert(index, child);
+        child.Parent = this;
+        OnViewAdded(child);
+        if (AttachInfoInternal != null) { child.DispatchAttachedToWindow(AttachInfoInternal); }
+        RequestLayout();
+    }
+    public virtual void RemoveView(View view)
+    {
+        var index = _children.IndexOf(view);
+        if (index >= 0) { RemoveViewAt(index); }
+    }
+    public virtual void RemoveViewAt(int index)
+    {
+        var child = _children[index];
+        if (child.FindFocus() != null) { child.FindFocus().ClearFocus(); }
+        _children.RemoveAt(index);
+        child.DispatchDetachedFromWindow();
+        child.Parent = null;
+        OnViewRemoved(child);
+        RequestLayout();
+    }
+    public virtual void RemoveAllViews()
+    {
+        for (var i = _children.Count - 1; i >= 0; i--) { RemoveViewAt(i); }
+    }
+    public virtual void OnViewAdded(View child) { }
+    public virtual void OnViewRemoved(View child) { }
+    public virtual bool ShouldDelayChildPressedState() => true;
+    public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
+    public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new MarginLayoutParams(Context, attrs);
+    protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => p;
+    protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+    protected virtual bool CheckLayoutParams(LayoutParams p) => p != null;
+    internal override View FindViewTraversal(int id)
+    {
+        if (Id == id) { return this; }
+        foreach (var child in _children)
+        {
+            var found = child.FindViewTraversal(id);
+            if (found != null) { return found; }
+        }
+        return null;
+    }
+    internal override View FindViewWithTagTraversal(Java.Lang.Object tag)
+    {
+        var self = base.FindViewWithTagTraversal(tag);
+        if (self != null) { return self; }
+        foreach (var child in _children)
+        {
+            var found = child.FindViewWithTagTraversal(tag);
+            if (found != null) { return found; }
+        }
+        return null;
+    }
+    internal override int LayoutTree(int left, int top, int availableWidth, int availableHeight)
+    {
+        var lp = LayoutParametersOrNull;
+        var width = Math.Max(1, lp != null && lp.Width > 0 ? lp.Width : availableWidth);
+        var innerWidth = Math.Max(1, width - PaddingLeft - PaddingRight);
+        var offset = PaddingTop;
+        foreach (var child in _children)
+        {
+            if (child.Visibility == ViewStates.Gone) { continue; }
+            var childAvailable = availableHeight > 0 ? Math.Max(View.DefaultItemHeight, availableHeight - offset) : View.DefaultItemHeight;
+            var used = child.LayoutTree(PaddingLeft, offset, innerWidth, childAvailable);
+            offset += used;
+        }
+        offset += PaddingBottom;
+        int height;
+        if (lp != null && lp.Height > 0) { height = lp.Height; }
+        else if (lp == null || lp.Height == LayoutParams.MatchParent)
+        {
+            height = availableHeight > 0 ? availableHeight : Math.Max(offset, View.DefaultItemHeight);
+        }
+        else { height = Math.Max(Math.Max(offset, MinimumHeight), View.DefaultItemHeight); }
+        Layout(left, top, left + width, top + height);
+        return height;
+    }
+    public class LayoutParams : Java.Lang.Object
+    {
+        public const int MatchParent = -1;
+        public const int WrapContent = -2;
+        public LayoutParams(int width, int height)
+        {
+            Width = width;
+            Height = height;
+        }
+        public LayoutParams(LayoutParams source)
+        {
+            Width = source?.Width ?? WrapContent;
+            Height = source?.Height ?? WrapContent;
+        }
+        public LayoutParams(Context c, IAttributeSet attrs)
+        {
+            Width = ReadSize(c, attrs, "layout_width");
+            Height = ReadSize(c, attrs, "layout_height");
+        }
+        protected LayoutParams(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        internal static string Read(Context c, IAttributeSet attrs, string name)
+        {
+            var raw = attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, name);
+            if (raw == null) { return null; }
+            Resources.Theme theme = null;
+            try
+            {
+                theme = c?.Theme;
+            }
+            catch (Exception)
+            {
+            }
+            return ResourceStore.ResolveValue(raw, theme);
+        }
+        internal static int? ReadDimension(Context c, IAttributeSet attrs, string name)
+        {
+            var value = Read(c, attrs, name);
+            if (value != null && ResourceStore.TryParseDimension(value, (c?.Resources ?? Resources.System).DisplayMetrics, out var pixels))
+            {
+                return (int)pixels;
+            }
+            return null;
+        }
+        private static int ReadSize(Context c, IAttributeSet attrs, string name)
+        {
+            var value = Read(c, attrs, name);
+            if (value == null || value == "wrap_content") { return WrapContent; }
+            if (value == "match_parent" || value == "fill_parent") { return MatchParent; }
+            return ReadDimension(c, attrs, name) ?? WrapContent;
+        }
+    }
+    public class MarginLayoutParams : LayoutParams
+    {
+        public MarginLayoutParams(int width, int height) : base(width, height) { }
+        public MarginLayoutParams(LayoutParams source)
+            : base(source)
+        {
+            if (source is MarginLayoutParams margins)
+            {
+                LeftMargin = margins.LeftMargin;
+                TopMargin = margins.TopMargin;
+                RightMargin = margins.RightMargin;
+                BottomMargin = margins.BottomMargin;
+            }
+        }
+        public MarginLayoutParams(MarginLayoutParams source) : this((LayoutParams)source) { }
+        public MarginLayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+        protected MarginLayoutParams(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public int LeftMargin { get; set; }
+        public int TopMargin { get; set; }
+        public int RightMargin { get; set; }
+        public int BottomMargin { get; set; }
+    }
+}
+public partial class View
+{
+    internal ViewGroup.LayoutParams LayoutParametersInternal
+    {
+        set => SetLayoutParamsSilently(value);
     }
 }

@@ -7,925 +7,364 @@ using Android.Database;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
-
-namespace Android.Widget
+namespace Android.Widget;
+public interface IAdapter : IJavaObject
 {
-    public interface IAdapter : IJavaObject
+    int Count { get; }
+    bool HasStableIds { get; }
+    bool IsEmpty { get; }
+    int ViewTypeCount { get; }
+    Java.Lang.Object GetItem(int position);
+    long GetItemId(int position);
+    int GetItemViewType(int position);
+    View GetView(int position, View convertView, ViewGroup parent);
+    void RegisterDataSetObserver(DataSetObserver observer);
+    void UnregisterDataSetObserver(DataSetObserver observer);
+}
+public interface IListAdapter : IAdapter
+{
+    bool AreAllItemsEnabled();
+    bool IsEnabled(int position);
+}
+public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+{
+    private readonly List<DataSetObserver> _observers = new List<DataSetObserver>();
+    protected BaseAdapter() { }
+    protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public abstract int Count { get; }
+    public virtual bool HasStableIds => false;
+    public virtual bool IsEmpty => Count == 0;
+    public virtual int ViewTypeCount => 1;
+    public abstract Java.Lang.Object GetItem(int position);
+    public abstract long GetItemId(int position);
+    public virtual int GetItemViewType(int position) => 0;
+    public abstract View GetView(int position, View convertView, ViewGroup parent);
+    public virtual bool AreAllItemsEnabled() => true;
+    public virtual bool IsEnabled(int position) => true;
+    public virtual void RegisterDataSetObserver(DataSetObserver observer)
     {
-        int Count { get; }
-        bool HasStableIds { get; }
-        bool IsEmpty { get; }
-        int ViewTypeCount { get; }
-        Java.Lang.Object GetItem(int position);
-        long GetItemId(int position);
-        int GetItemViewType(int position);
-        View GetView(int position, View convertView, ViewGroup parent);
-        void RegisterDataSetObserver(DataSetObserver observer);
-        void UnregisterDataSetObserver(DataSetObserver observer);
+        lock (_observers) { _observers.Add(observer); }
     }
-
-    public interface IListAdapter : IAdapter
+    public virtual void UnregisterDataSetObserver(DataSetObserver observer)
     {
-        bool AreAllItemsEnabled();
-        bool IsEnabled(int position);
+        lock (_observers) { _observers.Remove(observer); }
     }
-
-    public interface ISpinnerAdapter : IAdapter
+    public virtual void NotifyDataSetChanged()
     {
-        View GetDropDownView(int position, View convertView, ViewGroup parent);
+        foreach (var observer in Observers()) { observer.OnChanged(); }
     }
-
-    /// <summary>Adapter base: data-set observers notified on NotifyDataSetChanged/Invalidated.</summary>
-    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+    private DataSetObserver[] Observers()
     {
-        private readonly List<DataSetObserver> _observers = new List<DataSetObserver>();
-
-        protected BaseAdapter()
-        {
-        }
-
-        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public abstract int Count { get; }
-
-        public virtual bool HasStableIds => false;
-
-        public virtual bool IsEmpty => Count == 0;
-
-        public virtual int ViewTypeCount => 1;
-
-        public abstract Java.Lang.Object GetItem(int position);
-
-        public abstract long GetItemId(int position);
-
-        public virtual int GetItemViewType(int position) => 0;
-
-        public abstract View GetView(int position, View convertView, ViewGroup parent);
-
-        public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-
-        public virtual bool AreAllItemsEnabled() => true;
-
-        public virtual bool IsEnabled(int position) => true;
-
-        public virtual void RegisterDataSetObserver(DataSetObserver observer)
-        {
-            lock (_observers)
-            {
-                _observers.Add(observer);
-            }
-        }
-
-        public virtual void UnregisterDataSetObserver(DataSetObserver observer)
-        {
-            lock (_observers)
-            {
-                _observers.Remove(observer);
-            }
-        }
-
-        public virtual void NotifyDataSetChanged()
-        {
-            foreach (var observer in Observers())
-            {
-                observer.OnChanged();
-            }
-        }
-
-        public virtual void NotifyDataSetInvalidated()
-        {
-            foreach (var observer in Observers())
-            {
-                observer.OnInvalidated();
-            }
-        }
-
-        private DataSetObserver[] Observers()
-        {
-            lock (_observers)
-            {
-                return _observers.ToArray();
-            }
-        }
-    }
-
-    public abstract class BaseAdapter<T> : BaseAdapter
-    {
-        protected BaseAdapter()
-        {
-        }
-
-        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public abstract T this[int position] { get; }
-
-        public override Java.Lang.Object GetItem(int position)
-        {
-            var item = this[position];
-            return item as Java.Lang.Object ?? (item == null ? null : new Java.Lang.String(item.ToString()));
-        }
-    }
-
-    /// <summary>Items shown through a layout whose TextView (the root, or the given id) gets each item's text.</summary>
-    public class ArrayAdapter<T> : BaseAdapter<T>
-    {
-        private readonly List<T> _items;
-        private readonly int _resource;
-        private readonly int _textViewId;
-
-        public ArrayAdapter(Context context, int textViewResourceId)
-            : this(context, textViewResourceId, 0, new List<T>())
-        {
-        }
-
-        public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects)
-            : this(context, textViewResourceId, 0, objects)
-        {
-        }
-
-        public ArrayAdapter(Context context, int textViewResourceId, T[] objects)
-            : this(context, textViewResourceId, 0, objects)
-        {
-        }
-
-        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects)
-        {
-            Context = context;
-            _resource = resource;
-            _textViewId = textViewResourceId;
-            _items = objects == null ? new List<T>() : objects.ToList();
-        }
-
-        public Context Context { get; }
-
-        public override int Count => _items.Count;
-
-        public override T this[int position] => _items[position];
-
-        public override long GetItemId(int position) => position;
-
-        public int GetPosition(T item) => _items.IndexOf(item);
-
-        public void Add(T item)
-        {
-            _items.Add(item);
-            NotifyDataSetChanged();
-        }
-
-        public void AddAll(ICollection<T> items)
-        {
-            _items.AddRange(items);
-            NotifyDataSetChanged();
-        }
-
-        public void Clear()
-        {
-            _items.Clear();
-            NotifyDataSetChanged();
-        }
-
-        public void Remove(T item)
-        {
-            _items.Remove(item);
-            NotifyDataSetChanged();
-        }
-
-        public void SetDropDownViewResource(int resource)
-        {
-        }
-
-        public override View GetView(int position, View convertView, ViewGroup parent)
-        {
-            var view = convertView ?? CreateItemView(parent);
-            TextView text = _textViewId != 0 ? view.FindViewById<TextView>(_textViewId) : view as TextView;
-            if (text == null)
-            {
-                throw new Java.Lang.IllegalStateException("ArrayAdapter requires the resource ID to be a TextView");
-            }
-            var item = _items[position];
-            text.Text = item is Java.Lang.ICharSequence cs ? cs.ToString() : item?.ToString();
-            return view;
-        }
-
-        private View CreateItemView(ViewGroup parent)
-        {
-            if (_resource == 0 || Android.Resource.GetFrameworkName(_resource) != null)
-            {
-                var checkable = _resource == Android.Resource.Layout.SimpleListItemSingleChoice || _resource == Android.Resource.Layout.SelectDialogSingleChoice || _resource == Android.Resource.Layout.SimpleListItemChecked;
-                TextView view = checkable ? new CheckedTextView(Context) : new TextView(Context);
-                view.Id = Android.Resource.Id.Text1;
-                return view;
-            }
-            return LayoutInflater.From(Context).Inflate(_resource, parent, false);
-        }
-    }
-
-    public enum ChoiceMode
-    {
-        None = 0,
-        Single = 1,
-        Multiple = 2,
-        MultipleModal = 3,
-    }
-
-    /// <summary>A view showing an adapter's items; ItemClick/ItemLongClick raised through PerformItemClick/PerformItemLongClick.</summary>
-    public abstract class AdapterView : ViewGroup
-    {
-        public const int InvalidPosition = -1;
-        public const long InvalidRowId = long.MinValue;
-
-        private IOnItemClickListener _itemClickListener;
-        private IOnItemLongClickListener _itemLongClickListener;
-        private IOnItemSelectedListener _itemSelectedListener;
-        private EventHandler<ItemClickEventArgs> _itemClick;
-        private EventHandler<ItemLongClickEventArgs> _itemLongClick;
-        private EventHandler<ItemSelectedEventArgs> _itemSelected;
-
-        protected AdapterView(Context context)
-            : base(context)
-        {
-        }
-
-        protected AdapterView(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr)
-            : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        protected abstract IAdapter RawAdapter { get; set; }
-
-        /// <summary>The adapter, untyped (stand-in: for the device).</summary>
-        public IAdapter AdapterInternal => RawAdapter;
-
-        public int Count => RawAdapter?.Count ?? 0;
-
-        public View EmptyView { get; set; }
-
-        public int FirstVisiblePosition => 0;
-
-        public int LastVisiblePosition => Count - 1;
-
-        public virtual int SelectedItemPosition { get; protected set; } = InvalidPosition;
-
-        public long SelectedItemId => SelectedItemPosition >= 0 ? RawAdapter.GetItemId(SelectedItemPosition) : InvalidRowId;
-
-        public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 ? RawAdapter.GetItem(SelectedItemPosition) : null;
-
-        public IOnItemClickListener OnItemClickListener
-        {
-            get => _itemClickListener;
-            set
-            {
-                _itemClick = null;
-                _itemClickListener = value;
-            }
-        }
-
-        public IOnItemLongClickListener OnItemLongClickListener
-        {
-            get => _itemLongClickListener;
-            set
-            {
-                _itemLongClick = null;
-                _itemLongClickListener = value;
-            }
-        }
-
-        public IOnItemSelectedListener OnItemSelectedListener
-        {
-            get => _itemSelectedListener;
-            set => _itemSelectedListener = value;
-        }
-
-        public event EventHandler<ItemClickEventArgs> ItemClick
-        {
-            add
-            {
-                _itemClickListener = null;
-                _itemClick += value;
-            }
-            remove => _itemClick -= value;
-        }
-
-        public event EventHandler<ItemLongClickEventArgs> ItemLongClick
-        {
-            add
-            {
-                _itemLongClickListener = null;
-                _itemLongClick += value;
-            }
-            remove => _itemLongClick -= value;
-        }
-
-        public event EventHandler<ItemSelectedEventArgs> ItemSelected
-        {
-            add => _itemSelected += value;
-            remove => _itemSelected -= value;
-        }
-
-        public event EventHandler<NothingSelectedEventArgs> NothingSelected;
-
-        /// <summary>True when an item click listener or ItemClick handler is set (stand-in: for the device).</summary>
-        public bool HasItemClickListeners => _itemClickListener != null || _itemClick != null;
-
-        public Java.Lang.Object GetItemAtPosition(int position) => position >= 0 && position < Count ? RawAdapter.GetItem(position) : null;
-
-        public long GetItemIdAtPosition(int position) => position >= 0 && position < Count ? RawAdapter.GetItemId(position) : InvalidRowId;
-
-        public int GetPositionForView(View view)
-        {
-            for (var v = view; v != null; v = v.Parent as View)
-            {
-                if (v.Parent == this)
-                {
-                    return ItemViewPosition(v);
-                }
-            }
-            return InvalidPosition;
-        }
-
-        internal virtual int ItemViewPosition(View child) => IndexOfChild(child);
-
-        public virtual void SetSelection(int position)
-        {
-            SelectedItemPosition = position;
-            if (position >= 0 && position < Count)
-            {
-                _itemSelectedListener?.OnItemSelected(this, GetChildAt(position), position, GetItemIdAtPosition(position));
-                _itemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, GetItemIdAtPosition(position)));
-            }
-            else
-            {
-                _itemSelectedListener?.OnNothingSelected(this);
-                NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
-            }
-        }
-
-        /// <summary>Raises the item click (listener or ItemClick); true if handled.</summary>
-        public virtual bool PerformItemClick(View view, int position, long id)
-        {
-            if (_itemClickListener != null)
-            {
-                _itemClickListener.OnItemClick(this, view, position, id);
-                return true;
-            }
-            if (_itemClick != null)
-            {
-                _itemClick(this, new ItemClickEventArgs(this, view, position, id));
-                return true;
-            }
-            return false;
-        }
-
-        /// <summary>Raises the item long click (listener or ItemLongClick); stand-in for the device.</summary>
-        public virtual bool PerformItemLongClick(View view, int position, long id)
-        {
-            if (_itemLongClickListener != null)
-            {
-                return _itemLongClickListener.OnItemLongClick(this, view, position, id);
-            }
-            if (_itemLongClick != null)
-            {
-                var args = new ItemLongClickEventArgs(true, this, view, position, id);
-                _itemLongClick(this, args);
-                return args.Handled;
-            }
-            return false;
-        }
-
-        public override void AddView(View child) => throw new Java.Lang.UnsupportedOperationException("addView(View) is not supported in AdapterView");
-
-        public override void AddView(View child, int index) => throw new Java.Lang.UnsupportedOperationException("addView(View, int) is not supported in AdapterView");
-
-        public override void RemoveView(View child) => throw new Java.Lang.UnsupportedOperationException("removeView(View) is not supported in AdapterView");
-
-        public override void RemoveAllViews() => throw new Java.Lang.UnsupportedOperationException("removeAllViews() is not supported in AdapterView");
-
-        public interface IOnItemClickListener : IJavaObject
-        {
-            void OnItemClick(AdapterView parent, View view, int position, long id);
-        }
-
-        public interface IOnItemLongClickListener : IJavaObject
-        {
-            bool OnItemLongClick(AdapterView parent, View view, int position, long id);
-        }
-
-        public interface IOnItemSelectedListener : IJavaObject
-        {
-            void OnItemSelected(AdapterView parent, View view, int position, long id);
-            void OnNothingSelected(AdapterView parent);
-        }
-
-        public class ItemClickEventArgs : EventArgs
-        {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
-        }
-
-        public class ItemLongClickEventArgs : EventArgs
-        {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
-            {
-                Handled = handled;
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public bool Handled { get; set; }
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
-        }
-
-        public class ItemSelectedEventArgs : EventArgs
-        {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
-        }
-
-        public class NothingSelectedEventArgs : EventArgs
-        {
-            public NothingSelectedEventArgs(AdapterView parent)
-            {
-                Parent = parent;
-            }
-
-            public AdapterView Parent { get; }
-        }
-    }
-
-    public abstract class AdapterView<T> : AdapterView
-        where T : class, IAdapter
-    {
-        protected AdapterView(Context context)
-            : base(context)
-        {
-        }
-
-        protected AdapterView(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr)
-            : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public abstract T Adapter { get; set; }
-
-        protected override IAdapter RawAdapter
-        {
-            get => Adapter;
-            set => Adapter = (T)value;
-        }
-    }
-
-    /// <summary>A list-like adapter view: on a new adapter or a data change, every item's view is (re)created through GetView and kept as a child.</summary>
-    public abstract class AbsListView : AdapterView<IListAdapter>
-    {
-        private IListAdapter _adapter;
-        private readonly AdapterObserver _observer;
-        private readonly Dictionary<int, bool> _checked = new Dictionary<int, bool>();
-        private readonly List<View> _headers = new List<View>();
-        private readonly List<View> _footers = new List<View>();
-
-        protected AbsListView(Context context)
-            : base(context)
-        {
-            _observer = new AdapterObserver(this);
-        }
-
-        protected AbsListView(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-            _observer = new AdapterObserver(this);
-            if (attrs != null)
-            {
-                var choice = AttrString(attrs, "choiceMode");
-                ChoiceMode = choice == "singleChoice" ? ChoiceMode.Single : choice == "multipleChoice" ? ChoiceMode.Multiple : ChoiceMode.None;
-            }
-        }
-
-        protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr)
-            : this(context, attrs)
-        {
-        }
-
-        protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-            _observer = new AdapterObserver(this);
-        }
-
-        public override IListAdapter Adapter
-        {
-            get => _adapter;
-            set
-            {
-                _adapter?.UnregisterDataSetObserver(_observer);
-                _adapter = value;
-                _adapter?.RegisterDataSetObserver(_observer);
-                _checked.Clear();
-                RebuildItems();
-            }
-        }
-
-        public ChoiceMode ChoiceMode { get; set; }
-
-        public int CheckedItemPosition => _checked.Where(p => p.Value).Select(p => p.Key).DefaultIfEmpty(InvalidPosition).First();
-
-        public int CheckedItemCount => _checked.Count(p => p.Value);
-
-        public bool FastScrollEnabled { get; set; }
-
-        public bool SmoothScrollbarEnabled { get; set; } = true;
-
-        public bool StackFromBottom { get; set; }
-
-        public bool TextFilterEnabled { get; set; }
-
-        public Android.Graphics.Drawables.Drawable Selector { get; set; }
-
-        public int HeaderViewsCount => _headers.Count;
-
-        public int FooterViewsCount => _footers.Count;
-
-        public event EventHandler<ScrollEventArgs> Scroll;
-
-        public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
-
-        public void AddHeaderView(View v)
-        {
-            _headers.Add(v);
-            RebuildItems();
-        }
-
-        public void AddFooterView(View v)
-        {
-            _footers.Add(v);
-            RebuildItems();
-        }
-
-        public bool RemoveHeaderView(View v)
-        {
-            var removed = _headers.Remove(v);
-            RebuildItems();
-            return removed;
-        }
-
-        public bool RemoveFooterView(View v)
-        {
-            var removed = _footers.Remove(v);
-            RebuildItems();
-            return removed;
-        }
-
-        public bool IsItemChecked(int position) => _checked.TryGetValue(position, out var value) && value;
-
-        public void SetItemChecked(int position, bool value)
-        {
-            if (ChoiceMode == ChoiceMode.Single && value)
-            {
-                _checked.Clear();
-            }
-            _checked[position] = value;
-            ApplyChecked();
-        }
-
-        public void ClearChoices()
-        {
-            _checked.Clear();
-            ApplyChecked();
-        }
-
-        public void SmoothScrollToPosition(int position)
-        {
-        }
-
-        public void SmoothScrollToPositionFromTop(int position, int offset)
-        {
-        }
-
-        public void SetSelectionFromTop(int position, int y) => SelectedItemPosition = position;
-
-        public override void SetSelection(int position) => SelectedItemPosition = position;
-
-        public override bool PerformItemClick(View view, int position, long id)
-        {
-            if (ChoiceMode == ChoiceMode.Single)
-            {
-                SetItemChecked(position, true);
-            }
-            else if (ChoiceMode == ChoiceMode.Multiple)
-            {
-                SetItemChecked(position, !IsItemChecked(position));
-            }
-            return base.PerformItemClick(view, position, id);
-        }
-
-        /// <summary>The view of an adapter item (header views not counted), or null.</summary>
-        public View GetItemView(int position)
-        {
-            var index = position + _headers.Count;
-            return index >= 0 && index < ChildCount - _footers.Count ? GetChildAt(index) : null;
-        }
-
-        internal override int ItemViewPosition(View child)
-        {
-            var index = IndexOfChild(child);
-            return index < 0 ? InvalidPosition : index - _headers.Count;
-        }
-
-        public override void RequestLayout() => base.RequestLayout();
-
-        internal void RebuildItems()
-        {
-            for (var i = ChildCount - 1; i >= 0; i--)
-            {
-                base.RemoveViewAt(i);
-            }
-            foreach (var header in _headers)
-            {
-                Detach(header);
-                base.AddView(header, -1, header.LayoutParametersOrNull ?? GenerateDefaultLayoutParams());
-            }
-            var adapter = _adapter;
-            var count = adapter?.Count ?? 0;
-            for (var position = 0; position < count; position++)
-            {
-                var view = adapter.GetView(position, null, this);
-                if (view == null)
-                {
-                    continue;
-                }
-                Detach(view);
-                base.AddView(view, -1, view.LayoutParametersOrNull ?? GenerateDefaultLayoutParams());
-            }
-            foreach (var footer in _footers)
-            {
-                Detach(footer);
-                base.AddView(footer, -1, footer.LayoutParametersOrNull ?? GenerateDefaultLayoutParams());
-            }
-            if (EmptyView != null)
-            {
-                EmptyView.Visibility = count == 0 ? ViewStates.Visible : ViewStates.Gone;
-            }
-            ApplyChecked();
-        }
-
-        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-
-        private static void Detach(View view)
-        {
-            if (view.Parent is ViewGroup parent)
-            {
-                if (parent is AbsListView list)
-                {
-                    list.RemoveChildInternal(view);
-                }
-                else
-                {
-                    parent.RemoveView(view);
-                }
-            }
-        }
-
-        private void RemoveChildInternal(View view)
-        {
-            var index = IndexOfChild(view);
-            if (index >= 0)
-            {
-                base.RemoveViewAt(index);
-            }
-        }
-
-        private void ApplyChecked()
-        {
-            for (var position = 0; position < (_adapter?.Count ?? 0); position++)
-            {
-                if (GetItemView(position) is ICheckable checkable)
-                {
-                    checkable.Checked = IsItemChecked(position);
-                }
-            }
-        }
-
-        private sealed class AdapterObserver : DataSetObserver
-        {
-            private readonly AbsListView _list;
-
-            public AdapterObserver(AbsListView list)
-            {
-                _list = list;
-            }
-
-            public override void OnChanged() => _list.RebuildItems();
-
-            public override void OnInvalidated() => _list.RebuildItems();
-        }
-
-        public class ScrollEventArgs : EventArgs
-        {
-            public ScrollEventArgs(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount)
-            {
-                View = view;
-                FirstVisibleItem = firstVisibleItem;
-                VisibleItemCount = visibleItemCount;
-                TotalItemCount = totalItemCount;
-            }
-
-            public AbsListView View { get; }
-            public int FirstVisibleItem { get; }
-            public int VisibleItemCount { get; }
-            public int TotalItemCount { get; }
-        }
-
-        public class ScrollStateChangedEventArgs : EventArgs
-        {
-        }
-
-        public new class LayoutParams : ViewGroup.LayoutParams
-        {
-            public LayoutParams(int width, int height)
-                : base(width, height)
-            {
-            }
-
-            public LayoutParams(Context c, IAttributeSet attrs)
-                : base(c, attrs)
-            {
-            }
-        }
-    }
-
-    public class ListView : AbsListView
-    {
-        public ListView(Context context)
-            : base(context)
-        {
-        }
-
-        public ListView(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        public ListView(Context context, IAttributeSet attrs, int defStyleAttr)
-            : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected ListView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public Android.Graphics.Drawables.Drawable Divider { get; set; }
-
-        public int DividerHeight { get; set; }
-
-        public bool ItemsCanFocus { get; set; }
-
-        public bool HeaderDividersEnabled { get; set; } = true;
-
-        public bool FooterDividersEnabled { get; set; } = true;
-    }
-
-    public class GridView : AbsListView
-    {
-        public GridView(Context context)
-            : base(context)
-        {
-        }
-
-        public GridView(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        public int NumColumns { get; set; } = 1;
-
-        public void SetNumColumns(int numColumns) => NumColumns = numColumns;
-    }
-
-    /// <summary>A drop-down choice: the selected item's view is the one child.</summary>
-    public class Spinner : AdapterView<ISpinnerAdapter>
-    {
-        private ISpinnerAdapter _adapter;
-
-        public Spinner(Context context)
-            : base(context)
-        {
-        }
-
-        public Spinner(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        protected Spinner(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public override ISpinnerAdapter Adapter
-        {
-            get => _adapter;
-            set
-            {
-                _adapter = value;
-                SetSelection(_adapter != null && _adapter.Count > 0 ? 0 : InvalidPosition);
-            }
-        }
-
-        public override void SetSelection(int position)
-        {
-            for (var i = ChildCount - 1; i >= 0; i--)
-            {
-                RemoveViewAt(i);
-            }
-            if (_adapter != null && position >= 0 && position < _adapter.Count)
-            {
-                var view = _adapter.GetView(position, null, this);
-                base.AddView(view, -1, view.LayoutParametersOrNull ?? GenerateDefaultLayoutParams());
-            }
-            base.SetSelection(position);
-        }
+        lock (_observers) { return _observers.ToArray(); }
     }
 }
-
-namespace Android.Database
+public abstract class BaseAdapter<T> : BaseAdapter
 {
-    /// <summary>Receives an adapter's data-set changes.</summary>
-    public abstract class DataSetObserver : Java.Lang.Object
+    protected BaseAdapter() { }
+    protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public abstract T this[int position] { get; }
+    public override Java.Lang.Object GetItem(int position)
     {
-        protected DataSetObserver()
+        var item = this[position];
+        return item as Java.Lang.Object ?? (item == null ? null : new Java.Lang.String(item.ToString()));
+    }
+}
+public class ArrayAdapter<T> : BaseAdapter<T>
+{
+    private readonly List<T> _items;
+    private readonly int _resource;
+    private readonly int _textViewId;
+    public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, 0, new List<T>()) { }
+    public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) : this(context, textViewResourceId, 0, objects) { }
+    public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, 0, objects) { }
+    public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects)
+    {
+        Context = context;
+        _resource = resource;
+        _textViewId = textViewResourceId;
+        _items = objects == null ? new List<T>() : objects.ToList();
+    }
+    public Context Context { get; }
+    public override int Count => _items.Count;
+    public override T this[int position] => _items[position];
+    public override long GetItemId(int position) => position;
+    public int GetPosition(T item) => _items.IndexOf(item);
+    public void Add(T item)
+    {
+        _items.Add(item);
+        NotifyDataSetChanged();
+    }
+    public void Clear()
+    {
+        _items.Clear();
+        NotifyDataSetChanged();
+    }
+    public void Remove(T item)
+    {
+        _items.Remove(item);
+        NotifyDataSetChanged();
+    }
+    public override View GetView(int position, View convertView, ViewGroup parent)
+    {
+        var view = convertView ?? CreateItemView(parent);
+        TextView text = _textViewId != 0 ? view.FindViewById<TextView>(_textViewId) : view as TextView;
+        if (text == null) { throw new Java.Lang.IllegalStateException("ArrayAdapter requires the resource ID to be a TextView"); }
+        var item = _items[position];
+        text.Text = item is Java.Lang.ICharSequence cs ? cs.ToString() : item?.ToString();
+        return view;
+    }
+    private View CreateItemView(ViewGroup parent)
+    {
+        if (_resource == 0 || Android.Resource.GetFrameworkName(_resource) != null)
         {
+            var checkable = _resource == Android.Resource.Layout.SimpleListItemSingleChoice || _resource == Android.Resource.Layout.SelectDialogSingleChoice || _resource == Android.Resource.Layout.SimpleListItemChecked;
+            TextView view = checkable ? new CheckedTextView(Context) : new TextView(Context);
+            view.Id = Android.Resource.Id.Text1;
+            return view;
         }
-
-        protected DataSetObserver(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
+        return LayoutInflater.From(Context).Inflate(_resource, parent, false);
+    }
+}
+public enum ChoiceMode
+{
+    None = 0,
+    Single = 1,
+    Multiple = 2,
+    MultipleModal = 3,
+}
+public abstract class AdapterView : ViewGroup
+{
+    public const int InvalidPosition = -1;
+    public const long InvalidRowId = long.MinValue;
+    private EventHandler<ItemClickEventArgs> _itemClick;
+    private EventHandler<ItemLongClickEventArgs> _itemLongClick;
+    protected AdapterView(Context context) : base(context) { }
+    protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    protected abstract IAdapter RawAdapter { get; set; }
+    public int Count => RawAdapter?.Count ?? 0;
+    public View EmptyView { get; set; }
+    public int FirstVisiblePosition => 0;
+    public int LastVisiblePosition => Count - 1;
+    public virtual int SelectedItemPosition { get; protected set; } = InvalidPosition;
+    public event EventHandler<ItemClickEventArgs> ItemClick
+    {
+        add => _itemClick += value;
+        remove => _itemClick -= value;
+    }
+    public event EventHandler<ItemLongClickEventArgs> ItemLongClick
+    {
+        add => _itemLongClick += value;
+        remove => _itemLongClick -= value;
+    }
+    public long GetItemIdAtPosition(int position) => position >= 0 && position < Count ? RawAdapter.GetItemId(position) : InvalidRowId;
+    public int GetPositionForView(View view)
+    {
+        for (var v = view; v != null; v = v.Parent as View)
         {
+            if (v.Parent == this) { return ItemViewPosition(v); }
         }
-
-        public virtual void OnChanged()
+        return InvalidPosition;
+    }
+    internal virtual int ItemViewPosition(View child) => IndexOfChild(child);
+    public virtual bool PerformItemClick(View view, int position, long id)
+    {
+        if (_itemClick != null)
         {
+            _itemClick(this, new ItemClickEventArgs(this, view, position, id));
+            return true;
         }
-
-        public virtual void OnInvalidated()
+        return false;
+    }
+    public virtual bool PerformItemLongClick(View view, int position, long id)
+    {
+        if (_itemLongClick != null)
         {
+            var args = new ItemLongClickEventArgs(true, this, view, position, id);
+            _itemLongClick(this, args);
+            return args.Handled;
+        }
+        return false;
+    }
+    public override void AddView(View child) => throw new Java.Lang.UnsupportedOperationException("addView(View) is not supported in AdapterView");
+    public override void AddView(View child, int index) => throw new Java.Lang.UnsupportedOperationException("addView(View, int) is not supported in AdapterView");
+    public override void RemoveView(View child) => throw new Java.Lang.UnsupportedOperationException("removeView(View) is not supported in AdapterView");
+    public override void RemoveAllViews() => throw new Java.Lang.UnsupportedOperationException("removeAllViews() is not supported in AdapterView");
+    public class ItemClickEventArgs : EventArgs
+    {
+        public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+        {
+            Parent = parent;
+            View = view;
+            Position = position;
+            Id = id;
+        }
+        public AdapterView Parent { get; }
+        public View View { get; }
+        public int Position { get; }
+        public long Id { get; }
+    }
+    public class ItemLongClickEventArgs : EventArgs
+    {
+        public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
+        {
+            Handled = handled;
+            Parent = parent;
+            View = view;
+            Position = position;
+            Id = id;
+        }
+        public bool Handled { get; set; }
+        public AdapterView Parent { get; }
+        public View View { get; }
+        public int Position { get; }
+        public long Id { get; }
+    }
+}
+public abstract class AdapterView<T> : AdapterView
+    where T : class, IAdapter
+{
+    protected AdapterView(Context context) : base(context) { }
+    protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public abstract T Adapter { get; set; }
+    protected override IAdapter RawAdapter
+    {
+        get => Adapter;
+        set => Adapter = (T)value;
+    }
+}
+public abstract class AbsListView : AdapterView<IListAdapter>
+{
+    private IListAdapter _adapter;
+    private readonly AdapterObserver _observer;
+    private readonly Dictionary<int, bool> _checked = new Dictionary<int, bool>();
+    private readonly List<View> _headers = new List<View>();
+    private readonly List<View> _footers = new List<View>();
+    protected AbsListView(Context context)
+        : base(context)
+    {
+        _observer = new AdapterObserver(this);
+    }
+    protected AbsListView(Context context, IAttributeSet attrs)
+        : base(context, attrs)
+    {
+        _observer = new AdapterObserver(this);
+        if (attrs != null)
+        {
+            var choice = AttrString(attrs, "choiceMode");
+            ChoiceMode = choice == "singleChoice" ? ChoiceMode.Single : choice == "multipleChoice" ? ChoiceMode.Multiple : ChoiceMode.None;
         }
     }
-
-    public interface ICursor : IJavaObject
+    protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+    protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer)
+        : base(javaReference, transfer)
     {
-        int Count { get; }
-        bool MoveToNext();
-        void Close();
+        _observer = new AdapterObserver(this);
     }
+    public override IListAdapter Adapter
+    {
+        get => _adapter;
+        set
+        {
+            _adapter?.UnregisterDataSetObserver(_observer);
+            _adapter = value;
+            _adapter?.RegisterDataSetObserver(_observer);
+            _checked.Clear();
+            RebuildItems();
+        }
+    }
+    public ChoiceMode ChoiceMode { get; set; }
+    public bool IsItemChecked(int position) => _checked.TryGetValue(position, out var value) && value;
+    public void SetItemChecked(int position, bool value)
+    {
+        if (ChoiceMode == ChoiceMode.Single && value) { _checked.Clear(); }
+        _checked[position] = value;
+        ApplyChecked();
+    }
+    public void SetSelection(int position) => SelectedItemPosition = position;
+    public override bool PerformItemClick(View view, int position, long id)
+    {
+        if (ChoiceMode == ChoiceMode.Single) { SetItemChecked(position, true); }
+        else if (ChoiceMode == ChoiceMode.Multiple) { SetItemChecked(position, !IsItemChecked(position)); }
+        return base.PerformItemClick(view, position, id);
+    }
+    public View GetItemView(int position)
+    {
+        var index = position + _headers.Count;
+        return index >= 0 && index < ChildCount - _footers.Count ? GetChildAt(index) : null;
+    }
+    internal override int ItemViewPosition(View child)
+    {
+        var index = IndexOfChild(child);
+        return index < 0 ? InvalidPosition : index - _headers.Count;
+    }
+    public override void RequestLayout() => base.RequestLayout();
+    internal void RebuildItems()
+    {
+        for (var i = ChildCount - 1; i >= 0; i--) { base.RemoveViewAt(i); }
+        foreach (var header in _headers)
+        {
+            Detach(header);
+            base.AddView(header, -1, header.LayoutParametersOrNull ?? GenerateDefaultLayoutParams());
+        }
+        var adapter = _adapter;
+        var count = adapter?.Count ?? 0;
+        for (var position = 0; position < count; position++)
+        {
+            var view = adapter.GetView(position, null, this);
+            if (view == null) { continue; }
+            Detach(view);
+            base.AddView(view, -1, view.LayoutParametersOrNull ?? GenerateDefaultLayoutParams());
+        }
+        foreach (var footer in _footers)
+        {
+            Detach(footer);
+            base.AddView(footer, -1, footer.LayoutParametersOrNull ?? GenerateDefaultLayoutParams());
+        }
+        if (EmptyView != null) { EmptyView.Visibility = count == 0 ? ViewStates.Visible : ViewStates.Gone; }
+        ApplyChecked();
+    }
+    protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+    private static void Detach(View view)
+    {
+        if (view.Parent is ViewGroup parent)
+        {
+            if (parent is AbsListView list) { list.RemoveChildInternal(view); }
+            else { parent.RemoveView(view); }
+        }
+    }
+    private void RemoveChildInternal(View view)
+    {
+        var index = IndexOfChild(view);
+        if (index >= 0) { base.RemoveViewAt(index); }
+    }
+    private void ApplyChecked()
+    {
+        for (var position = 0; position < (_adapter?.Count ?? 0); position++)
+        {
+            if (GetItemView(position) is ICheckable checkable) { checkable.Checked = IsItemChecked(position); }
+        }
+    }
+    private sealed class AdapterObserver : DataSetObserver
+    {
+        private readonly AbsListView _list;
+        public AdapterObserver(AbsListView list) => _list = list;
+        public override void OnChanged() => _list.RebuildItems();
+        public override void OnInvalidated() => _list.RebuildItems();
+    }
+    public new class LayoutParams : ViewGroup.LayoutParams
+    {
+        public LayoutParams(int width, int height) : base(width, height) { }
+        public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+    }
+}
+public class ListView : AbsListView
+{
+    public ListView(Context context) : base(context) { }
+    public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 }

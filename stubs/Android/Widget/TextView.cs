@@ -14,1001 +14,394 @@ using Android.Views;
 using Android.Views.Accessibility;
 using Android.Views.InputMethods;
 using Java.Lang;
-
-namespace Android.Widget
+namespace Android.Widget;
+public class TextView : View
 {
-    public enum TextAlignmentGravity
+    private ICharSequence _text = new Java.Lang.String(string.Empty);
+    private ICharSequence _hint;
+    private ColorStateList _textColors = ColorStateList.ValueOf(Color.Black);
+    private ColorStateList _hintTextColors;
+    private IInputFilter[] _filters = new IInputFilter[0];
+    private readonly Drawable[] _compoundDrawables = new Drawable[4];
+    private int _selectionStart;
+    private int _selectionEnd;
+    public TextView(Context context) : base(context) { }
+    public TextView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+    public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+    public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+        : base(context, attrs, defStyleAttr, defStyleRes)
     {
-        None = 0,
+        if (attrs != null) { ApplyTextAttributes(attrs); }
     }
-
-    /// <summary>Shows text; keeps text, hint, colours, filters and raises before/on/after text-changed and editor-action events.</summary>
-    public class TextView : View
+    protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public string Text
     {
-        private ICharSequence _text = new Java.Lang.String(string.Empty);
-        private ICharSequence _hint;
-        private ColorStateList _textColors = ColorStateList.ValueOf(Color.Black);
-        private ColorStateList _hintTextColors;
-        private IInputFilter[] _filters = new IInputFilter[0];
-        private readonly List<ITextWatcher> _watchers = new List<ITextWatcher>();
-        private readonly Drawable[] _compoundDrawables = new Drawable[4];
-        private IOnEditorActionListener _editorActionListener;
-        private EventHandler<EditorActionEventArgs> _editorAction;
-        private int _selectionStart;
-        private int _selectionEnd;
-
-        public TextView(Context context)
-            : base(context)
-        {
-        }
-
-        public TextView(Context context, IAttributeSet attrs)
-            : this(context, attrs, 0)
-        {
-        }
-
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr)
-            : this(context, attrs, defStyleAttr, 0)
-        {
-        }
-
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
-            : base(context, attrs, defStyleAttr, defStyleRes)
-        {
-            if (attrs != null)
-            {
-                ApplyTextAttributes(attrs);
-            }
-        }
-
-        protected TextView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public string Text
-        {
-            get => _text?.ToString() ?? string.Empty;
-            set => SetText(value == null ? null : new Java.Lang.String(value), BufferType.Normal);
-        }
-
-        public ICharSequence TextFormatted
-        {
-            get => _text;
-            set => SetText(value, BufferType.Normal);
-        }
-
-        public IEditable EditableText => _text as IEditable;
-
-        public string Hint
-        {
-            get => _hint?.ToString();
-            set => HintFormatted = value == null ? null : new Java.Lang.String(value);
-        }
-
-        public virtual ICharSequence HintFormatted
-        {
-            get => _hint;
-            set => _hint = value;
-        }
-
-        public ColorStateList TextColors => _textColors;
-
-        public int CurrentTextColor => _textColors?.GetColorForState(GetDrawableState(), _textColors.DefaultColor) ?? Color.Black;
-
-        public ColorStateList HintTextColors => _hintTextColors;
-
-        public ColorStateList LinkTextColors { get; private set; }
-
-        public float TextSize { get; set; } = 14f * 2.625f;
-
-        public Typeface Typeface { get; set; } = Typeface.Default;
-
-        public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
-
-        public InputTypes InputType { get; set; }
-
-        public ImeAction ImeOptions { get; set; }
-
-        public ITransformationMethod TransformationMethod { get; set; }
-
-        public IMovementMethod MovementMethod { get; set; }
-
-        public IKeyListener KeyListener { get; set; }
-
-        public bool LinksClickable { get; set; } = true;
-
-        public Android.Text.Util.MatchOptions AutoLinkMask { get; set; }
-
-        public int MaxLines { get; private set; } = int.MaxValue;
-
-        public int MinLines { get; private set; }
-
-        public int LineCount => Math.Max(1, Text.Split('\n').Length);
-
-        public TextUtils.TruncateAt Ellipsize { get; set; }
-
-        public PaintFlags PaintFlags { get; set; }
-
-        public TextPaint Paint { get; } = new TextPaint();
-
-        public int CompoundDrawablePadding { get; set; }
-
-        public bool IsAllCaps { get; private set; }
-
-        public int SelectionStart => Math.Min(_selectionStart, Length());
-
-        public int SelectionEnd => Math.Min(_selectionEnd, Length());
-
-        public bool HasSelection => SelectionStart != SelectionEnd;
-
-        public float LineSpacingExtra { get; private set; }
-
-        public float LineSpacingMultiplier { get; private set; } = 1f;
-
-        public bool FreezesText { get; set; }
-
-        public int Length() => _text?.Length() ?? 0;
-
-        public void SetText(string text) => Text = text;
-
-        public void SetText(int resid) => Text = Resources.GetString(resid);
-
-        public void SetText(ICharSequence text, BufferType type)
-        {
-            var old = _text ?? new Java.Lang.String(string.Empty);
-            var newText = text ?? new Java.Lang.String(string.Empty);
-            newText = ApplyFilters(newText, old);
-            if (IsAllCaps)
-            {
-                newText = new Java.Lang.String(newText.ToString().ToUpperInvariant());
-            }
-            var oldLength = old.Length();
-            var newLength = newText.Length();
-            var beforeArgs = new TextChangedEventArgs(old, 0, oldLength, newLength);
-            foreach (var watcher in _watchers.ToList())
-            {
-                watcher.BeforeTextChanged(old, 0, oldLength, newLength);
-            }
-            BeforeTextChanged?.Invoke(this, beforeArgs);
-            if (this is EditText && !(newText is IEditable))
-            {
-                newText = new SpannableStringBuilder(newText);
-            }
-            _text = newText;
-            _selectionStart = _selectionEnd = this is EditText ? newLength : 0;
-            OnTextChanged(newText, 0, oldLength, newLength);
-            foreach (var watcher in _watchers.ToList())
-            {
-                watcher.OnTextChanged(newText, 0, oldLength, newLength);
-            }
-            TextChanged?.Invoke(this, new TextChangedEventArgs(newText, 0, oldLength, newLength));
-            var editable = newText as IEditable ?? new SpannableStringBuilder(newText);
-            foreach (var watcher in _watchers.ToList())
-            {
-                watcher.AfterTextChanged(editable);
-            }
-            AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
-        }
-
-        public void SetText(char[] text, int start, int len) => Text = new string(text, start, len);
-
-        public void Append(string text) => Text = Text + text;
-
-        public void Append(ICharSequence text) => Text = Text + text;
-
-        protected virtual void OnTextChanged(ICharSequence text, int start, int lengthBefore, int lengthAfter)
-        {
-        }
-
-        public void SetHint(int resid) => Hint = Resources.GetString(resid);
-
-        public void SetTextColor(Color color) => _textColors = ColorStateList.ValueOf(color);
-
-        public void SetTextColor(ColorStateList colors) => _textColors = colors ?? throw new Java.Lang.NullPointerException("colors");
-
-        public void SetHintTextColor(Color color) => _hintTextColors = ColorStateList.ValueOf(color);
-
-        public void SetHintTextColor(ColorStateList colors) => _hintTextColors = colors;
-
-        public void SetLinkTextColor(Color color) => LinkTextColors = ColorStateList.ValueOf(color);
-
-        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
-
-        public void SetTextAppearance(int resId)
-        {
-        }
-
-        public void SetTextAppearance(Context context, int resId) => SetTextAppearance(resId);
-
-        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
-
-        public void SetTypeface(Typeface tf) => Typeface = tf;
-
-        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
-
-        public void SetMinLines(int minLines) => MinLines = minLines;
-
-        public void SetLines(int lines)
-        {
-            MaxLines = lines;
-            MinLines = lines;
-        }
-
-        public void SetSingleLine() => SetSingleLine(true);
-
-        public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
-
-        public void SetAllCaps(bool allCaps) => IsAllCaps = allCaps;
-
-        public void SetLineSpacing(float add, float mult)
-        {
-            LineSpacingExtra = add;
-            LineSpacingMultiplier = mult;
-        }
-
-        public void SetRawInputType(InputTypes type) => InputType = type;
-
-        public void SetHorizontallyScrolling(bool whether)
-        {
-        }
-
-        public void SetFilters(IInputFilter[] filters) => _filters = filters ?? throw new IllegalArgumentException("filters");
-
-        public IInputFilter[] GetFilters() => _filters;
-
-        public void AddTextChangedListener(ITextWatcher watcher) => _watchers.Add(watcher);
-
-        public void RemoveTextChangedListener(ITextWatcher watcher) => _watchers.Remove(watcher);
-
-        public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
-
-        public event EventHandler<TextChangedEventArgs> TextChanged;
-
-        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-
-        public event EventHandler<EditorActionEventArgs> EditorAction
-        {
-            add
-            {
-                _editorAction += value;
-                _editorActionListener = null;
-            }
-            remove => _editorAction -= value;
-        }
-
-        public void SetOnEditorActionListener(IOnEditorActionListener l)
-        {
-            _editorAction = null;
-            _editorActionListener = l;
-        }
-
-        /// <summary>The keyboard's action key (Done, Next, Go, ...): the listener/EditorAction handlers run; when not handled, Next moves focus and Done hides the keyboard.</summary>
-        public virtual void OnEditorAction(ImeAction actionCode)
-        {
-            if (_editorActionListener != null)
-            {
-                if (_editorActionListener.OnEditorAction(this, actionCode, null))
-                {
-                    return;
-                }
-            }
-            else if (_editorAction != null)
-            {
-                var args = new EditorActionEventArgs(true, actionCode, null);
-                _editorAction(this, args);
-                if (args.Handled)
-                {
-                    return;
-                }
-            }
-            if (actionCode == ImeAction.Next && NextFocusForwardId != NoId)
-            {
-                RootView.FindViewById(NextFocusForwardId)?.RequestFocus();
-            }
-        }
-
-        public Drawable[] GetCompoundDrawables() => (Drawable[])_compoundDrawables.Clone();
-
-        public Drawable[] GetCompoundDrawablesRelative() => GetCompoundDrawables();
-
-        public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom)
-        {
-            _compoundDrawables[0] = left;
-            _compoundDrawables[1] = top;
-            _compoundDrawables[2] = right;
-            _compoundDrawables[3] = bottom;
-        }
-
-        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) => SetCompoundDrawables(left, top, right, bottom);
-
-        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) =>
-            SetCompoundDrawables(DrawableOrNull(left), DrawableOrNull(top), DrawableOrNull(right), DrawableOrNull(bottom));
-
-        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom) => SetCompoundDrawables(start, top, end, bottom);
-
-        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom) => SetCompoundDrawablesWithIntrinsicBounds(start, top, end, bottom);
-
-        public void SetError(string error, Drawable icon) => Error = error;
-
-        public string Error { get; set; }
-
-        internal override void InitializeAccessibilityNodeInfoInternal(AccessibilityNodeInfo info)
-        {
-            base.InitializeAccessibilityNodeInfoInternal(info);
-            info.Text = Text;
-        }
-
-        private Drawable DrawableOrNull(int id) => id == 0 ? null : Resources.GetDrawable(id);
-
-        private ICharSequence ApplyFilters(ICharSequence text, ICharSequence old)
-        {
-            foreach (var filter in _filters)
-            {
-                var replaced = filter.FilterFormatted(text, 0, text.Length(), new SpannableString(string.Empty), 0, 0);
-                if (replaced != null)
-                {
-                    text = replaced;
-                }
-            }
-            return text;
-        }
-
-        private void ApplyTextAttributes(IAttributeSet attrs)
-        {
-            var text = AttrString(attrs, "text");
-            if (text != null)
-            {
-                _text = new Java.Lang.String(text);
-            }
-            var hint = AttrString(attrs, "hint");
-            if (hint != null)
-            {
-                _hint = new Java.Lang.String(hint);
-            }
-            var color = AttrString(attrs, "textColor");
-            if (color != null && ResourceStore.TryParseColor(color, out var argb))
-            {
-                _textColors = ColorStateList.ValueOf(new Color(argb));
-            }
-            var hintColor = AttrString(attrs, "textColorHint");
-            if (hintColor != null && ResourceStore.TryParseColor(hintColor, out var hintArgb))
-            {
-                _hintTextColors = ColorStateList.ValueOf(new Color(hintArgb));
-            }
-            var size = AttrDimension(attrs, "textSize");
-            if (size != null)
-            {
-                TextSize = size.Value;
-            }
-            var inputType = AttrString(attrs, "inputType");
-            if (inputType != null)
-            {
-                InputType = ParseInputType(inputType);
-            }
-            var maxLength = AttrString(attrs, "maxLength");
-            if (maxLength != null && int.TryParse(maxLength, out var max))
-            {
-                _filters = new IInputFilter[] { new InputFilterLengthFilter(max) };
-            }
-            var maxLines = AttrString(attrs, "maxLines");
-            if (maxLines != null && int.TryParse(maxLines, out var lines))
-            {
-                MaxLines = lines;
-            }
-            if (AttrString(attrs, "singleLine") == "true" || AttrString(attrs, "lines") == "1")
-            {
-                MaxLines = 1;
-            }
-            if (AttrString(attrs, "textAllCaps") == "true")
-            {
-                IsAllCaps = true;
-                _text = new Java.Lang.String(_text.ToString().ToUpperInvariant());
-            }
-            var ime = AttrString(attrs, "imeOptions");
-            if (ime != null)
-            {
-                ImeOptions = ParseImeOptions(ime);
-            }
-            var style = AttrString(attrs, "textStyle");
-            if (style != null)
-            {
-                var typefaceStyle = TypefaceStyle.Normal;
-                if (style.Contains("bold"))
-                {
-                    typefaceStyle |= TypefaceStyle.Bold;
-                }
-                if (style.Contains("italic"))
-                {
-                    typefaceStyle |= TypefaceStyle.Italic;
-                }
-                Typeface = Typeface.Create(Typeface.Default, typefaceStyle);
-            }
-            var drawableLeft = attrs.GetAttributeValue(ResourceStore.AndroidNamespace, "drawableLeft") ?? attrs.GetAttributeValue(ResourceStore.AndroidNamespace, "drawableStart");
-            if (drawableLeft != null)
-            {
-                _compoundDrawables[0] = LayoutInflater.DrawableFromAttribute(Context, drawableLeft);
-            }
-            var drawableTop = attrs.GetAttributeValue(ResourceStore.AndroidNamespace, "drawableTop");
-            if (drawableTop != null)
-            {
-                _compoundDrawables[1] = LayoutInflater.DrawableFromAttribute(Context, drawableTop);
-            }
-            var drawableRight = attrs.GetAttributeValue(ResourceStore.AndroidNamespace, "drawableRight") ?? attrs.GetAttributeValue(ResourceStore.AndroidNamespace, "drawableEnd");
-            if (drawableRight != null)
-            {
-                _compoundDrawables[2] = LayoutInflater.DrawableFromAttribute(Context, drawableRight);
-            }
-            var gravity = AttrString(attrs, "gravity");
-            if (gravity != null)
-            {
-                Gravity = LinearLayout.ParseGravity(gravity);
-            }
-        }
-
-        internal static InputTypes ParseInputType(string value)
-        {
-            var result = InputTypes.Null;
-            foreach (var part in value.Split('|'))
-            {
-                switch (part.Trim())
-                {
-                    case "text": result |= InputTypes.ClassText; break;
-                    case "textCapCharacters": result |= InputTypes.ClassText | InputTypes.TextFlagCapCharacters; break;
-                    case "textCapWords": result |= InputTypes.ClassText | InputTypes.TextFlagCapWords; break;
-                    case "textCapSentences": result |= InputTypes.ClassText | InputTypes.TextFlagCapSentences; break;
-                    case "textMultiLine": result |= InputTypes.ClassText | InputTypes.TextFlagMultiLine; break;
-                    case "textNoSuggestions": result |= InputTypes.ClassText | InputTypes.TextFlagNoSuggestions; break;
-                    case "textUri": result |= InputTypes.ClassText | InputTypes.TextVariationUri; break;
-                    case "textEmailAddress": result |= InputTypes.ClassText | InputTypes.TextVariationEmailAddress; break;
-                    case "textPersonName": result |= InputTypes.ClassText | InputTypes.TextVariationPersonName; break;
-                    case "textPostalAddress": result |= InputTypes.ClassText | InputTypes.TextVariationPostalAddress; break;
-                    case "textPassword": result |= InputTypes.ClassText | InputTypes.TextVariationPassword; break;
-                    case "textVisiblePassword": result |= InputTypes.ClassText | InputTypes.TextVariationVisiblePassword; break;
-                    case "number": result |= InputTypes.ClassNumber; break;
-                    case "numberSigned": result |= InputTypes.ClassNumber | InputTypes.NumberFlagSigned; break;
-                    case "numberDecimal": result |= InputTypes.ClassNumber | InputTypes.NumberFlagDecimal; break;
-                    case "numberPassword": result |= InputTypes.ClassNumber | InputTypes.NumberVariationPassword; break;
-                    case "phone": result |= InputTypes.ClassPhone; break;
-                    case "date": result |= InputTypes.ClassDatetime | InputTypes.DatetimeVariationDate; break;
-                    case "time": result |= InputTypes.ClassDatetime | InputTypes.DatetimeVariationTime; break;
-                    case "datetime": result |= InputTypes.ClassDatetime; break;
-                }
-            }
-            return result;
-        }
-
-        private static ImeAction ParseImeOptions(string value)
-        {
-            var result = ImeAction.Unspecified;
-            foreach (var part in value.Split('|'))
-            {
-                switch (part.Trim())
-                {
-                    case "actionDone": result = ImeAction.Done; break;
-                    case "actionNext": result = ImeAction.Next; break;
-                    case "actionGo": result = ImeAction.Go; break;
-                    case "actionSearch": result = ImeAction.Search; break;
-                    case "actionSend": result = ImeAction.Send; break;
-                    case "actionPrevious": result = ImeAction.Previous; break;
-                    case "actionNone": result = ImeAction.None; break;
-                }
-            }
-            return result;
-        }
-
-        public interface IOnEditorActionListener : IJavaObject
-        {
-            bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e);
-        }
-
-        public class EditorActionEventArgs : EventArgs
-        {
-            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
-            {
-                Handled = handled;
-                ActionId = actionId;
-                Event = e;
-            }
-
-            public bool Handled { get; set; }
-            public ImeAction ActionId { get; }
-            public KeyEvent Event { get; }
-        }
-
-        public enum BufferType
-        {
-            Normal = 0,
-            Spannable = 1,
-            Editable = 2,
-        }
-
-        internal void SetSelectionInternal(int start, int end)
-        {
-            _selectionStart = start;
-            _selectionEnd = end;
-        }
+        get => _text?.ToString() ?? string.Empty;
+        set => SetText(value == null ? null : new Java.Lang.String(value), BufferType.Normal);
     }
-
-    /// <summary>An editable text field (focusable).</summary>
-    public class EditText : TextView
+    public ICharSequence TextFormatted
     {
-        public EditText(Context context)
-            : base(context)
-        {
-            Init();
-        }
-
-        public EditText(Context context, IAttributeSet attrs)
-            : this(context, attrs, 0)
-        {
-        }
-
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr)
-            : this(context, attrs, defStyleAttr, 0)
-        {
-        }
-
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
-            : base(context, attrs, defStyleAttr, defStyleRes)
-        {
-            Init(attrs);
-        }
-
-        protected EditText(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-            Init();
-        }
-
-        public void SetSelection(int index) => SetSelection(index, index);
-
-        public void SetSelection(int start, int stop)
-        {
-            if (start < 0 || start > Length() || stop < 0 || stop > Length())
-            {
-                throw new IndexOutOfBoundsException("setSpan (" + start + " ... " + stop + ") ends beyond length " + Length());
-            }
-            SetSelectionInternal(start, stop);
-        }
-
-        public void SelectAll() => SetSelectionInternal(0, Length());
-
-        public void ExtendSelection(int index) => SetSelectionInternal(SelectionStart, index);
-
-        private void Init(IAttributeSet attrs = null)
-        {
-            var focusableSet = attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "focusable") != null;
-            if (!focusableSet)
-            {
-                Focusable = true;
-                FocusableInTouchMode = true;
-            }
-            Clickable = true;
-            LongClickable = true;
-            if (InputType == InputTypes.Null && attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "inputType") == null)
-            {
-                InputType = InputTypes.ClassText;
-            }
-            if (!(TextFormatted is IEditable))
-            {
-                TextFormatted = new SpannableStringBuilder(TextFormatted);
-            }
-        }
+        get => _text;
+        set => SetText(value, BufferType.Normal);
     }
-
-    public class AutoCompleteTextView : EditText
+    public string Hint
     {
-        public AutoCompleteTextView(Context context)
-            : base(context)
-        {
-        }
-
-        public AutoCompleteTextView(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        public int Threshold { get; set; } = 2;
-
-        public void SetAdapter(IListAdapter adapter) => Adapter = adapter;
-
-        public IListAdapter Adapter { get; private set; }
+        get => _hint?.ToString();
+        set => HintFormatted = value == null ? null : new Java.Lang.String(value);
     }
-
-    /// <summary>A push button (focusable, clickable).</summary>
-    public class Button : TextView
+    public virtual ICharSequence HintFormatted
     {
-        public Button(Context context)
-            : base(context)
-        {
-            Init(null);
-        }
-
-        public Button(Context context, IAttributeSet attrs)
-            : this(context, attrs, 0)
-        {
-        }
-
-        public Button(Context context, IAttributeSet attrs, int defStyleAttr)
-            : this(context, attrs, defStyleAttr, 0)
-        {
-        }
-
-        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
-            : base(context, attrs, defStyleAttr, defStyleRes)
-        {
-            Init(attrs);
-        }
-
-        protected Button(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-            Init(null);
-        }
-
-        private void Init(IAttributeSet attrs)
-        {
-            if (attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "focusable") == null)
-            {
-                Focusable = true;
-            }
-            if (attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "clickable") == null)
-            {
-                Clickable = true;
-            }
-        }
+        get => _hint;
+        set => _hint = value;
     }
-
-    /// <summary>A two-state button: Checked, Toggle on click, CheckedChange.</summary>
-    public abstract class CompoundButton : Button, ICheckable
+    public ColorStateList TextColors => _textColors;
+    public float TextSize { get; set; } = 14f * 2.625f;
+    public Typeface Typeface { get; set; } = Typeface.Default;
+    public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
+    public InputTypes InputType { get; set; }
+    public ImeAction ImeOptions { get; set; }
+    public ITransformationMethod TransformationMethod { get; set; }
+    public int MaxLines { get; private set; } = int.MaxValue;
+    public PaintFlags PaintFlags { get; set; }
+    public TextPaint Paint { get; } = new TextPaint();
+    public bool IsAllCaps { get; private set; }
+    public int SelectionEnd => Math.Min(_selectionEnd, Length());
+    public int Length() => _text?.Length() ?? 0;
+    public void SetText(string text) => Text = text;
+    public void SetText(int resid) => Text = Resources.GetString(resid);
+    public void SetText(ICharSequence text, BufferType type)
     {
-        private bool _checked;
-        private bool _broadcasting;
-        private IOnCheckedChangeListener _listener;
-        private EventHandler<CheckedChangeEventArgs> _checkedChange;
-
-        protected CompoundButton(Context context)
-            : base(context)
-        {
-        }
-
-        protected CompoundButton(Context context, IAttributeSet attrs)
-            : this(context, attrs, 0)
-        {
-        }
-
-        protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr)
-            : this(context, attrs, defStyleAttr, 0)
-        {
-        }
-
-        protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
-            : base(context, attrs, defStyleAttr, defStyleRes)
-        {
-            if (attrs != null)
-            {
-                _checked = AttrString(attrs, "checked") == "true";
-                var button = attrs.GetAttributeValue(ResourceStore.AndroidNamespace, "button");
-                if (button != null)
-                {
-                    ButtonDrawable = LayoutInflater.DrawableFromAttribute(Context, button);
-                }
-            }
-        }
-
-        protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public virtual bool Checked
-        {
-            get => _checked;
-            set
-            {
-                if (_checked == value)
-                {
-                    return;
-                }
-                _checked = value;
-                RefreshDrawableState();
-                if (_broadcasting)
-                {
-                    return;
-                }
-                _broadcasting = true;
-                try
-                {
-                    _listener?.OnCheckedChanged(this, value);
-                    _checkedChange?.Invoke(this, new CheckedChangeEventArgs(this, value));
-                }
-                finally
-                {
-                    _broadcasting = false;
-                }
-            }
-        }
-
-        public Drawable ButtonDrawable { get; private set; }
-
-        public ColorStateList ButtonTintList { get; set; }
-
-        public virtual void Toggle() => Checked = !Checked;
-
-        public override bool PerformClick()
-        {
-            Toggle();
-            var handled = base.PerformClick();
-            return handled;
-        }
-
-        public void SetButtonDrawable(Drawable drawable) => ButtonDrawable = drawable;
-
-        public void SetButtonDrawable(int resId) => ButtonDrawable = resId == 0 ? null : Resources.GetDrawable(resId);
-
-        public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener)
-        {
-            _checkedChange = null;
-            _listener = listener;
-        }
-
-        public event EventHandler<CheckedChangeEventArgs> CheckedChange
-        {
-            add
-            {
-                _listener = null;
-                _checkedChange += value;
-            }
-            remove => _checkedChange -= value;
-        }
-
-        internal override void AddDrawableStates(List<int> states)
-        {
-            if (_checked)
-            {
-                states.Add(Android.Resource.Attribute.StateChecked);
-            }
-        }
-
-        internal override void InitializeAccessibilityNodeInfoInternal(AccessibilityNodeInfo info)
-        {
-            base.InitializeAccessibilityNodeInfoInternal(info);
-            info.Checkable = true;
-            info.Checked = _checked;
-        }
-
-        public interface IOnCheckedChangeListener : IJavaObject
-        {
-            void OnCheckedChanged(CompoundButton buttonView, bool isChecked);
-        }
-
-        public class CheckedChangeEventArgs : EventArgs
-        {
-            public CheckedChangeEventArgs(bool isChecked)
-            {
-                IsChecked = isChecked;
-            }
-
-            public CheckedChangeEventArgs(CompoundButton buttonView, bool isChecked)
-            {
-                ButtonView = buttonView;
-                IsChecked = isChecked;
-            }
-
-            public CompoundButton ButtonView { get; }
-            public bool IsChecked { get; }
-        }
+        var old = _text ?? new Java.Lang.String(string.Empty);
+        var newText = text ?? new Java.Lang.String(string.Empty);
+        newText = ApplyFilters(newText, old);
+        if (IsAllCaps) { newText = new Java.Lang.String(newText.ToString().ToUpperInvariant()); }
+        var oldLength = old.Length();
+        var newLength = newText.Length();
+        var beforeArgs = new TextChangedEventArgs(old, 0, oldLength, newLength);
+        BeforeTextChanged?.Invoke(this, beforeArgs);
+        if (this is EditText && !(newText is IEditable)) { newText = new SpannableStringBuilder(newText); }
+        _text = newText;
+        _selectionStart = _selectionEnd = this is EditText ? newLength : 0;
+        OnTextChanged(newText, 0, oldLength, newLength);
+        TextChanged?.Invoke(this, new TextChangedEventArgs(newText, 0, oldLength, newLength));
+        var editable = newText as IEditable ?? new SpannableStringBuilder(newText);
+        AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
     }
-
-    public interface ICheckable : IJavaObject
+    public void SetText(char[] text, int start, int len) => Text = new string(text, start, len);
+    public void Append(string text) => Text = Text + text;
+    public void Append(ICharSequence text) => Text = Text + text;
+    protected virtual void OnTextChanged(ICharSequence text, int start, int lengthBefore, int lengthAfter) { }
+    public void SetTextColor(Color color) => _textColors = ColorStateList.ValueOf(color);
+    public void SetTextColor(ColorStateList colors) => _textColors = colors ?? throw new Java.Lang.NullPointerException("colors");
+    public void SetHintTextColor(Color color) => _hintTextColors = ColorStateList.ValueOf(color);
+    public void SetHintTextColor(ColorStateList colors) => _hintTextColors = colors;
+    public void SetTextSize(ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
+    public void SetTextAppearance(int resId) { }
+    public void SetTextAppearance(Context context, int resId) => SetTextAppearance(resId);
+    public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
+    public void SetTypeface(Typeface tf) => Typeface = tf;
+    public void SetSingleLine() => SetSingleLine(true);
+    public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
+    public void SetFilters(IInputFilter[] filters) => _filters = filters ?? throw new IllegalArgumentException("filters");
+    public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
+    public event EventHandler<TextChangedEventArgs> TextChanged;
+    public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
+    public event EventHandler<EditorActionEventArgs> EditorAction;
+    public virtual void OnEditorAction(ImeAction actionCode)
     {
-        bool Checked { get; set; }
-        void Toggle();
+        if (EditorAction != null)
+        {
+            var args = new EditorActionEventArgs(true, actionCode, null);
+            EditorAction(this, args);
+            if (args.Handled) { return; }
+        }
+        if (actionCode == ImeAction.Next && NextFocusForwardId != NoId) { RootView.FindViewById(NextFocusForwardId)?.RequestFocus(); }
     }
-
-    public class CheckBox : CompoundButton
+    public Drawable[] GetCompoundDrawables() => (Drawable[])_compoundDrawables.Clone();
+    public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom)
     {
-        public CheckBox(Context context)
-            : base(context)
-        {
-        }
-
-        public CheckBox(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr)
-            : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
+        _compoundDrawables[0] = left;
+        _compoundDrawables[1] = top;
+        _compoundDrawables[2] = right;
+        _compoundDrawables[3] = bottom;
     }
-
-    /// <summary>A radio button: a click only checks it; a RadioGroup parent unchecks the others.</summary>
-    public class RadioButton : CompoundButton
+    public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) => SetCompoundDrawables(left, top, right, bottom);
+    public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) =>
+        SetCompoundDrawables(DrawableOrNull(left), DrawableOrNull(top), DrawableOrNull(right), DrawableOrNull(bottom));
+    public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom) => SetCompoundDrawables(start, top, end, bottom);
+    public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom) => SetCompoundDrawablesWithIntrinsicBounds(start, top, end, bottom);
+    public string Error { get; set; }
+    internal override void InitializeAccessibilityNodeInfoInternal(AccessibilityNodeInfo info)
     {
-        public RadioButton(Context context)
-            : base(context)
-        {
-        }
-
-        public RadioButton(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
-        public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr)
-            : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public override void Toggle()
-        {
-            if (!Checked)
-            {
-                base.Toggle();
-            }
-        }
-
-        public override bool Checked
-        {
-            get => base.Checked;
-            set
-            {
-                var changed = base.Checked != value;
-                base.Checked = value;
-                if (changed && value && Parent is RadioGroup group)
-                {
-                    group.OnChildChecked(this);
-                }
-            }
-        }
+        base.InitializeAccessibilityNodeInfoInternal(info);
+        info.Text = Text;
     }
-
-    public class Switch : CompoundButton
+    private Drawable DrawableOrNull(int id) => id == 0 ? null : Resources.GetDrawable(id);
+    private ICharSequence ApplyFilters(ICharSequence text, ICharSequence old)
     {
-        public Switch(Context context)
-            : base(context)
+        foreach (var filter in _filters)
         {
+            var replaced = filter.FilterFormatted(text, 0, text.Length(), new SpannableStringBuilder(), 0, 0);
+            if (replaced != null) { text = replaced; }
         }
-
-        public Switch(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-            TextOn = AttrString(attrs, "textOn");
-            TextOff = AttrString(attrs, "textOff");
-        }
-
-        protected Switch(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public string TextOn { get; set; }
-        public string TextOff { get; set; }
-        public bool ShowText { get; set; }
-        public ColorStateList ThumbTintList { get; set; }
-        public ColorStateList TrackTintList { get; set; }
+        return text;
     }
-
-    public class ToggleButton : CompoundButton
+    private void ApplyTextAttributes(IAttributeSet attrs)
     {
-        public ToggleButton(Context context)
-            : base(context)
-        {
-        }
-
-        public ToggleButton(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-            TextOn = AttrString(attrs, "textOn");
-            TextOff = AttrString(attrs, "textOff");
-        }
-
-        protected ToggleButton(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public string TextOn { get; set; }
-        public string TextOff { get; set; }
+        var text = AttrString(attrs, "text");
+        if (text != null) { _text = new Java.Lang.String(text); }
+        var hint = AttrString(attrs, "hint");
+        if (hint != null) { _hint = new Java.Lang.String(hint); }
+        var inputType = AttrString(attrs, "inputType");
+        if (inputType != null) { InputType = ParseInputType(inputType); }
+        if (int.TryParse(AttrString(attrs, "maxLength"), out var max)) { _filters = new IInputFilter[] { new InputFilterLengthFilter(max) }; }
+        var ime = AttrString(attrs, "imeOptions");
+        if (ime != null) { ImeOptions = ParseImeOptions(ime); }
     }
-
-    public class CheckedTextView : TextView, ICheckable
+    internal static InputTypes ParseInputType(string value)
     {
-        private bool _checked;
-
-        public CheckedTextView(Context context)
-            : base(context)
+        var map = new Dictionary<string, InputTypes> { ["text"] = InputTypes.ClassText, ["textMultiLine"] = InputTypes.ClassText | InputTypes.TextFlagMultiLine, ["textEmailAddress"] = InputTypes.ClassText | InputTypes.TextVariationEmailAddress, ["textPersonName"] = InputTypes.ClassText | InputTypes.TextVariationPersonName, ["textPostalAddress"] = InputTypes.ClassText | InputTypes.TextVariationPostalAddress, ["textPassword"] = InputTypes.ClassText | InputTypes.TextVariationPassword, ["number"] = InputTypes.ClassNumber, ["numberDecimal"] = InputTypes.ClassNumber | InputTypes.NumberFlagDecimal, ["phone"] = InputTypes.ClassPhone };
+        return value.Split('|').Aggregate(InputTypes.Null, (r, p) => r | (map.TryGetValue(p.Trim(), out var t) ? t : InputTypes.Null));
+    }
+    private static ImeAction ParseImeOptions(string value) => value.Contains("actionDone") ? ImeAction.Done : value.Contains("actionNext") ? ImeAction.Next : value.Contains("actionSearch") ? ImeAction.Search : value.Contains("actionGo") ? ImeAction.Go : ImeAction.Unspecified;
+    public class EditorActionEventArgs : EventArgs
+    {
+        public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
         {
+            Handled = handled;
+            ActionId = actionId;
+            Event = e;
         }
-
-        public CheckedTextView(Context context, IAttributeSet attrs)
-            : this(context, attrs, 0)
-        {
-        }
-
-        public CheckedTextView(Context context, IAttributeSet attrs, int defStyleAttr)
-            : base(context, attrs, defStyleAttr)
-        {
-            if (attrs != null)
-            {
-                _checked = AttrString(attrs, "checked") == "true";
-            }
-        }
-
-        protected CheckedTextView(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public bool Checked
-        {
-            get => _checked;
-            set
-            {
-                _checked = value;
-                RefreshDrawableState();
-            }
-        }
-
-        public Drawable CheckMarkDrawable { get; private set; }
-
-        public void Toggle() => Checked = !Checked;
-
-        public void SetCheckMarkDrawable(int resId) => CheckMarkDrawable = resId == 0 ? null : Resources.GetDrawable(resId);
-
-        public void SetCheckMarkDrawable(Drawable d) => CheckMarkDrawable = d;
-
-        internal override void AddDrawableStates(List<int> states)
-        {
-            if (_checked)
-            {
-                states.Add(Android.Resource.Attribute.StateChecked);
-            }
-        }
-
-        internal override void InitializeAccessibilityNodeInfoInternal(AccessibilityNodeInfo info)
-        {
-            base.InitializeAccessibilityNodeInfoInternal(info);
-            info.Checkable = true;
-            info.Checked = _checked;
-        }
+        public bool Handled { get; set; }
+        public ImeAction ActionId { get; }
+        public KeyEvent Event { get; }
+    }
+    public enum BufferType
+    {
+        Normal = 0,
+        Spannable = 1,
+        Editable = 2,
+    }
+    internal void SetSelectionInternal(int start, int end)
+    {
+        _selectionStart = start;
+        _selectionEnd = end;
     }
 }
-
-namespace Android.Text.Util
+public class EditText : TextView
 {
-    [Flags]
-    public enum MatchOptions
+    public EditText(Context context)
+        : base(context)
     {
-        None = 0,
-        WebUrls = 1,
-        EmailAddresses = 2,
-        PhoneNumbers = 4,
-        MapAddresses = 8,
-        All = 15,
+        Init();
+    }
+    public EditText(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+    public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+    public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+        : base(context, attrs, defStyleAttr, defStyleRes)
+    {
+        Init(attrs);
+    }
+    protected EditText(IntPtr javaReference, JniHandleOwnership transfer)
+        : base(javaReference, transfer)
+    {
+        Init();
+    }
+    public void SetSelection(int index) => SetSelection(index, index);
+    public void SetSelection(int start, int stop)
+    {
+        if (start < 0 || start > Length() || stop < 0 || stop > Length())
+        {
+            throw new IndexOutOfBoundsException("setSpan (" + start + " ... " + stop + ") ends beyond length " + Length());
+        }
+        SetSelectionInternal(start, stop);
+    }
+    private void Init(IAttributeSet attrs = null)
+    {
+        var focusableSet = attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "focusable") != null;
+        if (!focusableSet)
+        {
+            Focusable = true;
+            FocusableInTouchMode = true;
+        }
+        Clickable = true;
+        LongClickable = true;
+        if (InputType == InputTypes.Null && attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "inputType") == null)
+        {
+            InputType = InputTypes.ClassText;
+        }
+        if (!(TextFormatted is IEditable)) { TextFormatted = new SpannableStringBuilder(TextFormatted); }
     }
 }
-
-namespace Java.Lang
+public class Button : TextView
 {
-    public class IndexOutOfBoundsException : RuntimeException
+    public Button(Context context)
+        : base(context)
     {
-        public IndexOutOfBoundsException(string message)
-            : base(message)
+        Init(null);
+    }
+    public Button(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+    public Button(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+    public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+        : base(context, attrs, defStyleAttr, defStyleRes)
+    {
+        Init(attrs);
+    }
+    protected Button(IntPtr javaReference, JniHandleOwnership transfer)
+        : base(javaReference, transfer)
+    {
+        Init(null);
+    }
+    private void Init(IAttributeSet attrs)
+    {
+        if (attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "focusable") == null) { Focusable = true; }
+        if (attrs?.GetAttributeValue(ResourceStore.AndroidNamespace, "clickable") == null) { Clickable = true; }
+    }
+}
+public abstract class CompoundButton : Button, ICheckable
+{
+    private bool _checked;
+    private bool _broadcasting;
+    private EventHandler<CheckedChangeEventArgs> _checkedChange;
+    protected CompoundButton(Context context) : base(context) { }
+    protected CompoundButton(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+    protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+    protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+        : base(context, attrs, defStyleAttr, defStyleRes)
+    {
+        if (attrs != null)
         {
+            _checked = AttrString(attrs, "checked") == "true";
+            var button = attrs.GetAttributeValue(ResourceStore.AndroidNamespace, "button");
+            if (button != null) { ButtonDrawable = LayoutInflater.DrawableFromAttribute(Context, button); }
         }
+    }
+    protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public virtual bool Checked
+    {
+        get => _checked;
+        set
+        {
+            if (_checked == value) { return; }
+            _checked = value;
+            RefreshDrawableState();
+            if (_broadcasting) { return; }
+            _broadcasting = true;
+            try
+            {
+                _checkedChange?.Invoke(this, new CheckedChangeEventArgs(this, value));
+            }
+            finally
+            {
+                _broadcasting = false;
+            }
+        }
+    }
+    public Drawable ButtonDrawable { get; private set; }
+    public virtual void Toggle() => Checked = !Checked;
+    public override bool PerformClick()
+    {
+        Toggle();
+        var handled = base.PerformClick();
+        return handled;
+    }
+    public void SetButtonDrawable(Drawable drawable) => ButtonDrawable = drawable;
+    public void SetButtonDrawable(int resId) => ButtonDrawable = resId == 0 ? null : Resources.GetDrawable(resId);
+    public event EventHandler<CheckedChangeEventArgs> CheckedChange
+    {
+        add => _checkedChange += value;
+        remove => _checkedChange -= value;
+    }
+    internal override void AddDrawableStates(List<int> states)
+    {
+        if (_checked) { states.Add(Android.Resource.Attribute.StateChecked); }
+    }
+    internal override void InitializeAccessibilityNodeInfoInternal(AccessibilityNodeInfo info)
+    {
+        base.InitializeAccessibilityNodeInfoInternal(info);
+        info.Checkable = true;
+        info.Checked = _checked;
+    }
+    public class CheckedChangeEventArgs : EventArgs
+    {
+        public CheckedChangeEventArgs(bool isChecked) => IsChecked = isChecked;
+        public CheckedChangeEventArgs(CompoundButton buttonView, bool isChecked)
+        {
+            ButtonView = buttonView;
+            IsChecked = isChecked;
+        }
+        public CompoundButton ButtonView { get; }
+        public bool IsChecked { get; }
+    }
+}
+public interface ICheckable : IJavaObject
+{
+    bool Checked { get; set; }
+    void Toggle();
+}
+public class CheckBox : CompoundButton
+{
+    public CheckBox(Context context) : base(context) { }
+    public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+}
+public class RadioButton : CompoundButton
+{
+    public RadioButton(Context context) : base(context) { }
+    public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public override void Toggle()
+    {
+        if (!Checked) { base.Toggle(); }
+    }
+}
+public class ToggleButton : CompoundButton
+{
+    public ToggleButton(Context context) : base(context) { }
+    public ToggleButton(Context context, IAttributeSet attrs)
+        : base(context, attrs)
+    {
+        TextOn = AttrString(attrs, "textOn");
+        TextOff = AttrString(attrs, "textOff");
+    }
+    protected ToggleButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public string TextOn { get; set; }
+    public string TextOff { get; set; }
+}
+public class CheckedTextView : TextView, ICheckable
+{
+    private bool _checked;
+    public CheckedTextView(Context context) : base(context) { }
+    public CheckedTextView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+    public CheckedTextView(Context context, IAttributeSet attrs, int defStyleAttr)
+        : base(context, attrs, defStyleAttr)
+    {
+        if (attrs != null) { _checked = AttrString(attrs, "checked") == "true"; }
+    }
+    protected CheckedTextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public bool Checked
+    {
+        get => _checked;
+        set
+        {
+            _checked = value;
+            RefreshDrawableState();
+        }
+    }
+    public Drawable CheckMarkDrawable { get; private set; }
+    public void Toggle() => Checked = !Checked;
+    public void SetCheckMarkDrawable(int resId) => CheckMarkDrawable = resId == 0 ? null : Resources.GetDrawable(resId);
+    public void SetCheckMarkDrawable(Drawable d) => CheckMarkDrawable = d;
+    internal override void AddDrawableStates(List<int> states)
+    {
+        if (_checked) { states.Add(Android.Resource.Attribute.StateChecked); }
+    }
+    internal override void InitializeAccessibilityNodeInfoInternal(AccessibilityNodeInfo info)
+    {
+        base.InitializeAccessibilityNodeInfoInternal(info);
+        info.Checkable = true;
+        info.Checked = _checked;
     }
 }

@@ -5,9 +5,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Adapters.Checkout
 {
-    /// <summary>
-    /// A payment option backed by a payment of the order (possibly with no amount yet).
-    /// </summary>
+    /// <summary>A payment option backed by a payment of the order (possibly with no amount yet).</summary>
     public abstract class PaymentMethodOption : MvxNotifyPropertyChanged, IPaymentOption
     {
         protected PaymentMethodOption(string description, PaymentMethod payment, Type viewModelType)
@@ -18,22 +16,10 @@ namespace AppCore.ViewModels.Adapters.Checkout
         }
 
         public string Description { get; }
-
-        /// <summary>
-        /// The payment the order is submitted with; null while the option carries no amount.
-        /// </summary>
         public PaymentMethod Payment { get; }
-
         public decimal Amount => Payment?.Amount ?? 0m;
-
-        public bool IsApplied => Payment != null && Payment.Amount > 0;
-
-        public string AmountDescription => IsApplied ? Amount.ToString("C", CultureInfo.GetCultureInfo("en-US")) : string.Empty;
-
-        public string AmountText => AmountDescription;
-
+        public string AmountText => Amount > 0 ? Amount.ToString("C", CultureInfo.GetCultureInfo("en-US")) : string.Empty;
         public Type ViewModelType { get; }
-
         public override string ToString() => Description;
     }
 }

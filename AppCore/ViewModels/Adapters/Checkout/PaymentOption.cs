@@ -3,9 +3,7 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Adapters.Checkout
 {
-    /// <summary>
-    /// A way to add a payment (new card, gift card, pay in store, external): choosing it opens its screen.
-    /// </summary>
+    /// <summary>A way to add a payment (new card, gift card, pay in store, external): choosing it opens its screen.</summary>
     public class PaymentOption : MvxNotifyPropertyChanged, IPaymentOption
     {
         public PaymentOption(string description, Type viewModelType)
@@ -15,17 +13,8 @@ namespace AppCore.ViewModels.Adapters.Checkout
         }
 
         public string Description { get; }
-
-        public string AmountDescription => string.Empty;
-
-        public string AmountText => AmountDescription;
-
-        public decimal Amount => 0m;
-
-        public bool IsApplied => false;
-
+        public string AmountText => string.Empty;
         public Type ViewModelType { get; }
-
         public override string ToString() => Description;
     }
 }

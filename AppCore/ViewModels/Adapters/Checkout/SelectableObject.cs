@@ -2,9 +2,7 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Adapters.Checkout
 {
-    /// <summary>
-    /// An item of a list with its selected state (e.g. a saved delivery address).
-    /// </summary>
+    /// <summary>An item of a list with its selected state (e.g. a saved delivery address).</summary>
     public class SelectableObject<T> : MvxNotifyPropertyChanged
     {
         private bool _isSelected;
@@ -16,13 +14,7 @@ namespace AppCore.ViewModels.Adapters.Checkout
         }
 
         public T Item { get; }
-
-        public bool IsSelected
-        {
-            get => _isSelected;
-            set => SetProperty(ref _isSelected, value);
-        }
-
+        public bool IsSelected { get => _isSelected; set => SetProperty(ref _isSelected, value); }
         public override string ToString() => Item?.ToString();
     }
 }

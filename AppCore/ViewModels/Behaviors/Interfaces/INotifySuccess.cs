@@ -2,10 +2,7 @@ using System;
 
 namespace AppCore.ViewModels.Behaviors.Interfaces
 {
-    /// <summary>
-    /// A view model that tells its view when its main action succeeded (the view then shows its
-    /// confirmation).
-    /// </summary>
+    /// <summary>A view model that tells its view when its main action succeeded (the view then shows its confirmation).</summary>
     public interface INotifySuccess
     {
         event EventHandler OnNotifySuccess;

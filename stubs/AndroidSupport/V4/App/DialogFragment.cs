@@ -3,48 +3,20 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.App
 {
-    using View = Android.Views.View;
-
-    /// <summary>
-    /// Creates its dialog (OnCreateDialog) when its view would be created, shows it on start and
-    /// removes itself from its manager when the dialog is dismissed.
-    /// </summary>
     public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
     {
-        public const int StyleNormal = 0;
-        public const int StyleNoTitle = 1;
-        public const int StyleNoFrame = 2;
-        public const int StyleNoInput = 3;
-
-        private bool _cancelable = true;
-        private bool _dismissed = true;
-        private bool _shownByMe;
-        private bool _viewDestroyed;
+        private bool _cancelable = true, _dismissed = true, _viewDestroyed;
         private int _backStackId = -1;
-
-        public DialogFragment()
-        {
-        }
-
-        protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
 
         public Dialog Dialog { get; private set; }
 
-        public bool ShowsDialog { get; set; } = true;
-
-        public int Theme { get; private set; }
-
         public bool Cancelable
         {
-            get { return _cancelable; }
+            get => _cancelable;
             set
             {
                 _cancelable = value;
@@ -52,154 +24,72 @@ namespace Android.Support.V4.App
             }
         }
 
-        public void SetStyle(int style, int theme)
-        {
-            Theme = theme;
-        }
-
         public virtual void Show(FragmentManager manager, string tag)
         {
             _dismissed = false;
-            _shownByMe = true;
             manager.BeginTransaction().Add(this, tag).Commit();
         }
 
         public virtual int Show(FragmentTransaction transaction, string tag)
         {
-            _dismissed = false;
-            _shownByMe = true;
-            transaction.Add(this, tag);
-            _viewDestroyed = false;
-            _backStackId = transaction.Commit();
-            return _backStackId;
+            _dismissed = _viewDestroyed = false;
+            return _backStackId = transaction.Add(this, tag).Commit();
         }
 
-        public void ShowNow(FragmentManager manager, string tag)
-        {
-            _dismissed = false;
-            _shownByMe = true;
-            manager.BeginTransaction().Add(this, tag).CommitNow();
-        }
-
-        public virtual void Dismiss()
-        {
-            DismissInternal(false);
-        }
+        public virtual void Dismiss() => DismissAllowingStateLoss();
 
         public virtual void DismissAllowingStateLoss()
-        {
-            DismissInternal(true);
-        }
-
-        private void DismissInternal(bool allowStateLoss)
         {
             if (_dismissed)
             {
                 return;
             }
-            _dismissed = true;
-            _shownByMe = false;
-            if (Dialog != null)
-            {
-                Dialog.Dismiss();
-            }
-            _viewDestroyed = true;
-            var manager = FragmentManager;
-            if (manager == null)
-            {
-                return;
-            }
+            _dismissed = _viewDestroyed = true;
+            Dialog?.Dismiss();
             if (_backStackId >= 0)
             {
-                manager.PopBackStack(_backStackId, FragmentManager.PopBackStackInclusive);
+                FragmentManager?.PopBackStack(_backStackId, FragmentManager.PopBackStackInclusive);
                 _backStackId = -1;
             }
             else
             {
-                var transaction = manager.BeginTransaction();
-                transaction.Remove(this);
-                if (allowStateLoss)
-                {
-                    transaction.CommitAllowingStateLoss();
-                }
-                else
-                {
-                    transaction.Commit();
-                }
+                FragmentManager?.BeginTransaction().Remove(this).Commit();
             }
         }
 
-        public virtual Dialog OnCreateDialog(Bundle savedInstanceState)
-        {
-            return new Dialog(Activity, Theme);
-        }
-
-        public virtual void OnCancel(IDialogInterface dialog)
-        {
-        }
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
+        public virtual void OnCancel(IDialogInterface dialog) { }
 
         public virtual void OnDismiss(IDialogInterface dialog)
         {
             if (!_viewDestroyed)
             {
-                DismissInternal(true);
+                DismissAllowingStateLoss();
             }
         }
 
-        public override LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState)
+        internal override LayoutInflater GetLayoutInflater()
         {
-            if (!ShowsDialog)
+            if (_containerId != 0)
             {
-                return base.OnGetLayoutInflater(savedInstanceState);
+                return base.GetLayoutInflater();
             }
-            if (Dialog == null)
-            {
-                Dialog = OnCreateDialog(savedInstanceState);
-            }
-            return LayoutInflater.From(Dialog?.Context ?? Activity);
-        }
-
-        public override void OnAttach(Context context)
-        {
-            base.OnAttach(context);
-            if (!_shownByMe)
-            {
-                _dismissed = false;
-            }
-        }
-
-        public override void OnDetach()
-        {
-            base.OnDetach();
-            if (!_shownByMe && !_dismissed)
-            {
-                _dismissed = true;
-            }
-        }
-
-        public override void OnCreate(Bundle savedInstanceState)
-        {
-            base.OnCreate(savedInstanceState);
-            ShowsDialog = _containerId == 0 && ShowsDialog;
+            Dialog = Dialog ?? OnCreateDialog(null);
+            return LayoutInflater.From(Dialog.Context ?? Activity);
         }
 
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);
-            if (!ShowsDialog || Dialog == null)
+            if (Dialog == null)
             {
                 return;
             }
-            var view = View;
-            if (view != null)
+            if (View != null)
             {
-                if (view.Parent != null)
-                {
-                    throw new Java.Lang.IllegalStateException("DialogFragment can not be attached to a container view");
-                }
-                Dialog.SetContentView(view);
+                Dialog.SetContentView(View);
             }
-            Dialog.SetOwnerActivity(Activity);
+            Dialog.OwnerActivity = Activity;
             Dialog.SetCancelable(_cancelable);
             Dialog.SetOnCancelListener(this);
             Dialog.SetOnDismissListener(this);
@@ -224,10 +114,10 @@ namespace Android.Support.V4.App
         public override void OnDestroyView()
         {
             base.OnDestroyView();
-            if (Dialog != null)
+            var dialog = Dialog;
+            if (dialog != null)
             {
                 _viewDestroyed = true;
-                var dialog = Dialog;
                 Dialog = null;
                 dialog.Dismiss();
             }

@@ -3,147 +3,65 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
 namespace Android.Support.V7.App
 {
-    /// <summary>A framework Dialog with AppCompat theming (none here).</summary>
     public class AppCompatDialog : Dialog
     {
-        public AppCompatDialog(Context context)
-            : base(context)
-        {
-        }
-
-        public AppCompatDialog(Context context, int theme)
-            : base(context, theme)
-        {
-        }
-
-        protected AppCompatDialog(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public bool SupportRequestWindowFeature(int featureId)
-        {
-            return true;
-        }
+        public AppCompatDialog(Context context, int theme) : base(context, theme) { }
     }
 
     /// <summary>
-    /// An alert dialog built by its Builder. Its content view is a vertical LinearLayout holding the
-    /// title, the message, the custom view, the single-choice list and a bar of the three Buttons
-    /// (ids android.R.id.button3/2/1 = neutral, negative, positive; a button without text is Gone).
-    /// A button click runs the builder's handler and dismisses the dialog, unless the app has set its
-    /// own click handler on that button (as on Android, where that replaces the built-in one).
+    /// The content view is a vertical LinearLayout: custom title, custom view, single-choice ListView and a bar of
+    /// Buttons (android:id/button3, button2, button1 = neutral, negative, positive; Gone without text). A button click runs
+    /// the builder's handler and dismisses, unless the app set its own click handler on it (which replaces that, as on Android).
     /// </summary>
     public class AlertDialog : AppCompatDialog
     {
         private readonly Dictionary<int, Button> _buttons = new Dictionary<int, Button>();
 
-        internal AlertDialog(Context context, int theme)
-            : base(context, theme)
-        {
-        }
+        internal AlertDialog(Context context, int theme) : base(context, theme) { }
 
-        protected AlertDialog(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
+        public Button GetButton(int whichButton) => _buttons.TryGetValue(whichButton, out var button) ? button : null;
 
-        public ListView ListView { get; private set; }
-
-        public Button GetButton(int whichButton)
+        internal void Build(Builder b)
         {
-            return _buttons.TryGetValue(whichButton, out var button) ? button : null;
-        }
-
-        internal void Build(Builder builder)
-        {
-            var context = Context;
-            var root = new LinearLayout(context) { Orientation = Orientation.Vertical };
-            if (builder.CustomTitle != null)
+            var root = new LinearLayout(Context) { Orientation = Orientation.Vertical };
+            foreach (var view in new[] { b.CustomTitle, b.View })
             {
-                Detach(builder.CustomTitle);
-                root.AddView(builder.CustomTitle);
-            }
-            else if (!string.IsNullOrEmpty(builder.Title))
-            {
-                root.AddView(new TextView(context) { Id = Android.Resource.Id.Title, Text = builder.Title });
-                SetTitle(builder.Title);
-            }
-            if (!string.IsNullOrEmpty(builder.Message))
-            {
-                root.AddView(new TextView(context) { Id = Android.Resource.Id.Message, Text = builder.Message });
-            }
-            if (builder.View != null)
-            {
-                Detach(builder.View);
-                root.AddView(builder.View);
-            }
-            if (builder.ListAdapter != null)
-            {
-                var list = new ListView(context) { Id = Android.Resource.Id.List };
-                list.ChoiceMode = builder.IsSingleChoice ? ChoiceMode.Single : ChoiceMode.None;
-                list.Adapter = builder.ListAdapter;
-                if (builder.IsSingleChoice && builder.CheckedItem >= 0)
+                if (view != null)
                 {
-                    list.SetItemChecked(builder.CheckedItem, true);
+                    (view.Parent as ViewGroup)?.RemoveView(view);
+                    root.AddView(view);
                 }
-                var handler = builder.ListHandler;
+            }
+            if (b.ListAdapter != null)
+            {
+                var list = new ListView(Context) { Id = Android.Resource.Id.List, ChoiceMode = ChoiceMode.Single, Adapter = b.ListAdapter };
+                if (b.CheckedItem >= 0)
+                {
+                    list.SetItemChecked(b.CheckedItem, true);
+                }
                 list.ItemClick += (sender, e) =>
                 {
-                    if (builder.IsSingleChoice)
-                    {
-                        list.SetItemChecked(e.Position, true);
-                    }
-                    handler?.Invoke(this, new DialogClickEventArgs(e.Position));
-                    if (!builder.IsSingleChoice)
-                    {
-                        Dismiss();
-                    }
+                    list.SetItemChecked(e.Position, true);
+                    b.ListHandler?.Invoke(this, new DialogClickEventArgs(e.Position));
                 };
-                ListView = list;
                 root.AddView(list);
             }
-            var bar = new LinearLayout(context) { Orientation = Orientation.Horizontal, Id = Android.Resource.Id.ButtonPanel };
-            AddButton(bar, (int)DialogButtonType.Neutral, Android.Resource.Id.Button3, builder.NeutralText, builder.NeutralHandler);
-            AddButton(bar, (int)DialogButtonType.Negative, Android.Resource.Id.Button2, builder.NegativeText, builder.NegativeHandler);
-            AddButton(bar, (int)DialogButtonType.Positive, Android.Resource.Id.Button1, builder.PositiveText, builder.PositiveHandler);
+            var bar = new LinearLayout(Context) { Orientation = Orientation.Horizontal, Id = Android.Resource.Id.ButtonPanel };
+            foreach (var (which, id) in new[] { (-3, Android.Resource.Id.Button3), (-2, Android.Resource.Id.Button2), (-1, Android.Resource.Id.Button1) })
+            {
+                b.Buttons.TryGetValue(which, out var spec);
+                var button = _buttons[which] = new DialogButton(Context, this, which, spec.Handler) { Id = id, Text = spec.Text ?? "" };
+                button.Visibility = string.IsNullOrEmpty(spec.Text) ? ViewStates.Gone : ViewStates.Visible;
+                bar.AddView(button);
+            }
             root.AddView(bar);
             SetContentView(root);
-            SetCancelable(builder.Cancelable);
-            if (builder.CancelListener != null)
-            {
-                SetOnCancelListener(builder.CancelListener);
-            }
-            if (builder.DismissListener != null)
-            {
-                SetOnDismissListener(builder.DismissListener);
-            }
-        }
-
-        private void AddButton(LinearLayout bar, int which, int id, string text, EventHandler<DialogClickEventArgs> handler)
-        {
-            var button = new DialogButton(Context, this, which, handler)
-            {
-                Id = id,
-                Text = text ?? string.Empty,
-                Visibility = string.IsNullOrEmpty(text) ? ViewStates.Gone : ViewStates.Visible,
-            };
-            _buttons[which] = button;
-            bar.AddView(button);
-        }
-
-        private static void Detach(View view)
-        {
-            if (view.Parent is ViewGroup parent)
-            {
-                parent.RemoveView(view);
-            }
+            SetCancelable(b.Cancelable);
         }
 
         private sealed class DialogButton : Button
@@ -152,8 +70,7 @@ namespace Android.Support.V7.App
             private readonly int _which;
             private readonly EventHandler<DialogClickEventArgs> _handler;
 
-            public DialogButton(Context context, AlertDialog dialog, int which, EventHandler<DialogClickEventArgs> handler)
-                : base(context)
+            public DialogButton(Context context, AlertDialog dialog, int which, EventHandler<DialogClickEventArgs> handler) : base(context)
             {
                 _dialog = dialog;
                 _which = which;
@@ -172,16 +89,16 @@ namespace Android.Support.V7.App
             }
         }
 
-        /// <summary>Collects the dialog's parts; Create builds the dialog.</summary>
         public class Builder : Java.Lang.Object
         {
             private readonly Context _context;
             private readonly int _theme;
-
-            public Builder(Context context)
-                : this(context, 0)
-            {
-            }
+            internal readonly Dictionary<int, (string Text, EventHandler<DialogClickEventArgs> Handler)> Buttons = new Dictionary<int, (string, EventHandler<DialogClickEventArgs>)>();
+            internal View CustomTitle, View;
+            internal bool Cancelable = true;
+            internal IListAdapter ListAdapter;
+            internal int CheckedItem = -1;
+            internal EventHandler<DialogClickEventArgs> ListHandler;
 
             public Builder(Context context, int themeResId)
             {
@@ -189,141 +106,19 @@ namespace Android.Support.V7.App
                 _theme = themeResId;
             }
 
-            public Context Context => _context;
+            public Builder SetCustomTitle(View customTitleView) => Set(() => CustomTitle = customTitleView);
+            public Builder SetView(View view) => Set(() => View = view);
+            public Builder SetCancelable(bool cancelable) => Set(() => Cancelable = cancelable);
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => Buttons[-1] = (text, handler));
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => Buttons[-2] = (text, handler));
+            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => Buttons[-3] = (text, handler));
 
-            internal string Title { get; private set; }
-            internal string Message { get; private set; }
-            internal View CustomTitle { get; private set; }
-            internal View View { get; private set; }
-            internal bool Cancelable { get; private set; } = true;
-            internal string PositiveText { get; private set; }
-            internal string NegativeText { get; private set; }
-            internal string NeutralText { get; private set; }
-            internal EventHandler<DialogClickEventArgs> PositiveHandler { get; private set; }
-            internal EventHandler<DialogClickEventArgs> NegativeHandler { get; private set; }
-            internal EventHandler<DialogClickEventArgs> NeutralHandler { get; private set; }
-            internal IListAdapter ListAdapter { get; private set; }
-            internal int CheckedItem { get; private set; } = -1;
-            internal bool IsSingleChoice { get; private set; }
-            internal EventHandler<DialogClickEventArgs> ListHandler { get; private set; }
-            internal IDialogInterfaceOnCancelListener CancelListener { get; private set; }
-            internal IDialogInterfaceOnDismissListener DismissListener { get; private set; }
-
-            public Builder SetTitle(string title)
-            {
-                Title = title;
-                return this;
-            }
-
-            public Builder SetTitle(int titleId)
-            {
-                return SetTitle(_context.GetString(titleId));
-            }
-
-            public Builder SetMessage(string message)
-            {
-                Message = message;
-                return this;
-            }
-
-            public Builder SetMessage(int messageId)
-            {
-                return SetMessage(_context.GetString(messageId));
-            }
-
-            public Builder SetCustomTitle(View customTitleView)
-            {
-                CustomTitle = customTitleView;
-                return this;
-            }
-
-            public Builder SetView(View view)
-            {
-                View = view;
-                return this;
-            }
-
-            public Builder SetView(int layoutResId)
-            {
-                View = LayoutInflater.From(_context).Inflate(layoutResId, null);
-                return this;
-            }
-
-            public Builder SetCancelable(bool cancelable)
-            {
-                Cancelable = cancelable;
-                return this;
-            }
-
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                PositiveText = text;
-                PositiveHandler = handler;
-                return this;
-            }
-
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler)
-            {
-                return SetPositiveButton(_context.GetString(textId), handler);
-            }
-
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                NegativeText = text;
-                NegativeHandler = handler;
-                return this;
-            }
-
-            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler)
-            {
-                return SetNegativeButton(_context.GetString(textId), handler);
-            }
-
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                NeutralText = text;
-                NeutralHandler = handler;
-                return this;
-            }
-
-            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler)
-            {
-                return SetNeutralButton(_context.GetString(textId), handler);
-            }
-
-            public Builder SetSingleChoiceItems(IListAdapter adapter, int checkedItem, EventHandler<DialogClickEventArgs> handler)
+            public Builder SetSingleChoiceItems(IListAdapter adapter, int checkedItem, EventHandler<DialogClickEventArgs> handler) => Set(() =>
             {
                 ListAdapter = adapter;
                 CheckedItem = checkedItem;
-                IsSingleChoice = true;
                 ListHandler = handler;
-                return this;
-            }
-
-            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
-            {
-                return SetSingleChoiceItems(new ArrayAdapter<string>(_context, Android.Resource.Layout.SimpleListItemSingleChoice, items), checkedItem, handler);
-            }
-
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
-            {
-                ListAdapter = new ArrayAdapter<string>(_context, Android.Resource.Layout.SimpleListItem1, items);
-                IsSingleChoice = false;
-                ListHandler = handler;
-                return this;
-            }
-
-            public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener)
-            {
-                CancelListener = listener;
-                return this;
-            }
-
-            public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener)
-            {
-                DismissListener = listener;
-                return this;
-            }
+            });
 
             public AlertDialog Create()
             {
@@ -332,11 +127,10 @@ namespace Android.Support.V7.App
                 return dialog;
             }
 
-            public AlertDialog Show()
+            private Builder Set(Action set)
             {
-                var dialog = Create();
-                dialog.Show();
-                return dialog;
+                set();
+                return this;
             }
         }
     }

@@ -1,35 +1,52 @@
-// Stand-in for MvvmCross 5's MvvmCross.Binding root namespace: binding modes and constants.
-namespace MvvmCross.Binding
+// Stand-in for MvvmCross 5's MvvmCross.Binding: binding modes, constants and the binding builder that registers the engine's services.
+using MvvmCross.Binding.Binders;
+using MvvmCross.Binding.Bindings.Target.Construction;
+using MvvmCross.Binding.Combiners;
+using MvvmCross.Localization;
+using MvvmCross.Platform;
+using MvvmCross.Platform.Converters;
+
+namespace MvvmCross.Binding;
+
+public enum MvxBindingMode
 {
-    public enum MvxBindingMode
+    Default,
+    TwoWay,
+    OneWay,
+    OneTime,
+    OneWayToSource
+}
+
+public static class MvxBindingConstant
+{
+    public static readonly object UnsetValue = new object();
+}
+
+// Each registry is filled by the Fill* virtuals first and registered afterwards, so callbacks waiting for it add to it and win.
+public class MvxBindingBuilder
+{
+    public virtual void DoRegistration()
     {
-        Default,
-        TwoWay,
-        OneWay,
-        OneTime,
-        OneWayToSource
+        Mvx.RegisterSingleton<IMvxBinder>(new MvxFromTextBinder());
+        var converters = new MvxValueConverterRegistry();
+        FillValueConverters(converters);
+        Mvx.RegisterSingleton<IMvxValueConverterLookup>(converters);
+        Mvx.RegisterSingleton<IMvxValueConverterRegistry>(converters);
+        var combiners = new MvxValueCombinerRegistry();
+        FillValueCombiners(combiners);
+        Mvx.RegisterSingleton<IMvxValueCombinerRegistry>(combiners);
+        var targets = new MvxTargetBindingFactoryRegistry();
+        FillTargetFactories(targets);
+        Mvx.RegisterSingleton<IMvxTargetBindingFactoryRegistry>(targets);
     }
 
-    public static class MvxBindingConstant
+    protected virtual void FillValueConverters(IMvxValueConverterRegistry registry) => registry.AddOrOverwrite("Language", new MvxLanguageConverter());
+
+    protected virtual void FillValueCombiners(IMvxValueCombinerRegistry registry)
     {
-        /// <summary>
-        /// The value of a source that cannot be read (a null step on the path, a missing property, a failed conversion).
-        /// </summary>
-        public static readonly object UnsetValue = new MvxUnsetValue();
+    }
 
-        /// <summary>
-        /// A converter may return this to leave the target as it is.
-        /// </summary>
-        public static readonly object DoNothing = new MvxDoNothingValue();
-
-        private sealed class MvxUnsetValue
-        {
-            public override string ToString() => "{Mvx.UnsetValue}";
-        }
-
-        private sealed class MvxDoNothingValue
-        {
-            public override string ToString() => "{Mvx.DoNothing}";
-        }
+    protected virtual void FillTargetFactories(IMvxTargetBindingFactoryRegistry registry)
+    {
     }
 }

@@ -1,224 +1,190 @@
-// Stand-in for MvvmCross 5's MvvmCross.Binding.BindingContext: binding contexts holding bindings with a shared DataContext, and their owner extensions.
+// Stand-in for MvvmCross 5's MvvmCross.Binding.BindingContext: binding contexts holding bindings with a shared DataContext, and fluent binding sets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using MvvmCross.Binding.Binders;
 using MvvmCross.Binding.Bindings;
 using MvvmCross.Platform;
+using MvvmCross.Platform.Converters;
 
-namespace MvvmCross.Binding.BindingContext
+namespace MvvmCross.Binding.BindingContext;
+
+public interface IMvxBindingContext
 {
-    public interface IMvxDataConsumer
+    object DataContext { get; set; }
+
+    void DelayBind(Action action);
+
+    void RegisterBinding(object target, IMvxUpdateableBinding binding);
+
+    void ClearAllBindings();
+}
+
+public interface IMvxBindingContextOwner
+{
+    IMvxBindingContext BindingContext { get; set; }
+}
+
+// Setting DataContext passes it to every binding; DelayBind runs at once when there is a DataContext, else when one is set.
+public class MvxBindingContext : IMvxBindingContext
+{
+    private readonly List<IMvxUpdateableBinding> _bindings = new List<IMvxUpdateableBinding>();
+    private readonly List<Action> _delayed = new List<Action>();
+    private object _dataContext;
+
+    public MvxBindingContext(object dataContext = null) => _dataContext = dataContext;
+
+    public object DataContext
     {
-        object DataContext { get; set; }
-    }
-
-    public interface IMvxBindingContext : IMvxDataConsumer
-    {
-        event EventHandler DataContextChanged;
-
-        void DelayBind(Action action);
-
-        void RegisterBinding(object target, IMvxUpdateableBinding binding);
-
-        void RegisterBindingsWithClearKey(object clearKey, IEnumerable<KeyValuePair<object, IMvxUpdateableBinding>> bindings);
-
-        void RegisterBindingWithClearKey(object clearKey, IMvxUpdateableBinding binding);
-
-        void ClearBindings(object clearKey);
-
-        void ClearAllBindings();
-    }
-
-    public interface IMvxBindingContextOwner
-    {
-        IMvxBindingContext BindingContext { get; set; }
-    }
-
-    /// <summary>
-    /// Holds bindings keyed by a clear key (usually their target); setting DataContext passes it to every binding.
-    /// DelayBind runs its action at once when there is a DataContext, else when the first one is set.
-    /// </summary>
-    public class MvxBindingContext : IMvxBindingContext
-    {
-        private readonly List<KeyValuePair<object, IMvxUpdateableBinding>> _bindings = new List<KeyValuePair<object, IMvxUpdateableBinding>>();
-        private readonly List<Action> _delayedActions = new List<Action>();
-        private object _dataContext;
-
-        public MvxBindingContext()
+        get => _dataContext;
+        set
         {
-        }
-
-        public MvxBindingContext(object dataContext)
-        {
-            _dataContext = dataContext;
-        }
-
-        public event EventHandler DataContextChanged;
-
-        public object DataContext
-        {
-            get => _dataContext;
-            set
-            {
-                if (ReferenceEquals(_dataContext, value))
-                {
-                    return;
-                }
-
-                _dataContext = value;
-                OnDataContextChange();
-                DataContextChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        public IEnumerable<IMvxUpdateableBinding> Bindings
-        {
-            get
-            {
-                lock (_bindings)
-                {
-                    return _bindings.Select(b => b.Value).ToList();
-                }
-            }
-        }
-
-        protected virtual void OnDataContextChange()
-        {
-            List<KeyValuePair<object, IMvxUpdateableBinding>> bindings;
-            lock (_bindings)
-            {
-                bindings = _bindings.ToList();
-            }
-
-            foreach (var binding in bindings)
-            {
-                binding.Value.DataContext = _dataContext;
-            }
-
-            if (_dataContext != null && _delayedActions.Count > 0)
-            {
-                var actions = _delayedActions.ToList();
-                _delayedActions.Clear();
-                foreach (var action in actions)
-                {
-                    action();
-                }
-            }
-        }
-
-        public virtual void DelayBind(Action action)
-        {
-            if (_dataContext != null)
-            {
-                action();
-            }
-            else
-            {
-                _delayedActions.Add(action);
-            }
-        }
-
-        public virtual void RegisterBinding(object target, IMvxUpdateableBinding binding) => RegisterBindingWithClearKey(target, binding);
-
-        public virtual void RegisterBindingsWithClearKey(object clearKey, IEnumerable<KeyValuePair<object, IMvxUpdateableBinding>> bindings)
-        {
-            foreach (var binding in bindings)
-            {
-                RegisterBindingWithClearKey(clearKey, binding.Value);
-            }
-        }
-
-        public virtual void RegisterBindingWithClearKey(object clearKey, IMvxUpdateableBinding binding)
-        {
-            if (binding == null)
+            if (ReferenceEquals(_dataContext, value))
             {
                 return;
             }
 
-            lock (_bindings)
+            _dataContext = value;
+            _bindings.ToList().ForEach(b => b.DataContext = value);
+            if (value != null)
             {
-                _bindings.Add(new KeyValuePair<object, IMvxUpdateableBinding>(clearKey, binding));
+                var delayed = _delayed.ToList();
+                _delayed.Clear();
+                delayed.ForEach(a => a());
             }
-        }
-
-        public virtual void ClearBindings(object clearKey)
-        {
-            List<IMvxUpdateableBinding> toClear;
-            lock (_bindings)
-            {
-                toClear = _bindings.Where(b => Equals(b.Key, clearKey)).Select(b => b.Value).ToList();
-                _bindings.RemoveAll(b => Equals(b.Key, clearKey));
-            }
-
-            foreach (var binding in toClear)
-            {
-                binding.Dispose();
-            }
-        }
-
-        public virtual void ClearAllBindings()
-        {
-            List<IMvxUpdateableBinding> toClear;
-            lock (_bindings)
-            {
-                toClear = _bindings.Select(b => b.Value).ToList();
-                _bindings.Clear();
-            }
-
-            foreach (var binding in toClear)
-            {
-                binding.Dispose();
-            }
-
-            _delayedActions.Clear();
         }
     }
 
-    public static class MvxBindingContextOwnerExtensions
+    public void DelayBind(Action action)
     {
-        public static MvxFluentBindingDescriptionSet<TOwningTarget, TSource> CreateBindingSet<TOwningTarget, TSource>(this TOwningTarget self)
-            where TOwningTarget : class, IMvxBindingContextOwner
-            => new MvxFluentBindingDescriptionSet<TOwningTarget, TSource>(self);
-
-        public static MvxFluentBindingDescription<TTarget> CreateBinding<TTarget>(this TTarget self)
-            where TTarget : class, IMvxBindingContextOwner
-            => new MvxFluentBindingDescription<TTarget>(self, self);
-
-        public static MvxFluentBindingDescription<TTarget> CreateBinding<TTarget>(this IMvxBindingContextOwner self, TTarget target)
-            where TTarget : class
-            => new MvxFluentBindingDescription<TTarget>(self, target);
-
-        public static void DelayBind(this IMvxBindingContextOwner owner, Action action) => owner.BindingContext.DelayBind(action);
-
-        public static void ClearAllBindings(this IMvxBindingContextOwner owner) => owner.BindingContext?.ClearAllBindings();
-
-        public static void ClearBindings(this IMvxBindingContextOwner owner, object clearKey) => owner.BindingContext?.ClearBindings(clearKey);
-
-        public static void AddBinding(this IMvxBindingContextOwner owner, object target, IMvxUpdateableBinding binding)
-            => owner.BindingContext.RegisterBinding(target, binding);
-
-        public static void AddBindings(this IMvxBindingContextOwner owner, object target, IEnumerable<IMvxUpdateableBinding> bindings)
+        if (_dataContext != null)
         {
-            foreach (var binding in bindings)
+            action();
+        }
+        else
+        {
+            _delayed.Add(action);
+        }
+    }
+
+    public void RegisterBinding(object target, IMvxUpdateableBinding binding)
+    {
+        if (binding != null)
+        {
+            _bindings.Add(binding);
+        }
+    }
+
+    public void ClearAllBindings()
+    {
+        var bindings = _bindings.ToList();
+        _bindings.Clear();
+        _delayed.Clear();
+        bindings.ForEach(b => b.Dispose());
+    }
+}
+
+public static class MvxBindingContextOwnerExtensions
+{
+    public static MvxFluentBindingDescriptionSet<TOwningTarget, TSource> CreateBindingSet<TOwningTarget, TSource>(this TOwningTarget self)
+        where TOwningTarget : class, IMvxBindingContextOwner
+        => new MvxFluentBindingDescriptionSet<TOwningTarget, TSource>(self);
+
+    public static void DelayBind(this IMvxBindingContextOwner owner, Action action) => owner.BindingContext.DelayBind(action);
+
+    public static void ClearAllBindings(this IMvxBindingContextOwner owner) => owner.BindingContext?.ClearAllBindings();
+}
+
+// Nothing binds until Apply (of the set or of one binding); the parts of each binding may come in any order.
+public class MvxFluentBindingDescriptionSet<TOwningTarget, TSource> where TOwningTarget : class, IMvxBindingContextOwner
+{
+    private readonly TOwningTarget _owner;
+    private readonly List<Action> _pending = new List<Action>();
+
+    public MvxFluentBindingDescriptionSet(TOwningTarget owner) => _owner = owner;
+
+    public MvxFluentBindingDescription<TTarget, TSource> Bind<TTarget>(TTarget target) where TTarget : class
+    {
+        var description = new MvxFluentBindingDescription<TTarget, TSource>(_owner, target);
+        _pending.Add(description.Apply);
+        return description;
+    }
+
+    public void Apply()
+    {
+        _pending.ForEach(a => a());
+        _pending.Clear();
+    }
+}
+
+public class MvxFluentBindingDescription<TTarget, TSource> where TTarget : class
+{
+    private readonly MvxBindingDescription _description = new MvxBindingDescription { TargetName = "Text" };
+    private readonly IMvxBindingContextOwner _owner;
+    private readonly TTarget _target;
+    private string _converterName;
+    private bool _applied;
+
+    public MvxFluentBindingDescription(IMvxBindingContextOwner owner, TTarget target)
+    {
+        _owner = owner;
+        _target = target;
+    }
+
+    public MvxFluentBindingDescription<TTarget, TSource> For(string targetPropertyName)
+    {
+        _description.TargetName = targetPropertyName;
+        return this;
+    }
+
+    public MvxFluentBindingDescription<TTarget, TSource> For(Expression<Func<TTarget, object>> targetProperty) => For(PathOf(targetProperty));
+
+    public MvxFluentBindingDescription<TTarget, TSource> To(string sourcePath)
+    {
+        _description.Source.Path = sourcePath;
+        return this;
+    }
+
+    public MvxFluentBindingDescription<TTarget, TSource> To(Expression<Func<TSource, object>> sourceProperty) => To(PathOf(sourceProperty));
+
+    public MvxFluentBindingDescription<TTarget, TSource> WithConversion(string converterName, object converterParameter = null)
+    {
+        _converterName = converterName;
+        _description.Source.ConverterParameter = converterParameter;
+        return this;
+    }
+
+    public void Apply()
+    {
+        if (_applied)
+        {
+            return;
+        }
+
+        _applied = true;
+        var context = _owner.BindingContext ?? throw new InvalidOperationException("Fluent binding applied without a binding context");
+        if (_converterName != null)
+        {
+            _description.Source.Converter = Mvx.Resolve<IMvxValueConverterLookup>().Find(_converterName);
+            if (_description.Source.Converter == null)
             {
-                owner.BindingContext.RegisterBinding(target, binding);
+                Mvx.Warning("Value converter '{0}' not found", _converterName);
             }
         }
 
-        /// <summary>
-        /// Binds the target from MvxBind-style text against the owner's DataContext and registers the bindings.
-        /// </summary>
-        public static void AddBindings(this IMvxBindingContextOwner owner, object target, string bindingText)
+        context.RegisterBinding(_target, MvxFromTextBinder.BindSingle(context.DataContext, _target, _description));
+    }
+
+    // x => x.A.B gives "A.B".
+    private static string PathOf(LambdaExpression expression)
+    {
+        var parts = new List<string>();
+        for (var node = expression.Body is UnaryExpression unary ? unary.Operand : expression.Body; node is MemberExpression member; node = member.Expression)
         {
-            var binder = Mvx.TryResolve<IMvxBinder>(out var registered) ? registered : new MvxFromTextBinder();
-            owner.AddBindings(target, binder.Bind(owner.BindingContext.DataContext, target, bindingText));
+            parts.Insert(0, member.Member.Name);
         }
 
-        public static void AddLangBindings(this IMvxBindingContextOwner owner, object target, string bindingText)
-        {
-            var binder = Mvx.TryResolve<IMvxBinder>(out var registered) ? registered : new MvxFromTextBinder();
-            owner.AddBindings(target, binder.LanguageBind(owner.BindingContext.DataContext, target, bindingText));
-        }
+        return string.Join(".", parts);
     }
 }

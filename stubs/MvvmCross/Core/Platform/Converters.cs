@@ -1,4 +1,4 @@
-// Stand-in for MvvmCross 5's MvvmCross.Platform.Converters (MvvmCross.Platform): value converter bases, the named converter registry and its assembly filler.
+// Stand-in for MvvmCross 5's MvvmCross.Platform.Converters: value converter bases, the named converter registry and its assembly filler.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,178 +7,87 @@ using System.Reflection;
 using MvvmCross.Binding;
 using MvvmCross.Platform.IoC;
 
-namespace MvvmCross.Platform.Converters
+namespace MvvmCross.Platform.Converters;
+
+public interface IMvxValueConverter
 {
-    public interface IMvxValueConverter
+    object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+
+    object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
+}
+
+public abstract class MvxValueConverter : IMvxValueConverter
+{
+    public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
+
+    public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
+}
+
+// A value that is not a TFrom converts to UnsetValue; null becomes default(TFrom).
+public abstract class MvxValueConverter<TFrom, TTo> : IMvxValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        => value is TFrom || value == null ? Convert(value == null ? default : (TFrom)value, targetType, parameter, culture) : MvxBindingConstant.UnsetValue;
+
+    protected virtual TTo Convert(TFrom value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        => value is TTo || value == null ? ConvertBack(value == null ? default : (TTo)value, targetType, parameter, culture) : MvxBindingConstant.UnsetValue;
+
+    protected virtual TFrom ConvertBack(TTo value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
+}
+
+public interface IMvxValueConverterLookup
+{
+    IMvxValueConverter Find(string converterName);
+}
+
+public interface IMvxValueConverterRegistry
+{
+    void AddOrOverwrite(string name, IMvxValueConverter converter);
+}
+
+public class MvxValueConverterRegistry : IMvxValueConverterRegistry, IMvxValueConverterLookup
+{
+    private readonly Dictionary<string, IMvxValueConverter> _converters = new Dictionary<string, IMvxValueConverter>();
+
+    public void AddOrOverwrite(string name, IMvxValueConverter converter)
     {
-        object Convert(object value, Type targetType, object parameter, CultureInfo culture);
-
-        object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
-    }
-
-    public abstract class MvxValueConverter : IMvxValueConverter
-    {
-        public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-            => throw new NotImplementedException();
-
-        public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-            => throw new NotImplementedException();
-    }
-
-    /// <summary>
-    /// Typed converter: a value that is not a TFrom converts to UnsetValue; null becomes default(TFrom).
-    /// </summary>
-    public abstract class MvxValueConverter<TFrom, TTo> : IMvxValueConverter
-    {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        lock (_converters)
         {
-            if (!TryCast<TFrom>(value, out var from))
-            {
-                return MvxBindingConstant.UnsetValue;
-            }
-
-            return Convert(from, targetType, parameter, culture);
-        }
-
-        protected virtual TTo Convert(TFrom value, Type targetType, object parameter, CultureInfo culture)
-            => throw new NotImplementedException();
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (!TryCast<TTo>(value, out var to))
-            {
-                return MvxBindingConstant.UnsetValue;
-            }
-
-            return ConvertBack(to, targetType, parameter, culture);
-        }
-
-        protected virtual TFrom ConvertBack(TTo value, Type targetType, object parameter, CultureInfo culture)
-            => throw new NotImplementedException();
-
-        private static bool TryCast<T>(object value, out T result)
-        {
-            if (value is T typed)
-            {
-                result = typed;
-                return true;
-            }
-
-            if (value == null)
-            {
-                result = default;
-                return true;
-            }
-
-            result = default;
-            return false;
+            _converters[name] = converter;
         }
     }
 
-    public abstract class MvxValueConverter<TFrom> : MvxValueConverter<TFrom, object>
+    public IMvxValueConverter Find(string converterName)
     {
-    }
-
-    public interface IMvxValueConverterLookup
-    {
-        IMvxValueConverter Find(string converterName);
-    }
-
-    public interface IMvxValueConverterRegistry
-    {
-        void AddOrOverwrite(string name, IMvxValueConverter converter);
-    }
-
-    public class MvxValueConverterRegistry : IMvxValueConverterRegistry, IMvxValueConverterLookup
-    {
-        private readonly Dictionary<string, IMvxValueConverter> _converters = new Dictionary<string, IMvxValueConverter>();
-
-        public void AddOrOverwrite(string name, IMvxValueConverter converter)
+        lock (_converters)
         {
-            lock (_converters)
-            {
-                _converters[name] = converter;
-            }
+            return converterName != null && _converters.TryGetValue(converterName, out var converter) ? converter : null;
         }
+    }
+}
 
-        public IMvxValueConverter Find(string converterName)
+// Registers each public non-abstract converter with a parameterless constructor, named without "Mvx" and "ValueConverter"/"Converter".
+public static class MvxValueConverterRegistryFiller
+{
+    public static void Fill(this IMvxValueConverterRegistry registry, params Assembly[] assemblies) => registry.Fill((IEnumerable<Assembly>)assemblies);
+
+    public static void Fill(this IMvxValueConverterRegistry registry, IEnumerable<Assembly> assemblies)
+    {
+        var types = assemblies.Distinct().SelectMany(a => a.ExceptionSafeGetTypes())
+            .Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && (t.IsPublic || t.IsNestedPublic)
+                && typeof(IMvxValueConverter).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null);
+        foreach (var type in types)
         {
-            if (string.IsNullOrEmpty(converterName))
-            {
-                return null;
-            }
-
-            lock (_converters)
-            {
-                _converters.TryGetValue(converterName, out var converter);
-                return converter;
-            }
-        }
-
-        public IEnumerable<string> Names
-        {
-            get
-            {
-                lock (_converters)
-                {
-                    return _converters.Keys.ToList();
-                }
-            }
+            registry.AddOrOverwrite(FindName(type), (IMvxValueConverter)Activator.CreateInstance(type));
         }
     }
 
-    /// <summary>
-    /// Fills a converter registry from assemblies: every public, non-abstract, non-generic IMvxValueConverter with a
-    /// public parameterless constructor, named by its class name less a leading "Mvx" and a trailing
-    /// "ValueConverter" (or "Converter").
-    /// </summary>
-    public static class MvxValueConverterRegistryFiller
+    public static string FindName(Type type)
     {
-        public static void Fill(this IMvxValueConverterRegistry registry, IEnumerable<Assembly> assemblies)
-        {
-            foreach (var assembly in assemblies.Where(a => a != null).Distinct())
-            {
-                registry.Fill(assembly);
-            }
-        }
-
-        public static void Fill(this IMvxValueConverterRegistry registry, Assembly assembly)
-        {
-            var types = assembly.ExceptionSafeGetTypes()
-                .Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && (t.IsPublic || t.IsNestedPublic))
-                .Where(t => typeof(IMvxValueConverter).IsAssignableFrom(t))
-                .Where(t => t.GetConstructor(Type.EmptyTypes) != null);
-            foreach (var type in types)
-            {
-                try
-                {
-                    registry.AddOrOverwrite(FindName(type), (IMvxValueConverter)Activator.CreateInstance(type));
-                }
-                catch (Exception ex)
-                {
-                    Mvx.Warning("Value converter {0} could not be created: {1}", type.FullName, ex.Message);
-                }
-            }
-        }
-
-        public static string FindName(Type type)
-        {
-            var name = type.Name;
-            if (name.StartsWith("Mvx", StringComparison.Ordinal) && name.Length > 3)
-            {
-                name = name.Substring(3);
-            }
-
-            if (name.EndsWith("ValueConverter", StringComparison.Ordinal) && name.Length > "ValueConverter".Length)
-            {
-                name = name.Substring(0, name.Length - "ValueConverter".Length);
-            }
-            else if (name.EndsWith("Converter", StringComparison.Ordinal) && name.Length > "Converter".Length)
-            {
-                name = name.Substring(0, name.Length - "Converter".Length);
-            }
-
-            return name;
-        }
+        var name = type.Name.StartsWith("Mvx", StringComparison.Ordinal) ? type.Name.Substring(3) : type.Name;
+        var suffix = new[] { "ValueConverter", "Converter" }.FirstOrDefault(s => name.EndsWith(s, StringComparison.Ordinal) && name.Length > s.Length);
+        return suffix == null ? name : name.Substring(0, name.Length - suffix.Length);
     }
 }

@@ -1,255 +1,133 @@
-// Stand-in for MvvmCross 5's Messenger plugin (MvvmCross.Plugins.Messenger): a publish/subscribe hub whose subscriptions live while their token is referenced.
+// Stand-in for MvvmCross 5's Messenger plugin (MvvmCross.Plugins.Messenger): a publish/subscribe hub; a weak subscription lives while its token is referenced.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Core;
 using MvvmCross.Platform.Plugins;
 
-namespace MvvmCross.Plugins.Messenger
+namespace MvvmCross.Plugins.Messenger;
+
+public abstract class MvxMessage
 {
-    public abstract class MvxMessage
-    {
-        protected MvxMessage(object sender)
-        {
-            Sender = sender ?? throw new ArgumentNullException(nameof(sender));
-        }
+    protected MvxMessage(object sender) => Sender = sender ?? throw new ArgumentNullException(nameof(sender));
 
-        public object Sender { get; }
+    public object Sender { get; }
+}
+
+public enum MvxReference
+{
+    Weak,
+    Strong
+}
+
+public sealed class MvxSubscriptionToken : IDisposable
+{
+    private readonly Action _dispose;
+
+    public MvxSubscriptionToken(Guid id, Action dispose, object keepAlive)
+    {
+        Id = id;
+        _dispose = dispose;
+        KeepAlive = keepAlive;
     }
 
-    public enum MvxReference
+    public Guid Id { get; }
+
+    private object KeepAlive { get; }
+
+    public void Dispose() => _dispose();
+}
+
+public interface IMvxMessenger
+{
+    MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage;
+
+    MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage;
+
+    void Unsubscribe<TMessage>(MvxSubscriptionToken token) where TMessage : MvxMessage;
+
+    void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
+}
+
+// Delivers to the subscribers of the message's exact type: Subscribe on the publisher's thread, SubscribeOnMainThread through the dispatcher.
+public class MvxMessengerHub : IMvxMessenger
+{
+    private readonly Dictionary<Guid, (Type Type, object Action, bool MainThread)> _subscriptions = new Dictionary<Guid, (Type, object, bool)>();
+
+    public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null)
+        where TMessage : MvxMessage
+        => Add(deliveryAction, reference, false);
+
+    public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null)
+        where TMessage : MvxMessage
+        => Add(deliveryAction, reference, true);
+
+    public void Unsubscribe<TMessage>(MvxSubscriptionToken token) where TMessage : MvxMessage => Remove(token?.Id ?? Guid.Empty);
+
+    public void Publish<TMessage>(TMessage message) where TMessage : MvxMessage
     {
-        Weak,
-        Strong
-    }
-
-    /// <summary>
-    /// Returned by Subscribe. Holds the delivery action alive; disposing it unsubscribes.
-    /// </summary>
-    public sealed class MvxSubscriptionToken : IDisposable
-    {
-        private readonly Action _disposeMe;
-        private readonly object[] _dependentObjects;
-
-        public MvxSubscriptionToken(Guid id, Action disposeMe, params object[] dependentObjects)
+        List<(Delegate Action, bool MainThread)> live;
+        lock (_subscriptions)
         {
-            Id = id;
-            _disposeMe = disposeMe;
-            _dependentObjects = dependentObjects;
-        }
-
-        public Guid Id { get; }
-
-        public void Dispose()
-        {
-            _disposeMe();
-        }
-    }
-
-    public interface IMvxMessenger
-    {
-        MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null)
-            where TMessage : MvxMessage;
-
-        MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null)
-            where TMessage : MvxMessage;
-
-        MvxSubscriptionToken SubscribeOnThreadPoolThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null)
-            where TMessage : MvxMessage;
-
-        void Unsubscribe<TMessage>(MvxSubscriptionToken mvxSubscriptionId) where TMessage : MvxMessage;
-
-        bool HasSubscriptionsFor<TMessage>() where TMessage : MvxMessage;
-
-        int CountSubscriptionsFor<TMessage>() where TMessage : MvxMessage;
-
-        void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
-
-        void Publish(MvxMessage message);
-
-        void Publish(MvxMessage message, Type messageType);
-    }
-
-    /// <summary>
-    /// Delivers a published message to the subscribers of its exact type: Subscribe on the publisher's thread,
-    /// SubscribeOnMainThread through the main-thread dispatcher, SubscribeOnThreadPoolThread on the pool. A weak
-    /// subscription ends when its token is collected.
-    /// </summary>
-    public class MvxMessengerHub : IMvxMessenger
-    {
-        private enum Delivery
-        {
-            Publisher,
-            MainThread,
-            ThreadPool
-        }
-
-        private sealed class Subscription
-        {
-            private readonly WeakReference _weakAction;
-            private readonly Delegate _strongAction;
-
-            public Subscription(Guid id, Delegate action, MvxReference reference, Delivery delivery, string tag)
+            foreach (var dead in _subscriptions.Where(s => s.Value.Action is WeakReference w && !w.IsAlive).Select(s => s.Key).ToList())
             {
-                Id = id;
-                Delivery = delivery;
-                Tag = tag;
-                if (reference == MvxReference.Strong)
-                {
-                    _strongAction = action;
-                }
-                else
-                {
-                    _weakAction = new WeakReference(action);
-                }
+                _subscriptions.Remove(dead);
             }
 
-            public Guid Id { get; }
-
-            public Delivery Delivery { get; }
-
-            public string Tag { get; }
-
-            public Delegate Action => _strongAction ?? (Delegate)_weakAction.Target;
+            live = _subscriptions.Values.Where(s => s.Type == message.GetType())
+                .Select(s => ((Delegate)(s.Action is WeakReference w ? w.Target : s.Action), s.MainThread)).Where(s => s.Item1 != null).ToList();
         }
 
-        private readonly object _lock = new object();
-        private readonly Dictionary<Type, Dictionary<Guid, Subscription>> _subscriptions = new Dictionary<Type, Dictionary<Guid, Subscription>>();
-
-        public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null)
-            where TMessage : MvxMessage
-            => Add(deliveryAction, reference, Delivery.Publisher, tag);
-
-        public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null)
-            where TMessage : MvxMessage
-            => Add(deliveryAction, reference, Delivery.MainThread, tag);
-
-        public MvxSubscriptionToken SubscribeOnThreadPoolThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null)
-            where TMessage : MvxMessage
-            => Add(deliveryAction, reference, Delivery.ThreadPool, tag);
-
-        public void Unsubscribe<TMessage>(MvxSubscriptionToken mvxSubscriptionId) where TMessage : MvxMessage
+        foreach (var (action, mainThread) in live)
         {
-            if (mvxSubscriptionId == null)
+            if (mainThread)
             {
-                return;
+                MvxMainThreadDispatcher.Current.RequestMainThreadAction(() => action.DynamicInvoke(message));
             }
-
-            Remove(typeof(TMessage), mvxSubscriptionId.Id);
-        }
-
-        public bool HasSubscriptionsFor<TMessage>() where TMessage : MvxMessage => CountSubscriptionsFor<TMessage>() > 0;
-
-        public int CountSubscriptionsFor<TMessage>() where TMessage : MvxMessage => Live(typeof(TMessage)).Count;
-
-        public void Publish<TMessage>(TMessage message) where TMessage : MvxMessage => Publish(message, message?.GetType() ?? typeof(TMessage));
-
-        public void Publish(MvxMessage message) => Publish(message, message.GetType());
-
-        public void Publish(MvxMessage message, Type messageType)
-        {
-            if (message == null)
+            else
             {
-                throw new ArgumentNullException(nameof(message));
-            }
-
-            foreach (var (subscription, action) in Live(messageType))
-            {
-                switch (subscription.Delivery)
+                try
                 {
-                    case Delivery.MainThread:
-                        MvxMainThreadDispatcher.Current.RequestMainThreadAction(() => action.DynamicInvoke(message));
-                        break;
-                    case Delivery.ThreadPool:
-                        Task.Run(() => action.DynamicInvoke(message));
-                        break;
-                    default:
-                        try
-                        {
-                            action.DynamicInvoke(message);
-                        }
-                        catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException != null)
-                        {
-                            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-                        }
-
-                        break;
+                    action.DynamicInvoke(message);
                 }
-            }
-        }
-
-        private MvxSubscriptionToken Add<TMessage>(Action<TMessage> deliveryAction, MvxReference reference, Delivery delivery, string tag)
-        {
-            if (deliveryAction == null)
-            {
-                throw new ArgumentNullException(nameof(deliveryAction));
-            }
-
-            var id = Guid.NewGuid();
-            lock (_lock)
-            {
-                if (!_subscriptions.TryGetValue(typeof(TMessage), out var byId))
+                catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException != null)
                 {
-                    _subscriptions[typeof(TMessage)] = byId = new Dictionary<Guid, Subscription>();
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
                 }
-
-                byId[id] = new Subscription(id, deliveryAction, reference, delivery, tag);
-            }
-
-            return new MvxSubscriptionToken(id, () => Remove(typeof(TMessage), id), deliveryAction);
-        }
-
-        private void Remove(Type messageType, Guid id)
-        {
-            lock (_lock)
-            {
-                if (_subscriptions.TryGetValue(messageType, out var byId))
-                {
-                    byId.Remove(id);
-                }
-            }
-        }
-
-        private List<(Subscription, Delegate)> Live(Type messageType)
-        {
-            lock (_lock)
-            {
-                var result = new List<(Subscription, Delegate)>();
-                if (!_subscriptions.TryGetValue(messageType, out var byId))
-                {
-                    return result;
-                }
-
-                foreach (var subscription in byId.Values.ToList())
-                {
-                    var action = subscription.Action;
-                    if (action == null)
-                    {
-                        byId.Remove(subscription.Id);
-                    }
-                    else
-                    {
-                        result.Add((subscription, action));
-                    }
-                }
-
-                return result;
             }
         }
     }
 
-    public class PluginLoader : IMvxPluginLoader
+    private MvxSubscriptionToken Add<TMessage>(Action<TMessage> action, MvxReference reference, bool mainThread)
     {
-        public static readonly PluginLoader Instance = new PluginLoader();
-
-        public void EnsureLoaded()
+        var id = Guid.NewGuid();
+        lock (_subscriptions)
         {
-            if (!Mvx.CanResolve<IMvxMessenger>())
-            {
-                Mvx.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
-            }
+            _subscriptions[id] = (typeof(TMessage), reference == MvxReference.Strong ? action : new WeakReference(action), mainThread);
+        }
+
+        return new MvxSubscriptionToken(id, () => Remove(id), action);
+    }
+
+    private void Remove(Guid id)
+    {
+        lock (_subscriptions)
+        {
+            _subscriptions.Remove(id);
+        }
+    }
+}
+
+public class PluginLoader : IMvxPluginLoader
+{
+    public static readonly PluginLoader Instance = new PluginLoader();
+
+    public void EnsureLoaded()
+    {
+        if (!Mvx.CanResolve<IMvxMessenger>())
+        {
+            Mvx.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
         }
     }
 }

@@ -2,23 +2,16 @@
 using MvvmCross.Platform;
 using MvvmCross.Platform.Plugins;
 
-namespace MvvmCross.Plugins.PhoneCall
+namespace MvvmCross.Plugins.PhoneCall;
+
+public interface IMvxPhoneCallTask
 {
-    public interface IMvxPhoneCallTask
-    {
-        void MakePhoneCall(string name, string number);
-    }
+    void MakePhoneCall(string name, string number);
+}
 
-    public class PluginLoader : IMvxPluginLoader
-    {
-        public static readonly PluginLoader Instance = new PluginLoader();
+public class PluginLoader : IMvxPluginLoader
+{
+    public static readonly PluginLoader Instance = new PluginLoader();
 
-        public void EnsureLoaded()
-        {
-            if (Mvx.TryResolve<IMvxPluginManager>(out var manager))
-            {
-                manager.EnsurePlatformAdaptionLoaded<PluginLoader>();
-            }
-        }
-    }
+    public void EnsureLoaded() => Mvx.Resolve<IMvxPluginManager>().EnsurePlatformAdaptionLoaded<PluginLoader>();
 }

@@ -1,65 +1,33 @@
-// Stand-in for MvvmCross 5's ResourceLoader plugin, portable part (MvvmCross.Plugins.ResourceLoader): reading the app's bundled text resources.
+// Stand-in for MvvmCross 5's ResourceLoader plugin, portable part (MvvmCross.Plugins.ResourceLoader): reading the app's bundled resources.
 using System;
 using System.IO;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Plugins;
 
-namespace MvvmCross.Plugins.ResourceLoader
+namespace MvvmCross.Plugins.ResourceLoader;
+
+public interface IMvxResourceLoader
 {
-    public interface IMvxResourceLoader
+    string GetTextResource(string resourcePath);
+
+    void GetResourceStream(string resourcePath, Action<Stream> streamAction);
+}
+
+public abstract class MvxResourceLoader : IMvxResourceLoader
+{
+    public virtual string GetTextResource(string resourcePath)
     {
-        bool ResourceExists(string resourcePath);
-
-        string GetTextResource(string resourcePath);
-
-        void GetResourceStream(string resourcePath, Action<Stream> streamAction);
+        string text = null;
+        GetResourceStream(resourcePath, stream => text = new StreamReader(stream).ReadToEnd());
+        return text;
     }
 
-    /// <summary>
-    /// Base of resource loaders: text is read through GetResourceStream (the Droid half reads the app's assets).
-    /// </summary>
-    public abstract class MvxResourceLoader : IMvxResourceLoader
-    {
-        public virtual bool ResourceExists(string resourcePath)
-        {
-            try
-            {
-                var exists = false;
-                GetResourceStream(resourcePath, _ => exists = true);
-                return exists;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
+    public abstract void GetResourceStream(string resourcePath, Action<Stream> streamAction);
+}
 
-        public virtual string GetTextResource(string resourcePath)
-        {
-            string text = null;
-            GetResourceStream(resourcePath, stream =>
-            {
-                using (var reader = new StreamReader(stream))
-                {
-                    text = reader.ReadToEnd();
-                }
-            });
-            return text;
-        }
+public class PluginLoader : IMvxPluginLoader
+{
+    public static readonly PluginLoader Instance = new PluginLoader();
 
-        public abstract void GetResourceStream(string resourcePath, Action<Stream> streamAction);
-    }
-
-    public class PluginLoader : IMvxPluginLoader
-    {
-        public static readonly PluginLoader Instance = new PluginLoader();
-
-        public void EnsureLoaded()
-        {
-            if (Mvx.TryResolve<IMvxPluginManager>(out var manager))
-            {
-                manager.EnsurePlatformAdaptionLoaded<PluginLoader>();
-            }
-        }
-    }
+    public void EnsureLoaded() => Mvx.Resolve<IMvxPluginManager>().EnsurePlatformAdaptionLoaded<PluginLoader>();
 }

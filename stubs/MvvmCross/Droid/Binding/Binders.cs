@@ -23,10 +23,7 @@ namespace MvvmCross.Binding.Droid.Binders
 
     public class MvxLayoutInflaterFactoryFactory : IMvxLayoutInflaterHolderFactoryFactory
     {
-        public IMvxLayoutInflaterHolderFactory Create(object bindingSource)
-        {
-            return new MvxBindingLayoutInflaterFactory(bindingSource);
-        }
+        public IMvxLayoutInflaterHolderFactory Create(object bindingSource) => new MvxBindingLayoutInflaterFactory(bindingSource);
     }
 
     public class MvxBindingLayoutInflaterFactory : IMvxLayoutInflaterHolderFactory
@@ -36,10 +33,7 @@ namespace MvvmCross.Binding.Droid.Binders
         private readonly object _source;
         private readonly List<KeyValuePair<object, IMvxUpdateableBinding>> _createdBindings = new List<KeyValuePair<object, IMvxUpdateableBinding>>();
 
-        public MvxBindingLayoutInflaterFactory(object source)
-        {
-            _source = source;
-        }
+        public MvxBindingLayoutInflaterFactory(object source) => _source = source;
 
         public IList<KeyValuePair<object, IMvxUpdateableBinding>> CreatedBindings => _createdBindings;
 

@@ -17,10 +17,7 @@ namespace MvvmCross.Binding.Droid.BindingContext
 
     public class MvxSimpleLayoutInflaterHolder : IMvxLayoutInflaterHolder
     {
-        public MvxSimpleLayoutInflaterHolder(LayoutInflater layoutInflater)
-        {
-            LayoutInflater = layoutInflater;
-        }
+        public MvxSimpleLayoutInflaterHolder(LayoutInflater layoutInflater) => LayoutInflater = layoutInflater;
 
         public LayoutInflater LayoutInflater { get; }
     }
@@ -38,10 +35,6 @@ namespace MvvmCross.Binding.Droid.BindingContext
     {
         private readonly Context _droidContext;
 
-        public MvxAndroidBindingContext()
-        {
-        }
-
         public MvxAndroidBindingContext(Context droidContext, IMvxLayoutInflaterHolder layoutInflaterHolder, object source = null)
             : base(source)
         {
@@ -51,12 +44,7 @@ namespace MvvmCross.Binding.Droid.BindingContext
 
         public IMvxLayoutInflaterHolder LayoutInflaterHolder { get; set; }
 
-        protected Context DroidContext => _droidContext;
-
-        public virtual View BindingInflate(int resourceId, ViewGroup viewGroup)
-        {
-            return BindingInflate(resourceId, viewGroup, viewGroup != null);
-        }
+        public virtual View BindingInflate(int resourceId, ViewGroup viewGroup) => BindingInflate(resourceId, viewGroup, viewGroup != null);
 
         public virtual View BindingInflate(int resourceId, ViewGroup viewGroup, bool attachToParent)
         {
@@ -82,45 +70,25 @@ namespace MvvmCross.Binding.Droid.BindingContext
         }
     }
 
-    /// <summary>
-    /// The stack of binding contexts whose BindingInflate is running, each with the factory that binds the views it creates.
-    /// </summary>
+    // The BindingInflate calls under way, innermost on top, each with the factory that binds the views it creates.
     public static class MvxAndroidBindingContextHelpers
     {
         private static readonly Stack<KeyValuePair<IMvxAndroidBindingContext, IMvxLayoutInflaterHolderFactory>> Inflating =
             new Stack<KeyValuePair<IMvxAndroidBindingContext, IMvxLayoutInflaterHolderFactory>>();
 
-        public static IMvxAndroidBindingContext Current()
-        {
-            return Inflating.Count == 0 ? null : Inflating.Peek().Key;
-        }
+        public static IMvxAndroidBindingContext Current() => Inflating.Count == 0 ? null : Inflating.Peek().Key;
 
-        public static IMvxLayoutInflaterHolderFactory CurrentFactory()
-        {
-            return Inflating.Count == 0 ? null : Inflating.Peek().Value;
-        }
+        public static IMvxLayoutInflaterHolderFactory CurrentFactory() => Inflating.Count == 0 ? null : Inflating.Peek().Value;
 
-        internal static void Push(IMvxAndroidBindingContext context, IMvxLayoutInflaterHolderFactory factory)
-        {
-            Inflating.Push(new KeyValuePair<IMvxAndroidBindingContext, IMvxLayoutInflaterHolderFactory>(context, factory));
-        }
+        internal static void Push(IMvxAndroidBindingContext context, IMvxLayoutInflaterHolderFactory factory) => Inflating.Push(new KeyValuePair<IMvxAndroidBindingContext, IMvxLayoutInflaterHolderFactory>(context, factory));
 
-        internal static void Pop()
-        {
-            Inflating.Pop();
-        }
+        internal static void Pop() => Inflating.Pop();
     }
 
     public static class MvxBindingContextOwnerExtensions
     {
-        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup)
-        {
-            return ((IMvxAndroidBindingContext)owner.BindingContext).BindingInflate(resourceId, viewGroup);
-        }
+        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup) => ((IMvxAndroidBindingContext)owner.BindingContext).BindingInflate(resourceId, viewGroup);
 
-        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup, bool attachToRoot)
-        {
-            return ((IMvxAndroidBindingContext)owner.BindingContext).BindingInflate(resourceId, viewGroup, attachToRoot);
-        }
+        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup, bool attachToRoot) => ((IMvxAndroidBindingContext)owner.BindingContext).BindingInflate(resourceId, viewGroup, attachToRoot);
     }
 }

@@ -7,20 +7,12 @@ using MvvmCross.Binding.Droid.BindingContext;
 
 namespace MvvmCross.Binding.Droid.Views
 {
-    /// <summary>
-    /// Hands every created view to the factory of the BindingInflate that is running, if any.
-    /// </summary>
+    // Hands every view it creates to the factory of the running BindingInflate, if any.
     public class MvxLayoutInflater : LayoutInflater
     {
-        public MvxLayoutInflater(Context context)
-            : base(context)
-        {
-        }
+        public MvxLayoutInflater(Context context) : base(context) { }
 
-        public MvxLayoutInflater(LayoutInflater original, Context newContext)
-            : base(original, newContext)
-        {
-        }
+        public MvxLayoutInflater(LayoutInflater original, Context newContext) : base(original, newContext) { }
 
         public static LayoutInflater EnsureBinding(LayoutInflater inflater, Context context)
         {
@@ -32,10 +24,7 @@ namespace MvvmCross.Binding.Droid.Views
             return inflater != null ? new MvxLayoutInflater(inflater, inflater.Context) : new MvxLayoutInflater(context);
         }
 
-        public override LayoutInflater CloneInContext(Context newContext)
-        {
-            return new MvxLayoutInflater(this, newContext);
-        }
+        public override LayoutInflater CloneInContext(Context newContext) => new MvxLayoutInflater(this, newContext);
 
         protected override View OnCreateView(View parent, string name, IAttributeSet attrs)
         {
@@ -45,9 +34,7 @@ namespace MvvmCross.Binding.Droid.Views
         }
     }
 
-    /// <summary>
-    /// A context whose layout inflater binds, so that Activity.LayoutInflater and the fragments' inflaters bind too.
-    /// </summary>
+    // A context whose layout inflater binds, so Activity.LayoutInflater and the fragments' inflaters bind too.
     public class MvxContextWrapper : ContextWrapper
     {
         private readonly IMvxBindingContextOwner _bindingContextOwner;
@@ -59,10 +46,7 @@ namespace MvvmCross.Binding.Droid.Views
             _bindingContextOwner = bindingContextOwner;
         }
 
-        public static ContextWrapper Wrap(Context @base, IMvxBindingContextOwner bindingContextOwner)
-        {
-            return new MvxContextWrapper(@base, bindingContextOwner);
-        }
+        public static ContextWrapper Wrap(Context @base, IMvxBindingContextOwner bindingContextOwner) => new MvxContextWrapper(@base, bindingContextOwner);
 
         public override Java.Lang.Object GetSystemService(string name)
         {

@@ -16,31 +16,12 @@ namespace MvvmCross.Binding.Droid.Views
 {
     public static class MvxAttributeHelpers
     {
-        public static int ReadTemplateId(Context context, IAttributeSet attrs, string attributeName = "MvxItemTemplate")
-        {
-            return attrs == null ? 0 : attrs.GetAttributeResourceValue(MvxBindingLayoutInflaterFactory.AppNamespace, attributeName, 0);
-        }
-
-        public static int ReadListItemTemplateId(Context context, IAttributeSet attrs)
-        {
-            return ReadTemplateId(context, attrs);
-        }
-
-        public static int ReadDropDownListItemTemplateId(Context context, IAttributeSet attrs)
-        {
-            return ReadTemplateId(context, attrs, "MvxDropDownItemTemplate");
-        }
+        public static int ReadListItemTemplateId(Context context, IAttributeSet attrs) => attrs == null ? 0 : attrs.GetAttributeResourceValue(MvxBindingLayoutInflaterFactory.AppNamespace, "MvxItemTemplate", 0);
     }
 
-    /// <summary>
-    /// Wraps an item as a Java object for the adapter's GetItem.
-    /// </summary>
     public class MvxJavaContainer : Java.Lang.Object
     {
-        public MvxJavaContainer(object value)
-        {
-            Object = value;
-        }
+        public MvxJavaContainer(object value) => Object = value;
 
         public object Object { get; }
     }
@@ -51,23 +32,17 @@ namespace MvvmCross.Binding.Droid.Views
 
         int ItemTemplateId { get; set; }
 
-        int DropDownItemTemplateId { get; set; }
-
         object GetRawItem(int position);
-
-        int GetPosition(object value);
     }
 
+    // Rows are MvxListItemViews: the item template bound to the item; DataSetChanged follows the items source's changes.
     public class MvxAdapter : BaseAdapter, IMvxAdapter
     {
         private IEnumerable _itemsSource;
         private INotifyCollectionChanged _observed;
         private int _itemTemplateId;
 
-        public MvxAdapter(Context context)
-            : this(context, MvxAndroidBindingContextHelpers.Current())
-        {
-        }
+        public MvxAdapter(Context context) : this(context, MvxAndroidBindingContextHelpers.Current()) { }
 
         public MvxAdapter(Context context, IMvxAndroidBindingContext bindingContext)
         {
@@ -75,7 +50,7 @@ namespace MvvmCross.Binding.Droid.Views
             BindingContext = bindingContext ?? new MvxAndroidBindingContext(context, new MvxSimpleLayoutInflaterHolder(LayoutInflater.From(context)));
         }
 
-        public event EventHandler<NotifyCollectionChangedEventArgs> DataSetChanged;
+        public event EventHandler DataSetChanged;
 
         protected Context Context { get; }
 
@@ -86,20 +61,13 @@ namespace MvvmCross.Binding.Droid.Views
             get => _itemTemplateId;
             set
             {
-                if (_itemTemplateId == value)
+                if (_itemTemplateId != value)
                 {
-                    return;
-                }
-
-                _itemTemplateId = value;
-                if (_itemsSource != null)
-                {
-                    RaiseDataSetChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                    _itemTemplateId = value;
+                    RaiseDataSetChanged();
                 }
             }
         }
-
-        public int DropDownItemTemplateId { get; set; }
 
         public IEnumerable ItemsSource
         {
@@ -113,70 +81,38 @@ namespace MvvmCross.Binding.Droid.Views
             {
                 return;
             }
-
             if (_observed != null)
             {
                 _observed.CollectionChanged -= OnItemsSourceCollectionChanged;
-                _observed = null;
             }
-
             _itemsSource = value;
             _observed = value as INotifyCollectionChanged;
             if (_observed != null)
             {
                 _observed.CollectionChanged += OnItemsSourceCollectionChanged;
             }
-
-            RaiseDataSetChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            RaiseDataSetChanged();
         }
 
-        protected virtual void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            RaiseDataSetChanged(e);
-        }
+        private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => RaiseDataSetChanged();
 
-        private void RaiseDataSetChanged(NotifyCollectionChangedEventArgs e)
+        private void RaiseDataSetChanged()
         {
             NotifyDataSetChanged();
-            DataSetChanged?.Invoke(this, e);
+            DataSetChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public override int Count => MvxEnumerableExtensions.Count(_itemsSource);
 
-        public virtual object GetRawItem(int position)
-        {
-            return MvxEnumerableExtensions.ElementAt(_itemsSource, position);
-        }
+        public virtual object GetRawItem(int position) => MvxEnumerableExtensions.ElementAt(_itemsSource, position);
 
-        public virtual int GetPosition(object value)
-        {
-            return MvxEnumerableExtensions.GetPosition(_itemsSource, value);
-        }
+        public virtual int GetPosition(object value) => MvxEnumerableExtensions.GetPosition(_itemsSource, value);
 
-        public override Java.Lang.Object GetItem(int position)
-        {
-            return new MvxJavaContainer(GetRawItem(position));
-        }
+        public override Java.Lang.Object GetItem(int position) => new MvxJavaContainer(GetRawItem(position));
 
-        public override long GetItemId(int position)
-        {
-            return position;
-        }
+        public override long GetItemId(int position) => position;
 
-        public override View GetView(int position, View convertView, ViewGroup parent)
-        {
-            return GetView(position, convertView, parent, ItemTemplateId);
-        }
-
-        public override View GetDropDownView(int position, View convertView, ViewGroup parent)
-        {
-            return GetView(position, convertView, parent, DropDownItemTemplateId != 0 ? DropDownItemTemplateId : ItemTemplateId);
-        }
-
-        protected virtual View GetView(int position, View convertView, ViewGroup parent, int templateId)
-        {
-            return GetBindableView(convertView, GetRawItem(position), templateId);
-        }
+        public override View GetView(int position, View convertView, ViewGroup parent) => GetBindableView(convertView, GetRawItem(position), ItemTemplateId);
 
         protected virtual View GetBindableView(View convertView, object dataContext, int templateId)
         {
@@ -185,57 +121,28 @@ namespace MvvmCross.Binding.Droid.Views
                 itemView.DataContext = dataContext;
                 return itemView;
             }
-
-            return CreateBindableView(dataContext, templateId);
-        }
-
-        protected virtual View CreateBindableView(object dataContext, int templateId)
-        {
             return new MvxListItemView(Context, BindingContext.LayoutInflaterHolder, dataContext, templateId);
         }
     }
 
-    public class MvxAdapterWithChangedEvent : MvxAdapter
-    {
-        public MvxAdapterWithChangedEvent(Context context)
-            : base(context)
-        {
-        }
-
-        public MvxAdapterWithChangedEvent(Context context, IMvxAndroidBindingContext bindingContext)
-            : base(context, bindingContext)
-        {
-        }
-    }
-
-    /// <summary>
-    /// A row: the item template inflated into this frame, bound to the item as DataContext; its Click is the row's click.
-    /// </summary>
     public abstract class MvxBaseListItemView : FrameLayout, IMvxBindingContextOwner
     {
-        private readonly IMvxAndroidBindingContext _bindingContext;
-
-        protected MvxBaseListItemView(Context context, IMvxLayoutInflaterHolder layoutInflaterHolder, object dataContext)
-            : base(context)
-        {
-            _bindingContext = new MvxAndroidBindingContext(context, layoutInflaterHolder, dataContext);
-        }
+        protected MvxBaseListItemView(Context context, IMvxLayoutInflaterHolder layoutInflaterHolder, object dataContext) : base(context)
+            => AndroidBindingContext = new MvxAndroidBindingContext(context, layoutInflaterHolder, dataContext);
 
         public IMvxBindingContext BindingContext
         {
-            get => _bindingContext;
+            get => AndroidBindingContext;
             set => throw new NotSupportedException("The binding context of a list item is fixed");
         }
 
-        protected IMvxAndroidBindingContext AndroidBindingContext => _bindingContext;
+        protected IMvxAndroidBindingContext AndroidBindingContext { get; }
 
         public object DataContext
         {
-            get => _bindingContext.DataContext;
-            set => _bindingContext.DataContext = value;
+            get => AndroidBindingContext.DataContext;
+            set => AndroidBindingContext.DataContext = value;
         }
-
-        public View Content { get; protected set; }
     }
 
     public class MvxListItemView : MvxBaseListItemView
@@ -246,7 +153,7 @@ namespace MvvmCross.Binding.Droid.Views
             TemplateId = templateId;
             if (templateId != 0)
             {
-                Content = AndroidBindingContext.BindingInflate(templateId, this);
+                AndroidBindingContext.BindingInflate(templateId, this);
             }
         }
 
@@ -256,52 +163,32 @@ namespace MvvmCross.Binding.Droid.Views
     public class MvxListView : ListView
     {
         private ICommand _itemClick;
-        private ICommand _itemLongClick;
-        private bool _itemClickHooked;
-        private bool _itemLongClickHooked;
 
-        public MvxListView(Context context, IAttributeSet attrs)
-            : this(context, attrs, new MvxAdapter(context))
+        public MvxListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-        }
-
-        public MvxListView(Context context, IAttributeSet attrs, IMvxAdapter adapter)
-            : base(context, attrs)
-        {
-            var templateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs);
-            if (adapter != null)
+            Adapter = new MvxAdapter(context) { ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs) };
+            base.ItemClick += (sender, e) =>
             {
-                adapter.ItemTemplateId = templateId;
-                adapter.DropDownItemTemplateId = MvxAttributeHelpers.ReadDropDownListItemTemplateId(context, attrs);
-            }
-
-            Adapter = adapter;
+                var item = Adapter?.GetRawItem(e.Position);
+                if (item != null && _itemClick != null && _itemClick.CanExecute(item))
+                {
+                    _itemClick.Execute(item);
+                }
+            };
         }
 
+        // Setting another adapter carries over the items and template it lacks.
         public new IMvxAdapter Adapter
         {
             get => base.Adapter as IMvxAdapter;
             set
             {
                 var existing = Adapter;
-                if (existing == value)
+                if (existing != null && value != null && existing != value)
                 {
-                    return;
+                    value.ItemsSource = value.ItemsSource ?? existing.ItemsSource;
+                    value.ItemTemplateId = value.ItemTemplateId == 0 ? existing.ItemTemplateId : value.ItemTemplateId;
                 }
-
-                if (existing != null && value != null)
-                {
-                    if (value.ItemsSource == null)
-                    {
-                        value.ItemsSource = existing.ItemsSource;
-                    }
-
-                    if (value.ItemTemplateId == 0)
-                    {
-                        value.ItemTemplateId = existing.ItemTemplateId;
-                    }
-                }
-
                 base.Adapter = value;
             }
         }
@@ -321,99 +208,20 @@ namespace MvvmCross.Binding.Droid.Views
         public new ICommand ItemClick
         {
             get => _itemClick;
-            set
-            {
-                _itemClick = value;
-                if (value != null && !_itemClickHooked)
-                {
-                    _itemClickHooked = true;
-                    base.ItemClick += (sender, e) => ExecuteCommandOnItem(_itemClick, e.Position);
-                }
-            }
-        }
-
-        public new ICommand ItemLongClick
-        {
-            get => _itemLongClick;
-            set
-            {
-                _itemLongClick = value;
-                if (value != null && !_itemLongClickHooked)
-                {
-                    _itemLongClickHooked = true;
-                    base.ItemLongClick += (sender, e) => ExecuteCommandOnItem(_itemLongClick, e.Position);
-                }
-            }
-        }
-
-        protected virtual void ExecuteCommandOnItem(ICommand command, int position)
-        {
-            if (command == null || Adapter == null)
-            {
-                return;
-            }
-
-            var item = Adapter.GetRawItem(position);
-            if (item != null && command.CanExecute(item))
-            {
-                command.Execute(item);
-            }
+            set => _itemClick = value;
         }
     }
 
-    /// <summary>
-    /// A LinearLayout with one child per item of ItemsSource, rebuilt when the collection changes.
-    /// </summary>
+    // One child per item of ItemsSource, rebuilt when the items change.
     public class MvxLinearLayout : LinearLayout
     {
-        private MvxAdapterWithChangedEvent _adapter;
-
-        public MvxLinearLayout(Context context, IAttributeSet attrs)
-            : this(context, attrs, new MvxAdapterWithChangedEvent(context))
+        public MvxLinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            Adapter = new MvxAdapter(context) { ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs) };
+            Adapter.DataSetChanged += (sender, e) => Rebuild();
         }
 
-        public MvxLinearLayout(Context context, IAttributeSet attrs, MvxAdapterWithChangedEvent adapter)
-            : base(context, attrs)
-        {
-            if (adapter != null)
-            {
-                adapter.ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs);
-            }
-
-            Adapter = adapter;
-        }
-
-        public MvxAdapterWithChangedEvent Adapter
-        {
-            get => _adapter;
-            protected set
-            {
-                var existing = _adapter;
-                if (existing == value)
-                {
-                    return;
-                }
-
-                if (existing != null)
-                {
-                    existing.DataSetChanged -= OnAdapterDataSetChanged;
-                    if (value != null)
-                    {
-                        value.ItemsSource = existing.ItemsSource;
-                        value.ItemTemplateId = existing.ItemTemplateId;
-                    }
-                }
-
-                _adapter = value;
-                if (_adapter != null)
-                {
-                    _adapter.DataSetChanged += OnAdapterDataSetChanged;
-                }
-
-                Rebuild();
-            }
-        }
+        public MvxAdapter Adapter { get; }
 
         public IEnumerable ItemsSource
         {
@@ -427,23 +235,12 @@ namespace MvvmCross.Binding.Droid.Views
             set => Adapter.ItemTemplateId = value;
         }
 
-        private void OnAdapterDataSetChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            Rebuild();
-        }
-
         private void Rebuild()
         {
             RemoveAllViews();
-            if (_adapter == null || _adapter.ItemsSource == null)
+            for (var i = 0; Adapter.ItemsSource != null && i < Adapter.Count; i++)
             {
-                return;
-            }
-
-            var count = _adapter.Count;
-            for (var i = 0; i < count; i++)
-            {
-                AddView(_adapter.GetView(i, null, this));
+                AddView(Adapter.GetView(i, null, this));
             }
         }
     }

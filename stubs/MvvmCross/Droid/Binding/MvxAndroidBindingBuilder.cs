@@ -10,16 +10,13 @@ namespace MvvmCross.Binding.Droid
 {
     public class MvxAndroidBindingBuilder : MvxBindingBuilder
     {
-        protected override void RegisterPlatformSpecificComponents()
+        public override void DoRegistration()
         {
-            base.RegisterPlatformSpecificComponents();
+            base.DoRegistration();
             Mvx.RegisterSingleton(CreateLayoutInflaterFactoryFactory());
         }
 
-        protected virtual IMvxLayoutInflaterHolderFactoryFactory CreateLayoutInflaterFactoryFactory()
-        {
-            return new MvxLayoutInflaterFactoryFactory();
-        }
+        protected virtual IMvxLayoutInflaterHolderFactoryFactory CreateLayoutInflaterFactoryFactory() => new MvxLayoutInflaterFactoryFactory();
 
         protected override void FillTargetFactories(IMvxTargetBindingFactoryRegistry registry)
         {
@@ -27,9 +24,6 @@ namespace MvvmCross.Binding.Droid
             registry.RegisterCustomBindingFactory<TextView>("Text", view => new MvxTextViewTextTargetBinding(view));
             registry.RegisterCustomBindingFactory<CompoundButton>("Checked", view => new MvxCompoundButtonCheckedTargetBinding(view));
             registry.RegisterCustomBindingFactory<View>("Click", view => new MvxViewClickBinding(view));
-            registry.RegisterCustomBindingFactory<View>("LongClick", view => new MvxViewClickBinding(view, true));
-            registry.RegisterCustomBindingFactory<View>("Visible", view => new MvxViewVisibleBinding(view));
-            registry.RegisterCustomBindingFactory<View>("Hidden", view => new MvxViewHiddenBinding(view));
             registry.RegisterCustomBindingFactory<View>("Visibility", view => new MvxViewVisibilityBinding(view));
         }
     }

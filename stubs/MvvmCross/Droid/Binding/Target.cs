@@ -12,94 +12,50 @@ namespace MvvmCross.Binding.Droid.Target
 {
     public abstract class MvxAndroidTargetBinding : MvxConvertingTargetBinding
     {
-        protected MvxAndroidTargetBinding(object target)
-            : base(target)
-        {
-        }
+        protected MvxAndroidTargetBinding(object target) : base(target) { }
     }
 
-    /// <summary>
-    /// Visible/Hidden/Visibility: a bool (or MvxVisibility / ViewStates) shows or hides the view.
-    /// </summary>
     public abstract class MvxBaseViewVisibleBinding : MvxAndroidTargetBinding
     {
-        protected MvxBaseViewVisibleBinding(object target)
-            : base(target)
-        {
-        }
+        protected MvxBaseViewVisibleBinding(object target) : base(target) { }
 
         protected View View => (View)Target;
 
         public override Type TargetType => typeof(bool);
 
-        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
-
-        protected override void SetValueImpl(object target, object value)
-        {
-            ((View)target).Visibility = value.ConvertToBoolean() ? ViewStates.Visible : ViewStates.Gone;
-        }
+        protected override void SetValueImpl(object target, object value) => ((View)target).Visibility = value.ConvertToBoolean() ? ViewStates.Visible : ViewStates.Gone;
     }
 
-    public class MvxViewVisibleBinding : MvxBaseViewVisibleBinding
-    {
-        public MvxViewVisibleBinding(object target)
-            : base(target)
-        {
-        }
-    }
-
-    public class MvxViewHiddenBinding : MvxBaseViewVisibleBinding
-    {
-        public MvxViewHiddenBinding(object target)
-            : base(target)
-        {
-        }
-
-        protected override void SetValueImpl(object target, object value)
-        {
-            ((View)target).Visibility = value.ConvertToBoolean() ? ViewStates.Gone : ViewStates.Visible;
-        }
-    }
-
+    // Visibility: ViewStates, MvxVisibility or a boolean.
     public class MvxViewVisibilityBinding : MvxBaseViewVisibleBinding
     {
-        public MvxViewVisibilityBinding(object target)
-            : base(target)
-        {
-        }
+        public MvxViewVisibilityBinding(object target) : base(target) { }
 
         public override Type TargetType => typeof(object);
 
         protected override void SetValueImpl(object target, object value)
         {
-            var view = (View)target;
-            switch (value)
+            if (value is ViewStates state)
             {
-                case ViewStates state:
-                    view.Visibility = state;
-                    break;
-                case MvxVisibility visibility:
-                    view.Visibility = visibility == MvxVisibility.Visible ? ViewStates.Visible
-                        : visibility == MvxVisibility.Hidden ? ViewStates.Invisible : ViewStates.Gone;
-                    break;
-                default:
-                    base.SetValueImpl(target, value);
-                    break;
+                ((View)target).Visibility = state;
+            }
+            else if (value is MvxVisibility visibility)
+            {
+                ((View)target).Visibility = visibility == MvxVisibility.Visible ? ViewStates.Visible : visibility == MvxVisibility.Hidden ? ViewStates.Invisible : ViewStates.Gone;
+            }
+            else
+            {
+                base.SetValueImpl(target, value);
             }
         }
     }
 
-    /// <summary>
-    /// Text of a TextView; two-way for edit fields, which report typing through AfterTextChanged.
-    /// </summary>
+    // Text of a TextView; two-way for edit fields, which report typing through AfterTextChanged.
     public class MvxTextViewTextTargetBinding : MvxAndroidTargetBinding
     {
         private bool _subscribed;
 
-        public MvxTextViewTextTargetBinding(TextView target)
-            : base(target)
-        {
-        }
+        public MvxTextViewTextTargetBinding(TextView target) : base(target) { }
 
         protected TextView TextView => (TextView)Target;
 
@@ -109,27 +65,23 @@ namespace MvvmCross.Binding.Droid.Target
 
         protected override void SetValueImpl(object target, object toSet)
         {
-            var textView = (TextView)target;
             var text = toSet?.ToString() ?? string.Empty;
-            if ((textView.Text ?? string.Empty) != text)
+            if ((((TextView)target).Text ?? string.Empty) != text)
             {
-                textView.Text = text;
+                ((TextView)target).Text = text;
             }
         }
 
         public override void SubscribeToEvents()
         {
-            if (TextView is EditText)
+            _subscribed = TextView is EditText;
+            if (_subscribed)
             {
                 TextView.AfterTextChanged += OnAfterTextChanged;
-                _subscribed = true;
             }
         }
 
-        private void OnAfterTextChanged(object sender, AfterTextChangedEventArgs e)
-        {
-            FireValueChanged(TextView.Text);
-        }
+        private void OnAfterTextChanged(object sender, AfterTextChangedEventArgs e) => FireValueChanged(TextView.Text);
 
         protected override void Dispose(bool isDisposing)
         {
@@ -138,7 +90,6 @@ namespace MvvmCross.Binding.Droid.Target
                 TextView.AfterTextChanged -= OnAfterTextChanged;
                 _subscribed = false;
             }
-
             base.Dispose(isDisposing);
         }
     }
@@ -147,10 +98,7 @@ namespace MvvmCross.Binding.Droid.Target
     {
         private bool _subscribed;
 
-        public MvxCompoundButtonCheckedTargetBinding(CompoundButton target)
-            : base(target)
-        {
-        }
+        public MvxCompoundButtonCheckedTargetBinding(CompoundButton target) : base(target) { }
 
         protected CompoundButton Button => (CompoundButton)Target;
 
@@ -173,10 +121,7 @@ namespace MvvmCross.Binding.Droid.Target
             _subscribed = true;
         }
 
-        private void OnCheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
-        {
-            FireValueChanged(Button.Checked);
-        }
+        private void OnCheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e) => FireValueChanged(Button.Checked);
 
         protected override void Dispose(bool isDisposing)
         {
@@ -185,50 +130,22 @@ namespace MvvmCross.Binding.Droid.Target
                 Button.CheckedChange -= OnCheckedChange;
                 _subscribed = false;
             }
-
             base.Dispose(isDisposing);
         }
     }
 
-    /// <summary>
-    /// Click / LongClick to an ICommand; the view is enabled while the command can execute.
-    /// </summary>
+    // Click to an ICommand; the view is enabled while the command can execute.
     public class MvxViewClickBinding : MvxAndroidTargetBinding
     {
-        private readonly bool _longClick;
         private ICommand _command;
 
-        public MvxViewClickBinding(View view, bool longClick = false)
-            : base(view)
-        {
-            _longClick = longClick;
-            if (_longClick)
-            {
-                view.LongClick += OnLongClick;
-            }
-            else
-            {
-                view.Click += OnClick;
-            }
-        }
+        public MvxViewClickBinding(View view) : base(view) => view.Click += OnClick;
 
         protected View View => (View)Target;
 
         public override Type TargetType => typeof(ICommand);
 
-        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
-
         private void OnClick(object sender, EventArgs e)
-        {
-            Execute();
-        }
-
-        private void OnLongClick(object sender, View.LongClickEventArgs e)
-        {
-            Execute();
-        }
-
-        private void Execute()
         {
             if (_command != null && _command.CanExecute(null))
             {
@@ -242,22 +159,15 @@ namespace MvvmCross.Binding.Droid.Target
             {
                 _command.CanExecuteChanged -= OnCanExecuteChanged;
             }
-
             _command = value as ICommand;
             if (_command != null)
             {
                 _command.CanExecuteChanged += OnCanExecuteChanged;
             }
-
-            RefreshEnabled();
+            OnCanExecuteChanged(null, EventArgs.Empty);
         }
 
         private void OnCanExecuteChanged(object sender, EventArgs e)
-        {
-            RefreshEnabled();
-        }
-
-        private void RefreshEnabled()
         {
             if (View != null)
             {
@@ -271,23 +181,14 @@ namespace MvvmCross.Binding.Droid.Target
             {
                 if (View != null)
                 {
-                    if (_longClick)
-                    {
-                        View.LongClick -= OnLongClick;
-                    }
-                    else
-                    {
-                        View.Click -= OnClick;
-                    }
+                    View.Click -= OnClick;
                 }
-
                 if (_command != null)
                 {
                     _command.CanExecuteChanged -= OnCanExecuteChanged;
                     _command = null;
                 }
             }
-
             base.Dispose(isDisposing);
         }
     }

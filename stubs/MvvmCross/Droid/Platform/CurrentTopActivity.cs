@@ -8,22 +8,13 @@ namespace MvvmCross.Platform.Droid.Platform
         Activity Activity { get; }
     }
 
-    /// <summary>
-    /// Follows the Mvx activities: the last one created or resumed is on top until it is destroyed.
-    /// </summary>
     public class MvxAndroidCurrentTopActivity : IMvxAndroidCurrentTopActivity
     {
         public Activity Activity { get; private set; }
 
-        public void OnCreate(Activity activity)
-        {
-            Activity = activity;
-        }
+        public void OnCreate(Activity activity) => Activity = activity;
 
-        public void OnResume(Activity activity)
-        {
-            Activity = activity;
-        }
+        public void OnResume(Activity activity) => Activity = activity;
 
         public void OnDestroy(Activity activity)
         {

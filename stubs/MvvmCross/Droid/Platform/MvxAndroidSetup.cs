@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using Android.Content;
 using Android.OS;
-using MvvmCross.Binding.Binders;
 using MvvmCross.Binding.Bindings.Target.Construction;
 using MvvmCross.Binding.Combiners;
 using MvvmCross.Binding.Droid;
@@ -24,16 +23,9 @@ namespace MvvmCross.Droid.Platform
 {
     public interface IMvxAndroidGlobals
     {
-        string ExecutableNamespace { get; }
-
-        Assembly ExecutableAssembly { get; }
-
         Context ApplicationContext { get; }
     }
 
-    /// <summary>
-    /// Runs work on the main looper: at once when called on it, posted otherwise.
-    /// </summary>
     public class MvxAndroidMainThreadDispatcher : MvxMainThreadDispatcher
     {
         private readonly Handler _handler = new Handler(Looper.MainLooper);
@@ -53,32 +45,17 @@ namespace MvvmCross.Droid.Platform
         }
     }
 
-    /// <summary>
-    /// Hands view model requests and closes to the registered Android presenter, on the main thread.
-    /// </summary>
     public class MvxAndroidViewDispatcher : MvxViewDispatcher
     {
-        public MvxAndroidViewDispatcher(IMvxAndroidViewPresenter presenter)
-            : base(new MvxAndroidMainThreadDispatcher(), presenter)
-        {
-        }
+        public MvxAndroidViewDispatcher(IMvxAndroidViewPresenter presenter) : base(new MvxAndroidMainThreadDispatcher(), presenter) { }
     }
 
-    /// <summary>
-    /// Sets the app up once: IoC, Android services, plugins, the app and its start, the binding engine. Each step is overridable.
-    /// </summary>
+    // Initialize: IoC, first chance, platform services, plugins (the app's bootstraps), the app, views, view dispatcher, binding engine.
     public abstract class MvxAndroidSetup : IMvxAndroidGlobals
     {
-        private readonly Context _applicationContext;
+        protected MvxAndroidSetup(Context applicationContext) => ApplicationContext = applicationContext;
 
-        protected MvxAndroidSetup(Context applicationContext)
-        {
-            _applicationContext = applicationContext;
-        }
-
-        public Context ApplicationContext => _applicationContext;
-
-        public virtual string ExecutableNamespace => GetType().Namespace;
+        public Context ApplicationContext { get; }
 
         public virtual Assembly ExecutableAssembly => GetType().Assembly;
 
@@ -105,14 +82,9 @@ namespace MvvmCross.Droid.Platform
             InitializeLastChance();
         }
 
-        protected virtual void InitializeIoC()
-        {
-            MvxSimpleIoCContainer.Initialize();
-        }
+        protected virtual void InitializeIoC() => MvxSimpleIoCContainer.Initialize();
 
-        protected virtual void InitializeFirstChance()
-        {
-        }
+        protected virtual void InitializeFirstChance() { }
 
         protected virtual void InitializeDebugServices()
         {
@@ -124,10 +96,7 @@ namespace MvvmCross.Droid.Platform
             }
         }
 
-        protected virtual IMvxTrace CreateDebugTrace()
-        {
-            return null;
-        }
+        protected virtual IMvxTrace CreateDebugTrace() => null;
 
         protected virtual void InitializePlatformServices()
         {
@@ -137,10 +106,7 @@ namespace MvvmCross.Droid.Platform
             Mvx.RegisterSingleton<IMvxViewModelLoader>(CreateViewModelLoader());
         }
 
-        protected virtual IMvxViewModelLoader CreateViewModelLoader()
-        {
-            return new MvxViewModelLoader();
-        }
+        protected virtual IMvxViewModelLoader CreateViewModelLoader() => new MvxViewModelLoader();
 
         protected virtual IMvxPluginManager InitializePluginFramework()
         {
@@ -150,13 +116,7 @@ namespace MvvmCross.Droid.Platform
             return pluginManager;
         }
 
-        /// <summary>
-        /// Runs the app's plugin bootstraps (its IMvxBootstrapAction types).
-        /// </summary>
-        protected virtual void LoadPlugins(IMvxPluginManager pluginManager)
-        {
-            new MvxBootstrapRunner().Run(ExecutableAssembly);
-        }
+        protected virtual void LoadPlugins(IMvxPluginManager pluginManager) => new MvxBootstrapRunner().Run(ExecutableAssembly);
 
         protected abstract IMvxApplication CreateApp();
 
@@ -168,27 +128,15 @@ namespace MvvmCross.Droid.Platform
             app.Initialize();
         }
 
-        protected virtual Assembly[] GetViewAssemblies()
-        {
-            return new[] { GetType().Assembly };
-        }
+        protected virtual Assembly[] GetViewAssemblies() => new[] { GetType().Assembly };
 
         protected virtual IEnumerable<Assembly> AndroidViewAssemblies => GetViewAssemblies();
 
-        protected virtual Assembly[] GetViewModelAssemblies()
-        {
-            return new[] { Mvx.Resolve<IMvxApplication>().GetType().Assembly };
-        }
+        protected virtual Assembly[] GetViewModelAssemblies() => new[] { Mvx.Resolve<IMvxApplication>().GetType().Assembly };
 
-        protected virtual void InitializeViewsContainer()
-        {
-            Mvx.RegisterSingleton(new MvxAndroidViewsContainer(AndroidViewAssemblies.Concat(GetViewAssemblies()), GetViewModelAssemblies()));
-        }
+        protected virtual void InitializeViewsContainer() => Mvx.RegisterSingleton(new MvxAndroidViewsContainer(AndroidViewAssemblies.Concat(GetViewAssemblies()), GetViewModelAssemblies()));
 
-        protected virtual IMvxAndroidViewPresenter CreateViewPresenter()
-        {
-            return new MvxAndroidViewPresenter();
-        }
+        protected virtual IMvxAndroidViewPresenter CreateViewPresenter() => new MvxAndroidViewPresenter();
 
         protected virtual void InitializeViewDispatcher()
         {
@@ -198,10 +146,7 @@ namespace MvvmCross.Droid.Platform
             Mvx.RegisterSingleton<IMvxViewDispatcher>(new MvxAndroidViewDispatcher(presenter));
         }
 
-        protected virtual void InitializeLastChance()
-        {
-            InitializeBindingBuilder();
-        }
+        protected virtual void InitializeLastChance() => InitializeBindingBuilder();
 
         protected virtual void InitializeBindingBuilder()
         {
@@ -212,67 +157,27 @@ namespace MvvmCross.Droid.Platform
             FillValueCombiners(Mvx.Resolve<IMvxValueCombinerRegistry>());
         }
 
-        protected virtual MvxAndroidBindingBuilder CreateBindingBuilder()
-        {
-            return new MvxAndroidBindingBuilder();
-        }
+        protected virtual MvxAndroidBindingBuilder CreateBindingBuilder() => new MvxAndroidBindingBuilder();
 
-        protected virtual void FillTargetFactories(IMvxTargetBindingFactoryRegistry registry)
-        {
-        }
+        protected virtual void FillTargetFactories(IMvxTargetBindingFactoryRegistry registry) { }
 
-        protected virtual void FillValueCombiners(IMvxValueCombinerRegistry registry)
-        {
-        }
-
-        protected virtual List<Type> ValueConverterHolders => new List<Type>();
+        protected virtual void FillValueCombiners(IMvxValueCombinerRegistry registry) { }
 
         protected virtual IEnumerable<Assembly> ValueConverterAssemblies => GetViewModelAssemblies().Concat(GetViewAssemblies()).Distinct();
 
-        /// <summary>
-        /// Registers every converter of ValueConverterAssemblies that has a parameterless constructor (named without "Mvx"
-        /// and "ValueConverter"), then ValueConverterHolders: a converter type itself, or a type whose public static fields
-        /// hold converters (named as the field).
-        /// </summary>
-        protected virtual void FillValueConverters(IMvxValueConverterRegistry registry)
-        {
-            registry.Fill(ValueConverterAssemblies);
-            foreach (var holder in ValueConverterHolders)
-            {
-                if (typeof(IMvxValueConverter).IsAssignableFrom(holder) && !holder.IsAbstract)
-                {
-                    registry.AddOrOverwrite(MvxValueConverterRegistryFiller.FindName(holder), (IMvxValueConverter)Activator.CreateInstance(holder));
-                    continue;
-                }
-
-                foreach (var field in holder.GetFields(BindingFlags.Public | BindingFlags.Static))
-                {
-                    if (field.GetValue(null) is IMvxValueConverter converter)
-                    {
-                        registry.AddOrOverwrite(field.Name, converter);
-                    }
-                }
-            }
-        }
+        protected virtual void FillValueConverters(IMvxValueConverterRegistry registry) => registry.Fill(ValueConverterAssemblies);
     }
 
-    /// <summary>
-    /// Finds the app's type named "Setup" (an MvxAndroidSetup), constructs it with the application context and initializes it once.
-    /// A new application context (a new run of the app in the same process) starts a new setup over a new IoC container.
-    /// </summary>
+    // Finds the app's type named "Setup" and initializes it once; a new application context (a new run in the same process) starts afresh.
     public class MvxAndroidSetupSingleton
     {
         private static readonly object Lock = new object();
         private static MvxAndroidSetupSingleton _instance;
-        private readonly MvxAndroidSetup _setup;
         private bool _initialized;
 
-        protected MvxAndroidSetupSingleton(MvxAndroidSetup setup)
-        {
-            _setup = setup;
-        }
+        protected MvxAndroidSetupSingleton(MvxAndroidSetup setup) => Setup = setup;
 
-        public MvxAndroidSetup Setup => _setup;
+        public MvxAndroidSetup Setup { get; }
 
         public static MvxAndroidSetupSingleton EnsureSingletonAvailable(Context applicationContext)
         {
@@ -298,15 +203,11 @@ namespace MvvmCross.Droid.Platform
                 {
                     return;
                 }
-
                 _initialized = true;
-                _setup.Initialize();
+                Setup.Initialize();
             }
         }
 
-        /// <summary>
-        /// The Setup of the application's own assembly wins over one elsewhere.
-        /// </summary>
         private static Type FindSetupType(Context applicationContext)
         {
             var appAssembly = applicationContext?.GetType().Assembly;

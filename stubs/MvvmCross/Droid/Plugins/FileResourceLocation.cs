@@ -23,9 +23,6 @@ namespace MvvmCross.Plugins.File.Droid
 
 namespace MvvmCross.Plugins.ResourceLoader.Droid
 {
-    /// <summary>
-    /// Reads resources from the app's assets.
-    /// </summary>
     public class MvxAndroidResourceLoader : MvxResourceLoader
     {
         public override void GetResourceStream(string resourcePath, Action<Stream> streamAction)
@@ -40,10 +37,7 @@ namespace MvvmCross.Plugins.ResourceLoader.Droid
 
     public class Plugin : IMvxPlugin
     {
-        public void Load()
-        {
-            Mvx.RegisterSingleton<IMvxResourceLoader>(new MvxAndroidResourceLoader());
-        }
+        public void Load() => Mvx.RegisterSingleton<IMvxResourceLoader>(new MvxAndroidResourceLoader());
     }
 }
 
@@ -51,9 +45,6 @@ namespace MvvmCross.Plugins.Location.Droid
 {
     using Location = Android.Locations.Location;
 
-    /// <summary>
-    /// Follows the device's location through the LocationManager's updates; the last known fix is kept as LastSeenLocation.
-    /// </summary>
     public class MvxAndroidLocationWatcher : MvxLocationWatcher
     {
         private LocationManager _locationManager;
@@ -108,36 +99,20 @@ namespace MvvmCross.Plugins.Location.Droid
         {
             private readonly MvxAndroidLocationWatcher _owner;
 
-            public Listener(MvxAndroidLocationWatcher owner)
-            {
-                _owner = owner;
-            }
+            public Listener(MvxAndroidLocationWatcher owner) => _owner = owner;
 
-            public void OnLocationChanged(Location location)
-            {
-                _owner.SendLocation(ToGeoLocation(location));
-            }
+            public void OnLocationChanged(Location location) => _owner.SendLocation(ToGeoLocation(location));
 
-            public void OnProviderDisabled(string provider)
-            {
-                _owner.SendError(new MvxLocationError(MvxLocationErrorCode.ServiceUnavailable));
-            }
+            public void OnProviderDisabled(string provider) => _owner.SendError(new MvxLocationError(MvxLocationErrorCode.ServiceUnavailable));
 
-            public void OnProviderEnabled(string provider)
-            {
-            }
+            public void OnProviderEnabled(string provider) { }
 
-            public void OnStatusChanged(string provider, Availability status, Bundle extras)
-            {
-            }
+            public void OnStatusChanged(string provider, Availability status, Bundle extras) { }
         }
     }
 
     public class Plugin : IMvxPlugin
     {
-        public void Load()
-        {
-            Mvx.RegisterSingleton<IMvxLocationWatcher>(new MvxAndroidLocationWatcher());
-        }
+        public void Load() => Mvx.RegisterSingleton<IMvxLocationWatcher>(new MvxAndroidLocationWatcher());
     }
 }

@@ -26,18 +26,12 @@ namespace MvvmCross.Plugins.Visibility.Droid
 
     public class Plugin : IMvxPlugin
     {
-        public void Load()
-        {
-            Mvx.RegisterSingleton<IMvxNativeVisibility>(new MvxDroidVisibility());
-        }
+        public void Load() => Mvx.RegisterSingleton<IMvxNativeVisibility>(new MvxDroidVisibility());
     }
 }
 
 namespace MvvmCross.Plugins.PhoneCall.Droid
 {
-    /// <summary>
-    /// Starts the dialer with the number, from the top activity.
-    /// </summary>
     public class MvxPhoneCallTask : IMvxPhoneCallTask
     {
         public void MakePhoneCall(string name, string number)
@@ -49,9 +43,6 @@ namespace MvvmCross.Plugins.PhoneCall.Droid
 
     public class Plugin : IMvxPlugin
     {
-        public void Load()
-        {
-            Mvx.RegisterSingleton<IMvxPhoneCallTask>(new MvxPhoneCallTask());
-        }
+        public void Load() => Mvx.RegisterSingleton<IMvxPhoneCallTask>(new MvxPhoneCallTask());
     }
 }

@@ -12,10 +12,7 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
 {
     public class MvxAppCompatActivity : AppCompatActivity, IMvxAndroidView
     {
-        protected MvxAppCompatActivity()
-        {
-            BindingContext = new MvxAndroidBindingContext(this, this);
-        }
+        protected MvxAppCompatActivity() => BindingContext = new MvxAndroidBindingContext(this, this);
 
         public IMvxBindingContext BindingContext { get; set; }
 
@@ -35,14 +32,9 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
             }
         }
 
-        protected virtual void OnViewModelSet()
-        {
-        }
+        protected virtual void OnViewModelSet() { }
 
-        protected override void AttachBaseContext(Context @base)
-        {
-            base.AttachBaseContext(this is IMvxAndroidSplashScreenActivity ? @base : MvxContextWrapper.Wrap(@base, this));
-        }
+        protected override void AttachBaseContext(Context @base) => base.AttachBaseContext(this is IMvxAndroidSplashScreenActivity ? @base : MvxContextWrapper.Wrap(@base, this));
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -83,9 +75,6 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
             BindingContext.ClearAllBindings();
         }
 
-        public override void SetContentView(int layoutResId)
-        {
-            SetContentView(((IMvxAndroidBindingContext)BindingContext).BindingInflate(layoutResId, null));
-        }
+        public override void SetContentView(int layoutResId) => SetContentView(((IMvxAndroidBindingContext)BindingContext).BindingInflate(layoutResId, null));
     }
 }

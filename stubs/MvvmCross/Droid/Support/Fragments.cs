@@ -46,13 +46,8 @@ namespace MvvmCross.Droid.Support.V4
     {
         private object _dataContext;
 
-        public MvxFragment()
-        {
-        }
+        public MvxFragment() { }
 
-        /// <summary>
-        /// Typed as the Android context so it can be handed to adapters without a cast; set by EnsureBindingContextIsSet.
-        /// </summary>
         public IMvxAndroidBindingContext BindingContext { get; set; }
 
         IMvxBindingContext IMvxBindingContextOwner.BindingContext
@@ -86,9 +81,7 @@ namespace MvvmCross.Droid.Support.V4
 
         public string UniqueImmutableCacheTag => Tag;
 
-        protected virtual void OnViewModelSet()
-        {
-        }
+        protected virtual void OnViewModelSet() { }
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -138,10 +131,7 @@ namespace MvvmCross.Droid.Support.V4
             BindingContext?.ClearAllBindings();
         }
 
-        public View BindingInflate(int resourceId, ViewGroup viewGroup)
-        {
-            return BindingInflate(resourceId, viewGroup, viewGroup != null);
-        }
+        public View BindingInflate(int resourceId, ViewGroup viewGroup) => BindingInflate(resourceId, viewGroup, viewGroup != null);
 
         public View BindingInflate(int resourceId, ViewGroup viewGroup, bool attachToRoot)
         {
@@ -156,19 +146,13 @@ namespace MvvmCross.Droid.Support.V4
 
     public static class MvxFragmentExtensions
     {
-        /// <summary>
-        /// Creates the fragment's binding context over its activity's (binding) inflater, or refreshes its inflater.
-        /// </summary>
         public static void EnsureBindingContextIsSet(this IMvxFragmentView fragment, Bundle savedInstanceState)
         {
             var androidFragment = (Fragment)fragment;
             SetInflater(fragment, androidFragment.Activity.LayoutInflater);
         }
 
-        public static void EnsureBindingContextIsSet(this IMvxFragmentView fragment, LayoutInflater inflater)
-        {
-            SetInflater(fragment, inflater);
-        }
+        public static void EnsureBindingContextIsSet(this IMvxFragmentView fragment, LayoutInflater inflater) => SetInflater(fragment, inflater);
 
         private static void SetInflater(IMvxFragmentView fragment, LayoutInflater inflater)
         {
@@ -191,14 +175,8 @@ namespace MvvmCross.Binding.BindingContext
 
     public static class MvxFragmentBindingInflateExtensions
     {
-        public static View BindingInflate(this IMvxFragmentView fragment, int resourceId, ViewGroup viewGroup)
-        {
-            return ((IMvxAndroidBindingContext)fragment.BindingContext).BindingInflate(resourceId, viewGroup);
-        }
+        public static View BindingInflate(this IMvxFragmentView fragment, int resourceId, ViewGroup viewGroup) => ((IMvxAndroidBindingContext)fragment.BindingContext).BindingInflate(resourceId, viewGroup);
 
-        public static View BindingInflate(this IMvxFragmentView fragment, int resourceId, ViewGroup viewGroup, bool attachToRoot)
-        {
-            return ((IMvxAndroidBindingContext)fragment.BindingContext).BindingInflate(resourceId, viewGroup, attachToRoot);
-        }
+        public static View BindingInflate(this IMvxFragmentView fragment, int resourceId, ViewGroup viewGroup, bool attachToRoot) => ((IMvxAndroidBindingContext)fragment.BindingContext).BindingInflate(resourceId, viewGroup, attachToRoot);
     }
 }

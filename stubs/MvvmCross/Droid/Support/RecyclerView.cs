@@ -22,31 +22,17 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         int ItemTemplateId { get; set; }
 
         ICommand ItemClick { get; set; }
-
-        ICommand ItemLongClick { get; set; }
-
-        object GetItem(int position);
     }
 
-    public interface IMvxRecyclerViewHolder : IMvxBindingContextOwner
-    {
-        object DataContext { get; set; }
-
-        ICommand Click { get; set; }
-
-        ICommand LongClick { get; set; }
-    }
-
-    public class MvxRecyclerViewHolder : RecyclerView.ViewHolder, IMvxRecyclerViewHolder
+    // A row: its own binding context with the item as DataContext; a click on the row runs Click with the item.
+    public class MvxRecyclerViewHolder : RecyclerView.ViewHolder, IMvxBindingContextOwner
     {
         private readonly IMvxAndroidBindingContext _bindingContext;
 
-        public MvxRecyclerViewHolder(View itemView, IMvxAndroidBindingContext context)
-            : base(itemView)
+        public MvxRecyclerViewHolder(View itemView, IMvxAndroidBindingContext context) : base(itemView)
         {
             _bindingContext = context;
             itemView.Click += OnItemViewClick;
-            itemView.LongClick += OnItemViewLongClick;
         }
 
         public IMvxBindingContext BindingContext
@@ -63,23 +49,11 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
         public ICommand Click { get; set; }
 
-        public ICommand LongClick { get; set; }
-
         private void OnItemViewClick(object sender, EventArgs e)
         {
-            Execute(Click);
-        }
-
-        private void OnItemViewLongClick(object sender, View.LongClickEventArgs e)
-        {
-            Execute(LongClick);
-        }
-
-        private void Execute(ICommand command)
-        {
-            if (command != null && command.CanExecute(DataContext))
+            if (Click != null && Click.CanExecute(DataContext))
             {
-                command.Execute(DataContext);
+                Click.Execute(DataContext);
             }
         }
 
@@ -90,12 +64,9 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
                 if (ItemView != null)
                 {
                     ItemView.Click -= OnItemViewClick;
-                    ItemView.LongClick -= OnItemViewLongClick;
                 }
-
                 _bindingContext.ClearAllBindings();
             }
-
             base.Dispose(disposing);
         }
     }
@@ -105,25 +76,15 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         private IEnumerable _itemsSource;
         private INotifyCollectionChanged _observed;
         private int _itemTemplateId;
+        private ICommand _itemClick;
 
-        public MvxRecyclerAdapter()
-            : this(MvxAndroidBindingContextHelpers.Current())
-        {
-        }
+        public MvxRecyclerAdapter() : this(MvxAndroidBindingContextHelpers.Current()) { }
 
-        public MvxRecyclerAdapter(IMvxAndroidBindingContext bindingContext)
-        {
-            BindingContext = bindingContext;
-        }
+        public MvxRecyclerAdapter(IMvxAndroidBindingContext bindingContext) => BindingContext = bindingContext;
 
         protected IMvxAndroidBindingContext BindingContext { get; }
 
-        private ICommand _itemClick;
-        private ICommand _itemLongClick;
-
-        /// <summary>
-        /// Changing a command rebinds the shown rows, which take it in OnBindViewHolder.
-        /// </summary>
+        // Changing the command or template rebinds the shown rows (they take the command in OnBindViewHolder).
         public ICommand ItemClick
         {
             get => _itemClick;
@@ -134,13 +95,16 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             }
         }
 
-        public ICommand ItemLongClick
+        public int ItemTemplateId
         {
-            get => _itemLongClick;
+            get => _itemTemplateId;
             set
             {
-                _itemLongClick = value;
-                RebindShownItems();
+                if (_itemTemplateId != value)
+                {
+                    _itemTemplateId = value;
+                    RebindShownItems();
+                }
             }
         }
 
@@ -149,21 +113,6 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             if (_itemsSource != null)
             {
                 NotifyDataSetChanged();
-            }
-        }
-
-        public int ItemTemplateId
-        {
-            get => _itemTemplateId;
-            set
-            {
-                if (_itemTemplateId == value)
-                {
-                    return;
-                }
-
-                _itemTemplateId = value;
-                RebindShownItems();
             }
         }
 
@@ -179,116 +128,66 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             {
                 return;
             }
-
             if (_observed != null)
             {
                 _observed.CollectionChanged -= OnItemsSourceCollectionChanged;
-                _observed = null;
             }
-
             _itemsSource = value;
             _observed = value as INotifyCollectionChanged;
             if (_observed != null)
             {
                 _observed.CollectionChanged += OnItemsSourceCollectionChanged;
             }
-
             NotifyDataSetChanged();
         }
 
-        protected virtual void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            NotifyDataSetChanged();
-        }
+        private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => NotifyDataSetChanged();
 
         public override int ItemCount => MvxEnumerableExtensions.Count(_itemsSource);
 
-        public virtual object GetItem(int position)
-        {
-            return MvxEnumerableExtensions.ElementAt(_itemsSource, position);
-        }
-
-        public override int GetItemViewType(int position)
-        {
-            return 0;
-        }
+        public virtual object GetItem(int position) => MvxEnumerableExtensions.ElementAt(_itemsSource, position);
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             var inflaterHolder = BindingContext?.LayoutInflaterHolder ?? new MvxSimpleLayoutInflaterHolder(LayoutInflater.From(parent.Context));
             var itemBindingContext = new MvxAndroidBindingContext(parent.Context, inflaterHolder);
-            return new MvxRecyclerViewHolder(InflateViewForHolder(parent, viewType, itemBindingContext), itemBindingContext)
-            {
-                Click = ItemClick,
-                LongClick = ItemLongClick
-            };
+            return new MvxRecyclerViewHolder(InflateViewForHolder(parent, viewType, itemBindingContext), itemBindingContext);
         }
 
         protected virtual View InflateViewForHolder(ViewGroup parent, int viewType, IMvxAndroidBindingContext bindingContext)
-        {
-            return bindingContext.BindingInflate(ItemTemplateId, parent, false);
-        }
+            => bindingContext.BindingInflate(ItemTemplateId, parent, false);
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            if (holder is IMvxRecyclerViewHolder viewHolder)
+            if (holder is MvxRecyclerViewHolder viewHolder)
             {
                 viewHolder.DataContext = GetItem(position);
                 viewHolder.Click = ItemClick;
-                viewHolder.LongClick = ItemLongClick;
             }
         }
     }
 
     public class MvxRecyclerView : RecyclerView
     {
-        public MvxRecyclerView(Context context, IAttributeSet attrs)
-            : this(context, attrs, 0, new MvxRecyclerAdapter())
+        public MvxRecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            SetLayoutManager(new Android.Support.V7.Widget.LinearLayoutManager(context));
+            Adapter = new MvxRecyclerAdapter { ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs) };
         }
 
-        public MvxRecyclerView(Context context, IAttributeSet attrs, int defStyle, IMvxRecyclerAdapter adapter)
-            : base(context, attrs, defStyle)
-        {
-            if (GetLayoutManager() == null)
-            {
-                SetLayoutManager(new Android.Support.V7.Widget.LinearLayoutManager(context));
-            }
-
-            if (adapter != null)
-            {
-                adapter.ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs);
-                Adapter = adapter;
-            }
-        }
-
+        // Setting another adapter carries over the items, template and click command it lacks.
         public new IMvxRecyclerAdapter Adapter
         {
             get => GetAdapter() as IMvxRecyclerAdapter;
             set
             {
                 var existing = Adapter;
-                if (existing == value)
+                if (existing != null && value != null && existing != value)
                 {
-                    return;
-                }
-
-                if (existing != null && value != null)
-                {
-                    if (value.ItemsSource == null)
-                    {
-                        value.ItemsSource = existing.ItemsSource;
-                    }
-
-                    if (value.ItemTemplateId == 0)
-                    {
-                        value.ItemTemplateId = existing.ItemTemplateId;
-                    }
-
+                    value.ItemsSource = value.ItemsSource ?? existing.ItemsSource;
+                    value.ItemTemplateId = value.ItemTemplateId == 0 ? existing.ItemTemplateId : value.ItemTemplateId;
                     value.ItemClick = value.ItemClick ?? existing.ItemClick;
-                    value.ItemLongClick = value.ItemLongClick ?? existing.ItemLongClick;
                 }
-
                 SetAdapter((RecyclerView.Adapter)value);
             }
         }
@@ -309,12 +208,6 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         {
             get => Adapter?.ItemClick;
             set => Adapter.ItemClick = value;
-        }
-
-        public ICommand ItemLongClick
-        {
-            get => Adapter?.ItemLongClick;
-            set => Adapter.ItemLongClick = value;
         }
     }
 }

@@ -25,9 +25,6 @@ namespace MvvmCross.Droid.Views
         IMvxViewModel ViewModel { get; set; }
     }
 
-    /// <summary>
-    /// Marks an activity that attaches its own context wrapper instead of MvvmCross's.
-    /// </summary>
     public interface IMvxAndroidSplashScreenActivity
     {
         void InitializationComplete();
@@ -37,9 +34,7 @@ namespace MvvmCross.Droid.Views
     {
     }
 
-    /// <summary>
-    /// Shows a view model by starting the activity named after it (FooViewModel -> FooView) from the top activity.
-    /// </summary>
+    // Shows a view model by starting its activity from the top activity; Close finishes the top activity if it shows it.
     public class MvxAndroidViewPresenter : MvxViewPresenter, IMvxAndroidViewPresenter
     {
         protected Activity Activity => Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
@@ -81,9 +76,7 @@ namespace MvvmCross.Droid.Views
         }
     }
 
-    /// <summary>
-    /// Pairs activity types with view model types by name and carries view model requests through intents.
-    /// </summary>
+    // Pairs activities with view models by name (FooView <-> FooViewModel) and carries requests through intents.
     public class MvxAndroidViewsContainer
     {
         public const string ExtrasKey = "MvxLaunchData";
@@ -113,10 +106,7 @@ namespace MvvmCross.Droid.Views
             }
         }
 
-        public Type GetViewType(Type viewModelType)
-        {
-            return viewModelType != null && _viewByViewModel.TryGetValue(viewModelType, out var viewType) ? viewType : null;
-        }
+        public Type GetViewType(Type viewModelType) => viewModelType != null && _viewByViewModel.TryGetValue(viewModelType, out var viewType) ? viewType : null;
 
         public Type GetViewModelType(Type viewType)
         {
@@ -152,9 +142,6 @@ namespace MvvmCross.Droid.Views
             return intent;
         }
 
-        /// <summary>
-        /// The view model of the intent's request or, without one, of the view model named after the activity (the app start's for the first one).
-        /// </summary>
         public IMvxViewModel LoadViewModel(Intent intent, Type viewType)
         {
             MvxViewModelRequest request = null;
@@ -201,9 +188,7 @@ namespace MvvmCross.Droid.Views
         }
     }
 
-    /// <summary>
-    /// What every Mvx activity does on its lifecycle: setup, top activity, view model load.
-    /// </summary>
+    // On create: setup, top activity, then the view model of the intent's request (or named after the activity, or the app start's).
     public static class MvxActivityViewExtensions
     {
         public static void OnViewCreate(this IMvxAndroidView view, Activity activity)
@@ -226,19 +211,10 @@ namespace MvvmCross.Droid.Views
             viewModel.ViewCreated();
         }
 
-        public static void OnViewResume(this IMvxAndroidView view, Activity activity)
-        {
-            TopActivity()?.OnResume(activity);
-        }
+        public static void OnViewResume(this IMvxAndroidView view, Activity activity) => TopActivity()?.OnResume(activity);
 
-        public static void OnViewDestroy(this IMvxAndroidView view, Activity activity)
-        {
-            TopActivity()?.OnDestroy(activity);
-        }
+        public static void OnViewDestroy(this IMvxAndroidView view, Activity activity) => TopActivity()?.OnDestroy(activity);
 
-        private static MvxAndroidCurrentTopActivity TopActivity()
-        {
-            return Mvx.TryResolve<IMvxAndroidCurrentTopActivity>(out var top) ? top as MvxAndroidCurrentTopActivity : null;
-        }
+        private static MvxAndroidCurrentTopActivity TopActivity() => Mvx.TryResolve<IMvxAndroidCurrentTopActivity>(out var top) ? top as MvxAndroidCurrentTopActivity : null;
     }
 }

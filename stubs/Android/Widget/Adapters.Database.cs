@@ -1,0 +1,17 @@
+// Stand-in for Mono.Android's adapters and adapter views (BaseAdapter, ArrayAdapter, AdapterView, ListView, GridView, Spinner): every item's view is created and kept as a child.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Database;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+namespace Android.Database;
+public abstract class DataSetObserver : Java.Lang.Object
+{
+    protected DataSetObserver() { }
+    protected DataSetObserver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    public virtual void OnChanged() { }
+    public virtual void OnInvalidated() { }
+}
