@@ -8,5 +8,6 @@ namespace AppCore.ViewModels.Adapters
         public IMenuOptionGroup Group { get; }
         public string Description => Group?.Description;
         public string SelectionDescription => Group?.SelectionDescription;
+        public override string ToString() => Description;
     }
 }

@@ -35,6 +35,7 @@ namespace AppCore.ViewModels.Adapters
                 if (SetProperty(ref _isSelected, value))
                 {
                     RaisePropertyChanged(nameof(ShowsEdit));
+                    RaisePropertyChanged(nameof(SubOptionsDescription));
                 }
             }
         }
@@ -46,7 +47,7 @@ namespace AppCore.ViewModels.Adapters
         public bool HasSubOptions => OptionGroups.Count > 0;
         public bool ShowsEdit => IsSelected && HasSubOptions;
 
-        public string SubOptionsDescription =>
+        public string SubOptionsDescription => !IsSelected ? string.Empty :
             string.Join(", ", OptionGroups.OfType<MenuOptionGroup>().SelectMany(g => g.SelectedOptions()).Select(o => o.Name));
 
         public IList<IMenuOptionGroup> OptionGroups { get; }

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Graphics.Drawables(.Shapes): drawables keep their colour/size/state, draw nothing.
+// Stand-in for Mono.Android's Android.Graphics.Drawables: drawables keep their colour/size/state, draw nothing.
 using System;
 using System.Collections.Generic;
 using Android.Content.Res;

@@ -179,3 +179,21 @@ public class IllegalArgumentException : RuntimeException
     public IllegalArgumentException() { }
     public IllegalArgumentException(string message) : base(message) { }
 }
+public class NullPointerException : RuntimeException
+{
+    public NullPointerException() { }
+    public NullPointerException(string message) : base(message) { }
+}
+public class UnsupportedOperationException : RuntimeException
+{
+    public UnsupportedOperationException() { }
+    public UnsupportedOperationException(string message) : base(message) { }
+}
+public class ClassNotFoundException : Exception
+{
+    public ClassNotFoundException(string message) : base(message) { }
+}
+public class NoSuchMethodException : Exception
+{
+    public NoSuchMethodException(string message) : base(message) { }
+}

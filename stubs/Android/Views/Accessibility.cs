@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Views.Accessibility and Android.Views.InputMethods: accessibility is off (node infos still built), the soft keyboard is a shown/hidden flag.
+// Stand-in for Mono.Android's Android.Views.Accessibility: accessibility is off; node infos are still built.
 using System;
 using System.Collections.Generic;
 using Android.OS;

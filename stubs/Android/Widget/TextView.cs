@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's android.widget.TextView family (TextView, EditText, Button, CompoundButton, CheckBox, RadioButton, Switch, ToggleButton, CheckedTextView): keeps text and raises text-changed events.
+// Stand-in for Mono.Android's android.widget.TextView family (TextView, EditText, Button, CompoundButton, CheckBox, RadioButton, ToggleButton, CheckedTextView): keeps text and raises text-changed events.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Animation and Android.Views.Animations: animators and view animations jump to their end at once and fire their callbacks.
+// Stand-in for Mono.Android's Android.Views.Animations: view animations jump to their end at once and fire their callbacks.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's java.io.File and java.io.Serializable (a path on the local disk).
+// Stand-in for Mono.Android's java.util.Locale.
 using System;
 using Android.Runtime;
 namespace Java.Util;

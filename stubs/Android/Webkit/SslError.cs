@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Webkit: a WebView that renders nothing but keeps its URL and history and calls its clients' callbacks for each load.
+// Stand-in for Mono.Android's android.net.http.SslError.
 using System;
 using System.Collections.Generic;
 using Android.Content;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Text (+ .Method, .Style): spannable text kept as plain text with span records, input filters, text events.
+// Stand-in for Mono.Android's Android.Text.Method transformation methods.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's adapters and adapter views (BaseAdapter, ArrayAdapter, AdapterView, ListView, GridView, Spinner): every item's view is created and kept as a child.
+// Stand-in for Mono.Android's android.database.DataSetObserver.
 using System;
 using System.Collections.Generic;
 using System.Linq;

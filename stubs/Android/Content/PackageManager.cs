@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Content.Res: Resources, Theme, TypedArray, AssetManager, ColorStateList, Configuration.
+// Stand-in for Mono.Android's Android.Content.PM: package info from the host, permissions granted.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
