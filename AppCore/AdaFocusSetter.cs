@@ -6,12 +6,7 @@ using MvvmCross.Platform.Core;
 
 namespace AppCore
 {
-    /// <summary>
-    /// Keeps, per command, the focus action a view added last (a view re-adds its actions each time
-    /// it is created, so the newest replaces the older) and runs it on the main thread with the
-    /// command's result when the view model reports the command finished. Commands are held weakly,
-    /// so a disposed view model's commands and their actions go away with it.
-    /// </summary>
+    /// <summary>Keeps, per command, the focus action a view added last, and runs it when the command finishes.</summary>
     public class AdaFocusSetter : IAdaFocusSetter
     {
         private readonly object _lock = new object();

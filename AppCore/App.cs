@@ -11,10 +11,7 @@ using OloApiClient;
 
 namespace AppCore
 {
-    /// <summary>
-    /// The app's MvvmCross application: registers the core services and starts at the home screen.
-    /// Services the platform may already have registered (focus setter, language binder) are kept.
-    /// </summary>
+    /// <summary>The app's MvvmCross application: registers the core services and starts at the home screen.</summary>
     public class App : MvxApplication
     {
         public override void Initialize()

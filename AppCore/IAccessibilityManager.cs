@@ -2,10 +2,7 @@ using System;
 
 namespace AppCore
 {
-    /// <summary>
-    /// The platform's screen-reader state and announcements, and the focus setter that moves
-    /// accessibility focus after commands finish.
-    /// </summary>
+    /// <summary>The platform's screen-reader state and announcements, and the focus setter.</summary>
     public interface IAccessibilityManager : IDisposable
     {
         IAdaFocusSetter FocusSetter { get; }

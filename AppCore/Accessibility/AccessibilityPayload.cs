@@ -1,9 +1,6 @@
 namespace AppCore.Accessibility
 {
-    /// <summary>
-    /// What a screen reader says about a view: the text of BaseMessageKey followed by the current
-    /// state message (e.g. "Favorite, selected"). Announced when Initialized.
-    /// </summary>
+    /// <summary>What a screen reader says about a view: the text of BaseMessageKey followed by the current state message.</summary>
     public sealed class AccessibilityPayload
     {
         private readonly string _message;
@@ -16,16 +13,7 @@ namespace AppCore.Accessibility
         }
 
         public string BaseMessageKey { get; }
-
-        /// <summary>
-        /// False for the payload a view model holds before its first real state change, so the
-        /// first binding does not make the screen reader speak.
-        /// </summary>
         public bool Initialized { get; }
-
-        public string GetMessage()
-        {
-            return _message;
-        }
+        public string GetMessage() => _message;
     }
 }

@@ -4,9 +4,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.Configuration
 {
-    /// <summary>
-    /// The brand's settings (implemented by the platform's AppConfigBase).
-    /// </summary>
+    /// <summary>The brand's settings (implemented by the platform's AppConfigBase).</summary>
     public interface IAppConfiguration
     {
         Environment CurrentEnvironment { get; }
@@ -44,10 +42,6 @@ namespace AppCore.Configuration
         CurbsideTrackingProvider CurbsideTrackingProvider { get; }
         string AppLinks { get; }
 
-        /// <summary>
-        /// The ordering API server's address: environment variable OLO_API_URL, default
-        /// http://127.0.0.1:5080/.
-        /// </summary>
         Uri ApiBaseAddress => ApiSettings.BaseAddress;
     }
 }

@@ -1,8 +1,6 @@
 namespace AppCore.Configuration
 {
-    /// <summary>
-    /// Settings of the LevelUp loyalty integration.
-    /// </summary>
+    /// <summary>Settings of the LevelUp loyalty integration.</summary>
     public class LevelUpConfiguration
     {
         public LevelUpConfiguration(string appId, string clientId, string clientSecret, bool isEnabled)

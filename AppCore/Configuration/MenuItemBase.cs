@@ -10,10 +10,6 @@ namespace AppCore.Configuration
 
         public string Title { get; }
         public string Icon { get; }
-
-        public override string ToString()
-        {
-            return Title;
-        }
+        public override string ToString() => Title;
     }
 }

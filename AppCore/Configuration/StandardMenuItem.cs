@@ -2,16 +2,10 @@ using System;
 
 namespace AppCore.Configuration
 {
-    /// <summary>
-    /// Opens the given view model.
-    /// </summary>
+    /// <summary>Opens the given view model.</summary>
     public class StandardMenuItem : MenuItemBase
     {
-        public StandardMenuItem(string title, string icon, Type viewModelType) : base(title, icon)
-        {
-            ViewModelType = viewModelType;
-        }
-
+        public StandardMenuItem(string title, string icon, Type viewModelType) : base(title, icon) => ViewModelType = viewModelType;
         public Type ViewModelType { get; }
     }
 }

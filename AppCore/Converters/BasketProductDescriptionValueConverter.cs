@@ -8,8 +8,8 @@ using OloApiClient.Entities;
 namespace AppCore.Converters
 {
     /// <summary>
-    /// A basket line's chosen options, comma-separated (an option taken more than once shows its
-    /// count: "2 x Bacon"), then the special instructions in quotes on their own line.
+    /// A basket line's chosen options, comma-separated (an option taken more than once shows its count: "2 x
+    /// Bacon"), then the special instructions in quotes on their own line.
     /// </summary>
     public class BasketProductDescriptionValueConverter : MvxValueConverter<BasketProduct, string>
     {

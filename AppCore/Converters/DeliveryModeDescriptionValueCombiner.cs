@@ -7,8 +7,8 @@ using OloApiClient.Entities;
 namespace AppCore.Converters
 {
     /// <summary>
-    /// The name of the handoff mode of a basket or order (or of a DeliveryMode value) at a
-    /// restaurant: DeliveryModeDescription(CurrentBasket, Restaurant).
+    /// The name of the handoff mode of a basket or order (or of a DeliveryMode value) at a restaurant:
+    /// DeliveryModeDescription(CurrentBasket, Restaurant).
     /// </summary>
     public class DeliveryModeDescriptionValueCombiner : MvxValueCombiner<string>
     {

@@ -7,8 +7,8 @@ using OloApiClient.Entities;
 namespace AppCore.Converters
 {
     /// <summary>
-    /// Base of the tracker converters: the bound value only signals a new status; the parameter,
-    /// a Tuple of the view model and the step, says which step to convert for.
+    /// Base of the tracker converters: the bound value only signals a new status; the parameter, a Tuple of the
+    /// view model and the step, says which step to convert for.
     /// </summary>
     public abstract class DispatchStateConverterBase : MvxValueConverter
     {

@@ -3,10 +3,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>
-    /// The icon of a tracker step: "state_completed.png", "state_current.png",
-    /// "state_inactive.png" or "state_cancel.png".
-    /// </summary>
+    /// <summary>The icon of a tracker step: "state_completed.png", "state_current.png", "state_inactive.png" or "state_cancel.png".</summary>
     public class DispatchStateIconPathValueConverter : DispatchStateConverterBase
     {
         protected override object ConvertStep(DispatchStatusViewModel viewModel, DispatchProgressStep step, OrderStatus order)
@@ -22,20 +19,9 @@ namespace AppCore.Converters
             }
         }
 
-        protected virtual object ConvertForPrepareStep(DispatchStatusViewModel viewModel)
-        {
-            return IconPath(viewModel, DispatchProgressStep.Prepare);
-        }
-
-        protected virtual object ConvertForPickupStep(DispatchStatusViewModel viewModel)
-        {
-            return IconPath(viewModel, DispatchProgressStep.Pickup);
-        }
-
-        protected virtual object ConvertForDeliveryStep(DispatchStatusViewModel viewModel)
-        {
-            return IconPath(viewModel, DispatchProgressStep.Delivery);
-        }
+        protected virtual object ConvertForPrepareStep(DispatchStatusViewModel viewModel) => IconPath(viewModel, DispatchProgressStep.Prepare);
+        protected virtual object ConvertForPickupStep(DispatchStatusViewModel viewModel) => IconPath(viewModel, DispatchProgressStep.Pickup);
+        protected virtual object ConvertForDeliveryStep(DispatchStatusViewModel viewModel) => IconPath(viewModel, DispatchProgressStep.Delivery);
 
         private static string IconPath(DispatchStatusViewModel viewModel, DispatchProgressStep step)
         {

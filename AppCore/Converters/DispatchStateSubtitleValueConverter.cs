@@ -5,10 +5,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>
-    /// A tracker step's detail line, e.g. "Ready around 12:30 PM", "Waiting for the driver",
-    /// "Arriving around 1:05 PM"; empty for steps not reached yet.
-    /// </summary>
+    /// <summary>A tracker step's detail line (estimated times).</summary>
     public class DispatchStateSubtitleValueConverter : DispatchStateConverterBase
     {
         protected override object ConvertStep(DispatchStatusViewModel viewModel, DispatchProgressStep step, OrderStatus order)

@@ -1,8 +1,6 @@
 namespace AppCore.Converters
 {
-    /// <summary>
-    /// Where a step of a delivery's tracker stands.
-    /// </summary>
+    /// <summary>Where a step of a delivery's tracker stands.</summary>
     public enum DispatchStepState
     {
         Inactive,

@@ -5,16 +5,13 @@ using OloApiClient.Entities;
 namespace AppCore.Converters
 {
     /// <summary>
-    /// The state of each tracker step from the order: preparing (the restaurant makes the order),
-    /// pickup (the ready order waits for the driver; done once out for delivery), delivery (on the
-    /// way; done when delivered). A cancelled order shows its first step cancelled.
+    /// The state of each tracker step from the order: preparing (the restaurant makes the order), pickup (the ready
+    /// order waits for the driver; done once out for delivery), delivery (on the way; done when delivered). A
+    /// cancelled order shows its first step cancelled.
     /// </summary>
     public static class DispatchSteps
     {
-        public static DispatchStepState GetState(OrderStatus order, DispatchProgressStep step)
-        {
-            return GetState(order, step, DateTime.Now);
-        }
+        public static DispatchStepState GetState(OrderStatus order, DispatchProgressStep step) => GetState(order, step, DateTime.Now);
 
         public static DispatchStepState GetState(OrderStatus order, DispatchProgressStep step, DateTime now)
         {
@@ -38,9 +35,6 @@ namespace AppCore.Converters
             return DispatchStepState.Inactive;
         }
 
-        /// <summary>
-        /// Whether the tracker's line between two steps is complete: the later step has been reached.
-        /// </summary>
         public static bool IsComplete(OrderStatus order, DispatchStepTransition transition)
         {
             var later = transition == DispatchStepTransition.PrepareToPickup ? DispatchProgressStep.Pickup : DispatchProgressStep.Delivery;
@@ -48,9 +42,6 @@ namespace AppCore.Converters
             return state == DispatchStepState.Current || state == DispatchStepState.Completed;
         }
 
-        /// <summary>
-        /// The index of the step the order is at; -1 when cancelled.
-        /// </summary>
         private static int Reached(OrderStatus order, DateTime now)
         {
             if (order == null)

@@ -7,11 +7,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>
-    /// What to do on arrival for a manual-fire basket or order at a restaurant:
-    /// ManualFireInstructions(Order, Restaurant). Empty for other wanted times and for an order
-    /// already checked in.
-    /// </summary>
+    /// <summary>What to do on arrival for a manual-fire basket or order at a restaurant: ManualFireInstructions(Order, Restaurant).</summary>
     public class ManualFireInstructionsValueCombiner : MvxValueCombiner<string>
     {
         protected override bool TryGetValue(IList<object> values, out string value)

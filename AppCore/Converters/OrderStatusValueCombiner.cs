@@ -8,11 +8,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>
-    /// An order's state as the customer reads it: OrderStatus(Order) gives e.g. "Ready at 12:30
-    /// PM", "Arriving around 1:05 PM", "Waiting for you to check in", "Out for delivery, arriving around 1:05 PM",
-    /// "Cancelled".
-    /// </summary>
+    /// <summary>An order's state as the customer reads it: OrderStatus(Order).</summary>
     public class OrderStatusValueCombiner : MvxValueCombiner<string>
     {
         protected override bool TryGetValue(IList<object> values, out string value)

@@ -6,9 +6,6 @@ namespace AppCore.Converters
 {
     internal static class ValueCombinerHelpers
     {
-        /// <summary>
-        /// The handoff mode given directly, or of the first basket or order among the values.
-        /// </summary>
         public static DeliveryMode? FindDeliveryMode(IList<object> values)
         {
             foreach (var value in values)

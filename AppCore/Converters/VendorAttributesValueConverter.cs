@@ -12,9 +12,9 @@ using OloApiClient.Entities;
 namespace AppCore.Converters
 {
     /// <summary>
-    /// What a restaurant offers, one line each: its handoff modes ("Pickup, Curbside pickup,
-    /// Delivery"), its amenities ("Wi-Fi, Outdoor seating"), and, when the brand orders online but
-    /// the restaurant cannot take orders now, its availability message.
+    /// What a restaurant offers, one line each: its handoff modes ("Pickup, Curbside pickup, Delivery"), its
+    /// amenities ("Wi-Fi, Outdoor seating"), and, when the brand orders online but the restaurant cannot take
+    /// orders now, its availability message.
     /// </summary>
     public class VendorAttributesValueConverter : MvxValueConverter<Restaurant, string>
     {

@@ -5,9 +5,8 @@ using MvvmCross.Plugins.Visibility;
 namespace AppCore.Converters
 {
     /// <summary>
-    /// Visible when IsATrueValue says so, else Gone; Invisible instead of Gone only when the
-    /// parameter is true (bool or "true"), since subclasses may use the parameter for their own
-    /// data.
+    /// Visible when IsATrueValue says so, else Gone; Invisible instead of Gone only when the parameter is true
+    /// (bool or "true"), since subclasses may use the parameter for their own data.
     /// </summary>
     public abstract class VisibilityValueConverter : MvxVisibilityValueConverter
     {

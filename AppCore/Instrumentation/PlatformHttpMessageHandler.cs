@@ -5,21 +5,11 @@ using System.Threading.Tasks;
 
 namespace AppCore.Instrumentation
 {
-    /// <summary>
-    /// Lets an HttpClient send through the platform's IHttpMessageHandler.
-    /// </summary>
+    /// <summary>Lets an HttpClient send through the platform's IHttpMessageHandler.</summary>
     public class PlatformHttpMessageHandler : HttpMessageHandler
     {
         private readonly IHttpMessageHandler _handler;
-
-        public PlatformHttpMessageHandler(IHttpMessageHandler handler)
-        {
-            _handler = handler ?? throw new ArgumentNullException(nameof(handler));
-        }
-
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-        {
-            return _handler.Send(request, cancellationToken);
-        }
+        public PlatformHttpMessageHandler(IHttpMessageHandler handler) => _handler = handler ?? throw new ArgumentNullException(nameof(handler));
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) => _handler.Send(request, cancellationToken);
     }
 }

@@ -6,13 +6,12 @@ using MvvmCross.Platform;
 namespace AppCore.Localizations
 {
     /// <summary>
-    /// Language binder of the app's texts: the registered IMvxTextProvider, or the texts shipped in
-    /// this assembly when none is registered (e.g. before the app is set up).
+    /// Language binder of the app's texts: the registered IMvxTextProvider, or the texts shipped in this assembly
+    /// when none is registered.
     /// </summary>
     public class AppLanguageBinder : IMvxLanguageBinder
     {
         private static readonly Lazy<AppTextProvider> BuiltIn = new Lazy<AppTextProvider>(() => new AppTextProvider());
-
         private readonly string _namespaceKey;
         private readonly string _typeKey;
 
@@ -22,9 +21,6 @@ namespace AppCore.Localizations
             _typeKey = typeKey;
         }
 
-        /// <summary>
-        /// The registered IMvxLanguageBinder, else a binder of this kind.
-        /// </summary>
         public static IMvxLanguageBinder Current
             => Mvx.TryResolve<IMvxLanguageBinder>(out var binder) && binder != null ? binder : new AppLanguageBinder();
 

@@ -8,15 +8,10 @@ using MvvmCross.Localization;
 
 namespace AppCore.Localizations
 {
-    /// <summary>
-    /// Serves the language texts shipped in this assembly (Localizations/Text/&lt;language&gt;.json, a
-    /// flat object of key: text) under any namespace and type key. A key with no text gives the key
-    /// itself, so a gap shows on screen instead of an empty label.
-    /// </summary>
+    /// <summary>Serves the language texts shipped in this assembly (Localizations/Text/&lt;language&gt;.json).</summary>
     public class AppTextProvider : IMvxTextProvider
     {
         private const string ResourcePrefix = "AppCore.Localizations.Text.";
-
         private readonly IDictionary<string, string> _texts;
 
         public AppTextProvider()
@@ -33,10 +28,7 @@ namespace AppCore.Localizations
             }
         }
 
-        public string GetText(string namespaceKey, string typeKey, string name)
-        {
-            return TryGetText(out var text, namespaceKey, typeKey, name) ? text : name;
-        }
+        public string GetText(string namespaceKey, string typeKey, string name) => TryGetText(out var text, namespaceKey, typeKey, name) ? text : name;
 
         public string GetText(string namespaceKey, string typeKey, string name, params object[] formatArgs)
         {

@@ -6,11 +6,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.Logging
 {
-    /// <summary>
-    /// Hands every analytics event to the IAnalyticsEngine registered in IoC (looked up at each
-    /// event, so it may be registered after the dispatcher) and to the engines added; an engine
-    /// that throws does not stop the others.
-    /// </summary>
+    /// <summary>Hands every analytics event to the IAnalyticsEngine registered in IoC.</summary>
     public class AnalyticsDispatcher : IAnalyticsDispatcher
     {
         private readonly object _lock = new object();
@@ -32,25 +28,15 @@ namespace AppCore.Logging
             }
         }
 
-        public void LogAddItemToBasket(Basket currentBasket, long productId)
-        {
-            Dispatch(engine => engine.LogAddItemToBasket(currentBasket, productId));
-        }
+        public void LogAddItemToBasket(Basket currentBasket, long productId) => Dispatch(engine => engine.LogAddItemToBasket(currentBasket, productId));
 
         public void LogEvent(string category, string action, string label, decimal? value = null)
         {
             Dispatch(engine => engine.LogEvent(category, action, label, value));
         }
 
-        public void LogScreenHit(string name)
-        {
-            Dispatch(engine => engine.LogScreenHit(name));
-        }
-
-        public void LogTransaction(OrderStatus order, Basket basket, Restaurant restaurant)
-        {
-            Dispatch(engine => engine.LogTransaction(order, basket, restaurant));
-        }
+        public void LogScreenHit(string name) => Dispatch(engine => engine.LogScreenHit(name));
+        public void LogTransaction(OrderStatus order, Basket basket, Restaurant restaurant) => Dispatch(engine => engine.LogTransaction(order, basket, restaurant));
 
         private IList<IAnalyticsEngine> Engines
         {

@@ -1,8 +1,6 @@
 namespace AppCore.Logging
 {
-    /// <summary>
-    /// What the app logs analytics to: hands every event to each registered analytics engine.
-    /// </summary>
+    /// <summary>What the app logs analytics to: hands every event to each registered analytics engine.</summary>
     public interface IAnalyticsDispatcher : IAnalyticsEngine
     {
         void AddEngine(IAnalyticsEngine engine);

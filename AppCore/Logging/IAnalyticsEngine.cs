@@ -2,9 +2,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.Logging
 {
-    /// <summary>
-    /// An analytics back end (the platform registers one, e.g. Firebase).
-    /// </summary>
+    /// <summary>An analytics back end (the platform registers one).</summary>
     public interface IAnalyticsEngine
     {
         void LogAddItemToBasket(Basket currentBasket, long productId);

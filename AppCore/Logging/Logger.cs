@@ -6,10 +6,7 @@ using MvvmCross.Platform;
 
 namespace AppCore.Logging
 {
-    /// <summary>
-    /// Writes log entries to the MvvmCross trace; errors also go to the registered IErrorStore
-    /// with their data.
-    /// </summary>
+    /// <summary>Writes log entries to the MvvmCross trace; errors also go to the registered IErrorStore with their data.</summary>
     public class Logger : ILogger
     {
         public void Error(Exception ex, IDictionary<string, string> data = null)
@@ -39,10 +36,7 @@ namespace AppCore.Logging
             Mvx.Trace("{0}", message);
         }
 
-        private static string Describe(IDictionary<string, string> data)
-        {
-            return data == null || data.Count == 0 ? string.Empty : " (" + string.Join(", ", data.Select(kv => kv.Key + ": " + kv.Value)) + ")";
-        }
+        private static string Describe(IDictionary<string, string> data) => data == null || data.Count == 0 ? string.Empty : " (" + string.Join(", ", data.Select(kv => kv.Key + ": " + kv.Value)) + ")";
 
         private static void Store(Exception ex, IDictionary<string, string> data)
         {

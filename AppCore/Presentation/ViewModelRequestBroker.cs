@@ -8,15 +8,13 @@ using MvvmCross.Platform.Core;
 namespace AppCore.Presentation
 {
     /// <summary>
-    /// Decides when the presenter handles a view-model request: one at a time, on the main thread,
-    /// in the order asked. A request made while another is being handled (e.g. by a view model that
-    /// navigates on creation) waits until that one is done, and a request equal to one still
-    /// waiting is dropped.
+    /// Hands view-model requests to the presenter one at a time, on the main thread, in the order asked; a request
+    /// made while another is handled waits, and one equal to a request still waiting is dropped.
     /// </summary>
     public class ViewModelRequestBroker
     {
         private readonly object _lock = new object();
-        private readonly Queue<PendingRequest> _pending = new Queue<PendingRequest>();
+        private readonly Queue<(MvxViewModelRequest Request, Action<MvxViewModelRequest> Show)> _pending = new Queue<(MvxViewModelRequest, Action<MvxViewModelRequest>)>();
         private bool _handling;
 
         public void ShowViewModel(MvxViewModelRequest request, Action<MvxViewModelRequest> show)
@@ -33,24 +31,10 @@ namespace AppCore.Presentation
                     return;
                 }
 
-                _pending.Enqueue(new PendingRequest(request, show));
+                _pending.Enqueue((request, show));
             }
 
             MvxMainThreadDispatcher.Current.RequestMainThreadAction(HandlePending);
-        }
-
-        /// <summary>
-        /// Whether requests are waiting to be shown.
-        /// </summary>
-        public bool HasPendingRequests
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return _pending.Count > 0;
-                }
-            }
         }
 
         private void HandlePending()
@@ -69,7 +53,7 @@ namespace AppCore.Presentation
             {
                 while (true)
                 {
-                    PendingRequest next;
+                    (MvxViewModelRequest Request, Action<MvxViewModelRequest> Show) next;
                     lock (_lock)
                     {
                         if (_pending.Count == 0)
@@ -99,32 +83,15 @@ namespace AppCore.Presentation
             }
         }
 
-        private static bool AreEqual(MvxViewModelRequest a, MvxViewModelRequest b)
-        {
-            return a.ViewModelType == b.ViewModelType
-                && (a is MvxViewModelInstanceRequest) == (b is MvxViewModelInstanceRequest)
-                && !(a is MvxViewModelInstanceRequest)
-                && SameValues(a.ParameterValues, b.ParameterValues)
-                && SameValues(a.PresentationValues, b.PresentationValues);
-        }
+        private static bool AreEqual(MvxViewModelRequest a, MvxViewModelRequest b) => a.ViewModelType == b.ViewModelType
+            && !(a is MvxViewModelInstanceRequest) && !(b is MvxViewModelInstanceRequest)
+            && SameValues(a.ParameterValues, b.ParameterValues) && SameValues(a.PresentationValues, b.PresentationValues);
 
         private static bool SameValues(IDictionary<string, string> a, IDictionary<string, string> b)
         {
-            var left = a ?? new Dictionary<string, string>();
-            var right = b ?? new Dictionary<string, string>();
-            return left.Count == right.Count && left.All(kv => right.TryGetValue(kv.Key, out var value) && value == kv.Value);
-        }
-
-        private sealed class PendingRequest
-        {
-            public PendingRequest(MvxViewModelRequest request, Action<MvxViewModelRequest> show)
-            {
-                Request = request;
-                Show = show;
-            }
-
-            public MvxViewModelRequest Request { get; }
-            public Action<MvxViewModelRequest> Show { get; }
+            a ??= new Dictionary<string, string>();
+            b ??= new Dictionary<string, string>();
+            return a.Count == b.Count && a.All(kv => b.TryGetValue(kv.Key, out var value) && value == kv.Value);
         }
     }
 }

@@ -6,21 +6,12 @@ using MvvmCross.Localization;
 
 namespace AppCore.Services
 {
-    /// <summary>
-    /// Fills in the default title and OK text from the language texts; the platform shows the
-    /// dialog.
-    /// </summary>
+    /// <summary>Fills in the default title and OK text from the language texts; the platform shows the dialog.</summary>
     public abstract class AlertDialogServiceBase : IAlertDialogService
     {
-        protected AlertDialogServiceBase(IMvxLanguageBinder language)
-        {
-            Language = language;
-        }
-
+        protected AlertDialogServiceBase(IMvxLanguageBinder language) => Language = language;
         protected IMvxLanguageBinder Language { get; }
-
         protected string DefaultTitle => Language?.GetText(TranslationKey.Alert_Title) ?? string.Empty;
-
         protected string DefaultOkButton => Language?.GetText(TranslationKey.Alert_Ok) ?? "OK";
 
         public Task ShowAsync(string message, Action<int> onComplete = null, bool usePresentingViewControllerForAlerts = false)
@@ -29,12 +20,7 @@ namespace AppCore.Services
         }
 
         public abstract Task ShowAsync(string message, Action<int> onComplete, string title, string okButton, bool usePresentingViewControllerForAlerts = false);
-
-        public Task ShowAsync(UserMessagePayload payload)
-        {
-            return ShowAsync(payload, DefaultTitle, DefaultOkButton);
-        }
-
+        public Task ShowAsync(UserMessagePayload payload) => ShowAsync(payload, DefaultTitle, DefaultOkButton);
         public abstract Task ShowAsync(UserMessagePayload payload, string title, string okButton);
     }
 }

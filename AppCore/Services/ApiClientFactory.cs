@@ -7,8 +7,8 @@ using OloApiClient;
 namespace AppCore.Services
 {
     /// <summary>
-    /// Creates the ordering API client: it talks to ApiSettings.BaseAddress (OLO_API_URL) through
-    /// the platform's registered IHttpMessageHandler (a plain .NET handler when none is registered).
+    /// Creates the ordering API client: it talks to ApiSettings.BaseAddress (OLO_API_URL) through the platform's
+    /// registered IHttpMessageHandler (a plain .NET handler when none is registered).
     /// </summary>
     public static class ApiClientFactory
     {

@@ -1,8 +1,6 @@
 namespace AppCore.Services
 {
-    /// <summary>
-    /// The button that closed a choice dialog.
-    /// </summary>
+    /// <summary>The button that closed a choice dialog.</summary>
     public enum ButtonType
     {
         Positive,

@@ -4,15 +4,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Services
 {
-    /// <summary>
-    /// The app state the view models share: who is signed in, the basket, the restaurant being
-    /// ordered from. Every change publishes a StateChangedMessage naming the property.
-    /// </summary>
+    /// <summary>The app state the view models share: who is signed in, the basket, the restaurant being ordered from.</summary>
     public interface IStateManager
     {
-        /// <summary>
-        /// Setting the user also sets the API client's token (null signs out).
-        /// </summary>
         User CurrentUser { get; set; }
         bool IsUserLoggedIn { get; }
         Basket CurrentBasket { get; set; }
@@ -24,9 +18,6 @@ namespace AppCore.Services
         List<PaymentMethod> Payments { get; set; }
         MvxCoordinates LastKnownLocation { get; set; }
 
-        /// <summary>
-        /// Signs the user out and forgets the user's basket.
-        /// </summary>
         void SignOut();
     }
 }

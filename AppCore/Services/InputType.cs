@@ -1,8 +1,6 @@
 namespace AppCore.Services
 {
-    /// <summary>
-    /// What kind of text an input dialog takes.
-    /// </summary>
+    /// <summary>What kind of text an input dialog takes.</summary>
     public enum InputType
     {
         Text,

@@ -9,11 +9,7 @@ using OloApiClient.Entities;
 
 namespace AppCore.Services
 {
-    /// <summary>
-    /// Holds the shared app state in memory. Each change publishes a StateChangedMessage naming the
-    /// property (setting an entity again counts as a change); setting the user also sets the API
-    /// client's token.
-    /// </summary>
+    /// <summary>Holds the shared app state in memory.</summary>
     public class StateManager : IStateManager
     {
         private readonly IOloClient _client;
@@ -26,11 +22,7 @@ namespace AppCore.Services
         private GuestInfo _guest;
         private List<PaymentMethod> _payments = new List<PaymentMethod>();
         private MvxCoordinates _lastKnownLocation;
-
-        public StateManager(IOloClient client)
-        {
-            _client = client;
-        }
+        public StateManager(IOloClient client) => _client = client;
 
         public User CurrentUser
         {
@@ -50,54 +42,14 @@ namespace AppCore.Services
         }
 
         public bool IsUserLoggedIn => _currentUser != null && !string.IsNullOrEmpty(_currentUser.AuthToken);
-
-        public Basket CurrentBasket
-        {
-            get => _currentBasket;
-            set => Set(ref _currentBasket, value);
-        }
-
-        public Restaurant CurrentRestaurant
-        {
-            get => _currentRestaurant;
-            set => Set(ref _currentRestaurant, value);
-        }
-
-        public Menu CurrentMenu
-        {
-            get => _currentMenu;
-            set => Set(ref _currentMenu, value);
-        }
-
-        public OrderStatus LastOrder
-        {
-            get => _lastOrder;
-            set => Set(ref _lastOrder, value);
-        }
-
-        public string LastGuestOrderId
-        {
-            get => _lastGuestOrderId;
-            set => Set(ref _lastGuestOrderId, value);
-        }
-
-        public GuestInfo Guest
-        {
-            get => _guest;
-            set => Set(ref _guest, value);
-        }
-
-        public List<PaymentMethod> Payments
-        {
-            get => _payments;
-            set => Set(ref _payments, value ?? new List<PaymentMethod>());
-        }
-
-        public MvxCoordinates LastKnownLocation
-        {
-            get => _lastKnownLocation;
-            set => Set(ref _lastKnownLocation, value);
-        }
+        public Basket CurrentBasket { get => _currentBasket; set => Set(ref _currentBasket, value); }
+        public Restaurant CurrentRestaurant { get => _currentRestaurant; set => Set(ref _currentRestaurant, value); }
+        public Menu CurrentMenu { get => _currentMenu; set => Set(ref _currentMenu, value); }
+        public OrderStatus LastOrder { get => _lastOrder; set => Set(ref _lastOrder, value); }
+        public string LastGuestOrderId { get => _lastGuestOrderId; set => Set(ref _lastGuestOrderId, value); }
+        public GuestInfo Guest { get => _guest; set => Set(ref _guest, value); }
+        public List<PaymentMethod> Payments { get => _payments; set => Set(ref _payments, value ?? new List<PaymentMethod>()); }
+        public MvxCoordinates LastKnownLocation { get => _lastKnownLocation; set => Set(ref _lastKnownLocation, value); }
 
         public void SignOut()
         {

@@ -5,7 +5,7 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>The items of one sub-menu of the configuration (e.g. "Privacy &amp; Agreements").</summary>
+    /// <summary>The items of one sub-menu of the configuration ("Privacy &amp; Agreements").</summary>
     public class SubMenuViewModel : MenuViewModelBase
     {
         private string _title;

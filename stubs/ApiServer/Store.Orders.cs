@@ -388,6 +388,10 @@ namespace ApiServer
             {
                 throw ApiError.BadRequest("Please enter a valid security code (CVV).");
             }
+            if (digits == "4000000000000002")
+            {
+                throw ApiError.BadRequest("The card was declined.");
+            }
         }
 
         private void SaveOnFile(UserRecord user, PaymentMethod payment)

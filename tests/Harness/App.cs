@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using ApiServer;
 using Device;
 using Firebase.Analytics;
@@ -19,11 +21,14 @@ namespace Tests.Harness
     {
         private readonly string _files;
         private readonly string _previousUrl;
+        private readonly SynchronizationContext _context;
         private bool _stopped;
 
         private App(string[] deviceArgs, string files)
         {
-            Server = ServerHost.Start("http://127.0.0.1:0", null);
+            _context = SynchronizationContext.Current;
+            // Off the test thread: once the app runs, this thread carries its main-thread context.
+            Server = Task.Run(() => ServerHost.Start("http://127.0.0.1:0", null)).GetAwaiter().GetResult();
             _previousUrl = Environment.GetEnvironmentVariable("OLO_API_URL");
             Environment.SetEnvironmentVariable("OLO_API_URL", Server.Address);
             _files = files ?? Path.Combine(Path.GetTempPath(), "dalvedex-tests", Guid.NewGuid().ToString("N"));
@@ -89,7 +94,9 @@ namespace Tests.Harness
             }
             _stopped = true;
             Phone.Dispose();
-            Server.Dispose();
+            // The server's graceful stop waits for the app's kept-alive connections; each test has its own port.
+            Task.Run(() => Server.Dispose()).Wait(TimeSpan.FromSeconds(1));
+            SynchronizationContext.SetSynchronizationContext(_context);
             Environment.SetEnvironmentVariable("OLO_API_URL", _previousUrl);
             if (deleteFiles && Directory.Exists(_files))
             {

@@ -1,8 +1,6 @@
 namespace AppCore.Instrumentation.Diagnostics
 {
-    /// <summary>
-    /// The current call stack, used to name the caller in log entries.
-    /// </summary>
+    /// <summary>The current call stack, used to name the caller in log entries.</summary>
     public interface IStackTraceProvider
     {
         IStackTrace GetStackTrace();

@@ -8,8 +8,10 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Base
 {
-    /// <summary>A placed order and what can be done with it: save as favourite, turn a guest into an account, cancel, reorder,
-    /// check in, follow a delivery.</summary>
+    /// <summary>
+    /// A placed order and what can be done with it: save as favourite, turn a guest into an account, cancel,
+    /// reorder, check in, follow a delivery.
+    /// </summary>
     public abstract class OrderDisplayViewModelBase : ViewModelBase
     {
         private string _orderId;

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using AppCore.Configuration;
+using AppCore.Constants;
 using AppCore.Logging;
 using AppCore.Services;
 using MvvmCross.Core.ViewModels;
@@ -16,15 +17,14 @@ using OloApiClient;
 
 namespace AppCore.ViewModels.Base
 {
-    /// <summary>Base of every view model: services, loading state, commands that report a result to the focus setter, and
-    /// navigation helpers over the presenter's presentation values.</summary>
+    /// <summary>
+    /// Base of every view model: services, loading state, commands that report a result to the focus setter, and
+    /// navigation helpers over the presenter's presentation values.
+    /// </summary>
     public abstract class ViewModelBase : MvxViewModel, IDisposable
     {
         public const int CommandSucceeded = 0;
         public const int CommandFailed = -1;
-        public const string ClearStackKey = "__CLEAR_STACK__";
-        public const string NavigateBackClearStackKey = "_NAVIGATE_BACK_CLEAR_STACK_";
-        public const string ClearModalStackKey = "__CLEAR_MODAL_STACK__";
         private readonly List<MvxSubscriptionToken> _subscriptions = new List<MvxSubscriptionToken>();
         private bool _isLoading;
         private bool _loadingSuccessful = true;
@@ -241,6 +241,13 @@ namespace AppCore.ViewModels.Base
             ShowMessage(GetText("Error_General"));
         }
 
+        /// <summary>Shows the text of <paramref name="key"/> and gives <paramref name="result"/> (a failing field's focus code).</summary>
+        protected int Fail(string key, int result)
+        {
+            ShowMessage(GetText(key));
+            return result;
+        }
+
         protected void ShowMessage(string message, Action afterClose = null)
         {
             var alert = TryResolve<IAlertDialogService>();
@@ -299,11 +306,11 @@ namespace AppCore.ViewModels.Base
         }
 
         protected bool ShowViewModelClearingStack<TViewModel>(object parameters = null) where TViewModel : IMvxViewModel
-            => ShowViewModel<TViewModel>(parameters, Presentation(ClearStackKey));
+            => ShowViewModel<TViewModel>(parameters, Presentation(PresentationKeys.ClearStack));
 
         protected bool NavigateBackTo<TViewModel>() where TViewModel : IMvxViewModel => NavigateBackTo(typeof(TViewModel));
 
-        protected bool NavigateBackTo(Type viewModelType) => ShowViewModel(viewModelType, null, Presentation(NavigateBackClearStackKey));
+        protected bool NavigateBackTo(Type viewModelType) => ShowViewModel(viewModelType, null, Presentation(PresentationKeys.NavigateBackClearStack));
 
         protected static Type ViewModelTypeNamed(string name) => typeof(ViewModelBase).Assembly.GetTypes()
             .FirstOrDefault(t => t.Name == name && typeof(ViewModelBase).IsAssignableFrom(t) && !t.IsAbstract);
@@ -312,7 +319,7 @@ namespace AppCore.ViewModels.Base
 
         protected void ShowHome() => ShowViewModel<HomeViewModel>();
 
-        private void ClearModalStack() => ShowViewModel(GetType(), null, Presentation(ClearModalStackKey));
+        private void ClearModalStack() => ShowViewModel(GetType(), null, Presentation(PresentationKeys.ClearModalStack));
 
         protected static MvxBundle Presentation(string key) => new MvxBundle(new Dictionary<string, string> { { key, "true" } });
 

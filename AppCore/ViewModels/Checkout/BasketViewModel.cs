@@ -26,6 +26,7 @@ namespace AppCore.ViewModels.Checkout
             SetDispatchCommand = CreateCommand(() => SetDeliveryModeAsync(DeliveryMode.Dispatch));
             ListDeliveryAddressesCommand = CreateSyncCommand(() => ListAddresses(DeliveryMode.Delivery));
             ListDispatchAddressesCommand = CreateSyncCommand(() => ListAddresses(DeliveryMode.Dispatch));
+            ChangeAddressCommand = CreateSyncCommand(() => ListAddresses(CurrentBasket.DeliveryMode));
             SetWantedTimeCommand = CreateCommand<DateTime>(time => SetTimeWantedAsync(TimeMode.AdvancedOrder, time));
             SetWantedAsapCommand = CreateCommand(() => SetTimeWantedAsync(TimeMode.Asap, null));
             SetWantedManualFireCommand = CreateCommand(() => SetTimeWantedAsync(TimeMode.ManualFire, null));
@@ -58,8 +59,6 @@ namespace AppCore.ViewModels.Checkout
         public DateTime LocalAdvanceOrderTimeMaximum =>
             DateTime.Now.Date.AddDays(Math.Max(1, Restaurant?.AdvanceOrderDays ?? 1)).AddMinutes(-1);
 
-        public bool HasDiscount => (CurrentBasket?.Discount ?? 0m) != 0m;
-        public bool HasDeliveryFee => (CurrentBasket?.CustomerHandoffCharge ?? 0m) != 0m;
         public IMvxCommand SetPickupCommand { get; }
         public IMvxCommand SetCurbsideCommand { get; }
         public IMvxCommand SetDriveThruCommand { get; }
@@ -67,6 +66,7 @@ namespace AppCore.ViewModels.Checkout
         public IMvxCommand SetDispatchCommand { get; }
         public IMvxCommand ListDeliveryAddressesCommand { get; }
         public IMvxCommand ListDispatchAddressesCommand { get; }
+        public IMvxCommand ChangeAddressCommand { get; }
         public IMvxCommand SetWantedTimeCommand { get; }
         public IMvxCommand SetWantedAsapCommand { get; }
         public IMvxCommand SetWantedManualFireCommand { get; }
@@ -138,7 +138,7 @@ namespace AppCore.ViewModels.Checkout
         {
             RaiseBasketChanged();
             RaisePropertiesChanged(nameof(SupportedDeliveryModes), nameof(CurrentDeliveryModeRequiresAddress),
-                nameof(WarnAboutCouponRedemption), nameof(HasDiscount), nameof(HasDeliveryFee));
+                nameof(WarnAboutCouponRedemption));
         }
 
         private void Update(Basket basket)

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AppCore.Messaging.Messages;
+using AppCore.Services;
 using AppCore.ViewModels.Adapters.Checkout;
 using MvvmCross.Core.ViewModels;
 using OloApiClient.Entities;
@@ -13,19 +15,18 @@ namespace AppCore.ViewModels.Checkout
         private decimal _tip;
         private IList<IPaymentOption> _paymentOptions = new List<IPaymentOption>();
         private IList<BillingAccount> _accounts = new List<BillingAccount>();
-        private string _paymentsSignature;
 
         public CheckoutTipViewModel()
         {
-            SelectPaymentOptionCommand = CreateSyncCommand<IPaymentOption>(option =>
+            SelectPaymentOptionCommand = CreateSyncCommand<IPaymentOption>(ShowPaymentOption);
+            ContinueCommand = CreateCommand(ContinueAsync);
+            Subscribe<StateChangedMessage>(message =>
             {
-                if (option != null)
+                if (message.PropertyName == nameof(IStateManager.Payments) && CurrentBasket != null)
                 {
-                    var accountId = (option as PayWithBillingAccountOption)?.Account.Id ?? 0L;
-                    ShowViewModel(option.ViewModelType, new { billingAccountId = accountId });
+                    PaymentOptions = PaymentOptionsBuilder.Build(StateManager, _accounts, GetText);
                 }
             });
-            ContinueCommand = CreateCommand(ContinueAsync);
         }
 
         public decimal Tip { get => _tip; set => SetProperty(ref _tip, value); }
@@ -46,33 +47,24 @@ namespace AppCore.ViewModels.Checkout
                 _accounts = await ApiClient.GetBillingAccountsAsync();
             }
 
-            if (StateManager.Payments == null)
-            {
-                StateManager.Payments = new List<PaymentMethod>();
-            }
-
             PaymentOptions = PaymentOptionsBuilder.Build(StateManager, _accounts, GetText);
-            _paymentsSignature = PaymentsSignature();
             return true;
         }
 
-        public override void OnResume()
-        {
-            base.OnResume();
-            var signature = PaymentsSignature();
-            if (StateManager?.Payments != null && signature != _paymentsSignature)
-            {
-                _paymentsSignature = signature;
-                PaymentOptions = PaymentOptionsBuilder.Build(StateManager, _accounts, GetText);
-            }
-        }
-
-        private string PaymentsSignature() => string.Join(";", (StateManager?.Payments ?? new List<PaymentMethod>()).Select(p => p.Type + ":" + p.Amount));
-
         private async Task<int> ContinueAsync()
         {
+            var before = CurrentBasket.Total;
+            var payments = StateManager.Payments.ToList();
             var basket = await ApiClient.SetTipAsync(CurrentBasket.Id, Tip < 0 ? 0 : Tip);
             StateManager.CurrentBasket = basket;
+            if (payments.Count > 0 && payments.Sum(p => p.Amount) == before)
+            {
+                // Payments that covered the total keep covering it.
+                var last = payments[payments.Count - 1];
+                last.Amount = System.Math.Max(0m, last.Amount + basket.Total - before);
+                StateManager.Payments = payments;
+            }
+
             CloseSelf();
             return CommandSucceeded;
         }

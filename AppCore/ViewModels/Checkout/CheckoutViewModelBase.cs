@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
+using AppCore.ViewModels.Adapters.Checkout;
 using AppCore.ViewModels.Base;
 using AppCore.ViewModels.User;
 using OloApiClient.Entities;
@@ -11,6 +12,10 @@ namespace AppCore.ViewModels.Checkout
     {
         public Basket CurrentBasket => StateManager?.CurrentBasket;
         public Restaurant Restaurant => StateManager?.CurrentRestaurant;
+        public bool IsManualFire => CurrentBasket?.TimeMode == TimeMode.ManualFire;
+        public bool IsDispatch => CurrentBasket?.DeliveryMode == DeliveryMode.Dispatch;
+        public bool HasDiscount => (CurrentBasket?.Discount ?? 0m) != 0m;
+        public bool HasDeliveryFee => (CurrentBasket?.CustomerHandoffCharge ?? 0m) != 0m;
 
         protected async Task ContinueCheckoutAsync(CheckoutStep completed)
         {
@@ -57,9 +62,17 @@ namespace AppCore.ViewModels.Checkout
             return fields.Where(f => f.Modes == null || f.Modes.Count == 0 || f.Modes.Contains(basket.DeliveryMode));
         }
 
+        protected void ShowPaymentOption(IPaymentOption option)
+        {
+            if (option != null)
+            {
+                ShowViewModel(option.ViewModelType, new { billingAccountId = (option as PayWithBillingAccountOption)?.Account.Id ?? 0L });
+            }
+        }
+
         protected void RaiseBasketChanged()
         {
-            RaisePropertiesChanged(nameof(CurrentBasket), nameof(Restaurant));
+            RaisePropertiesChanged(nameof(CurrentBasket), nameof(Restaurant), nameof(IsManualFire), nameof(IsDispatch), nameof(HasDiscount), nameof(HasDeliveryFee));
         }
     }
 }

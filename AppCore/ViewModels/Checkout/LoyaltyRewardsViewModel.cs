@@ -10,13 +10,13 @@ namespace AppCore.ViewModels.Checkout
     public class LoyaltyRewardsViewModel : CheckoutViewModelBase
     {
         private IList<LoyaltyReward> _rewards = new List<LoyaltyReward>();
+        private IList<string> _appliedAtStart;
 
         public LoyaltyRewardsViewModel()
         {
             ToggleRewardCommand = CreateCommand<LoyaltyReward>(ToggleRewardAsync);
-            CancelCommand = CreateSyncCommand(CloseSelf);
-            DoneCommand = CreateSyncCommand(CloseSelf);
-            ApplyRewardsCommand = DoneCommand;
+            CancelCommand = CreateCommand(CancelAsync);
+            ApplyRewardsCommand = CreateSyncCommand(CloseSelf);
             LinkLoyaltyAccountCommand = CreateSyncCommand(() => ShowViewModel<LinkLoyaltyWebViewModel>());
         }
 
@@ -25,7 +25,6 @@ namespace AppCore.ViewModels.Checkout
         public bool CanLinkLoyaltyAccount => !string.IsNullOrEmpty(Configuration?.ExternalLoyaltySiteUrl);
         public IMvxCommand ToggleRewardCommand { get; }
         public IMvxCommand CancelCommand { get; }
-        public IMvxCommand DoneCommand { get; }
         public IMvxCommand ApplyRewardsCommand { get; }
         public string LoyaltyBalance => CurrentUser == null ? null : GetText("LoyaltyRewards_Balance", CurrentUser.LoyaltyPoints);
         public IMvxCommand LinkLoyaltyAccountCommand { get; }
@@ -38,7 +37,19 @@ namespace AppCore.ViewModels.Checkout
             }
 
             Rewards = await ApiClient.GetBasketRewardsAsync(CurrentBasket.Id);
+            _appliedAtStart = Rewards.Where(r => r.Applied).Select(r => r.Reference).ToList();
             return true;
+        }
+
+        private async Task<int> CancelAsync()
+        {
+            foreach (var reward in Rewards.Where(r => _appliedAtStart != null && r.Applied != _appliedAtStart.Contains(r.Reference)).ToList())
+            {
+                await ToggleRewardAsync(reward);
+            }
+
+            CloseSelf();
+            return CommandSucceeded;
         }
 
         private async Task<int> ToggleRewardAsync(LoyaltyReward reward)

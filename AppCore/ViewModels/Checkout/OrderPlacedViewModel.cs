@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using AppCore.ViewModels.Base;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Location;
@@ -10,6 +11,19 @@ namespace AppCore.ViewModels.Checkout
         public OrderPlacedViewModel() => DisplayLocationPermissionPromptCommand = CreateSyncCommand(DisplayLocationPermissionPrompt);
 
         public IMvxCommand DisplayLocationPermissionPromptCommand { get; }
+
+        // The basket is cleared only now: the screens popped on the way here still read it.
+        protected override async Task<bool> LoadAsync()
+        {
+            var loaded = await base.LoadAsync();
+            if (loaded && StateManager?.LastOrder?.Id == Order?.Id)
+            {
+                StateManager.Payments = new System.Collections.Generic.List<OloApiClient.Entities.PaymentMethod>();
+                StateManager.CurrentBasket = null;
+            }
+
+            return loaded;
+        }
 
         private void DisplayLocationPermissionPrompt()
         {

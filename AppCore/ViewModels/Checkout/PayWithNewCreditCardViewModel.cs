@@ -26,7 +26,7 @@ namespace AppCore.ViewModels.Checkout
         private string _country = Countries[0];
         private bool _saveOnFile;
 
-        public PayWithNewCreditCardViewModel() => SelectCountryCommand = CreateCommand(SelectCountryAsync);
+        public PayWithNewCreditCardViewModel() => SelectCountryCommand = CreateSyncCommand(() => _ = SelectCountryAsync());
 
         public string CardNumber { get => _cardNumber; set => SetProperty(ref _cardNumber, value); }
         public string ExpiryMonth { get => _expiryMonth; set => SetProperty(ref _expiryMonth, value); }
@@ -39,24 +39,6 @@ namespace AppCore.ViewModels.Checkout
         protected override PaymentType PaymentType => PaymentType.CreditCard;
 
         public void LogCardScanEvent(CardScanEventType eventType) => LogEvent("CardScan", eventType.ToString(), string.Empty);
-
-        protected override async Task<bool> LoadAsync()
-        {
-            var loaded = await base.LoadAsync();
-            if (ExistingPayment != null)
-            {
-                CardNumber = ExistingPayment.CardNumber;
-                ExpiryMonth = ExistingPayment.ExpiryMonth.ToString("00");
-                ExpiryYear = ExistingPayment.ExpiryYear;
-                CVV = ExistingPayment.Cvv;
-                ZipCode = ExistingPayment.ZipCode;
-                Country = ExistingPayment.Country ?? Country;
-            }
-
-            return loaded;
-        }
-
-        protected override PaymentMethod FindExistingPayment(System.Collections.Generic.IList<PaymentMethod> payments) => null;
 
         protected override Task<int> ValidateAsync()
         {

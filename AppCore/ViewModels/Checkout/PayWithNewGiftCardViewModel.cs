@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AppCore.Services;
 using OloApiClient;
 using OloApiClient.Entities;
 
@@ -35,8 +36,6 @@ namespace AppCore.ViewModels.Checkout
         public decimal? Balance { get => _balance; private set => SetProperty(ref _balance, value); }
         protected override PaymentType PaymentType => PaymentType.GiftCard;
 
-        protected override PaymentMethod FindExistingPayment(IList<PaymentMethod> payments) => null;
-
         protected override async Task<int> AddPaymentAsync()
         {
             try
@@ -58,10 +57,29 @@ namespace AppCore.ViewModels.Checkout
                 return FocusControl_CardNumber;
             }
 
+            if (string.IsNullOrEmpty(Pin) && OnPinRequested != null)
+            {
+                OnPinRequested(this, EventArgs.Empty);
+                return FocusControl_CardNumber;
+            }
+
             if (string.IsNullOrEmpty(Pin))
             {
-                OnPinRequested?.Invoke(this, EventArgs.Empty);
-                return FocusControl_CardNumber;
+                // No screen listens for the PIN request: ask for it here.
+                Pin = await (TryResolve<IDialogInputService>()?.GetStringAsync(new InputDialogParameters
+                {
+                    Title = GetText("PaymentOptions_PinRequired_Title"),
+                    Message = GetText("PaymentOptions_PinText"),
+                    Hint = GetText("PaymentOptions_Pin"),
+                    PositiveButton = GetText("PaymentOptions_Submit"),
+                    NegativeButton = GetText("PaymentOptions_Cancel"),
+                    MaxLength = MaxPinLength,
+                    Type = InputType.Number
+                }) ?? Task.FromResult<string>(null));
+                if (string.IsNullOrEmpty(Pin))
+                {
+                    return FocusControl_CardNumber;
+                }
             }
 
             try

@@ -35,11 +35,6 @@ namespace AppCore.ViewModels.Checkout
                 return Task.FromResult(false);
             }
 
-            if (StateManager.Payments == null)
-            {
-                StateManager.Payments = new List<PaymentMethod>();
-            }
-
             ExistingPayment = FindExistingPayment(StateManager.Payments);
             Amount = ExistingPayment != null
                 ? ExistingPayment.Amount
@@ -79,10 +74,13 @@ namespace AppCore.ViewModels.Checkout
             var payment = ExistingPayment ?? new PaymentMethod { Type = PaymentType };
             payment.Amount = Amount;
             FillPayment(payment);
+            var payments = StateManager.Payments.ToList();
             if (ExistingPayment == null)
             {
-                StateManager.Payments.Add(payment);
+                payments.Add(payment);
             }
+
+            StateManager.Payments = payments;
 
             CloseSelf();
             return CommandSucceeded;

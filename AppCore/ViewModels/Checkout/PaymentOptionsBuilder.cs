@@ -63,11 +63,11 @@ namespace AppCore.ViewModels.Checkout
             return Math.Max(0m, total - paid);
         }
 
-        private static string CardDescription(string number, string kind)
+        public static string CardDescription(string number, string kind)
         {
             var digits = number ?? string.Empty;
             var suffix = digits.Length > 4 ? digits.Substring(digits.Length - 4) : digits;
-            return kind + " ending in " + suffix;
+            return kind + " " + suffix;
         }
     }
 }

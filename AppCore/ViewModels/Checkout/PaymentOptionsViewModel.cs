@@ -15,7 +15,7 @@ namespace AppCore.ViewModels.Checkout
 
         public PaymentOptionsViewModel()
         {
-            SelectPaymentOptionCommand = CreateSyncCommand<IPaymentOption>(SelectPaymentOption);
+            SelectPaymentOptionCommand = CreateSyncCommand<IPaymentOption>(ShowPaymentOption);
             DeleteBillingAccountCommand = CreateCommand<IPaymentOption>(DeleteAsync);
             ContinueCommand = CreateSyncCommand(Continue);
         }
@@ -56,24 +56,8 @@ namespace AppCore.ViewModels.Checkout
                 return;
             }
 
-            if (StateManager.Payments == null)
-            {
-                StateManager.Payments = new List<PaymentMethod>();
-            }
-
             PaymentOptions = PaymentOptionsBuilder.Build(StateManager, _accounts, GetText);
             RaisePropertiesChanged(nameof(RemainingBalance), nameof(Total));
-        }
-
-        private void SelectPaymentOption(IPaymentOption option)
-        {
-            if (option == null)
-            {
-                return;
-            }
-
-            var accountId = (option as PayWithBillingAccountOption)?.Account.Id ?? 0L;
-            ShowViewModel(option.ViewModelType, new { billingAccountId = accountId });
         }
 
         private async Task<int> DeleteAsync(IPaymentOption option)

@@ -29,9 +29,6 @@ namespace AppCore.ViewModels.Checkout
             });
         }
 
-        public bool IsManualFire => CurrentBasket?.TimeMode == TimeMode.ManualFire;
-        public bool IsDispatch => CurrentBasket?.DeliveryMode == DeliveryMode.Dispatch;
-
         public string HandoffDescription => CurrentBasket == null || Restaurant == null
             ? null
             : CurrentBasket.DeliveryMode.GetFriendlyDescription(Language, Restaurant) + ", " + CurrentBasket.GetFriendlyTimeDescription(Language, Restaurant);
@@ -57,20 +54,7 @@ namespace AppCore.ViewModels.Checkout
         public IMvxCommand SelectPaymentCommand { get; }
         public IMvxCommand PlaceOrderCommand { get; }
 
-        protected override Task<bool> LoadAsync()
-        {
-            if (CurrentBasket == null)
-            {
-                return Task.FromResult(false);
-            }
-
-            if (StateManager.Payments == null)
-            {
-                StateManager.Payments = new List<PaymentMethod>();
-            }
-
-            return Task.FromResult(true);
-        }
+        protected override Task<bool> LoadAsync() => Task.FromResult(CurrentBasket != null);
 
         public override void OnResume()
         {
@@ -81,7 +65,7 @@ namespace AppCore.ViewModels.Checkout
         private void RaiseAll()
         {
             RaiseBasketChanged();
-            RaisePropertiesChanged(nameof(IsManualFire), nameof(IsDispatch), nameof(AllowsTip), nameof(HandoffDescription),
+            RaisePropertiesChanged(nameof(AllowsTip), nameof(HandoffDescription),
                 nameof(RemainingBalance), nameof(PaymentsDescription));
         }
 
@@ -90,9 +74,9 @@ namespace AppCore.ViewModels.Checkout
             switch (payment.Type)
             {
                 case PaymentType.CreditCard:
-                    return GetText("PaymentOptions_Card") + " " + Last4(payment.CardNumber);
+                    return PaymentOptionsBuilder.CardDescription(payment.CardNumber, GetText("PaymentOptions_Card"));
                 case PaymentType.GiftCard:
-                    return GetText("PaymentOptions_GiftCard") + " " + Last4(payment.GiftCardNumber);
+                    return PaymentOptionsBuilder.CardDescription(payment.GiftCardNumber, GetText("PaymentOptions_GiftCard"));
                 case PaymentType.PayInStore:
                     return GetText("PaymentOptions_PayInStore");
                 case PaymentType.BillingAccount:
@@ -102,15 +86,13 @@ namespace AppCore.ViewModels.Checkout
             }
         }
 
-        private static string Last4(string number) => string.IsNullOrEmpty(number) || number.Length <= 4 ? number : "..." + number.Substring(number.Length - 4);
-
         private async Task<int> PlaceOrderAsync()
         {
             var basket = CurrentBasket;
             var payments = StateManager.Payments ?? new List<PaymentMethod>();
             if (!payments.Any())
             {
-                ShowPaymentOptions();
+                SelectPaymentCommand.Execute(null);
                 return CommandFailed;
             }
 
@@ -129,12 +111,8 @@ namespace AppCore.ViewModels.Checkout
                 StateManager.LastGuestOrderId = order.Id;
             }
 
-            StateManager.Payments = new List<PaymentMethod>();
-            StateManager.CurrentBasket = null;
             ShowViewModelClearingStack<OrderPlacedViewModel>(new { orderId = order.Id });
             return CommandSucceeded;
         }
-
-        private void ShowPaymentOptions() => ShowViewModel<PaymentOptionsViewModel>();
     }
 }

@@ -17,21 +17,18 @@ namespace AppCore.ViewModels.Checkout
             ContinueCheckoutCommand = CreateCommand(() => ContinueCheckoutAsync(CheckoutStep.Upsell));
         }
 
-        public IList<UpsellItem> Items
-        {
-            get => _items;
-            private set
-            {
-                if (SetProperty(ref _items, value))
-                {
-                    RaisePropertyChanged(nameof(UpsellProducts));
-                }
-            }
-        }
-
-        public IList<UpsellItem> UpsellProducts => Items;
+        public IList<UpsellItem> UpsellProducts { get => _items; private set => SetProperty(ref _items, value); }
         public IMvxCommand AddUpsellProductCommand { get; }
         public IMvxCommand ContinueCheckoutCommand { get; }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+            foreach (var item in UpsellProducts)
+            {
+                item.IsAdded |= CurrentBasket?.Products?.Any(p => p.ProductId == item.Product.Id) ?? false;
+            }
+        }
 
         protected override async Task<bool> LoadAsync()
         {
@@ -41,7 +38,7 @@ namespace AppCore.ViewModels.Checkout
             }
 
             var products = await ApiClient.GetUpsellsAsync(CurrentBasket.Id);
-            Items = products.Select(p => new UpsellItem(p)).ToList();
+            UpsellProducts = products.Select(p => new UpsellItem(p)).ToList();
             return true;
         }
 
@@ -49,6 +46,12 @@ namespace AppCore.ViewModels.Checkout
         {
             if (item == null || item.IsAdded)
             {
+                return CommandSucceeded;
+            }
+
+            if (item.Product.OptionGroups?.Any(g => g.MinSelects > 0) ?? false)
+            {
+                ShowViewModel<Vendor.EditBasketProductViewModel>(new { restaurantId = CurrentBasket.RestaurantId, productId = item.Product.Id, closeAfterAdd = true });
                 return CommandSucceeded;
             }
 

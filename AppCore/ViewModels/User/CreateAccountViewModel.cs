@@ -47,36 +47,11 @@ namespace AppCore.ViewModels.User
 
         private async Task<int> CreateAccountAsync()
         {
-            if (!IsEmail(EmailAddress))
-            {
-                ShowMessage(GetText("CreateAccount_InvalidEmail"));
-                return EmailInvalid;
-            }
-
-            if (string.IsNullOrEmpty(Password) || Password.Length < 8)
-            {
-                ShowMessage(GetText("CreateAccount_InvalidPassword"));
-                return PasswordInvalid;
-            }
-
-            if (Password != ConfirmPassword)
-            {
-                ShowMessage(GetText("CreateAccount_PasswordMismatch"));
-                return ConfirmationMismatch;
-            }
-
-            if (string.IsNullOrWhiteSpace(FirstName))
-            {
-                ShowMessage(GetText("CreateAccount_FirstNameRequired"));
-                return FirstNameMissing;
-            }
-
-            if (string.IsNullOrWhiteSpace(LastName))
-            {
-                ShowMessage(GetText("CreateAccount_LastNameRequired"));
-                return LastNameMissing;
-            }
-
+            if (!IsEmail(EmailAddress)) return Fail("CreateAccount_InvalidEmail", EmailInvalid);
+            if (string.IsNullOrEmpty(Password) || Password.Length < 8) return Fail("CreateAccount_InvalidPassword", PasswordInvalid);
+            if (Password != ConfirmPassword) return Fail("CreateAccount_PasswordMismatch", ConfirmationMismatch);
+            if (string.IsNullOrWhiteSpace(FirstName)) return Fail("CreateAccount_FirstNameRequired", FirstNameMissing);
+            if (string.IsNullOrWhiteSpace(LastName)) return Fail("CreateAccount_LastNameRequired", LastNameMissing);
             var user = await ApiClient.CreateUserAsync(new CreateUserRequest
             {
                 EmailAddress = EmailAddress.Trim(),

@@ -69,14 +69,18 @@ namespace AppCore.ViewModels.User
         public void ExternalLoginFailed(string error)
         {
             ExternalLoginInProcess = true;
-            ShowMessage(string.IsNullOrEmpty(error) ? GetText("ExternalLogin_Failed") : error);
+            Logger?.Warning("External sign-in failed: " + error);
+            ShowMessage(GetText("ExternalLogin_Failed"));
         }
+
+        /// <summary>The sign-in screen waiting for the provider's redirect, if any.</summary>
+        public static ExternalLoginViewModel Pending => _pending != null && _pending.TryGetTarget(out var viewModel) ? viewModel : null;
 
         public static async Task CompletePendingLoginAsync(string token)
         {
-            if (_pending != null && _pending.TryGetTarget(out var viewModel))
+            if (Pending != null)
             {
-                await viewModel.CompleteExternalLoginAsync(token);
+                await Pending.CompleteExternalLoginAsync(token);
                 return;
             }
 

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using AppCore.Services;
 using AppCore.ViewModels.Base;
 using AppCore.ViewModels.Checkout;
 using MvvmCross.Core.ViewModels;
@@ -19,16 +20,7 @@ namespace AppCore.ViewModels.User
 
         public MvxObservableCollection<Favorite> Faves { get; } = new MvxObservableCollection<Favorite>();
 
-        public bool NoFavorites
-        {
-            get => _noFavorites;
-            private set
-            {
-                if (SetProperty(ref _noFavorites, value))
-                {
-                }
-            }
-        }
+        public bool NoFavorites { get => _noFavorites; private set => SetProperty(ref _noFavorites, value); }
 
         public IMvxCommand OrderFavoriteCommand { get; }
         public IMvxCommand DeleteFavoriteCommand { get; }
@@ -67,6 +59,18 @@ namespace AppCore.ViewModels.User
             }
 
             var index = Faves.IndexOf(favorite);
+            var dialogs = TryResolve<IDialogInputService>();
+            var answer = dialogs == null ? ButtonType.Positive : await dialogs.GetChoiceAsync(new DialogParameters
+            {
+                Message = GetText("Favorites_DeleteConfirm", favorite.Name),
+                PositiveButton = GetText("Favorites_Delete"),
+                NegativeButton = GetText("Button_Cancel")
+            });
+            if (answer != ButtonType.Positive)
+            {
+                return index;
+            }
+
             await ApiClient.DeleteFavoriteAsync(favorite.Id);
             Faves.Remove(favorite);
             NoFavorites = Faves.Count == 0;

@@ -19,12 +19,7 @@ namespace AppCore.ViewModels.User
 
         private async Task<int> ResetAsync()
         {
-            if (!IsEmail(EmailAddress))
-            {
-                ShowMessage(GetText("ForgotPassword_InvalidEmail"));
-                return ErrorCode.InValidated_EMailAddress;
-            }
-
+            if (!IsEmail(EmailAddress)) return Fail("ForgotPassword_InvalidEmail", ErrorCode.InValidated_EMailAddress);
             await ApiClient.ForgotPasswordAsync(EmailAddress.Trim());
             ShowMessage(GetText("ForgotPassword_Sent"), CloseSelf);
             return CommandSucceeded;

@@ -21,7 +21,7 @@ namespace AppCore.ViewModels.User
         public LoginViewModel()
         {
             LoginCommand = CreateCommand(LoginAsync);
-            StartExternalLoginCommand = CreateSyncCommand<AuthenticationProvider>(StartExternalLogin);
+            StartExternalLoginCommand = CreateSyncCommand<object>(p => StartExternalLogin(p is AuthenticationProvider provider ? provider : BrandProviders.FirstOrDefault(x => x != AuthenticationProvider.Native)));
             CreateAccountCommand = CreateSyncCommand(() => ShowViewModel<CreateAccountViewModel>(new { isCheckout = _isCheckout }));
             ForgotPasswordCommand = CreateSyncCommand(() => ShowViewModel<ForgotPasswordViewModel>(new { emailAddress = EmailAddress }));
             ContinueAsGuestCommand = CreateSyncCommand(() => ShowViewModel<GuestUserInfoViewModel>());
@@ -32,10 +32,13 @@ namespace AppCore.ViewModels.User
         public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
         public string Password { get => _password; set => SetProperty(ref _password, value); }
 
+        /// <summary>The provider buttons: Native is the form above, and Default (the brand's own provider, whose name no
+        /// Android resource can carry) is the form's "other way" link (a parameterless StartExternalLoginCommand).</summary>
         public IList<AuthenticationProvider> ExternalAuthenticationProviders =>
-            (Configuration?.AuthenticationProviders ?? new List<AuthenticationProvider>())
-                .Where(p => p != AuthenticationProvider.Native)
-                .ToList();
+            BrandProviders.Where(p => p != AuthenticationProvider.Native && p != AuthenticationProvider.Default).ToList();
+
+        public bool HasExternalLogin => BrandProviders.Any(p => p != AuthenticationProvider.Native);
+        private IList<AuthenticationProvider> BrandProviders => Configuration?.AuthenticationProviders ?? new List<AuthenticationProvider>();
 
         public Uri ExternalAuthUri { get => _externalAuthUri; private set => SetProperty(ref _externalAuthUri, value); }
         public IMvxCommand LoginCommand { get; }
@@ -52,18 +55,8 @@ namespace AppCore.ViewModels.User
 
         private async Task<int> LoginAsync()
         {
-            if (string.IsNullOrWhiteSpace(EmailAddress))
-            {
-                ShowMessage(GetText("Login_EmailRequired"));
-                return EmailMissing;
-            }
-
-            if (string.IsNullOrEmpty(Password))
-            {
-                ShowMessage(GetText("Login_PasswordRequired"));
-                return PasswordWrong;
-            }
-
+            if (string.IsNullOrWhiteSpace(EmailAddress)) return Fail("Login_EmailRequired", EmailMissing);
+            if (string.IsNullOrEmpty(Password)) return Fail("Login_PasswordRequired", PasswordWrong);
             OloApiClient.Entities.User user;
             try
             {

@@ -10,6 +10,7 @@ namespace AppCore.ViewModels.User
     public class RecentOrdersViewModel : ViewModelBase
     {
         private bool _noRecents;
+        private bool _shownOnce;
 
         public RecentOrdersViewModel()
         {
@@ -31,30 +32,37 @@ namespace AppCore.ViewModels.User
 
         public MvxObservableCollection<OrderStatus> RecentOrders { get; } = new MvxObservableCollection<OrderStatus>();
 
-        public bool NoRecents
-        {
-            get => _noRecents;
-            private set
-            {
-                if (SetProperty(ref _noRecents, value))
-                {
-                }
-            }
-        }
+        public bool NoRecents { get => _noRecents; private set => SetProperty(ref _noRecents, value); }
 
         public IMvxCommand ViewOrderCommand { get; }
         public IMvxCommand ManualFireOrderCommand { get; }
 
         protected override async Task<bool> LoadAsync()
         {
+            await ReloadAsync();
+            return true;
+        }
+
+        /// <summary>Coming back (e.g. from a check-in) reads the orders again.</summary>
+        public override void OnResume()
+        {
+            base.OnResume();
+            if (_shownOnce)
+            {
+                _ = RunSafeAsync(async () => { await ReloadAsync(); return CommandSucceeded; });
+            }
+
+            _shownOnce = true;
+        }
+
+        private async Task ReloadAsync()
+        {
             if (IsUserLoggedIn)
             {
-                var orders = await ApiClient.GetRecentOrdersAsync();
-                RecentOrders.ReplaceWith(orders);
+                RecentOrders.ReplaceWith(await ApiClient.GetRecentOrdersAsync());
             }
 
             NoRecents = RecentOrders.Count == 0;
-            return true;
         }
     }
 }

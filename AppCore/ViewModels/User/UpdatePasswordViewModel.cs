@@ -27,24 +27,9 @@ namespace AppCore.ViewModels.User
 
         private async Task<int> UpdateAsync()
         {
-            if (string.IsNullOrEmpty(Password))
-            {
-                ShowMessage(GetText("UpdatePassword_CurrentRequired"));
-                return CurrentPasswordWrong;
-            }
-
-            if (string.IsNullOrEmpty(NewPassword) || NewPassword.Length < 8)
-            {
-                ShowMessage(GetText("UpdatePassword_InvalidPassword"));
-                return NewPasswordInvalid;
-            }
-
-            if (NewPassword != ConfirmNewPassword)
-            {
-                ShowMessage(GetText("UpdatePassword_PasswordMismatch"));
-                return ConfirmationMismatch;
-            }
-
+            if (string.IsNullOrEmpty(Password)) return Fail("UpdatePassword_CurrentRequired", CurrentPasswordWrong);
+            if (string.IsNullOrEmpty(NewPassword) || NewPassword.Length < 8) return Fail("UpdatePassword_InvalidPassword", NewPasswordInvalid);
+            if (NewPassword != ConfirmNewPassword) return Fail("UpdatePassword_PasswordMismatch", ConfirmationMismatch);
             try
             {
                 await ApiClient.ChangePasswordAsync(Password, NewPassword);

@@ -41,24 +41,9 @@ namespace AppCore.ViewModels.User
 
         private async Task<int> UpdateAsync()
         {
-            if (string.IsNullOrWhiteSpace(FirstName))
-            {
-                ShowMessage(GetText("UpdateUserInfo_FirstNameRequired"));
-                return FirstNameMissing;
-            }
-
-            if (string.IsNullOrWhiteSpace(LastName))
-            {
-                ShowMessage(GetText("UpdateUserInfo_LastNameRequired"));
-                return LastNameMissing;
-            }
-
-            if (!IsEmail(EmailAddress))
-            {
-                ShowMessage(GetText("UpdateUserInfo_InvalidEmail"));
-                return EmailInvalid;
-            }
-
+            if (string.IsNullOrWhiteSpace(FirstName)) return Fail("UpdateUserInfo_FirstNameRequired", FirstNameMissing);
+            if (string.IsNullOrWhiteSpace(LastName)) return Fail("UpdateUserInfo_LastNameRequired", LastNameMissing);
+            if (!IsEmail(EmailAddress)) return Fail("UpdateUserInfo_InvalidEmail", EmailInvalid);
             var user = CurrentUser;
             user.FirstName = FirstName.Trim();
             user.LastName = LastName.Trim();

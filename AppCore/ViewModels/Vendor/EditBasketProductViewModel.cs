@@ -21,6 +21,7 @@ namespace AppCore.ViewModels.Vendor
         private long _productId;
         private long _basketProductId;
         private string _optionKey;
+        private bool _closeAfterAdd;
         private MenuOption _editedOption;
         private string _createdBasketId;
         private Product _product;
@@ -89,8 +90,9 @@ namespace AppCore.ViewModels.Vendor
         public IMvxCommand ContinueCommand { get; }
         public IMvxCommand RemoveProductCommand { get; }
 
-        public void Init(long restaurantId, long productId, long basketProductId = 0, string optionKey = null)
+        public void Init(long restaurantId, long productId, long basketProductId = 0, string optionKey = null, bool closeAfterAdd = false)
         {
+            _closeAfterAdd = closeAfterAdd;
             _restaurantId = restaurantId;
             _productId = productId;
             _basketProductId = basketProductId;
@@ -278,7 +280,7 @@ namespace AppCore.ViewModels.Vendor
                 StateManager.CurrentBasket = basket;
             }
 
-            if (IsEditing)
+            if (IsEditing || _closeAfterAdd)
             {
                 CloseSelf();
             }

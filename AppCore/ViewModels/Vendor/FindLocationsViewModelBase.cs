@@ -64,13 +64,12 @@ namespace AppCore.ViewModels.Vendor
             {
                 if (SetProperty(ref _filteredRestaurants, value))
                 {
-                    RaisePropertiesChanged(nameof(NoResults), nameof(HasNoResults));
+                    RaisePropertyChanged(nameof(HasNoResults));
                 }
             }
         }
 
-        public bool NoResults => _hasSearched && FilteredRestaurants.Count == 0;
-        public bool HasNoResults => NoResults;
+        public bool HasNoResults => _hasSearched && FilteredRestaurants.Count == 0;
         public IList<FilterOption> FilterOptions => _filter.Options;
         public bool IsFilterable => _filter.Options.Count > 0;
         public bool IsFilterActive => _filter.IsActive;
@@ -175,7 +174,7 @@ namespace AppCore.ViewModels.Vendor
         private void OnFilterChanged(object sender, EventArgs e)
         {
             FilteredRestaurants = Restaurants.Where(r => _filter.Matches(r.Restaurant)).ToList();
-            RaisePropertiesChanged(nameof(NoResults), nameof(HasNoResults), nameof(IsFilterable), nameof(IsFilterActive),
+            RaisePropertiesChanged(nameof(HasNoResults), nameof(IsFilterable), nameof(IsFilterActive),
                 nameof(FilterOptions));
         }
 

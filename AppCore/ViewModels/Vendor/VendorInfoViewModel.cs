@@ -29,7 +29,17 @@ namespace AppCore.ViewModels.Vendor
         {
             UpdateFavoriteLocationCommand = CreateCommand(UpdateFavoriteLocationAsync);
             ShowLocationCommand = CreateSyncCommand(() => ShowViewModel<VendorLocationViewModel>(new { restaurantId = _restaurantId }));
-            ViewMenuCommand = CreateSyncCommand(() => ShowViewModel<VendorMenuViewModel>(new { restaurantId = _restaurantId }));
+            ViewMenuCommand = CreateSyncCommand(() =>
+            {
+                if (Restaurant?.IsAvailable == false)
+                {
+                    ShowViewModel<NotifyOrderingAvailableViewModel>(new { restaurantId = _restaurantId });
+                }
+                else
+                {
+                    ShowViewModel<VendorMenuViewModel>(new { restaurantId = _restaurantId });
+                }
+            });
             CallCommand = CreateSyncCommand(Call);
         }
 

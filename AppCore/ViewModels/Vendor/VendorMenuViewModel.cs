@@ -22,8 +22,7 @@ namespace AppCore.ViewModels.Vendor
         public VendorMenuViewModel()
         {
             SelectCategoryCommand = CreateSyncCommand<Category>(SelectCategory);
-            CheckoutCommand = CreateSyncCommand(() => ShowViewModel<BasketViewModel>());
-            ReviewBasketCommand = CheckoutCommand;
+            ReviewBasketCommand = CreateSyncCommand(() => ShowViewModel<BasketViewModel>());
             Subscribe<StateChangedMessage>(OnStateChanged);
         }
 
@@ -45,13 +44,11 @@ namespace AppCore.ViewModels.Vendor
             }
         }
 
-
         public string TiplessTotal => CurrentBasket == null
             ? string.Empty
             : (CurrentBasket.Total - CurrentBasket.Tip).ToString("C", CultureInfo.GetCultureInfo("en-US"));
 
         public IMvxCommand SelectCategoryCommand { get; }
-        public IMvxCommand CheckoutCommand { get; }
         public IMvxCommand ReviewBasketCommand { get; }
 
         public void Init(long restaurantId) => _restaurantId = restaurantId;

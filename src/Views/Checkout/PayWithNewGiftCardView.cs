@@ -42,9 +42,16 @@ namespace AppCoreUI.Droid.Views.Checkout
 		}
 
     /// <summary>
-    /// Only unsubscription is shown here, so the subscriptions must happen elsewhere for these
-    /// handlers to fire.
+    /// The view model's PIN request and add-payment result are handled only while the screen is
+    /// in the foreground.
     /// </summary>
+    public override void OnResume()
+    {
+      base.OnResume();
+      ViewModel.OnPinRequested += OnPinRequested;
+      ViewModel.OnAddPaymentCommandFinished += OnAddPaymentCommandFinished;
+    }
+
     public override void OnPause()
     {
       base.OnPause();

@@ -30,30 +30,17 @@ public abstract class LayoutInflater : Java.Lang.Object
     private static Dictionary<string, Type> _viewTypes;
     private static int _assemblyCount;
     private static readonly string[] ShortPrefixes = { "Android.Widget.", "Android.Views.", "Android.Webkit.", "Android.App." };
-    private IFactory _factory;
-    private IFactory2 _factory2;
     private IFactory2 _privateFactory;
     protected LayoutInflater(Context context) => Context = context;
     protected LayoutInflater(LayoutInflater original, Context newContext)
     {
         Context = newContext;
-        _factory = original._factory;
-        _factory2 = original._factory2;
         _privateFactory = original._privateFactory;
         Filter = original.Filter;
     }
     protected LayoutInflater(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public Context Context { get; }
     public IFilter Filter { get; set; }
-    public IFactory Factory
-    {
-        get => _factory;
-        set
-        {
-            if (_factory != null) { throw new Java.Lang.IllegalStateException("A factory has already been set on this LayoutInflater"); }
-            _factory = value ?? throw new Java.Lang.NullPointerException("Given factory can not be null");
-        }
-    }
     public void SetPrivateFactory(IFactory2 factory) => _privateFactory = factory;
     public static LayoutInflater From(Context context)
     {
@@ -197,9 +184,7 @@ public abstract class LayoutInflater : Java.Lang.Object
         try
         {
             View view = null;
-            if (_factory2 != null) { view = _factory2.OnCreateView(parent, name, context, attrs); }
-            else if (_factory != null) { view = _factory.OnCreateView(name, context, attrs); }
-            if (view == null && _privateFactory != null) { view = _privateFactory.OnCreateView(parent, name, context, attrs); }
+            if (_privateFactory != null) { view = _privateFactory.OnCreateView(parent, name, context, attrs); }
             if (view == null) { view = OnCreateView(parent, name, attrs); }
             if (view == null)
             {

@@ -272,5 +272,15 @@ public class TransitionInflater : Java.Lang.Object
 public class TransitionManager : Java.Lang.Object
 {
     public static void BeginDelayedTransition(ViewGroup sceneRoot) => BeginDelayedTransition(sceneRoot, new AutoTransition());
-    public static void BeginDelayedTransition(ViewGroup sceneRoot, Transition transition) => (transition ?? new AutoTransition()).RunAtOnce();
+    private static readonly HashSet<ViewGroup> Pending = new HashSet<ViewGroup>();
+    // Runs on the next queue turn, after the caller's changes; a scene root with one pending ignores more, as on Android.
+    public static void BeginDelayedTransition(ViewGroup sceneRoot, Transition transition)
+    {
+        if (!Pending.Add(sceneRoot)) { return; }
+        AndroidHost.Post(() =>
+        {
+            Pending.Remove(sceneRoot);
+            (transition ?? new AutoTransition()).RunAtOnce();
+        });
+    }
 }

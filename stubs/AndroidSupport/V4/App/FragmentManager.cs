@@ -175,23 +175,25 @@ namespace Android.Support.V4.App
                     op.Fragment._backStackNesting--;
                     if (op.Remove)
                     {
-                        AddFragment(op.Fragment, op.Fragment._containerId, op.Fragment.Tag, true);
+                        AddFragment(op.Fragment, op.Fragment._containerId, op.Fragment.Tag, true, false);
                         continue;
                     }
                     RemoveFragment(op.Fragment, false, transitions, true);
                     foreach (var old in op.Removed)
                     {
                         old._backStackNesting--;
-                        AddFragment(old, old._containerId, old.Tag, true);
+                        AddFragment(old, old._containerId, old.Tag, true, false);
                     }
                 }
             }
+            // As on Android, states move once all records are popped: fragments of the middle records never come back to life.
+            _added.ToList().ForEach(f => MoveToState(f, _hostState));
             StartTransitions(transitions);
             BackStackChanged?.Invoke(this, EventArgs.Empty);
             return true;
         }
 
-        private void AddFragment(Fragment fragment, int containerId, string tag, bool isPop)
+        private void AddFragment(Fragment fragment, int containerId, string tag, bool isPop, bool move = true)
         {
             if (_added.Contains(fragment))
             {
@@ -203,7 +205,10 @@ namespace Android.Support.V4.App
             fragment._added = fragment._pendingEnter = true;
             fragment._pendingEnterTransition = isPop ? fragment.ExitTransition : fragment.EnterTransition;
             _added.Add(fragment);
-            MoveToState(fragment, _hostState);
+            if (move)
+            {
+                MoveToState(fragment, _hostState);
+            }
         }
 
         private void RemoveFragment(Fragment fragment, bool keepForBackStack, Transitions transitions, bool isPop)
@@ -234,12 +239,26 @@ namespace Android.Support.V4.App
             }
         }
 
-        private static void StartTransitions(Transitions transitions)
+        private readonly Transitions _queuedTransitions = new Transitions();
+
+        // A turn's fragment transitions start together on the next turn, merged per container as Android runs one set per container.
+        private void StartTransitions(Transitions transitions)
         {
-            foreach (var pair in transitions.Where(p => p.Value is Transition))
+            if (_queuedTransitions.Count == 0)
             {
-                AndroidHost.Post(() => TransitionManager.BeginDelayedTransition(pair.Key, (Transition)pair.Value));
+                AndroidHost.Post(() =>
+                {
+                    var queued = _queuedTransitions.ToList();
+                    _queuedTransitions.Clear();
+                    foreach (var group in queued.GroupBy(p => p.Key))
+                    {
+                        var set = new TransitionSet();
+                        group.ToList().ForEach(p => set.AddTransition((Transition)p.Value));
+                        TransitionManager.BeginDelayedTransition(group.Key, group.Count() == 1 ? (Transition)group.First().Value : set);
+                    }
+                });
             }
+            _queuedTransitions.AddRange(transitions.Where(p => p.Value is Transition));
         }
 
         internal void MoveHostState(int state)

@@ -15,8 +15,8 @@ namespace Android.Support.V7.App
 
     /// <summary>
     /// The content view is a vertical LinearLayout: custom title, custom view, single-choice ListView and a bar of
-    /// Buttons (android:id/button3, button2, button1 = neutral, negative, positive; Gone without text). A button click runs
-    /// the builder's handler and dismisses, unless the app set its own click handler on it (which replaces that, as on Android).
+    /// Buttons (android:id/button3, button2, button1 = neutral, negative, positive; Gone without text). A button's own click
+    /// listener runs the builder's handler and dismisses; an app click handler on it replaces that, as on Android.
     /// </summary>
     public class AlertDialog : AppCompatDialog
     {
@@ -64,7 +64,7 @@ namespace Android.Support.V7.App
             SetCancelable(b.Cancelable);
         }
 
-        private sealed class DialogButton : Button
+        private sealed class DialogButton : Button, View.IOnClickListener
         {
             private readonly AlertDialog _dialog;
             private readonly int _which;
@@ -75,17 +75,13 @@ namespace Android.Support.V7.App
                 _dialog = dialog;
                 _which = which;
                 _handler = handler;
+                SetOnClickListener(this);
             }
 
-            public override bool PerformClick()
+            public void OnClick(View v)
             {
-                if (HasOnClickListeners)
-                {
-                    return base.PerformClick();
-                }
                 _handler?.Invoke(_dialog, new DialogClickEventArgs(_which));
                 _dialog.Dismiss();
-                return true;
             }
         }
 

@@ -10,7 +10,7 @@ using Android.Views;
 
 namespace Android.Support.V7.Widget
 {
-    /// <summary>The adapter creates and binds a holder for every item; item views are the children in item order; any notification rebuilds them all.</summary>
+    /// <summary>The adapter creates and binds a holder for every item; item views are the children in item order; any notification rebuilds them all (posted).</summary>
     public class RecyclerView : ViewGroup
     {
         public const int NoPosition = -1;
@@ -19,7 +19,7 @@ namespace Android.Support.V7.Widget
         private Adapter _adapter;
         private LayoutManager _layoutManager;
         private ItemAnimator _itemAnimator;
-        private bool _rebuilding;
+        private bool _rebuilding, _rebuildPosted;
 
         public RecyclerView(Context context) : base(context) { }
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -44,12 +44,20 @@ namespace Android.Support.V7.Widget
             Rebuild();
         }
 
+        // Items are (re)built on the next pass of the main queue, as a real RecyclerView lays out on the next frame.
         internal void Rebuild()
         {
-            if (_rebuilding)
+            if (_rebuilding || _rebuildPosted)
             {
                 return;
             }
+            _rebuildPosted = true;
+            Post(BuildItems);
+        }
+
+        private void BuildItems()
+        {
+            _rebuildPosted = false;
             _rebuilding = true;
             try
             {

@@ -175,7 +175,7 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             Adapter = new MvxRecyclerAdapter { ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs) };
         }
 
-        // Setting another adapter carries over the items, template and click command it lacks.
+        // Setting another adapter carries over the bound items, and the template and click command it lacks.
         public new IMvxRecyclerAdapter Adapter
         {
             get => GetAdapter() as IMvxRecyclerAdapter;
@@ -184,7 +184,7 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
                 var existing = Adapter;
                 if (existing != null && value != null && existing != value)
                 {
-                    value.ItemsSource = value.ItemsSource ?? existing.ItemsSource;
+                    value.ItemsSource = existing.ItemsSource ?? value.ItemsSource;
                     value.ItemTemplateId = value.ItemTemplateId == 0 ? existing.ItemTemplateId : value.ItemTemplateId;
                     value.ItemClick = value.ItemClick ?? existing.ItemClick;
                 }
