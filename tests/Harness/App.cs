@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using ApiServer;
+using AppCore.Presentation;
 using Device;
 using Firebase.Analytics;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Platform;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -34,7 +38,7 @@ namespace Tests.Harness
             _files = files ?? Path.Combine(Path.GetTempPath(), "dalvedex-tests", Guid.NewGuid().ToString("N"));
             Phone = new Phone(AppContext.BaseDirectory);
             FirebaseAnalytics.Logged.Clear();
-            Screen = Phone.Start(deviceArgs.Concat(new[] { "--files", _files, "--settle", "250" }).ToArray());
+            Screen = Phone.Start(deviceArgs.Concat(new[] { "--files", _files, "--settle", "400" }).ToArray());
             Assert.DoesNotContain("! error", Screen);
         }
 
@@ -61,6 +65,14 @@ namespace Tests.Harness
                 Assert.DoesNotContain("! error", Screen);
             }
             return Screen;
+        }
+
+        /// <summary>Asks the app's presenter for the view model's screen (with a presentation key) and lets it settle.</summary>
+        public void Show(Type viewModel, string presentationKey = null)
+        {
+            var presentation = presentationKey == null ? null : new MvxBundle(new Dictionary<string, string> { { presentationKey, "true" } });
+            Mvx.Resolve<IPresenter>().Show(new MvxViewModelRequest(viewModel, null, presentation));
+            Run("screen");
         }
 
         /// <summary>The toolbar title of the screen shown.</summary>

@@ -34,6 +34,10 @@ namespace Tests.Jobs
             app.Run("back");
             app.Shows("DalveDex State Street");
             app.Lacks("DalveDex Monroe Street");
+            app.Run("menu FilterLocations", "menu ResetFilter");
+            app.Lacks("(checked)");
+            app.Run("back");
+            app.Shows("DalveDex Monroe Street");
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using AppCore.ViewModels.User;
 using Tests.Harness;
 using Xunit;
 
@@ -11,7 +12,7 @@ namespace Tests.Jobs
         {
             using var app = App.Start();
             app.Run("nav", "tap Sign in", "type Email jane@example.com", "type Password wrong", "tap ButtonContainer");
-            Assert.NotEqual("Welcome, Jane!", app.Title);
+            app.Shows("The e-mail address or password is not correct.");
             app.Run("tap OK", "type Password Password1!", "tap ButtonContainer");
             Assert.Equal("Welcome, Jane!", app.Title);
         }
@@ -24,6 +25,19 @@ namespace Tests.Jobs
             app.Shows("Please enter your name.");
             app.Run("tap OK", "type FullName Ann Lee", "type Email ann@example.com", "type Feedback Cold fries", "tap ButtonContainer");
             app.Shows("#ButtonReview");
+        }
+
+        [Fact]
+        public void OfferIsAppliedToTheBasket()
+        {
+            // This brand hides the offers entry (SupportsOffersInbox is off): the screen is asked for as the basket would.
+            using var app = App.Start();
+            app.Run(CheckoutJobs.SignIn);
+            app.Run(CheckoutJobs.Basket);
+            app.Show(typeof(OffersListViewModel));
+            app.Run("tap OffersList#0", "tap ApplyOfferButton", "back");
+            Assert.Equal("Your basket", app.Title);
+            app.Shows("#TextAppliedRewards");
         }
 
         [Fact]

@@ -49,13 +49,6 @@ namespace Tests.Rules
 
         private static string Current(App app) => ((Presenter)Mvx.Resolve<IPresenter>()).CurrentFragment?.GetType().Name;
 
-        private static void Show(App app, Type viewModel, string presentationKey = null)
-        {
-            var presentation = presentationKey == null ? null : new MvxBundle(new Dictionary<string, string> { { presentationKey, "true" } });
-            ((Presenter)Mvx.Resolve<IPresenter>()).Show(new MvxViewModelRequest(viewModel, null, presentation));
-            app.Run("screen");
-        }
-
         private static bool Back(App app)
         {
             var consumed = ((Presenter)Mvx.Resolve<IPresenter>()).NavigateBack();
@@ -67,9 +60,9 @@ namespace Tests.Rules
         public void ClearStackLeavesTheNewScreenAloneAboveHome()
         {
             using var app = App.Start();
-            Show(app, typeof(FeedbackTargetViewModel));
-            Show(app, typeof(ForgotPasswordViewModel));
-            Show(app, typeof(LoginViewModel), "__CLEAR_STACK__");
+            app.Show(typeof(FeedbackTargetViewModel));
+            app.Show(typeof(ForgotPasswordViewModel));
+            app.Show(typeof(LoginViewModel), "__CLEAR_STACK__");
             Assert.Equal("LoginView", Current(app));
             Assert.True(Back(app));
             Assert.Equal("HomeFragment", Current(app));
@@ -80,12 +73,12 @@ namespace Tests.Rules
         public void NavigateBackClearStackPopsToTheScreenBelowOrStays()
         {
             using var app = App.Start();
-            Show(app, typeof(FeedbackTargetViewModel));
-            Show(app, typeof(ForgotPasswordViewModel));
-            Show(app, typeof(LoginViewModel));
-            Show(app, typeof(CreateAccountViewModel), "_NAVIGATE_BACK_CLEAR_STACK_");
+            app.Show(typeof(FeedbackTargetViewModel));
+            app.Show(typeof(ForgotPasswordViewModel));
+            app.Show(typeof(LoginViewModel));
+            app.Show(typeof(CreateAccountViewModel), "_NAVIGATE_BACK_CLEAR_STACK_");
             Assert.Equal("LoginView", Current(app));
-            Show(app, typeof(FeedbackTargetViewModel), "_NAVIGATE_BACK_CLEAR_STACK_");
+            app.Show(typeof(FeedbackTargetViewModel), "_NAVIGATE_BACK_CLEAR_STACK_");
             Assert.Equal("FeedbackTargetView", Current(app));
             Assert.True(Back(app));
             Assert.Equal("HomeFragment", Current(app));
@@ -95,9 +88,9 @@ namespace Tests.Rules
         public void InPlaceReplacesTheTopScreen()
         {
             using var app = App.Start();
-            Show(app, typeof(FeedbackTargetViewModel));
-            Show(app, typeof(ForgotPasswordViewModel));
-            Show(app, typeof(LoginViewModel), "__IN_PLACE__");
+            app.Show(typeof(FeedbackTargetViewModel));
+            app.Show(typeof(ForgotPasswordViewModel));
+            app.Show(typeof(LoginViewModel), "__IN_PLACE__");
             Assert.Equal("LoginView", Current(app));
             Back(app);
             Assert.Equal("FeedbackTargetView", Current(app));
@@ -107,9 +100,9 @@ namespace Tests.Rules
         public void HomeRequestPopsToTheFirstScreenAndBackClosesTheDrawerFirst()
         {
             using var app = App.Start();
-            Show(app, typeof(FeedbackTargetViewModel));
-            Show(app, typeof(LoginViewModel));
-            Show(app, typeof(HomeViewModel));
+            app.Show(typeof(FeedbackTargetViewModel));
+            app.Show(typeof(LoginViewModel));
+            app.Show(typeof(HomeViewModel));
             Assert.Equal("HomeFragment", Current(app));
 
             app.Run("nav");

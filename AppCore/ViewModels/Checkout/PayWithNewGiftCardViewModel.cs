@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using AppCore.Services;
 using OloApiClient;
 using OloApiClient.Entities;
 
@@ -57,29 +56,10 @@ namespace AppCore.ViewModels.Checkout
                 return FocusControl_CardNumber;
             }
 
-            if (string.IsNullOrEmpty(Pin) && OnPinRequested != null)
-            {
-                OnPinRequested(this, EventArgs.Empty);
-                return FocusControl_CardNumber;
-            }
-
             if (string.IsNullOrEmpty(Pin))
             {
-                // No screen listens for the PIN request: ask for it here.
-                Pin = await (TryResolve<IDialogInputService>()?.GetStringAsync(new InputDialogParameters
-                {
-                    Title = GetText("PaymentOptions_PinRequired_Title"),
-                    Message = GetText("PaymentOptions_PinText"),
-                    Hint = GetText("PaymentOptions_Pin"),
-                    PositiveButton = GetText("PaymentOptions_Submit"),
-                    NegativeButton = GetText("PaymentOptions_Cancel"),
-                    MaxLength = MaxPinLength,
-                    Type = InputType.Number
-                }) ?? Task.FromResult<string>(null));
-                if (string.IsNullOrEmpty(Pin))
-                {
-                    return FocusControl_CardNumber;
-                }
+                OnPinRequested?.Invoke(this, EventArgs.Empty);
+                return FocusControl_CardNumber;
             }
 
             try
