@@ -145,24 +145,25 @@ public sealed class Phone : IDisposable
     private void Execute(string verb, string rest)
     {
         var screen = new ScreenPrinter(this);
+        var name = rest.Length > 1 && rest[0] == '"' && rest[^1] == '"' ? rest[1..^1] : rest;
         switch (verb)
         {
             case "tap":
             case "longtap":
-                screen.Tap(rest, verb == "longtap");
+                screen.Tap(name, verb == "longtap");
                 break;
             case "type":
                 var (target, text) = SplitTarget(rest);
                 screen.Type(target, text);
                 break;
             case "enter":
-                screen.Enter(rest);
+                screen.Enter(name);
                 break;
             case "nav":
                 screen.Navigate();
                 break;
             case "menu":
-                screen.SelectMenuItem(rest);
+                screen.SelectMenuItem(name);
                 break;
             case "back":
                 Back();

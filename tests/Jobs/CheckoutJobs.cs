@@ -131,7 +131,7 @@ namespace Tests.Jobs
         {
             using var app = WithBasket(signedIn: true);
             app.Run("tap ButtonContainer", "tap Continue", "tap Continue", "tap Payments", "tap Add a gift card", "type CardNumber 6000111122223333",
-                "type PaymentAmount 5", "tap CallToAction", "type Input 9999", "tap Submit");
+                "type PaymentAmount 5", "tap CallToAction", "type Input 9999", "tap Submit", "screen");
             app.Shows("The gift card PIN is not correct.");
             app.Run("tap OK", "tap CallToAction", "type Input 1234", "tap Submit");
             app.Shows("Remaining: $7.11");
