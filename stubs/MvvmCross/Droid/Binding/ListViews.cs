@@ -11,6 +11,7 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Droid.Binders;
 using MvvmCross.Binding.Droid.BindingContext;
 using MvvmCross.Binding.ExtensionMethods;
+using MvvmCross.Platform.WeakSubscription;
 
 namespace MvvmCross.Binding.Droid.Views
 {
@@ -39,7 +40,7 @@ namespace MvvmCross.Binding.Droid.Views
     public class MvxAdapter : BaseAdapter, IMvxAdapter
     {
         private IEnumerable _itemsSource;
-        private INotifyCollectionChanged _observed;
+        private IDisposable _itemsSourceSubscription;
         private int _itemTemplateId;
 
         public MvxAdapter(Context context) : this(context, MvxAndroidBindingContextHelpers.Current()) { }
@@ -81,16 +82,11 @@ namespace MvvmCross.Binding.Droid.Views
             {
                 return;
             }
-            if (_observed != null)
-            {
-                _observed.CollectionChanged -= OnItemsSourceCollectionChanged;
-            }
+            _itemsSourceSubscription?.Dispose();
             _itemsSource = value;
-            _observed = value as INotifyCollectionChanged;
-            if (_observed != null)
-            {
-                _observed.CollectionChanged += OnItemsSourceCollectionChanged;
-            }
+            _itemsSourceSubscription = value is INotifyCollectionChanged observed
+                ? MvxWeakEventSubscription.WeakSubscribe(observed, OnItemsSourceCollectionChanged)
+                : null;
             RaiseDataSetChanged();
         }
 

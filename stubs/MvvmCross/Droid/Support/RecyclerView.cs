@@ -10,6 +10,7 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Droid.BindingContext;
 using MvvmCross.Binding.Droid.Views;
 using MvvmCross.Binding.ExtensionMethods;
+using MvvmCross.Platform.WeakSubscription;
 
 namespace MvvmCross.Droid.Support.V7.RecyclerView
 {
@@ -74,7 +75,7 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
     public class MvxRecyclerAdapter : RecyclerView.Adapter, IMvxRecyclerAdapter
     {
         private IEnumerable _itemsSource;
-        private INotifyCollectionChanged _observed;
+        private IDisposable _itemsSourceSubscription;
         private int _itemTemplateId;
         private ICommand _itemClick;
 
@@ -128,16 +129,11 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             {
                 return;
             }
-            if (_observed != null)
-            {
-                _observed.CollectionChanged -= OnItemsSourceCollectionChanged;
-            }
+            _itemsSourceSubscription?.Dispose();
             _itemsSource = value;
-            _observed = value as INotifyCollectionChanged;
-            if (_observed != null)
-            {
-                _observed.CollectionChanged += OnItemsSourceCollectionChanged;
-            }
+            _itemsSourceSubscription = value is INotifyCollectionChanged observed
+                ? MvxWeakEventSubscription.WeakSubscribe(observed, OnItemsSourceCollectionChanged)
+                : null;
             NotifyDataSetChanged();
         }
 
