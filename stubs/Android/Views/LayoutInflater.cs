@@ -275,16 +275,7 @@ public abstract class LayoutInflater : Java.Lang.Object
         foreach (var assembly in assemblies)
         {
             if (assembly.IsDynamic) { continue; }
-            Type[] all;
-            try
-            {
-                all = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                all = e.Types.Where(t => t != null).ToArray();
-            }
-            foreach (var t in all)
+            foreach (var t in LoadableTypes(assembly))
             {
                 if (t.IsClass && !t.IsAbstract && typeof(View).IsAssignableFrom(t) && t.FullName != null)
                 {
@@ -295,6 +286,18 @@ public abstract class LayoutInflater : Java.Lang.Object
         }
         _viewTypes = types;
         _assemblyCount = assemblies.Length;
+    }
+    /// <summary>The assembly's types, less those that fail to load.</summary>
+    internal static Type[] LoadableTypes(Assembly assembly)
+    {
+        try
+        {
+            return assembly.GetTypes();
+        }
+        catch (ReflectionTypeLoadException e)
+        {
+            return e.Types.Where(t => t != null).ToArray();
+        }
     }
     private static void LoadReferencedAssemblies()
     {

@@ -250,16 +250,7 @@ public class TransitionInflater : Java.Lang.Object
         var key = className.Replace('$', '.').ToLowerInvariant();
         foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
         {
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (System.Reflection.ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(t => t != null).ToArray();
-            }
-            var type = types.FirstOrDefault(t => typeof(Transition).IsAssignableFrom(t) && !t.IsAbstract && t.FullName != null && t.FullName.Replace('+', '.').ToLowerInvariant() == key);
+            var type = LayoutInflater.LoadableTypes(assembly).FirstOrDefault(t => typeof(Transition).IsAssignableFrom(t) && !t.IsAbstract && t.FullName != null && t.FullName.Replace('+', '.').ToLowerInvariant() == key);
             if (type != null)
             {
                 var ctor = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
