@@ -1,3 +1,4 @@
+using System;
 using System.Net.Http;
 using Tests.Harness;
 using Xunit;
@@ -57,6 +58,9 @@ namespace Tests.Jobs
         public void DeliveryTrackingFollowsTheServerClock()
         {
             using var app = RecentOrder();
+            // Delivery runs 10:00-21:00: the server's clock moves to the next noon, whenever the tests run.
+            var noon = DateTime.Today.AddHours(12);
+            app.Server.Store.AdvanceClock((noon > DateTime.Now ? noon : noon.AddDays(1)) - DateTime.Now);
             app.Run("tap Reorder", "tap DeliveryModeContainer", "tap Delivery", "tap ListViewAddresses#0");
             app.Run(ReorderAndPay);
             app.Run("tap TrackDelivery");
