@@ -38,8 +38,9 @@ namespace Tests.Harness
             _files = files ?? Path.Combine(Path.GetTempPath(), "dalvedex-tests", Guid.NewGuid().ToString("N"));
             Phone = new Phone(AppContext.BaseDirectory);
             FirebaseAnalytics.Logged.Clear();
-            Screen = Phone.Start(deviceArgs.Concat(new[] { "--files", _files, "--settle", "400" }).ToArray());
-            Assert.DoesNotContain("! error", Screen);
+            // The app's own timers off the main queue (focus, loading-indicator binding) wait up to 750 ms: the settle outlasts them.
+            Screen = Phone.Start(deviceArgs.Concat(new[] { "--files", _files, "--settle", "1000" }).ToArray());
+            Assert.DoesNotMatch("(?m)^! ", Screen);
         }
 
         public ServerHost Server { get; }
@@ -56,13 +57,13 @@ namespace Tests.Harness
 
         public static App StartOn(string files, params string[] deviceArgs) => new App(deviceArgs, files);
 
-        /// <summary>Runs the commands in turn; returns the last screen.</summary>
+        /// <summary>Runs the commands in turn, failing on any device note (a tap on nothing, an error); returns the last screen.</summary>
         public string Run(params string[] commands)
         {
             foreach (var command in commands)
             {
                 Screen = Phone.Run(command);
-                Assert.DoesNotContain("! error", Screen);
+                Assert.DoesNotMatch("(?m)^! ", Screen);
             }
             return Screen;
         }
