@@ -34,11 +34,6 @@ namespace ApiServer
         public static void Map(WebApplication app, Store s)
         {
             app.MapGet("/", () => "ok");
-            app.MapPost("/clock/advance", (double minutes) =>
-            {
-                s.AdvanceClock(TimeSpan.FromMinutes(minutes));
-                return Results.Json(new { now = s.Now });
-            });
 
             // Restaurants and menus
             app.MapGet("/restaurants/near", (double lat, double lng, double? radius, int? limit) =>

@@ -1,5 +1,4 @@
 using System;
-using System.Net.Http;
 using Tests.Harness;
 using Xunit;
 
@@ -66,10 +65,7 @@ namespace Tests.Jobs
             app.Run("tap TrackDelivery");
             Assert.Equal("Delivery status", app.Title);
             app.Shows("Ready around");
-            using (var http = new HttpClient())
-            {
-                http.PostAsync(app.Server.Address + "clock/advance?minutes=20", null).Result.EnsureSuccessStatusCode();
-            }
+            app.Server.Store.AdvanceClock(TimeSpan.FromMinutes(20));
             app.Run("tap ButtonContainer");
             app.Shows("Your driver has your order.", "Arriving around");
         }
