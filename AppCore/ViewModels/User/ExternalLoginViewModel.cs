@@ -87,9 +87,20 @@ namespace AppCore.ViewModels.User
             if (Mvx.TryResolve<OloApiClient.IOloClient>(out var client) && Mvx.TryResolve<Services.IStateManager>(out var state))
             {
                 client.AuthToken = token;
-                var user = await client.GetUserAsync();
-                user.AuthToken = user.AuthToken ?? token;
-                state.CurrentUser = user;
+                try
+                {
+                    var user = await client.GetUserAsync();
+                    user.AuthToken = user.AuthToken ?? token;
+                    state.CurrentUser = user;
+                }
+                catch (Exception)
+                {
+                    client.AuthToken = state.CurrentUser?.AuthToken;
+                    if (Mvx.TryResolve<Services.IAlertDialogService>(out var alert))
+                    {
+                        _ = alert.ShowAsync(Localizations.AppLanguageBinder.Current.GetText("ExternalLogin_Failed"));
+                    }
+                }
             }
         }
     }
