@@ -52,6 +52,10 @@ namespace AppCore.ViewModels.Feedback
             if (_context == "Specific")
             {
                 var order = StateManager?.LastOrder;
+                if (order == null && IsUserLoggedIn)
+                {
+                    order = (await ApiClient.GetRecentOrdersAsync()).OrderByDescending(recent => recent.TimePlaced).FirstOrDefault();
+                }
                 submission.OrderId = order?.Id ?? StateManager?.LastGuestOrderId;
                 submission.RestaurantId = order?.RestaurantId;
             }
