@@ -177,7 +177,7 @@ internal sealed class ScreenPrinter
                 bool Touched(MotionEventActions a) => current.DispatchTouchEvent(MotionEvent.Obtain(t, t, a, 0, 0, 0));
                 if (Touched(MotionEventActions.Down)) { return Touched(MotionEventActions.Up) || true; }
                 var result = !longTap || current.PerformLongClick();
-                return Touched(MotionEventActions.Up) || (longTap ? result : current.PerformClick());
+                return Touched(MotionEventActions.Up) || (longTap ? result : current.PerformClick() || current is CompoundButton);
             }
             if (current.Parent is AdapterView list)
             {
