@@ -97,7 +97,7 @@ namespace Tests.Jobs
         public void CreateAccountChecksEachFieldThenSignsIn()
         {
             using var app = App.Start();
-            app.Run("nav", "tap Sign in", "tap Create an account", "type Email new@example.com", "type Password Password9!", "type Confirm Password8!", "tap ButtonContainer");
+            app.Run("nav", "tap Sign in", "tap Create an account", "tap Send me e-mail offers", "type Email new@example.com", "type Password Password9!", "type Confirm Password8!", "tap ButtonContainer");
             app.Shows("The passwords do not match.");
             app.Run("tap OK", "type Confirm Password9!", "type FirstName Nina", "type LastName New", "tap ButtonContainer");
             Assert.Equal("Welcome, Nina!", app.Title);
@@ -118,7 +118,9 @@ namespace Tests.Jobs
         {
             using var app = App.Start();
             app.Run(CheckoutJobs.SignIn);
-            app.Run("nav", "tap Jane's account", "tap UserInfoItem", "type FirstName Janet", "tap Save");
+            app.Run("open dalvedex://externallogin?token=deadbeef");
+            app.Shows("Signing in did not finish. Please try again.");
+            app.Run("tap OK", "nav", "tap Jane's account", "tap UserInfoItem", "type FirstName Janet", "tap Save");
             app.Shows("Your details were saved.");
             app.Run("tap OK", "tap PasswordItem", "type Password Password1!", "type NewPassword Password2!", "type ConfirmNewPassword Password2!", "tap ButtonContainer");
             app.Shows("Your password was changed.");

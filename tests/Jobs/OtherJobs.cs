@@ -25,6 +25,10 @@ namespace Tests.Jobs
             app.Shows("Please enter your name.");
             app.Run("tap OK", "type FullName Ann Lee", "type Email ann@example.com", "type Feedback Cold fries", "tap ButtonContainer");
             app.Shows("#ButtonReview");
+            app.Run("tap Done");
+            app.Run(CheckoutJobs.SignIn);
+            app.Run("nav", "tap Feedback", "tap FoodItem", "tap QuestionItem", "tap SpecificItem", "type Feedback Which sauce?", "tap ButtonContainer");
+            Assert.Equal(1L, app.Server.Store.Feedback[^1].RestaurantId);
         }
 
         [Fact]
