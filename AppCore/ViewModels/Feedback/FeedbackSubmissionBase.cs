@@ -52,7 +52,7 @@ namespace AppCore.ViewModels.Feedback
             if (_context == "Specific")
             {
                 var order = StateManager?.LastOrder;
-                if (order == null && IsUserLoggedIn)
+                if (order == null && StateManager?.LastGuestOrderId == null && IsUserLoggedIn)
                 {
                     order = (await ApiClient.GetRecentOrdersAsync()).OrderByDescending(recent => recent.TimePlaced).FirstOrDefault();
                 }
