@@ -1,8 +1,9 @@
-// Stand-in for the third-party Android libraries the app uses: Lottie (plays nothing), card.io (returns the card the host set), Picasso (blank image, success callback), Plugin.CurrentActivity, Plugin.Permissions, Xamarin.Essentials.Platform, Firebase Analytics, Raygun and App Center (record what they are given, one line each to standard error).
+// Stand-in for the third-party Android libraries the app uses: Lottie (plays nothing), card.io (returns the card the host set), Picasso (blank image, success callback), Plugin.CurrentActivity, Plugin.Permissions (asks on the current activity, completed by the results it forwards), Xamarin.Essentials.Platform, Firebase Analytics, Raygun and App Center (record what they are given, one line each to standard error).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -125,12 +126,63 @@ namespace Plugin.CurrentActivity
     }
 }
 
+namespace Plugin.Permissions.Abstractions
+{
+    public enum Permission
+    {
+        Location,
+    }
+
+    public enum PermissionStatus
+    {
+        Denied,
+        Granted,
+    }
+}
+
 namespace Plugin.Permissions
 {
+    using Plugin.Permissions.Abstractions;
+
+    /// <summary>Hands a request to the current activity; the results the activity forwards complete it.</summary>
     public class PermissionsImplementation
     {
+        private const int PermissionCode = 25;
+        private TaskCompletionSource<Dictionary<Abstractions.Permission, PermissionStatus>> _pending;
+        private Abstractions.Permission[] _requested;
+
         public static PermissionsImplementation Current { get; } = new PermissionsImplementation();
-        public void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
+
+        public Task<PermissionStatus> CheckPermissionStatusAsync(Abstractions.Permission permission) =>
+            Task.FromResult(Status(permission, name => Android.Support.V4.Content.ContextCompat.CheckSelfPermission(Application.Context, name)));
+
+        public Task<Dictionary<Abstractions.Permission, PermissionStatus>> RequestPermissionsAsync(params Abstractions.Permission[] permissions)
+        {
+            _requested = permissions;
+            var pending = _pending = new TaskCompletionSource<Dictionary<Abstractions.Permission, PermissionStatus>>();
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.RequestPermissions(permissions.SelectMany(Names).ToArray(), PermissionCode);
+            return pending.Task;
+        }
+
+        public void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
+        {
+            var pending = _pending;
+            if (requestCode != PermissionCode || pending == null)
+            {
+                return;
+            }
+            _pending = null;
+            var answers = permissions.Zip(grantResults).ToDictionary(a => a.First, a => a.Second);
+            pending.SetResult(_requested.ToDictionary(p => p, p => Status(p, name => answers.TryGetValue(name, out var answer) ? answer : Android.Content.PM.Permission.Denied)));
+        }
+
+        // Granted when each of its Android permissions is.
+        private static PermissionStatus Status(Abstractions.Permission permission, Func<string, Android.Content.PM.Permission> answer) =>
+            Names(permission).All(name => answer(name) == Android.Content.PM.Permission.Granted) ? PermissionStatus.Granted : PermissionStatus.Denied;
+
+        private static string[] Names(Abstractions.Permission permission) => permission == Abstractions.Permission.Location
+            ? new[] { Android.Manifest.Permission.AccessCoarseLocation, Android.Manifest.Permission.AccessFineLocation }
+            : new string[0];
     }
 }
 

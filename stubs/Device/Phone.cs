@@ -24,6 +24,7 @@ public sealed class Phone : IDisposable
     private readonly List<(Activity Activity, Activity Caller, int RequestCode)> _stack = new();
     private readonly List<string> _notes = new();
     private readonly List<string> _toasts = new();
+    private readonly List<string> _asked = new();
     private readonly List<Intent> _external = new();
     private Type _launcherType;
     private string _dataScheme;
@@ -40,11 +41,12 @@ public sealed class Phone : IDisposable
     /// <summary>Errors the app threw since the start.</summary>
     public List<string> Errors { get; } = new();
 
-    /// <summary>Options: --sdk N (API level, default 28), --files DIR (the app's files folder; default ~/.dalvedex-device/files), --settle MS.</summary>
+    /// <summary>Options: --sdk N (API level, default 28), --files DIR (the app's files folder; default ~/.dalvedex-device/files), --settle MS, --deny PERMISSION[,PERMISSION] (refused when asked).</summary>
     public string Start(string[] args)
     {
         var sdk = 28;
         var files = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".dalvedex-device", "files");
+        var refused = new string[0];
         for (var i = 0; i + 1 < (args?.Length ?? 0); i += 2)
         {
             switch (args[i])
@@ -52,7 +54,8 @@ public sealed class Phone : IDisposable
                 case "--sdk": sdk = int.Parse(args[i + 1], CultureInfo.InvariantCulture); break;
                 case "--files": files = Path.GetFullPath(args[i + 1]); break;
                 case "--settle": Settle = TimeSpan.FromMilliseconds(int.Parse(args[i + 1], CultureInfo.InvariantCulture)); break;
-                default: throw new ArgumentException("unknown option " + args[i] + " (options: --sdk N, --files DIR, --settle MS)");
+                case "--deny": refused = args[i + 1].Split(',', StringSplitOptions.RemoveEmptyEntries); break;
+                default: throw new ArgumentException("unknown option " + args[i] + " (options: --sdk N, --files DIR, --settle MS, --deny PERMISSION[,PERMISSION])");
             }
         }
         AndroidHost.Reset();
@@ -61,6 +64,7 @@ public sealed class Phone : IDisposable
         Directory.CreateDirectory(files);
         AndroidHost.FilesDirectory = files;
         AndroidHost.SdkInt = sdk;
+        AndroidHost.RefusedPermissions.AddRange(refused);
         CardIOActivity.NextScannedCard = null;
         BeginCommand();
         var manifest = XDocument.Load(Path.Combine(_appDirectory, "AndroidManifest.xml")).Root;
@@ -113,7 +117,7 @@ public sealed class Phone : IDisposable
     {
         try
         {
-            return new ScreenPrinter(this).Print(_toasts, _external, _notes);
+            return new ScreenPrinter(this).Print(_asked, _toasts, _external, _notes);
         }
         catch (Exception e)
         {
@@ -316,6 +320,7 @@ public sealed class Phone : IDisposable
     {
         _notes.Clear();
         _toasts.Clear();
+        _asked.Clear();
         _external.Clear();
         Guard(() => AndroidHost.RunPending());
     }
@@ -329,6 +334,11 @@ public sealed class Phone : IDisposable
             var finishing = _stack.FindLastIndex(e => e.Activity.IsFinishing);
             if (finishing < 0) { break; }
             Finish(finishing);
+        }
+        lock (AndroidHost.PermissionRequests)
+        {
+            _asked.AddRange(AndroidHost.PermissionRequests);
+            AndroidHost.PermissionRequests.Clear();
         }
         lock (AndroidHost.Toasts)
         {

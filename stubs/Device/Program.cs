@@ -5,7 +5,7 @@ namespace Device;
 
 public static class Program
 {
-    /// <summary>Options: --sdk N, --files DIR, --settle MS (see Phone.Start); one command a line on stdin.</summary>
+    /// <summary>Options: --sdk N, --files DIR, --settle MS, --deny PERMISSION[,PERMISSION] (see Phone.Start); one command a line on stdin.</summary>
     public static int Main(string[] args)
     {
         Console.OutputEncoding = Encoding.UTF8;

@@ -24,8 +24,8 @@ namespace Device;
 
 /// <summary>
 /// The screen: an indented tree of the visible views with an id or text (type, #IdName, "text", flags), list items
-/// labelled ListId#N, then dialogs, toasts and outside activities. Finds the view a command names (ListId#N, id name,
-/// visible text) and touches it as a finger would.
+/// labelled ListId#N, then dialogs, permission requests, toasts and outside activities. Finds the view a command names
+/// (ListId#N, id name, visible text) and touches it as a finger would.
 /// </summary>
 internal sealed class ScreenPrinter
 {
@@ -36,7 +36,7 @@ internal sealed class ScreenPrinter
 
     private Activity Top => _phone.TopActivity;
 
-    public string Print(IEnumerable<string> toasts, IEnumerable<Intent> external, IEnumerable<string> notes)
+    public string Print(IEnumerable<string> asked, IEnumerable<string> toasts, IEnumerable<Intent> external, IEnumerable<string> notes)
     {
         var text = new StringBuilder();
         if (Top == null)
@@ -64,6 +64,7 @@ internal sealed class ScreenPrinter
             text.AppendLine("== Dialog" + (string.IsNullOrEmpty(dialog.Title) ? string.Empty : " " + Quote(dialog.Title)) + " ==");
             PrintTree(text, dialog.Window.DecorView, 1);
         }
+        foreach (var permission in asked) { text.AppendLine("Permission asked: " + permission); }
         foreach (var toast in toasts) { text.AppendLine("Toast: " + Quote(toast)); }
         foreach (var intent in external) { text.AppendLine("Started for another app: " + Describe(intent)); }
         foreach (var note in notes) { text.AppendLine("! " + note); }

@@ -171,11 +171,11 @@ public class Activity : ContextThemeWrapper, LayoutInflater.IFactory2
     public void RequestPermissions(string[] permissions, int requestCode)
     {
         var results = new Permission[permissions?.Length ?? 0];
-        for (var i = 0; i < results.Length; i++) { results[i] = Permission.Granted; }
+        for (var i = 0; i < results.Length; i++) { results[i] = AndroidHost.AskPermission(permissions[i]); }
         AndroidHost.Post(() => OnRequestPermissionsResult(requestCode, permissions, results));
     }
-    public Permission CheckSelfPermission(string permission) => Permission.Granted;
-    public bool ShouldShowRequestPermissionRationale(string permission) => false;
+    public Permission CheckSelfPermission(string permission) => AndroidHost.CheckPermission(permission);
+    public bool ShouldShowRequestPermissionRationale(string permission) => AndroidHost.WasRefused(permission);
     public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
     // ---- Options menu ----
     public IMenu OptionsMenu
@@ -220,7 +220,6 @@ public class Activity : ContextThemeWrapper, LayoutInflater.IFactory2
         _savedState = savedInstanceState;
         OnCreate(savedInstanceState);
         IsCreated = true;
-        Application?.DispatchLifecycle(c => c.OnActivityCreated(this, savedInstanceState));
     }
     public void PerformStart()
     {
@@ -273,7 +272,8 @@ public class Activity : ContextThemeWrapper, LayoutInflater.IFactory2
     }
     public void PerformNewIntent(Intent intent) => OnNewIntent(intent);
     public void DispatchActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
-    protected virtual void OnCreate(Bundle savedInstanceState) { }
+    // As on Android, the base OnCreate tells the lifecycle callbacks: the current activity is known from then on.
+    protected virtual void OnCreate(Bundle savedInstanceState) => Application?.DispatchLifecycle(c => c.OnActivityCreated(this, savedInstanceState));
     protected virtual void OnPostCreate(Bundle savedInstanceState) { }
     protected virtual void OnStart() { }
     protected virtual void OnRestart() { }

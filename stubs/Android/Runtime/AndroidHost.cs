@@ -1,4 +1,4 @@
-// Stand-in for the Android OS around the app: the host settings, resource ids, the main-thread queue and what the screen shows.
+// Stand-in for the Android OS around the app: the host settings, resource ids, the main-thread queue, the permission dialog and what the screen shows.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.Locations;
 using Activity = Android.App.Activity;
 namespace Android.Runtime;
@@ -20,6 +21,7 @@ public static class AndroidHost
     private static int _mainThreadId;
     private static int _outstandingHttp;
     private static Location _currentLocation;
+    private static readonly Dictionary<string, Permission> _permissionAnswers = new Dictionary<string, Permission>(StringComparer.Ordinal);
     private static string _packageName;
     private static string _versionName;
     private static int? _versionCode;
@@ -46,6 +48,10 @@ public static class AndroidHost
     public static List<Intent> StartedExternalActivities { get; } = new List<Intent>();
     public static List<Dialog> ShowingDialogs { get; } = new List<Dialog>();
     public static List<string> Toasts { get; } = new List<string>();
+    /// <summary>The permissions the phone's dialog refuses (full or short names, e.g. CAMERA); it grants the others.</summary>
+    public static List<string> RefusedPermissions { get; } = new List<string>();
+    /// <summary>The permission requests the dialog answered, as the screen prints them.</summary>
+    public static List<string> PermissionRequests { get; } = new List<string>();
     public static Location CurrentLocation
     {
         get => _currentLocation;
@@ -54,6 +60,24 @@ public static class AndroidHost
             _currentLocation = value;
             if (value != null) { LocationManager.NotifyAll(value); }
         }
+    }
+    /// <summary>The phone's permission dialog: grants the permission unless it is refused, and keeps the answer.</summary>
+    public static Permission AskPermission(string permission)
+    {
+        var answer = RefusedPermissions.Exists(r => permission == r || permission.EndsWith("." + r, StringComparison.Ordinal)) ? Permission.Denied : Permission.Granted;
+        lock (_permissionAnswers) { _permissionAnswers[permission] = answer; }
+        lock (PermissionRequests) { PermissionRequests.Add(permission + (answer == Permission.Granted ? " (granted)" : " (refused)")); }
+        return answer;
+    }
+    /// <summary>Granted only once a request for it was granted.</summary>
+    public static Permission CheckPermission(string permission)
+    {
+        lock (_permissionAnswers) { return _permissionAnswers.TryGetValue(permission, out var answer) ? answer : Permission.Denied; }
+    }
+    /// <summary>True once a request for it was refused: Android then asks the app to explain it.</summary>
+    public static bool WasRefused(string permission)
+    {
+        lock (_permissionAnswers) { return _permissionAnswers.TryGetValue(permission, out var answer) && answer == Permission.Denied; }
     }
     public static int OutstandingHttpRequests => Volatile.Read(ref _outstandingHttp);
     public static bool IsMainThread
@@ -195,6 +219,9 @@ public static class AndroidHost
         ShowingDialogs.Clear();
         Toasts.Clear();
         StartedExternalActivities.Clear();
+        RefusedPermissions.Clear();
+        PermissionRequests.Clear();
+        lock (_permissionAnswers) { _permissionAnswers.Clear(); }
         ActivityStarter = null;
         _currentLocation = null;
         _packageName = null;

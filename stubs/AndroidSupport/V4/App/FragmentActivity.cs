@@ -119,6 +119,6 @@ namespace Android.Support.V4.App
 
     public class ActivityCompat : Android.Support.V4.Content.ContextCompat
     {
-        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
+        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => activity.ShouldShowRequestPermissionRationale(permission);
     }
 }

@@ -1,13 +1,14 @@
-// Stand-in for the support library's ContextCompat and DrawableCompat: permissions granted, tints kept on the drawable.
+// Stand-in for the support library's ContextCompat and DrawableCompat: permissions as the phone answered their requests, tints kept on the drawable.
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
+using Android.Runtime;
 
 namespace Android.Support.V4.Content
 {
     public class ContextCompat : Java.Lang.Object
     {
-        public static Permission CheckSelfPermission(Context context, string permission) => Permission.Granted;
+        public static Permission CheckSelfPermission(Context context, string permission) => AndroidHost.CheckPermission(permission);
         public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id);
     }
 }
