@@ -62,6 +62,7 @@ namespace AppCoreUI.Droid
             Mvx.LazyConstructAndRegisterSingleton<IFeedbackDataProvider, FeedbackDataProvider>();
             Mvx.LazyConstructAndRegisterSingleton<IFragmentTypeLookup, FragmentTypeLookup>();
             Mvx.RegisterSingleton<IGeocoder>(new Geocoder(ApplicationContext));
+            Mvx.RegisterSingleton<ILocationPermission>(new LocationPermission());
             Mvx.RegisterSingleton<IAnalyticsEngine>(new FirebaseEngine(ApplicationContext));
             Mvx.LazyConstructAndRegisterSingleton<IErrorStore, RaygunErrorStore>();
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using AppCore.Configuration;
 using AppCore.Messaging.Messages;
 using AppCore.ViewModels.Checkout;
@@ -81,20 +82,31 @@ namespace AppCore.ViewModels
             var watcher = TryResolve<IMvxLocationWatcher>();
             if (watcher != null && !watcher.Started)
             {
-                try
-                {
-                    watcher.Start(new MvxLocationOptions(), OnLocation, error => { });
-                }
-                catch (System.Exception ex)
-                {
-                    Logger?.Error(ex);
-                }
+                _ = StartWatcherAsync(watcher, !(resuming is true));
             }
 
             if (!_startReported)
             {
                 _startReported = true;
                 CommandFinished(StartLocationServiceCommand, CommandSucceeded);
+            }
+        }
+
+        // The location is asked for when the view is created; a resume starts the watcher only if it
+        // was granted meanwhile.
+        private async Task StartWatcherAsync(IMvxLocationWatcher watcher, bool ask)
+        {
+            try
+            {
+                var permission = TryResolve<Services.ILocationPermission>();
+                if (permission != null && await permission.IsGrantedAsync(ask) && !watcher.Started)
+                {
+                    watcher.Start(new MvxLocationOptions(), OnLocation, error => { });
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Logger?.Error(ex);
             }
         }
 

@@ -127,7 +127,9 @@ namespace AppCore.ViewModels.Vendor
             IsSearchingByLocation = true;
             try
             {
-                var location = CurrentLocation();
+                // Refused, the location is not used: the search answers as with none.
+                var permission = TryResolve<ILocationPermission>();
+                var location = permission != null && await permission.IsGrantedAsync(true) ? CurrentLocation() : null;
                 if (location == null)
                 {
                     ShowMessage(GetText("FindLocations_NoLocation"));
