@@ -112,7 +112,11 @@ namespace Tests.Jobs
             app.Run(GuestDetails);
             app.Run("type CardNumber 4111111111111112", "tap CallToAction");
             app.Shows("Please enter a valid card number.");
-            app.Run("tap OK", "type CardNumber 4111111111111111", "tap CallToAction", "tap ButtonContainer", "tap ButtonContainer");
+            app.Run("tap OK", "card 4111111111111111 12 2030 123 53703", "tap CardScanButton");
+            app.Shows("CAMERA (granted)", "#CardNumber \"4111111111111111\"");
+            app.Run("tap CardScanButton");
+            app.Lacks("Permission asked");
+            app.Run("tap CallToAction", "tap ButtonContainer", "tap ButtonContainer");
             app.Shows("Thank you!", "\"$12.11\"");
         }
 

@@ -17,7 +17,11 @@ namespace Tests.Jobs
         [Fact]
         public void SearchListsNearestFirstAndSelectingOpensTheMenu()
         {
-            using var app = Search("Madison");
+            using var app = App.Start();
+            app.Shows("ACCESS_FINE_LOCATION (granted)");
+            app.Run("tap Start new order", "location 43.064 -89.41", "tap UseMyLocation");
+            Assert.True(app.Screen.IndexOf("DalveDex Monroe Street") < app.Screen.IndexOf("DalveDex State Street"));
+            app.Run("type search_src_text Madison", "enter search_src_text");
             Assert.True(app.Screen.IndexOf("DalveDex State Street") < app.Screen.IndexOf("DalveDex Monroe Street"));
             app.Run("type search_src_text Atlantis", "enter search_src_text");
             app.Shows("#NoResults");
