@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using AppCore.Messaging.Messages;
+using AppCore.Services;
 using AppCore.ViewModels.Base;
 using AppCore.ViewModels.User;
 using MvvmCross.Core.ViewModels;
@@ -41,6 +43,13 @@ namespace AppCore.ViewModels.Vendor
                 }
             });
             CallCommand = CreateSyncCommand(Call);
+            Subscribe<StateChangedMessage>(message =>
+            {
+                if (message.PropertyName == nameof(IStateManager.CurrentUser))
+                {
+                    _ = RunSafeAsync(ReadFavoriteAsync);
+                }
+            });
         }
 
         public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
@@ -70,13 +79,14 @@ namespace AppCore.ViewModels.Vendor
                 .ToList();
             SelectedCalendarType = Hours.FirstOrDefault()?.Type ?? CalendarType.Unknown;
 
-            if (IsUserLoggedIn)
-            {
-                var favorites = await ApiClient.GetFavoriteLocationsAsync();
-                IsFavorite = favorites.Any(r => r.Id == _restaurantId);
-            }
-
+            await ReadFavoriteAsync();
             return true;
+        }
+
+        private async Task<int> ReadFavoriteAsync()
+        {
+            IsFavorite = IsUserLoggedIn && (await ApiClient.GetFavoriteLocationsAsync()).Any(r => r.Id == _restaurantId);
+            return CommandSucceeded;
         }
 
         private static VendorCalendar ToCalendar(RestaurantCalendar calendar)
