@@ -21,6 +21,8 @@ namespace Tests.Jobs
             Assert.True(app.Screen.IndexOf("DalveDex State Street") < app.Screen.IndexOf("DalveDex Monroe Street"));
             app.Run("type search_src_text Atlantis", "enter search_src_text");
             app.Shows("#NoResults");
+            app.Run("type search_src_text 53703", "enter search_src_text");
+            app.Shows("1.6 mi");
             app.Run("type search_src_text Madison", "enter search_src_text", "tap Restaurantlist#0");
             Assert.Equal("Menu", app.Title);
         }
@@ -47,8 +49,11 @@ namespace Tests.Jobs
             app.Run("tap Info");
             Assert.Equal("Location details", app.Title);
             app.Shows("410 State St", "(608) 555-0141");
+            app.Lacks("#DeliveryCalendarIndicator");
             app.Run("tap ShowDriveThruCalendar");
             app.Shows("6:00 AM - 11:59 PM");
+            app.Run("tap FavoriteIcon", "type Email jane@example.com", "type Password Password1!", "tap ButtonContainer");
+            app.Shows("#FavoriteIcon \"Favorite location\" (checked)");
         }
 
         [Fact]

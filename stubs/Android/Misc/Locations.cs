@@ -94,7 +94,7 @@ public sealed class Geocoder : Java.Lang.Object
             var cityOrZip = words.Any(w => Words(e.City).Contains(w) || string.Equals(w, e.Zip, StringComparison.OrdinalIgnoreCase));
             if (score > 0 && (cityOrZip || score * 2 > words.Count)) { scored.Add(new KeyValuePair<int, Entry>(score, e)); }
         }
-        return scored.OrderByDescending(p => p.Key).Take(Math.Max(0, maxResults))
+        return scored.OrderByDescending(p => string.Equals(p.Value.Name, locationName.Trim(), StringComparison.OrdinalIgnoreCase)).ThenByDescending(p => p.Key).Take(Math.Max(0, maxResults))
             .Select(p => new Address { Latitude = p.Value.Latitude, Longitude = p.Value.Longitude, Locality = p.Value.City, PostalCode = p.Value.Zip, Thoroughfare = p.Value.Street }).ToList();
     }
     public Task<IList<Address>> GetFromLocationNameAsync(string locationName, int maxResults) => Task.Run(() => GetFromLocationName(locationName, maxResults));
