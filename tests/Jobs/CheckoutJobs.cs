@@ -130,7 +130,9 @@ namespace Tests.Jobs
         public void GiftCardWithPinAndPayInStoreSplitTheTotal()
         {
             using var app = WithBasket(signedIn: true);
-            app.Run("tap ButtonContainer", "tap Continue", "tap Continue", "tap Payments", "tap Add a gift card", "type CardNumber 6000111122223333",
+            app.Run("tap ButtonContainer", "tap Continue", "tap Continue", "tap Payments", "tap Visa ending in 1111", "tap CallToAction", "longtap Visa ending in 1111", "tap Remove");
+            app.Shows("Remaining: $12.11");
+            app.Run("tap Add a gift card", "type CardNumber 6000111122223333",
                 "type PaymentAmount 5", "tap CallToAction", "type Input 9999", "tap Submit", "screen");
             app.Shows("The gift card PIN is not correct.");
             app.Run("tap OK", "tap CallToAction", "type Input 1234", "tap Submit");
