@@ -15,7 +15,6 @@ namespace ApiServer
             public long? UserId;
             public GuestInfo Guest;
             public int LeadMinutes;
-            public DateTime? StartTime;
             public DateTime? ReadyTime;
             public bool Cancelled;
             public List<BasketProductRequest> Lines;
@@ -75,25 +74,9 @@ namespace ApiServer
             {
                 record.ReadyTime = basket.EarliestReadyTime;
             }
-            if (record.ReadyTime.HasValue)
-            {
-                record.StartTime = StartTime(record, placed);
-            }
             _orders[record.Order.Id] = record;
             user?.OrderIds.Add(record.Order.Id);
             return record;
-        }
-
-        /// <summary>Preparation starts lead time before the ready time, but never within the first minutes after placing (the cancel window).</summary>
-        private static DateTime StartTime(OrderRecord record, DateTime placed)
-        {
-            var start = record.ReadyTime.Value.AddMinutes(-record.LeadMinutes);
-            var earliest = placed.AddMinutes(CancelWindowMinutes);
-            if (start < earliest)
-            {
-                start = earliest;
-            }
-            return start > record.ReadyTime.Value ? record.ReadyTime.Value : start;
         }
 
         private OrderStatus Refresh(OrderRecord record)
@@ -104,21 +87,21 @@ namespace ApiServer
             var isDelivery = order.DeliveryMode == DeliveryMode.Delivery || order.DeliveryMode == DeliveryMode.Dispatch;
             order.EstimatedDeliveryTime = isDelivery && record.ReadyTime.HasValue ? record.ReadyTime.Value.AddMinutes(DeliveryMinutes) : (DateTime?)null;
             var done = isDelivery ? order.EstimatedDeliveryTime : record.ReadyTime;
+            // An order that waits for its customer (manual-fire not yet fired, curbside not yet checked in) stays received until the check-in.
+            var waiting = !order.IsCheckedIn && (order.TimeMode == TimeMode.ManualFire || order.DeliveryMode == DeliveryMode.Curbside);
             if (record.Cancelled)
             {
                 order.Status = OrderState.Cancelled;
-                order.CanCancel = false;
             }
-            else if (!record.StartTime.HasValue || now < record.StartTime.Value)
+            else if (waiting)
             {
                 order.Status = OrderState.Received;
-                order.CanCancel = true;
             }
             else
             {
                 order.Status = done.HasValue && now >= done.Value ? OrderState.Completed : OrderState.InProgress;
-                order.CanCancel = false;
             }
+            order.CanCancel = !record.Cancelled && now < order.TimePlaced.AddMinutes(CancelWindowMinutes);
 
             if (!isDelivery)
             {
@@ -520,7 +503,6 @@ namespace ApiServer
                 if (isManualFire)
                 {
                     record.ReadyTime = Now.AddMinutes(record.LeadMinutes);
-                    record.StartTime = Now;
                 }
                 return Refresh(record);
             }

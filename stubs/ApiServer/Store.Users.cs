@@ -80,7 +80,7 @@ namespace ApiServer
                 _baskets.Remove(basket.Basket.Id);
                 var order = CreateOrder(basket, user, null, new List<PaymentMethod>(), placed);
                 order.ReadyTime = placed.AddMinutes(order.LeadMinutes);
-                order.StartTime = order.ReadyTime;
+                order.Order.IsCheckedIn = true;
             }
             foreach (var fave in seed.Favorites)
             {

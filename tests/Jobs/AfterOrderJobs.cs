@@ -47,7 +47,10 @@ namespace Tests.Jobs
             using var app = RecentOrder();
             app.Run("tap Reorder", "tap WantedTimeContainer", "tap Make it when I arrive");
             app.Run(ReorderAndPay);
+            app.Server.Store.AdvanceClock(TimeSpan.FromMinutes(5));
+            app.Run("tap CheckInButton", "back");
             app.Shows("#CheckInButton");
+            app.Lacks("#CancelOrder");
             app.Run("tap CheckInButton", "tap Pickup", "tap ButtonContainer");
             app.Shows("Thanks! We're making your order now.");
             app.Lacks("#CheckInButton");
