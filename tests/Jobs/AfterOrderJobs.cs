@@ -65,6 +65,7 @@ namespace Tests.Jobs
             app.Server.Store.AdvanceClock((noon > DateTime.Now ? noon : noon.AddDays(1)) - DateTime.Now);
             app.Run("tap Reorder", "tap DeliveryModeContainer", "tap Delivery", "tap ListViewAddresses#0");
             app.Run(ReorderAndPay);
+            app.Shows("Delivery fee", "\"$3.99\"");
             app.Run("tap TrackDelivery");
             Assert.Equal("Delivery status", app.Title);
             app.Shows("Ready around");
