@@ -15,6 +15,7 @@ namespace AppCore.ViewModels.Checkout
     public class OrderSetupViewModel : ViewModelBase
     {
         private long _restaurantId;
+        private OrderMode _mode;
         private Restaurant _vendor;
         private DeliveryMode _deliveryMode = DeliveryMode.Pickup;
         private TimeMode _timeMode = TimeMode.Asap;
@@ -123,13 +124,19 @@ namespace AppCore.ViewModels.Checkout
         public IMvxCommand SetSavedDeliveryAddressCommand { get; }
         public IMvxCommand ContinueCommand { get; }
 
-        public void Init(long restaurantId) => _restaurantId = restaurantId;
+        public void Init(long restaurantId, OrderMode mode = OrderMode.Carryout)
+        {
+            _restaurantId = restaurantId;
+            _mode = mode;
+        }
 
         protected override async Task<bool> LoadAsync()
         {
             Vendor = await ApiClient.GetRestaurantAsync(_restaurantId);
             RaisePropertiesChanged(nameof(TimeWantedDescription), nameof(DeliveryModeDescription));
-            DeliveryMode = Vendor.SupportedDeliveryModes.FirstOrDefault();
+            DeliveryMode = _mode == OrderMode.Delivery && Vendor.SupportedDeliveryModes.Contains(DeliveryMode.Delivery)
+                ? DeliveryMode.Delivery
+                : Vendor.SupportedDeliveryModes.FirstOrDefault();
             if (IsUserLoggedIn)
             {
                 var addresses = await ApiClient.GetDeliveryAddressesAsync();

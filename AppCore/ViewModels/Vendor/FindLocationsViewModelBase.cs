@@ -202,7 +202,11 @@ namespace AppCore.ViewModels.Vendor
                 return index;
             }
 
-            if (restaurant.IsAvailable)
+            if (restaurant.IsAvailable && !IsTransferringBasket)
+            {
+                ShowViewModel<OrderSetupViewModel>(new { restaurantId = restaurant.Id, mode = Mode });
+            }
+            else if (restaurant.IsAvailable)
             {
                 ShowViewModel<VendorMenuViewModel>(new { restaurantId = restaurant.Id });
             }
