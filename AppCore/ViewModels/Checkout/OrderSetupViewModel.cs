@@ -140,11 +140,18 @@ namespace AppCore.ViewModels.Checkout
             if (IsUserLoggedIn)
             {
                 var addresses = await ApiClient.GetDeliveryAddressesAsync();
-                SavedAddresses = addresses.Select(a => new SelectableObject<DeliveryAddress>(a, a.IsDefault)).ToList();
+                SavedAddresses = addresses.Select(ToSelectable).ToList();
             }
 
             AddressViewType = HasSavedAddresses ? DeliveryAddressViewType.HomeView : DeliveryAddressViewType.EnterDeliveryAddress;
             return true;
+        }
+
+        private SelectableObject<DeliveryAddress> ToSelectable(DeliveryAddress address)
+        {
+            var selectable = new SelectableObject<DeliveryAddress>(address, address.IsDefault);
+            selectable.DeleteCommand = new MvxCommand(() => DeleteDeliveryAddressCommand.Execute(selectable));
+            return selectable;
         }
 
         private async Task<int> ChooseTimeAsync()
@@ -162,6 +169,8 @@ namespace AppCore.ViewModels.Checkout
                 TimeWanted = await TryResolve<IDialogInputService>().GetDateTimeAsync(new DateTimeDialogParameters
                 {
                     Title = GetText("Basket_WantedTimePrompt"),
+                    PositiveButton = GetText("Button_Ok"),
+                    NegativeButton = GetText("Button_Cancel"),
                     MinimumDate = DateTime.Now,
                     MaximumDate = DateTime.Now.Date.AddDays(Math.Max(1, Vendor.AdvanceOrderDays)),
                     InitialDate = DateTime.Now.AddMinutes(Vendor.LeadTimeMinutes)

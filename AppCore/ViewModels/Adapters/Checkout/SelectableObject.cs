@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Adapters.Checkout
@@ -15,6 +16,7 @@ namespace AppCore.ViewModels.Adapters.Checkout
 
         public T Item { get; }
         public bool IsSelected { get => _isSelected; set => SetProperty(ref _isSelected, value); }
+        public ICommand DeleteCommand { get; set; }
         public override string ToString() => Item?.ToString();
     }
 }
