@@ -1,6 +1,7 @@
 // Stand-in for the phone's screen and touch: prints the visible views of the top activity and its dialogs, and finds and taps the view a command names.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -95,12 +96,31 @@ internal sealed class ScreenPrinter
 
     public void Type(string name, string text)
     {
-        if (Field(name) is TextView field)
+        var picker = TappableViews().FirstOrDefault(v => (v is DatePicker || v is TimePicker) && Matches(IdName(v.Id, true), name));
+        if (picker != null)
+        {
+            Pick(picker, DateTime.Parse(text, CultureInfo.InvariantCulture));
+        }
+        else if (Field(name) is TextView field)
         {
             field.RequestFocus();
             field.Text = text;
             (field as EditText)?.SetSelection(field.Text.Length);
         }
+    }
+
+    /// <summary>Turns a date picker to the day, or a time picker's spinners to the hour and minute (on a spinner with listed values, the one shown).</summary>
+    private static void Pick(View picker, DateTime at)
+    {
+        if (picker is DatePicker date)
+        {
+            date.UpdateDate(at.Year, at.Month - 1, at.Day);
+            return;
+        }
+        var time = (TimePicker)picker;
+        var minutes = VisibleViews(time).OfType<NumberPicker>().ElementAt(1).GetDisplayedValues();
+        time.Hour = at.Hour;
+        time.Minute = minutes == null ? at.Minute : Array.IndexOf(minutes, at.ToString("mm", CultureInfo.InvariantCulture));
     }
 
     /// <summary>The keyboard's action key on the field (its IME action, Done when it has none).</summary>
