@@ -11,7 +11,7 @@ namespace Tests.Jobs
         /// <summary>A basket of a Classic Burger and Fries at State Street (subtotal $11.48, total $12.11).</summary>
         internal static readonly string[] Basket =
         {
-            "tap Start new order", "type search_src_text Madison", "tap SearchButton", "tap Restaurantlist#0", "tap VendorMenuList#1", "tap CategoryList#0",
+            "tap Start new order", "type search_src_text Madison", "tap SearchButton", "tap Restaurantlist#0", "tap ButtonContainer", "tap VendorMenuList#1", "tap CategoryList#0",
             "tap ContinueButton", "tap VendorMenuList#3", "tap CategoryList#0", "tap ContinueButton", "menu ShowCurrentBasket",
         };
 
@@ -56,6 +56,16 @@ namespace Tests.Jobs
             app.Run("tap Schedule for later", "tap OK");
             app.Shows("#WantedTimeDescription");
             app.Lacks("#WantedTimeDescription \"ASAP");
+        }
+
+        [Fact]
+        public void OrderSetupCarriesALaterTimeAndANewDeliveryAddressToTheBasket()
+        {
+            using var app = OrderingJobs.Search("Madison");
+            app.Run("tap Restaurantlist#1", "tap WantedTimeContainer", "tap Schedule for later", "type DatePicker " + System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"),
+                "type TimePicker 12:00", "tap OK", "tap DeliveryModeContainer", "tap Delivery", "type StreetAddress 12 Main St", "type City Madison",
+                "type Zip 53703", "tap ButtonContainer", "menu ShowCurrentBasket");
+            app.Shows("#DeliveryModeDescription \"Delivery\"", "#DeliveryAddressDescription \"12 Main St\"", "at 12:00 PM\"");
         }
 
         [Fact]

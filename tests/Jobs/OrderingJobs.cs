@@ -21,7 +21,7 @@ namespace Tests.Jobs
             Assert.True(app.Screen.IndexOf("DalveDex State Street") < app.Screen.IndexOf("DalveDex Monroe Street"));
             app.Run("type search_src_text Atlantis", "enter search_src_text");
             app.Shows("#NoResults");
-            app.Run("type search_src_text Madison", "enter search_src_text", "tap Restaurantlist#0");
+            app.Run("type search_src_text Madison", "enter search_src_text", "tap Restaurantlist#0", "tap ButtonContainer");
             Assert.Equal("Menu", app.Title);
         }
 
@@ -69,7 +69,7 @@ namespace Tests.Jobs
         public void MenuListsCategoriesAndACategoryItsProducts()
         {
             using var app = Search("Madison");
-            app.Run("tap Restaurantlist#0");
+            app.Run("tap Restaurantlist#0", "tap ButtonContainer");
             app.Shows("Try our new milkshakes!", "\"Burgers\"", "\"Drinks\"");
             app.Run("tap Burgers");
             Assert.Equal("Burgers", app.Title);
@@ -80,7 +80,7 @@ namespace Tests.Jobs
         public void AddingAProductWithOptionsAndQuantityFillsTheBasket()
         {
             using var app = Search("Madison");
-            app.Run("tap Restaurantlist#0", "tap Burgers", "tap CategoryList#2", "tap Honey mustard", "tap Buffalo", "tap Ranch", "tap ContinueButton");
+            app.Run("tap Restaurantlist#0", "tap ButtonContainer", "tap Burgers", "tap CategoryList#2", "tap Honey mustard", "tap Buffalo", "tap Ranch", "tap ContinueButton");
             app.Shows("Please choose no more than 2");
             app.Run("tap OK", "back", "tap CategoryList#1", "tap Cheddar", "tap PlusButton");
             app.Shows("#Quantity \"2\"");
@@ -94,7 +94,7 @@ namespace Tests.Jobs
         public void EditingABasketItemSavesItAndRemovingDropsIt()
         {
             using var app = Search("Madison");
-            app.Run("tap Restaurantlist#0", "tap Burgers", "tap CategoryList#1", "tap PlusButton", "tap ContinueButton", "tap ActionButton");
+            app.Run("tap Restaurantlist#0", "tap ButtonContainer", "tap Burgers", "tap CategoryList#1", "tap PlusButton", "tap ContinueButton", "tap ActionButton");
             app.Shows("2 x Veggie Burger");
             app.Run("tap 2 x Veggie Burger", "tap MinusButton", "tap ContinueButton");
             app.Lacks("2 x Veggie Burger");
