@@ -15,6 +15,7 @@ namespace AppCore.ViewModels.Checkout
     public class OrderSetupViewModel : ViewModelBase
     {
         private long _restaurantId;
+        private OrderMode _mode;
         private Restaurant _vendor;
         private DeliveryMode _deliveryMode = DeliveryMode.Pickup;
         private TimeMode _timeMode = TimeMode.Asap;
@@ -123,21 +124,34 @@ namespace AppCore.ViewModels.Checkout
         public IMvxCommand SetSavedDeliveryAddressCommand { get; }
         public IMvxCommand ContinueCommand { get; }
 
-        public void Init(long restaurantId) => _restaurantId = restaurantId;
+        public void Init(long restaurantId, OrderMode mode = OrderMode.Carryout)
+        {
+            _restaurantId = restaurantId;
+            _mode = mode;
+        }
 
         protected override async Task<bool> LoadAsync()
         {
             Vendor = await ApiClient.GetRestaurantAsync(_restaurantId);
             RaisePropertiesChanged(nameof(TimeWantedDescription), nameof(DeliveryModeDescription));
-            DeliveryMode = Vendor.SupportedDeliveryModes.FirstOrDefault();
+            DeliveryMode = _mode == OrderMode.Delivery && Vendor.SupportedDeliveryModes.Contains(DeliveryMode.Delivery)
+                ? DeliveryMode.Delivery
+                : Vendor.SupportedDeliveryModes.FirstOrDefault();
             if (IsUserLoggedIn)
             {
                 var addresses = await ApiClient.GetDeliveryAddressesAsync();
-                SavedAddresses = addresses.Select(a => new SelectableObject<DeliveryAddress>(a, a.IsDefault)).ToList();
+                SavedAddresses = addresses.Select(ToSelectable).ToList();
             }
 
             AddressViewType = HasSavedAddresses ? DeliveryAddressViewType.HomeView : DeliveryAddressViewType.EnterDeliveryAddress;
             return true;
+        }
+
+        private SelectableObject<DeliveryAddress> ToSelectable(DeliveryAddress address)
+        {
+            var selectable = new SelectableObject<DeliveryAddress>(address, address.IsDefault);
+            selectable.DeleteCommand = new MvxCommand(() => DeleteDeliveryAddressCommand.Execute(selectable));
+            return selectable;
         }
 
         private async Task<int> ChooseTimeAsync()
@@ -155,6 +169,8 @@ namespace AppCore.ViewModels.Checkout
                 TimeWanted = await TryResolve<IDialogInputService>().GetDateTimeAsync(new DateTimeDialogParameters
                 {
                     Title = GetText("Basket_WantedTimePrompt"),
+                    PositiveButton = GetText("Button_Ok"),
+                    NegativeButton = GetText("Button_Cancel"),
                     MinimumDate = DateTime.Now,
                     MaximumDate = DateTime.Now.Date.AddDays(Math.Max(1, Vendor.AdvanceOrderDays)),
                     InitialDate = DateTime.Now.AddMinutes(Vendor.LeadTimeMinutes)
