@@ -55,7 +55,6 @@ public class Application : ContextWrapper
     private static Application _current;
     private static Context _fallback;
     private readonly List<IActivityLifecycleCallbacks> _lifecycleCallbacks = new List<IActivityLifecycleCallbacks>();
-    public Application() : base(null) { }
     protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public static Context Context
     {
@@ -68,7 +67,6 @@ public class Application : ContextWrapper
     public static SynchronizationContext SynchronizationContext { get; } = new MainThreadSynchronizationContext();
     public override Context ApplicationContext => this;
     public virtual void OnCreate() { }
-    public virtual void OnConfigurationChanged(Configuration newConfig) { }
     public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
     {
         lock (_lifecycleCallbacks) { _lifecycleCallbacks.Add(callback); }
@@ -93,7 +91,6 @@ public class Application : ContextWrapper
         void OnActivityDestroyed(Activity activity);
         void OnActivityPaused(Activity activity);
         void OnActivityResumed(Activity activity);
-        void OnActivitySaveInstanceState(Activity activity, Bundle outState);
         void OnActivityStarted(Activity activity);
         void OnActivityStopped(Activity activity);
     }
@@ -128,10 +125,8 @@ public class Activity : ContextThemeWrapper, LayoutInflater.IFactory2
     public bool IsStarted { get; private set; }
     public bool IsResumed { get; private set; }
     public virtual Window Window => _window ?? (_window = new PhoneWindow(this));
-    public View CurrentFocus => Window.CurrentFocus;
     public LayoutInflater LayoutInflater => Window.LayoutInflater;
     public virtual MenuInflater MenuInflater => _menuInflater ?? (_menuInflater = new MenuInflater(this));
-    public ComponentName ComponentName => new ComponentName(this, GetType());
     public Activity Parent => null;
     public Java.Lang.ICharSequence TitleFormatted { get; set; }
     public string Title
@@ -139,23 +134,16 @@ public class Activity : ContextThemeWrapper, LayoutInflater.IFactory2
         get => TitleFormatted?.ToString();
         set => TitleFormatted = value == null ? null : new Java.Lang.String(value);
     }
-    public virtual ActionBar ActionBar => null;
     public Result ResultCode { get; private set; } = Result.Canceled;
     public Intent ResultData { get; private set; }
-    public void SetTitle(int titleId) => Title = Resources.GetString(titleId);
     public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
     public virtual void SetContentView(View view) => Window.SetContentView(view);
-    public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) => Window.SetContentView(view, @params);
-    public virtual void AddContentView(View view, ViewGroup.LayoutParams @params) => Window.AddContentView(view, @params);
     public virtual View FindViewById(int id) => Window.FindViewById(id);
     public T FindViewById<T>(int id)
         where T : View => (T)FindViewById(id);
     public void RunOnUiThread(Action action) => AndroidHost.RunOnMainThread(action);
-    public void RunOnUiThread(Java.Lang.IRunnable action) => AndroidHost.RunOnMainThread(action.Run);
     public override void StartActivity(Intent intent) => StartActivityForResult(intent, -1);
-    public override void StartActivity(Intent intent, Bundle options) => StartActivityForResult(intent, -1, options);
     public virtual void StartActivityForResult(Intent intent, int requestCode) => ActivityLauncher.Start(this, intent, requestCode);
-    public virtual void StartActivityForResult(Intent intent, int requestCode, Bundle options) => StartActivityForResult(intent, requestCode);
     public void SetResult(Result resultCode)
     {
         ResultCode = resultCode;
@@ -174,8 +162,6 @@ public class Activity : ContextThemeWrapper, LayoutInflater.IFactory2
         for (var i = 0; i < results.Length; i++) { results[i] = Permission.Granted; }
         AndroidHost.Post(() => OnRequestPermissionsResult(requestCode, permissions, results));
     }
-    public Permission CheckSelfPermission(string permission) => Permission.Granted;
-    public bool ShouldShowRequestPermissionRationale(string permission) => false;
     public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
     // ---- Options menu ----
     public IMenu OptionsMenu
@@ -288,9 +274,7 @@ public class Activity : ContextThemeWrapper, LayoutInflater.IFactory2
     public virtual bool DispatchPopulateAccessibilityEvent(AccessibilityEvent e) => false;
     public virtual View OnCreateView(View parent, string name, Context context, Android.Util.IAttributeSet attrs) => OnCreateView(name, context, attrs);
     public virtual View OnCreateView(string name, Context context, Android.Util.IAttributeSet attrs) => null;
-    public virtual bool OnTouchEvent(MotionEvent e) => false;
 }
-public abstract class ActionBar : Java.Lang.Object { }
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]
 public sealed class ApplicationAttribute : Attribute
 {

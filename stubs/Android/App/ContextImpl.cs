@@ -44,7 +44,6 @@ internal sealed class ContextImpl : Context
     public override PackageManager PackageManager => _packageManager;
     public override string PackageName => AndroidHost.PackageName;
     public override Resources Resources => _resources;
-    public override ClassLoader ClassLoader { get; } = new ClassLoader();
     public override Resources.Theme Theme
     {
         get
@@ -140,35 +139,21 @@ internal sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
         _path = path;
         Load();
     }
-    public IDictionary<string, object> All
-    {
-        get
-        {
-            lock (_values) { return new Dictionary<string, object>(_values); }
-        }
-    }
     public bool Contains(string key)
     {
         lock (_values) { return key != null && _values.ContainsKey(key); }
     }
     public ISharedPreferencesEditor Edit() => new Editor(this);
     public bool GetBoolean(string key, bool defValue) => Get(key) is bool v ? v : defValue;
-    public float GetFloat(string key, float defValue) => Get(key) is float v ? v : Get(key) is double d ? (float)d : defValue;
-    public int GetInt(string key, int defValue) => Get(key) is int v ? v : Get(key) is long l ? (int)l : defValue;
-    public long GetLong(string key, long defValue) => Get(key) is long v ? v : Get(key) is int i ? i : defValue;
-    public string GetString(string key, string defValue) => Get(key) is string v ? v : defValue;
-    public ICollection<string> GetStringSet(string key, ICollection<string> defValues) => Get(key) is List<string> v ? new List<string>(v) : defValues;
     private object Get(string key)
     {
         lock (_values) { return key != null && _values.TryGetValue(key, out var value) ? value : null; }
     }
-    private void Save(Dictionary<string, object> changes, HashSet<string> removals, bool clear)
+    private void Save(Dictionary<string, object> changes)
     {
         Dictionary<string, object> snapshot;
         lock (_values)
         {
-            if (clear) { _values.Clear(); }
-            foreach (var key in removals) { _values.Remove(key); }
             foreach (var pair in changes) { _values[pair.Key] = pair.Value; }
             snapshot = new Dictionary<string, object>(_values);
         }
@@ -226,34 +211,16 @@ internal sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
     {
         private readonly SharedPreferences _owner;
         private readonly Dictionary<string, object> _changes = new Dictionary<string, object>(StringComparer.Ordinal);
-        private readonly HashSet<string> _removals = new HashSet<string>(StringComparer.Ordinal);
-        private bool _clear;
         public Editor(SharedPreferences owner) => _owner = owner;
-        public void Apply() => _owner.Save(_changes, _removals, _clear);
+        public void Apply() => _owner.Save(_changes);
         public bool Commit()
         {
-            _owner.Save(_changes, _removals, _clear);
+            _owner.Save(_changes);
             return true;
         }
-        public ISharedPreferencesEditor Clear()
-        {
-            _clear = true;
-            return this;
-        }
         public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
-        public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
-        public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
-        public ISharedPreferencesEditor PutString(string key, string value) => value == null ? Remove(key) : Put(key, value);
-        public ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values) => values == null ? Remove(key) : Put(key, new List<string>(values));
-        public ISharedPreferencesEditor Remove(string key)
-        {
-            _changes.Remove(key);
-            _removals.Add(key);
-            return this;
-        }
         private ISharedPreferencesEditor Put(string key, object value)
         {
-            _removals.Remove(key);
             _changes[key] = value;
             return this;
         }

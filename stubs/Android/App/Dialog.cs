@@ -30,11 +30,7 @@ public class Dialog : Java.Lang.Object, IDialogInterface
     public Activity OwnerActivity { get; set; }
     public LayoutInflater LayoutInflater => _window.LayoutInflater;
     public virtual void SetContentView(View view) => _window.SetContentView(view);
-    public virtual void SetContentView(int layoutResID) => _window.SetContentView(layoutResID);
-    public View FindViewById(int id) => _window.FindViewById(id);
     public T FindViewById<T>(int id) where T : View => _window.FindViewById<T>(id);
-    public virtual void SetTitle(int titleId) => SetTitle(Context.Resources.GetString(titleId));
-    public void SetTitle(string title) => Title = title;
     public virtual void SetCancelable(bool flag) => Cancelable = flag;
     public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => _cancelListener = listener;
     public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => _dismissListener = listener;

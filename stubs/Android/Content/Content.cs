@@ -23,19 +23,11 @@ public abstract class Context : Java.Lang.Object
     public abstract string PackageName { get; }
     public abstract Resources Resources { get; }
     public abstract Resources.Theme Theme { get; }
-    public abstract ClassLoader ClassLoader { get; }
     public abstract ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode);
     public abstract Java.Lang.Object GetSystemService(string name);
     public abstract void SetTheme(int resid);
     public abstract void StartActivity(Intent intent);
-    public virtual void StartActivity(Intent intent, Bundle options) => StartActivity(intent);
     public string GetString(int resId) => Resources.GetString(resId);
-    public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-    public string GetString(int resId, params object[] formatArgs) => Resources.GetString(resId, formatArgs);
-    public Java.Lang.ICharSequence GetText(int resId) => new Java.Lang.String(Resources.GetString(resId));
-    public Android.Graphics.Color GetColor(int id) => Resources.GetColor(id);
-    public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Resources.GetDrawable(id);
-    public TypedArray ObtainStyledAttributes(int[] attrs) => Theme.ObtainStyledAttributes(attrs);
     public TypedArray ObtainStyledAttributes(int resid, int[] attrs) => Theme.ObtainStyledAttributes(resid, attrs);
     public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs) => Theme.ObtainStyledAttributes(set, attrs, 0, 0);
     public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => Theme.ObtainStyledAttributes(set, attrs, defStyleAttr, defStyleRes);
@@ -61,13 +53,11 @@ public class ContextWrapper : Context
     public override string PackageName => Base.PackageName;
     public override Resources Resources => Base.Resources;
     public override Resources.Theme Theme => Base.Theme;
-    public override ClassLoader ClassLoader => Base.ClassLoader;
     public override ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => Base.GetSharedPreferences(name, mode);
     public override Java.Lang.Object GetSystemService(string name) => Base.GetSystemService(name);
     public override void SetTheme(int resid) => Base.SetTheme(resid);
     public override void StartActivity(Intent intent) => Base.StartActivity(intent);
 }
-public class ClassLoader : Java.Lang.Object { }
 public class ContentResolver : Java.Lang.Object { }
 public sealed class ComponentName : Java.Lang.Object
 {
@@ -75,11 +65,6 @@ public sealed class ComponentName : Java.Lang.Object
     {
         PackageName = context?.PackageName;
         Type = type;
-    }
-    public ComponentName(string package, string className)
-    {
-        PackageName = package;
-        ClassName = className;
     }
     public string PackageName { get; }
     public Type Type { get; }
@@ -89,19 +74,11 @@ public sealed class ComponentName : Java.Lang.Object
 public enum FileCreationMode
 {
     Private = 0,
-    WorldReadable = 1,
-    WorldWriteable = 2,
-    Append = 32768,
-    MultiProcess = 4,
 }
 [Flags]
 public enum ActivityFlags
 {
     NewTask = 268435456,
-    ClearTop = 67108864,
-    SingleTop = 536870912,
-    NoHistory = 1073741824,
-    ClearTask = 32768,
 }
 public class Intent : Java.Lang.Object, IParcelable
 {
@@ -144,7 +121,6 @@ public class Intent : Java.Lang.Object, IParcelable
     }
     public Intent PutExtra(string name, string value) { _extras.PutString(name, value); return this; }
     public Intent PutExtra(string name, int value) { _extras.PutInt(name, value); return this; }
-    public Intent PutExtra(string name, long value) { _extras.PutLong(name, value); return this; }
     public Intent PutExtra(string name, bool value) { _extras.PutBoolean(name, value); return this; }
     public Intent PutExtra(string name, IParcelable value) { _extras.PutParcelable(name, value); return this; }
     public Intent PutExtra(string name, Java.IO.ISerializable value) { _extras.PutSerializable(name, value); return this; }
@@ -169,12 +145,6 @@ public class ActivityNotFoundException : Java.Lang.RuntimeException
 }
 public interface IDialogInterface : IJavaObject
 {
-    void Cancel();
-    void Dismiss();
-}
-public interface IDialogInterfaceOnClickListener : IJavaObject
-{
-    void OnClick(IDialogInterface dialog, int which);
 }
 public interface IDialogInterfaceOnCancelListener : IJavaObject
 {
@@ -183,10 +153,6 @@ public interface IDialogInterfaceOnCancelListener : IJavaObject
 public interface IDialogInterfaceOnDismissListener : IJavaObject
 {
     void OnDismiss(IDialogInterface dialog);
-}
-public interface IDialogInterfaceOnShowListener : IJavaObject
-{
-    void OnShow(IDialogInterface dialog);
 }
 public enum DialogButtonType
 {
@@ -201,25 +167,13 @@ public class DialogClickEventArgs : EventArgs
 }
 public interface ISharedPreferences : IJavaObject
 {
-    IDictionary<string, object> All { get; }
     bool Contains(string key);
     ISharedPreferencesEditor Edit();
     bool GetBoolean(string key, bool defValue);
-    float GetFloat(string key, float defValue);
-    int GetInt(string key, int defValue);
-    long GetLong(string key, long defValue);
-    string GetString(string key, string defValue);
-    ICollection<string> GetStringSet(string key, ICollection<string> defValues);
 }
 public interface ISharedPreferencesEditor : IJavaObject
 {
     void Apply();
-    ISharedPreferencesEditor Clear();
     bool Commit();
     ISharedPreferencesEditor PutBoolean(string key, bool value);
-    ISharedPreferencesEditor PutInt(string key, int value);
-    ISharedPreferencesEditor PutLong(string key, long value);
-    ISharedPreferencesEditor PutString(string key, string value);
-    ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values);
-    ISharedPreferencesEditor Remove(string key);
 }

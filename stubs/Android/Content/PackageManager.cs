@@ -24,20 +24,15 @@ public enum ConfigChanges
     UiMode = 512,
     ScreenSize = 1024,
     SmallestScreenSize = 2048,
-    Density = 4096,
-    LayoutDirection = 8192,
     FontScale = 1073741824,
 }
 public enum Permission
 {
-    Denied = -1,
     Granted = 0,
 }
 [Flags]
 public enum PackageInfoFlags
 {
-    Activities = 1,
-    MetaData = 128,
     MatchDefaultOnly = 65536,
 }
 public class PackageInfo : Java.Lang.Object
@@ -53,10 +48,8 @@ public class PackageManager : Java.Lang.Object
         if (packageName != AndroidHost.PackageName) { throw new NameNotFoundException(packageName); }
         return new PackageInfo { PackageName = packageName, VersionName = AndroidHost.VersionName, VersionCode = AndroidHost.VersionCode };
     }
-    public virtual PackageInfo GetPackageInfo(string packageName, int flags) => GetPackageInfo(packageName, (PackageInfoFlags)flags);
     public class NameNotFoundException : Android.Util.AndroidException
     {
-        public NameNotFoundException() { }
         public NameNotFoundException(string name) : base(name) { }
     }
 }

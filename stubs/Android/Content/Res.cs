@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android's Android.Content.Res: Resources, Theme, TypedArray, AssetManager, ColorStateList, Configuration.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Android.Graphics;
@@ -28,30 +27,9 @@ public class Resources : Java.Lang.Object
         }
         return ResourceStore.ResolveValue(value, null);
     }
-    public string GetString(int id, params object[] formatArgs) => FormatAndroid(GetString(id), formatArgs);
-    public string GetString(int id, params Java.Lang.Object[] formatArgs) => FormatAndroid(GetString(id), formatArgs);
-    public Java.Lang.ICharSequence GetText(int id) => new Java.Lang.String(GetString(id));
-    public string[] GetStringArray(int id) => ResourceStore.GetArray(NameOf(id, "Array")) ?? throw new NotFoundException("Array resource ID #0x" + id.ToString("x"));
     public Color GetColor(int id) => new Color(GetColorInt(id));
-    public Color GetColor(int id, Theme theme) => GetColor(id);
-    public ColorStateList GetColorStateList(int id) => ColorStateList.ValueOf(GetColor(id));
     public float GetDimension(int id) => DimensionOf(id);
-    public int GetDimensionPixelSize(int id)
-    {
-        var value = DimensionOf(id);
-        var size = (int)(value + 0.5f);
-        return size == 0 && value > 0 ? 1 : size;
-    }
-    public int GetDimensionPixelOffset(int id) => (int)DimensionOf(id);
-    public bool GetBoolean(int id) => string.Equals(ResourceStore.ResolveValue(ResourceStore.GetValue("bool", NameOf(id, "Boolean")), null), "true", StringComparison.OrdinalIgnoreCase);
-    public int GetInteger(int id) => int.TryParse(ResourceStore.ResolveValue(ResourceStore.GetValue("integer", NameOf(id, "Integer")), null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : throw new NotFoundException("Integer resource ID #0x" + id.ToString("x"));
     public Drawable GetDrawable(int id) => CreateDrawable(id, null);
-    public Drawable GetDrawable(int id, Theme theme) => CreateDrawable(id, theme);
-    public string GetResourceName(int id)
-    {
-        var entry = AndroidHost.GetResourceEntry(id);
-        return entry == null ? null : AndroidHost.PackageName + ":" + ResourceStore.TypeOf(entry.Value.Key) + "/" + entry.Value.Value;
-    }
     public int GetIdentifier(string name, string defType, string defPackage)
     {
         if (name == null) { return 0; }
@@ -108,30 +86,8 @@ public class Resources : Java.Lang.Object
         }
         return new BitmapDrawable(this, Bitmap.CreateBitmap(48, 48, Bitmap.Config.Argb8888)) { ResourceName = name };
     }
-    internal static string FormatAndroid(string format, object[] args)
-    {
-        if (format == null || args == null || args.Length == 0) { return format; }
-        var next = 0;
-        return global::System.Text.RegularExpressions.Regex.Replace(format, @"%(?:(\d+)\$)?([-#+ 0,(]*)(\d*)(?:\.(\d+))?([sdfxcbn%])", m =>
-        {
-            var conversion = m.Groups[5].Value[0];
-            if (conversion == '%' || conversion == 'n') { return conversion == '%' ? "%" : "\n"; }
-            var index = m.Groups[1].Success ? int.Parse(m.Groups[1].Value) - 1 : next++;
-            var arg = index < args.Length ? args[index] : null;
-            arg = arg is Java.Lang.Number n ? (n is Java.Lang.Integer || n is Java.Lang.Long ? (object)n.LongValue() : n.DoubleValue()) : arg is Java.Lang.Object o ? o.ToString() : arg;
-            var grouped = m.Groups[2].Value.Contains(",");
-            switch (conversion)
-            {
-                case 'd': return Convert.ToInt64(arg, CultureInfo.InvariantCulture).ToString(grouped ? "N0" : "D", CultureInfo.InvariantCulture);
-                case 'f': return Convert.ToDouble(arg, CultureInfo.InvariantCulture).ToString((grouped ? "N" : "F") + (m.Groups[4].Success ? m.Groups[4].Value : "6"), CultureInfo.InvariantCulture);
-                case 'b': return arg is bool b ? (b ? "true" : "false") : (arg != null ? "true" : "false");
-                default: return arg is bool flag ? (flag ? "true" : "false") : Convert.ToString(arg, CultureInfo.InvariantCulture) ?? "null";
-            }
-        });
-    }
     public class NotFoundException : Android.Util.AndroidRuntimeException
     {
-        public NotFoundException() { }
         public NotFoundException(string message) : base(message) { }
     }
     public sealed class Theme : Java.Lang.Object
@@ -176,7 +132,6 @@ public class Resources : Java.Lang.Object
             outValue.Fill(raw, this, resolveRefs, Resources);
             return true;
         }
-        public TypedArray ObtainStyledAttributes(int[] attrs) => new TypedArray(Resources, this, attrs, null, null);
         public TypedArray ObtainStyledAttributes(int resid, int[] attrs) => new TypedArray(Resources, this, attrs, null, AndroidHost.GetResourceName(resid));
         public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes)
         {
@@ -230,54 +185,20 @@ public class TypedArray : Java.Lang.Object
             _raw[i] = value;
         }
     }
-    public int Length() => _raw.Length;
-    public bool HasValue(int index) => Raw(index) != null;
     public string GetString(int index)
     {
         var value = Resolved(index);
         return value == null ? null : ResourceStore.UnescapeString(value);
-    }
-    public Java.Lang.ICharSequence GetText(int index)
-    {
-        var value = GetString(index);
-        return value == null ? null : new Java.Lang.String(value);
     }
     public bool GetBoolean(int index, bool defValue)
     {
         var value = Resolved(index);
         return value == null ? defValue : string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
     }
-    public int GetInt(int index, int defValue)
-    {
-        var value = Resolved(index);
-        if (value == null) { return defValue; }
-        if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var number)) { return number; }
-        if (value.StartsWith("0x", StringComparison.OrdinalIgnoreCase) && int.TryParse(value.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out number))
-        {
-            return number;
-        }
-        return defValue;
-    }
-    public int GetInteger(int index, int defValue) => GetInt(index, defValue);
-    public float GetFloat(int index, float defValue)
-    {
-        var value = Resolved(index);
-        return value != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : defValue;
-    }
     public Color GetColor(int index, int defValue)
     {
         var value = Resolved(index);
         return value != null && ResourceStore.TryParseColor(value, out var color) ? new Color(color) : new Color(defValue);
-    }
-    public ColorStateList GetColorStateList(int index)
-    {
-        var value = Resolved(index);
-        return value != null && ResourceStore.TryParseColor(value, out var color) ? ColorStateList.ValueOf(new Color(color)) : null;
-    }
-    public float GetDimension(int index, float defValue)
-    {
-        var value = Resolved(index);
-        return value != null && ResourceStore.TryParseDimension(value, _resources.DisplayMetrics, out var pixels) ? pixels : defValue;
     }
     public int GetDimensionPixelSize(int index, int defValue)
     {
@@ -288,11 +209,6 @@ public class TypedArray : Java.Lang.Object
             return size == 0 && pixels > 0 ? 1 : size;
         }
         return defValue;
-    }
-    public int GetDimensionPixelOffset(int index, int defValue)
-    {
-        var value = Resolved(index);
-        return value != null && ResourceStore.TryParseDimension(value, _resources.DisplayMetrics, out var pixels) ? (int)pixels : defValue;
     }
     public int GetResourceId(int index, int defValue)
     {
@@ -316,13 +232,6 @@ public class TypedArray : Java.Lang.Object
         if (value != null && ResourceStore.TryParseColor(value, out var color)) { return new ColorDrawable(new Color(color)); }
         return null;
     }
-    public bool GetValue(int index, TypedValue outValue)
-    {
-        var raw = Raw(index);
-        if (raw == null) { return false; }
-        outValue.Fill(raw, _theme, true, _resources);
-        return true;
-    }
     public void Recycle() { }
     private string Raw(int index) => index >= 0 && index < _raw.Length ? _raw[index] : null;
     private string Resolved(int index)
@@ -338,12 +247,6 @@ public sealed class AssetManager : Java.Lang.Object
         var path = PathOf(fileName);
         if (path == null || !File.Exists(path)) { throw new Java.IO.IOException(fileName); }
         return new MemoryStream(File.ReadAllBytes(path));
-    }
-    public string[] List(string path)
-    {
-        var full = PathOf(path);
-        if (full == null || !Directory.Exists(full)) { return new string[0]; }
-        return Directory.GetFileSystemEntries(full).Select(global::System.IO.Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
     }
     private static string PathOf(string name)
     {
@@ -378,6 +281,5 @@ public class ColorStateList : Java.Lang.Object, Android.OS.IParcelable
 public sealed class Configuration : Java.Lang.Object
 {
     public float FontScale { get; set; } = 1f;
-    public Java.Util.Locale Locale { get; set; } = Java.Util.Locale.Default;
     public int Orientation { get; set; } = 1;
 }

@@ -65,11 +65,6 @@ internal static class ResourceStore
         }
         return null;
     }
-    public static string[] GetArray(string name)
-    {
-        Load();
-        return name != null && _arrays.TryGetValue(name, out var value) ? value : null;
-    }
     public static StyleEntry GetStyle(string name)
     {
         Load();
@@ -273,10 +268,6 @@ internal static class ResourceStore
         var text = raw;
         if (text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"') { text = text.Substring(1, text.Length - 2); }
         return text.Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\@", "@").Replace("\\?", "?");
-    }
-    public static void Reload()
-    {
-        lock (_lock) { _loadedFrom = null; }
     }
     private static void Load()
     {

@@ -10,48 +10,31 @@ public abstract class Drawable : Java.Lang.Object
     public string ResourceName { get; set; }
     public virtual int IntrinsicWidth => -1;
     public virtual int IntrinsicHeight => -1;
-    public Rect Bounds
-    {
-        get => _bounds;
-        set => _bounds = value ?? new Rect();
-    }
     public int Alpha { get; set; } = 255;
     public ColorFilter ColorFilter { get; private set; }
     public ColorStateList TintList { get; private set; }
     public int[] State { get; private set; } = new int[0];
-    public bool IsVisible { get; private set; } = true;
     public virtual void Draw(Canvas canvas) { }
     public virtual Drawable Mutate() => this;
     public void SetBounds(int left, int top, int right, int bottom) => _bounds = new Rect(left, top, right, bottom);
     public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
-    public void SetColorFilter(ColorFilter filter) => ColorFilter = filter;
     public virtual void SetTint(int tintColor) => TintList = ColorStateList.ValueOf(new Color(tintColor));
     public virtual void SetTintList(ColorStateList tint) => TintList = tint;
-    public virtual void SetAlpha(int alpha) => Alpha = alpha;
     public virtual bool SetState(int[] stateSet)
     {
         State = stateSet ?? new int[0];
         return true;
     }
-    public bool SetVisible(bool visible, bool restart)
-    {
-        var changed = IsVisible != visible;
-        IsVisible = visible;
-        return changed;
-    }
     public override string ToString() => GetType().Name + (ResourceName != null ? "(" + ResourceName + ")" : string.Empty);
 }
 public class ColorDrawable : Drawable
 {
-    public ColorDrawable() { }
     public ColorDrawable(Color color) => Color = color;
     public Color Color { get; set; }
     public override string ToString() => "ColorDrawable(" + Color + ")";
 }
 public class BitmapDrawable : Drawable
 {
-    public BitmapDrawable() { }
-    public BitmapDrawable(Bitmap bitmap) => Bitmap = bitmap;
     public BitmapDrawable(Resources res, Bitmap bitmap) => Bitmap = bitmap;
     public Bitmap Bitmap { get; }
     public GravityFlags Gravity { get; set; }
@@ -63,9 +46,6 @@ public class GradientDrawable : Drawable
     public GradientDrawable() { }
     public Color Color { get; private set; }
     public void SetColor(int argb) => Color = new Color(argb);
-    public void SetColor(ColorStateList colorStateList) => Color = new Color(colorStateList?.DefaultColor ?? 0);
-    public void SetStroke(int width, Color color) { }
-    public void SetStroke(int width, int color) { }
 }
 public class LayerDrawable : Drawable
 {
@@ -76,7 +56,6 @@ public class LayerDrawable : Drawable
         _layers = layers ?? new Drawable[0];
         _ids = new int[_layers.Length];
     }
-    public Drawable GetDrawable(int index) => _layers[index];
     public Drawable FindDrawableByLayerId(int id)
     {
         for (var i = _layers.Length - 1; i >= 0; i--)
@@ -88,13 +67,11 @@ public class LayerDrawable : Drawable
 }
 public class ShapeDrawable : Drawable
 {
-    public ShapeDrawable() { }
     public ShapeDrawable(Shapes.Shape shape) => Shape = shape;
     public Shapes.Shape Shape { get; set; }
     public Paint Paint { get; } = new Paint();
     public Rect Padding { get; private set; } = new Rect();
     public void SetPadding(Rect padding) => Padding = padding ?? new Rect();
-    public void SetPadding(int left, int top, int right, int bottom) => Padding = new Rect(left, top, right, bottom);
 }
 public class DrawableContainer : Drawable { }
 public class StateListDrawable : DrawableContainer

@@ -8,17 +8,11 @@ public struct Color : IEquatable<Color>
 {
     private readonly int _argb;
     public Color(int argb) => _argb = argb;
-    public Color(byte r, byte g, byte b) : this(255, r, g, b) { }
-    public Color(int r, int g, int b) : this(255, r, g, b) { }
     public Color(int r, int g, int b, int a) => _argb = ((a & 0xff) << 24) | ((r & 0xff) << 16) | ((g & 0xff) << 8) | (b & 0xff);
     public byte A => (byte)((_argb >> 24) & 0xff);
-    public byte R => (byte)((_argb >> 16) & 0xff);
     public byte G => (byte)((_argb >> 8) & 0xff);
-    public byte B => (byte)(_argb & 0xff);
     public static Color Transparent => new Color(0);
     public static Color Black => new Color(unchecked((int)0xFF000000));
-    public static Color Red => new Color(unchecked((int)0xFFFF0000));
-    public static Color Blue => new Color(unchecked((int)0xFF0000FF));
     public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
     public static int GetAlphaComponent(int color) => (color >> 24) & 0xff;
     public static int GetRedComponent(int color) => (color >> 16) & 0xff;
@@ -55,7 +49,6 @@ public sealed class Bitmap : Java.Lang.Object
 }
 public class BitmapFactory : Java.Lang.Object
 {
-    public static Bitmap DecodeResource(Resources res, int id) => DecodeResource(res, id, null);
     public static Bitmap DecodeResource(Resources res, int id, Options opts)
     {
         var width = 480;
@@ -114,19 +107,15 @@ public class Canvas : Java.Lang.Object
 {
     public Canvas() { }
     public Canvas(Bitmap bitmap) { }
-    public int Width => 1080;
-    public int Height => 1920;
 }
 [Flags]
 public enum PaintFlags
 {
-    AntiAlias = 1,
     SubpixelText = 128,
 }
 public class Paint : Java.Lang.Object
 {
     public Paint() { }
-    public Paint(PaintFlags flags) => Flags = flags;
     public Color Color { get; set; } = Color.Black;
     public PaintFlags Flags { get; set; }
     public float TextSize { get; set; } = 12f;
@@ -135,11 +124,6 @@ public class Paint : Java.Lang.Object
     {
         Typeface = typeface;
         return typeface;
-    }
-    public sealed class Style : Java.Lang.Object
-    {
-        private Style() { }
-        public static Style Fill { get; } = new Style();
     }
 }
 public class PorterDuff : Java.Lang.Object
@@ -178,22 +162,10 @@ public sealed class Rect : Java.Lang.Object
     public int Top;
     public int Right;
     public int Bottom;
-    public int Width() => Right - Left;
-    public int Height() => Bottom - Top;
-    public void Set(int left, int top, int right, int bottom)
-    {
-        Left = left;
-        Top = top;
-        Right = right;
-        Bottom = bottom;
-    }
 }
 public enum TypefaceStyle
 {
     Normal = 0,
-    Bold = 1,
-    Italic = 2,
-    BoldItalic = 3,
 }
 public class Typeface : Java.Lang.Object
 {
@@ -207,6 +179,5 @@ public class Typeface : Java.Lang.Object
     public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
     public static Typeface CreateFromAsset(AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
     public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Name ?? "sans-serif", style);
-    public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
     public override string ToString() => Name + (Style != TypefaceStyle.Normal ? " " + Style : string.Empty);
 }

@@ -7,13 +7,10 @@ public class File : Java.Lang.Object, ISerializable
 {
     public File(string path) => Path = path ?? string.Empty;
     public File(File parent, string child) : this(System.IO.Path.Combine(parent?.Path ?? string.Empty, child ?? string.Empty)) { }
-    public File(string parent, string child) : this(System.IO.Path.Combine(parent ?? string.Empty, child ?? string.Empty)) { }
     public string Path { get; }
     public string AbsolutePath => System.IO.Path.GetFullPath(Path);
     public string Name => System.IO.Path.GetFileName(Path);
     public string Parent => System.IO.Path.GetDirectoryName(Path);
-    public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
-    public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
     public bool Delete()
     {
         if (System.IO.File.Exists(Path))
@@ -32,6 +29,5 @@ public class File : Java.Lang.Object, ISerializable
 }
 public class IOException : Java.Lang.Exception
 {
-    public IOException() { }
     public IOException(string message) : base(message) { }
 }

@@ -24,12 +24,9 @@ public class Object : IJavaObject, IDisposable
     public static implicit operator Object(int value) => new Integer(value);
     public static implicit operator Object(long value) => new Long(value);
     public static implicit operator Object(float value) => new Float(value);
-    public static implicit operator Object(bool value) => new Boolean(value);
-    public static implicit operator Object(string value) => value == null ? null : new String(value);
     public static explicit operator int(Object value) => value is Number n ? n.IntValue() : Convert.ToInt32(value?.ToString());
     public static explicit operator long(Object value) => value is Number n ? n.LongValue() : Convert.ToInt64(value?.ToString());
     public static explicit operator float(Object value) => value is Number n ? n.FloatValue() : Convert.ToSingle(value?.ToString(), System.Globalization.CultureInfo.InvariantCulture);
-    public static explicit operator bool(Object value) => value is Boolean b ? b.BooleanValue() : Convert.ToBoolean(value?.ToString());
     public static explicit operator string(Object value)
     {
         if (value == null) { return null; }
@@ -68,7 +65,6 @@ public sealed class Class : Object
 }
 public interface ICharSequence : IJavaObject, IEnumerable<char>
 {
-    char CharAt(int index);
     int Length();
     ICharSequence SubSequenceFormatted(int start, int end);
     string ToString();
@@ -76,9 +72,7 @@ public interface ICharSequence : IJavaObject, IEnumerable<char>
 public sealed class String : Object, ICharSequence, Java.IO.ISerializable
 {
     private readonly string _value;
-    public String() : this(string.Empty) { }
     public String(string value) => _value = value ?? string.Empty;
-    public char CharAt(int index) => _value[index];
     public int Length() => _value.Length;
     public ICharSequence SubSequenceFormatted(int start, int end) => new String(_value.Substring(start, end - start));
     public override string ToString() => _value;
@@ -92,7 +86,6 @@ public abstract class Number : Object, Java.IO.ISerializable
     public abstract int IntValue();
     public abstract long LongValue();
     public abstract float FloatValue();
-    public abstract double DoubleValue();
 }
 public sealed class Integer : Number
 {
@@ -101,7 +94,6 @@ public sealed class Integer : Number
     public override int IntValue() => _value;
     public override long LongValue() => _value;
     public override float FloatValue() => _value;
-    public override double DoubleValue() => _value;
     public override string ToString() => _value.ToString(System.Globalization.CultureInfo.InvariantCulture);
     public override bool Equals(object obj) => obj is Number n && n.LongValue() == _value && (n is Integer || n is Long);
     public override int GetHashCode() => _value;
@@ -114,7 +106,6 @@ public sealed class Long : Number
     public override int IntValue() => (int)_value;
     public override long LongValue() => _value;
     public override float FloatValue() => _value;
-    public override double DoubleValue() => _value;
     public override string ToString() => _value.ToString(System.Globalization.CultureInfo.InvariantCulture);
     public override bool Equals(object obj) => obj is Number n && n.LongValue() == _value && (n is Integer || n is Long);
     public override int GetHashCode() => _value.GetHashCode();
@@ -126,7 +117,6 @@ public sealed class Float : Number
     public override int IntValue() => (int)_value;
     public override long LongValue() => (long)_value;
     public override float FloatValue() => _value;
-    public override double DoubleValue() => _value;
     public override string ToString() => _value.ToString(System.Globalization.CultureInfo.InvariantCulture);
     public override bool Equals(object obj) => obj is Float f && f._value == _value;
     public override int GetHashCode() => _value.GetHashCode();
@@ -135,27 +125,14 @@ public sealed class Boolean : Object, Java.IO.ISerializable
 {
     private readonly bool _value;
     public Boolean(bool value) { _value = value; }
-    public bool BooleanValue() => _value;
     public override string ToString() => _value ? "true" : "false";
     public override bool Equals(object obj) => obj is Boolean b && b._value == _value;
     public override int GetHashCode() => _value.GetHashCode();
-}
-public interface IRunnable : IJavaObject
-{
-    void Run();
-}
-public class Runnable : Object, IRunnable
-{
-    private readonly Action _action;
-    public Runnable() { }
-    public Runnable(Action handler) => _action = handler;
-    public virtual void Run() => _action?.Invoke();
 }
 public class Throwable : System.Exception, IJavaObject
 {
     public Throwable() { }
     public Throwable(string message) : base(message) { }
-    public Throwable(string message, System.Exception inner) : base(message, inner) { }
     public IntPtr Handle => IntPtr.Zero;
     public void Dispose() { }
 }
@@ -171,22 +148,18 @@ public class RuntimeException : Exception
 }
 public class IllegalStateException : RuntimeException
 {
-    public IllegalStateException() { }
     public IllegalStateException(string message) : base(message) { }
 }
 public class IllegalArgumentException : RuntimeException
 {
-    public IllegalArgumentException() { }
     public IllegalArgumentException(string message) : base(message) { }
 }
 public class NullPointerException : RuntimeException
 {
-    public NullPointerException() { }
     public NullPointerException(string message) : base(message) { }
 }
 public class UnsupportedOperationException : RuntimeException
 {
-    public UnsupportedOperationException() { }
     public UnsupportedOperationException(string message) : base(message) { }
 }
 public class ClassNotFoundException : Exception

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Android.Content;
-using Android.OS;
 using Android.Runtime;
 namespace Android.Locations;
 public class Location : Java.Lang.Object
@@ -30,15 +29,6 @@ public class Location : Java.Lang.Object
 public interface ILocationListener : IJavaObject
 {
     void OnLocationChanged(Location location);
-    void OnProviderDisabled(string provider);
-    void OnProviderEnabled(string provider);
-    void OnStatusChanged(string provider, Availability status, Bundle extras);
-}
-public enum Availability
-{
-    OutOfService = 0,
-    TemporarilyUnavailable = 1,
-    Available = 2,
 }
 public class LocationManager : Java.Lang.Object
 {

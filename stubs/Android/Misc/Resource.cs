@@ -16,43 +16,17 @@ public sealed partial class Resource
         public const int StateActivated = 16843518;
         public const int ListChoiceIndicatorSingle = 16843289;
         public const int ListChoiceIndicatorMultiple = 16843290;
-        public const int TextColor = 16842904;
-        public const int TextSize = 16842901;
-        public const int Background = 16842964;
-        public const int Text = 16843087;
-        public const int Hint = 16843088;
-        public const int Id = 16842960;
-        public const int Orientation = 16842948;
-        public const int Visibility = 16842972;
-        public const int Enabled = 16842766;
-        public const int Checked = 16843014;
-        public const int ContentDescription = 16843379;
-        public const int Typeface = 16842902;
-        public const int Gravity = 16842927;
-        public const int Padding = 16842965;
-        public const int InputType = 16843296;
-        public const int MaxLength = 16843104;
-        public const int ImeOptions = 16843364;
     }
     public sealed class Id
     {
         public const int Home = 16908332;
         public const int ButtonPanel = 16908778;
-        public const int Content = 16908290;
         public const int Text1 = 16908308;
         public const int Icon = 16908294;
-        public const int Title = 16908310;
-        public const int Message = 16908299;
         public const int Button1 = 16908313;
         public const int Button2 = 16908314;
         public const int Button3 = 16908315;
         public const int List = 16908298;
-        public const int Custom = 16908331;
-        public const int Empty = 16908292;
-        public const int Edit = 16908291;
-        public const int Summary = 16908304;
-        public const int Progress = 16908301;
-        public const int Tabs = 16908307;
     }
     public sealed class Layout
     {
@@ -60,13 +34,6 @@ public sealed partial class Resource
         public const int SimpleListItemChecked = 17367045;
         public const int SelectDialogSingleChoice = 17367058;
     }
-    public sealed class Color
-    {
-        public const int Black = 17170444;
-        public const int Transparent = 17170445;
-    }
-    public sealed class String { }
-    public sealed class Drawable { }
     internal static int GetFrameworkId(string type, string name)
     {
         EnsureTable();

@@ -7,12 +7,8 @@ using Android.Runtime;
 namespace Android.Util;
 public interface IAttributeSet : IJavaObject
 {
-    int AttributeCount { get; }
-    string GetAttributeName(int index);
-    string GetAttributeValue(int index);
     string GetAttributeValue(string namespaceURI, string name);
     int GetAttributeResourceValue(string namespaceURI, string attribute, int defaultValue);
-    int GetAttributeResourceValue(int index, int defaultValue);
 }
 public class XmlAttributeSet : Java.Lang.Object, IAttributeSet
 {
@@ -23,9 +19,6 @@ public class XmlAttributeSet : Java.Lang.Object, IAttributeSet
     }
     public string ElementName { get; }
     public void Add(string namespaceUri, string name, string value) => _attributes.Add((namespaceUri ?? string.Empty, name, value));
-    public int AttributeCount => _attributes.Count;
-    public string GetAttributeName(int index) => _attributes[index].Name;
-    public string GetAttributeValue(int index) => _attributes[index].Value;
     public string GetAttributeValue(string namespaceURI, string name)
     {
         foreach (var attribute in _attributes)
@@ -49,11 +42,6 @@ public class XmlAttributeSet : Java.Lang.Object, IAttributeSet
         var id = ResourceStore.ReferenceId(GetAttributeValue(namespaceURI, attribute));
         return id == 0 ? defaultValue : id;
     }
-    public int GetAttributeResourceValue(int index, int defaultValue)
-    {
-        var id = ResourceStore.ReferenceId(GetAttributeValue(index));
-        return id == 0 ? defaultValue : id;
-    }
     private static bool IsAppNamespace(string ns) =>
         ns == ResourceStore.AutoNamespace || (ns.StartsWith("http://schemas.android.com/apk/res/", StringComparison.Ordinal) && ns != ResourceStore.AndroidNamespace);
     private static bool NamespaceMatches(string wanted, string actual)
@@ -67,27 +55,11 @@ public enum DataType
 {
     Null = 0,
     Reference = 1,
-    Attribute = 2,
     String = 3,
-    Float = 4,
     Dimension = 5,
-    Fraction = 6,
     IntDec = 16,
-    IntHex = 17,
     IntBoolean = 18,
     IntColorArgb8 = 28,
-    IntColorRgb8 = 29,
-    IntColorArgb4 = 30,
-    IntColorRgb4 = 31,
-}
-public enum ComplexUnitType
-{
-    Px = 0,
-    Dip = 1,
-    Sp = 2,
-    Pt = 3,
-    In = 4,
-    Mm = 5,
 }
 public class TypedValue : Java.Lang.Object
 {
@@ -95,21 +67,7 @@ public class TypedValue : Java.Lang.Object
     public int Data { get; set; }
     public DataType Type { get; set; }
     public Java.Lang.ICharSequence String { get; set; }
-    public int Density { get; set; }
     public string CoerceToString() => String?.ToString() ?? (Type == DataType.Null ? null : Data.ToString(CultureInfo.InvariantCulture));
-    public float GetDimension(DisplayMetrics metrics) => Data;
-    public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
-    {
-        switch (unit)
-        {
-            case ComplexUnitType.Dip: return value * metrics.Density;
-            case ComplexUnitType.Sp: return value * metrics.ScaledDensity;
-            case ComplexUnitType.Pt: return value * metrics.Xdpi / 72f;
-            case ComplexUnitType.In: return value * metrics.Xdpi;
-            case ComplexUnitType.Mm: return value * metrics.Xdpi / 25.4f;
-            default: return value;
-        }
-    }
     internal void Fill(string raw, Resources.Theme theme, bool resolveRefs, Resources resources)
     {
         var value = raw;
@@ -173,16 +131,13 @@ public class DisplayMetrics : Java.Lang.Object
     public float ScaledDensity { get; set; } = 2.625f;
     public int WidthPixels { get; set; } = 1080;
     public int HeightPixels { get; set; } = 1920;
-    public float Xdpi { get; set; } = 420f;
 }
 public class AndroidException : Java.Lang.Exception
 {
-    public AndroidException() { }
     public AndroidException(string message) : base(message) { }
 }
 public class AndroidRuntimeException : Java.Lang.RuntimeException
 {
-    public AndroidRuntimeException() { }
     public AndroidRuntimeException(string message) : base(message) { }
 }
 public abstract class Property : Java.Lang.Object
@@ -194,6 +149,5 @@ public abstract class Property : Java.Lang.Object
     }
     public string Name { get; }
     public Type PropertyType { get; }
-    public abstract Java.Lang.Object Get(Java.Lang.Object @object);
     public virtual void Set(Java.Lang.Object @object, Java.Lang.Object value) { }
 }

@@ -130,10 +130,6 @@ public static class AndroidHost
             Monitor.PulseAll(_lock);
         }
     }
-    public static void RemoveCallbacks(Action action)
-    {
-        lock (_lock) { _queue.RemoveAll(w => w.Action == action); }
-    }
     public static void RunOnMainThread(Action action)
     {
         if (IsMainThread) { action(); }

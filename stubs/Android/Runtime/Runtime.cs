@@ -10,9 +10,6 @@ public interface IJavaObject : IDisposable
 public enum JniHandleOwnership
 {
     DoNotTransfer = 0,
-    TransferLocalRef = 1,
-    TransferGlobalRef = 2,
-    DoNotRegister = 16,
 }
 public static class Extensions
 {
@@ -33,7 +30,6 @@ public static class Extensions
 [AttributeUsage(AttributeTargets.All)]
 public sealed class PreserveAttribute : Attribute
 {
-    public bool Conditional;
 }
 [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
 public sealed class GeneratedEnumAttribute : Attribute { }

@@ -21,9 +21,7 @@ public abstract class MetricAffectingSpan : CharacterStyle
 }
 public enum SpanAlign
 {
-    Bottom = 0,
     Baseline = 1,
-    Center = 2,
 }
 public abstract class ReplacementSpan : MetricAffectingSpan
 {
@@ -39,7 +37,6 @@ public abstract class DynamicDrawableSpan : ReplacementSpan
 public class ImageSpan : DynamicDrawableSpan
 {
     private readonly Drawable _drawable;
-    public ImageSpan(Drawable drawable) : this(drawable, SpanAlign.Bottom) { }
     public ImageSpan(Drawable drawable, SpanAlign verticalAlignment)
         : base(verticalAlignment)
     {

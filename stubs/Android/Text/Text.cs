@@ -33,26 +33,17 @@ public interface ISpanned : ICharSequence
 }
 public interface ISpannable : ISpanned
 {
-    void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags);
 }
 public interface IEditable : ISpannable
 {
-    IEditable Append(ICharSequence text);
-    IEditable Insert(int where, ICharSequence text);
-    IEditable Replace(int st, int en, ICharSequence text);
-    IEditable Delete(int st, int en);
-    void Clear();
-    void SetFilters(IInputFilter[] filters);
 }
 public class SpannableStringBuilder : Java.Lang.Object, IEditable
 {
     private readonly System.Text.StringBuilder _text = new System.Text.StringBuilder();
     private readonly List<SpanRecord> _spans = new List<SpanRecord>();
-    private IInputFilter[] _filters = new IInputFilter[0];
     public SpannableStringBuilder() { }
     public SpannableStringBuilder(string text) => _text.Append(text);
     public SpannableStringBuilder(ICharSequence text) => AppendInternal(text);
-    public char CharAt(int index) => _text[index];
     public int Length() => _text.Length;
     public ICharSequence SubSequenceFormatted(int start, int end) => new SpannableStringBuilder(_text.ToString(start, end - start));
     public override string ToString() => _text.ToString();
@@ -63,46 +54,11 @@ public class SpannableStringBuilder : Java.Lang.Object, IEditable
         _text.Append(text);
         return this;
     }
-    public SpannableStringBuilder Append(char text)
-    {
-        _text.Append(text);
-        return this;
-    }
     public SpannableStringBuilder Append(ICharSequence text)
     {
         AppendInternal(text);
         return this;
     }
-    public SpannableStringBuilder Append(ICharSequence text, Java.Lang.Object what, SpanTypes flags)
-    {
-        var start = _text.Length;
-        AppendInternal(text);
-        SetSpan(what, start, _text.Length, flags);
-        return this;
-    }
-    IEditable IEditable.Append(ICharSequence text) => Append(text);
-    public IEditable Insert(int where, ICharSequence text)
-    {
-        _text.Insert(where, text?.ToString());
-        return this;
-    }
-    public IEditable Replace(int st, int en, ICharSequence text)
-    {
-        _text.Remove(st, en - st);
-        _text.Insert(st, text?.ToString());
-        return this;
-    }
-    public IEditable Delete(int st, int en)
-    {
-        _text.Remove(st, en - st);
-        return this;
-    }
-    public void Clear()
-    {
-        _text.Clear();
-        _spans.Clear();
-    }
-    public void SetFilters(IInputFilter[] filters) => _filters = filters ?? new IInputFilter[0];
     public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags)
     {
         _spans.RemoveAll(s => ReferenceEquals(s.What, what));

@@ -8,15 +8,12 @@ namespace Android.Views.Accessibility;
 [Flags]
 public enum Action
 {
-    Focus = 1,
     Click = 16,
-    LongClick = 32,
     AccessibilityFocus = 64,
 }
 [Flags]
 public enum EventTypes
 {
-    ViewClicked = 1,
     ViewFocused = 8,
     WindowStateChanged = 32,
     Announcement = 16384,
@@ -27,14 +24,10 @@ public sealed class AccessibilityEvent : Java.Lang.Object
     private AccessibilityEvent() { }
     public EventTypes EventType { get; set; }
     public IList<ICharSequence> Text { get; } = new List<ICharSequence>();
-    public string ClassName { get; set; }
-    public string PackageName { get; set; }
     public string ContentDescription { get; set; }
     public bool Enabled { get; set; } = true;
     public bool Checked { get; set; }
     public static AccessibilityEvent Obtain() => new AccessibilityEvent();
-    public static AccessibilityEvent Obtain(EventTypes eventType) => new AccessibilityEvent { EventType = eventType };
-    public void Recycle() { }
 }
 public sealed class AccessibilityManager : Java.Lang.Object
 {
@@ -48,7 +41,6 @@ public sealed class AccessibilityManager : Java.Lang.Object
 public class AccessibilityNodeInfo : Java.Lang.Object
 {
     private readonly List<AccessibilityAction> _actions = new List<AccessibilityAction>();
-    private AccessibilityNodeInfo() { }
     public View Source { get; private set; }
     public string ClassName { get; set; }
     public string ContentDescription { get; set; }
@@ -64,19 +56,11 @@ public class AccessibilityNodeInfo : Java.Lang.Object
     public bool VisibleToUser { get; set; }
     public Action Actions { get; private set; }
     public IList<AccessibilityAction> ActionList => _actions;
-    public static AccessibilityNodeInfo Obtain() => new AccessibilityNodeInfo();
-    public static AccessibilityNodeInfo Obtain(View source) => new AccessibilityNodeInfo { Source = source };
     public void AddAction(Action action)
     {
         Actions |= action;
         _actions.Add(new AccessibilityAction((int)action, null));
     }
-    public void AddAction(AccessibilityAction action)
-    {
-        Actions |= (Action)action.Id;
-        _actions.Add(action);
-    }
-    public void Recycle() { }
     public sealed class AccessibilityAction : Java.Lang.Object
     {
         public AccessibilityAction(int actionId, ICharSequence label)

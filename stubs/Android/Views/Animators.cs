@@ -15,15 +15,12 @@ using Android.Views.Animations;
 namespace Android.Animation;
 public interface ITimeInterpolator : IJavaObject
 {
-    float GetInterpolation(float input);
 }
 public interface ITypeEvaluator : IJavaObject
 {
-    Java.Lang.Object Evaluate(float fraction, Java.Lang.Object startValue, Java.Lang.Object endValue);
 }
 public class ArgbEvaluator : Java.Lang.Object, ITypeEvaluator
 {
-    public Java.Lang.Object Evaluate(float fraction, Java.Lang.Object startValue, Java.Lang.Object endValue) => fraction >= 1f ? endValue : startValue;
 }
 public abstract class Animator : Java.Lang.Object
 {
@@ -32,22 +29,9 @@ public abstract class Animator : Java.Lang.Object
     protected Animator() { }
     protected Animator(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public virtual long Duration { get; set; } = 300;
-    public virtual long StartDelay { get; set; }
-    public virtual bool IsRunning => _running;
-    public virtual bool IsStarted => _running;
-    public ITimeInterpolator Interpolator { get; private set; }
     public event EventHandler AnimationStart;
     public event EventHandler AnimationEnd;
-    public event EventHandler AnimationCancel;
-    public event EventHandler AnimationRepeat;
     public void AddListener(IAnimatorListener listener) => _listeners.Add(listener);
-    public void RemoveListener(IAnimatorListener listener) => _listeners.Remove(listener);
-    public virtual Animator SetDuration(long duration)
-    {
-        Duration = duration;
-        return this;
-    }
-    public virtual void SetInterpolator(ITimeInterpolator value) => Interpolator = value;
     public virtual void Start()
     {
         _running = true;
@@ -59,17 +43,6 @@ public abstract class Animator : Java.Lang.Object
             Finish();
         });
     }
-    public virtual void End()
-    {
-        if (_running) { Finish(); }
-    }
-    public virtual void Cancel()
-    {
-        if (!_running) { return; }
-        foreach (var listener in _listeners.ToList()) { listener.OnAnimationCancel(this); }
-        AnimationCancel?.Invoke(this, EventArgs.Empty);
-        Finish();
-    }
     internal virtual void ApplyEnd() { }
     private void Finish()
     {
@@ -80,9 +53,7 @@ public abstract class Animator : Java.Lang.Object
     }
     public interface IAnimatorListener : IJavaObject
     {
-        void OnAnimationCancel(Animator animation);
         void OnAnimationEnd(Animator animation);
-        void OnAnimationRepeat(Animator animation);
         void OnAnimationStart(Animator animation);
     }
 }
@@ -96,24 +67,6 @@ public class ValueAnimator : Animator
     public void SetEvaluator(ITypeEvaluator value) => Evaluator = value;
     public void SetFloatValues(params float[] values) => _values = values.Cast<object>().ToArray();
     public void SetIntValues(params int[] values) => _values = values.Cast<object>().ToArray();
-    public static ValueAnimator OfFloat(params float[] values)
-    {
-        var animator = new ValueAnimator();
-        animator.SetFloatValues(values);
-        return animator;
-    }
-    public static ValueAnimator OfInt(params int[] values)
-    {
-        var animator = new ValueAnimator();
-        animator.SetIntValues(values);
-        return animator;
-    }
-    public static ValueAnimator OfArgb(params int[] values) => OfInt(values);
-    public override Animator SetDuration(long duration)
-    {
-        Duration = duration;
-        return this;
-    }
     internal object LastValue => _values.Length > 0 ? _values[_values.Length - 1] : null;
     internal override void ApplyEnd()
     {
@@ -134,7 +87,6 @@ public sealed class ObjectAnimator : ValueAnimator
     private Property _property;
     private bool _argb;
     public Java.Lang.Object Target => _target;
-    public string PropertyName => _propertyName ?? _property?.Name;
     public static ObjectAnimator OfFloat(Java.Lang.Object target, string propertyName, params float[] values)
     {
         var animator = new ObjectAnimator { _target = target, _propertyName = propertyName };
@@ -145,12 +97,6 @@ public sealed class ObjectAnimator : ValueAnimator
     {
         var animator = new ObjectAnimator { _target = target, _property = property };
         animator.SetFloatValues(values);
-        return animator;
-    }
-    public static ObjectAnimator OfInt(Java.Lang.Object target, string propertyName, params int[] values)
-    {
-        var animator = new ObjectAnimator { _target = target, _propertyName = propertyName };
-        animator.SetIntValues(values);
         return animator;
     }
     public static ObjectAnimator OfArgb(Java.Lang.Object target, string propertyName, params int[] values)
@@ -197,35 +143,10 @@ public sealed class AnimatorSet : Animator
 {
     private readonly List<Animator> _children = new List<Animator>();
     public void PlayTogether(params Animator[] items) => _children.AddRange(items.Where(i => i != null));
-    public void PlayTogether(ICollection<Animator> items) => _children.AddRange(items.Where(i => i != null));
-    public Builder Play(Animator anim)
-    {
-        _children.Add(anim);
-        return new Builder(this);
-    }
-    public override Animator SetDuration(long duration)
-    {
-        Duration = duration;
-        foreach (var child in _children) { child.SetDuration(duration); }
-        return this;
-    }
     public override void Start()
     {
         foreach (var child in _children) { child.Start(); }
         base.Start();
-    }
-    public sealed class Builder : Java.Lang.Object
-    {
-        private readonly AnimatorSet _set;
-        internal Builder(AnimatorSet set) => _set = set;
-        public Builder With(Animator anim)
-        {
-            _set._children.Add(anim);
-            return this;
-        }
-        public Builder Before(Animator anim) => With(anim);
-        public Builder After(Animator anim) => With(anim);
-        public Builder After(long delay) => this;
     }
 }
 public enum LayoutTransitionType
@@ -243,10 +164,6 @@ public class LayoutTransition : Java.Lang.Object
     private readonly Dictionary<LayoutTransitionType, long> _delays = new Dictionary<LayoutTransitionType, long>();
     public void EnableTransitionType(LayoutTransitionType transitionType) => _enabled.Add(transitionType);
     public void DisableTransitionType(LayoutTransitionType transitionType) => _enabled.Remove(transitionType);
-    public void SetDuration(long duration)
-    {
-        foreach (LayoutTransitionType type in Enum.GetValues(typeof(LayoutTransitionType))) { _durations[type] = duration; }
-    }
     public void SetDuration(LayoutTransitionType transitionType, long duration) => _durations[transitionType] = duration;
     public void SetStartDelay(LayoutTransitionType transitionType, long delay) => _delays[transitionType] = delay;
 }

@@ -10,12 +10,10 @@ public enum HideSoftInputFlags
 {
     None = 0,
     ImplicitOnly = 1,
-    NotAlways = 2,
 }
 [Flags]
 public enum ShowFlags
 {
-    Implicit = 1,
     Forced = 2,
 }
 [Flags]
@@ -30,7 +28,6 @@ public enum ImeAction
 public sealed class InputMethodManager : Java.Lang.Object
 {
     public bool IsSoftInputShown { get; private set; }
-    public bool IsActive => true;
     public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)
     {
         var was = IsSoftInputShown;

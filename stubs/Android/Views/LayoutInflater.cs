@@ -380,7 +380,6 @@ public abstract class LayoutInflater : Java.Lang.Object
     }
     public interface IFactory : IJavaObject
     {
-        View OnCreateView(string name, Context context, IAttributeSet attrs);
     }
     public interface IFactory2 : IFactory
     {

@@ -12,7 +12,6 @@ public interface IMenu : IJavaObject
 {
     bool HasVisibleItems { get; }
     IMenuItem Add(int groupId, int itemId, int order, string title);
-    void Clear();
     IMenuItem FindItem(int id);
     IMenuItem GetItem(int index);
     int Size();
@@ -21,7 +20,6 @@ public interface IMenuItem : IJavaObject
 {
     int ItemId { get; }
     string TitleFormattedString { get; }
-    Java.Lang.ICharSequence TitleFormatted { get; }
     Drawable Icon { get; }
     bool IsVisible { get; }
     bool IsEnabled { get; }
@@ -49,7 +47,6 @@ public class Menu : Java.Lang.Object, IMenu
         _items.Add(item);
         return item;
     }
-    public void Clear() => _items.Clear();
     public IMenuItem FindItem(int id) => _items.FirstOrDefault(i => i.ItemId == id);
     public IMenuItem GetItem(int index) => _items[index];
     public int Size() => _items.Count;
@@ -65,7 +62,6 @@ public class MenuItem : Java.Lang.Object, IMenuItem
     public int ItemId { get; }
     public string Title { get; set; }
     public string TitleFormattedString => Title;
-    public Java.Lang.ICharSequence TitleFormatted => Title == null ? null : new Java.Lang.String(Title);
     public Drawable Icon { get; private set; }
     public bool IsVisible { get; private set; } = true;
     public bool IsEnabled { get; private set; } = true;
@@ -119,17 +115,6 @@ public class MenuInflater : Java.Lang.Object
             if (icon != null) { item.SetIcon(LayoutInflater.DrawableFromAttribute(_context, icon)); }
             item.SetVisible(Attr(element, "visible") != "false");
             item.SetEnabled(Attr(element, "enabled") != "false");
-        }
-    }
-    private Resources.Theme SafeTheme()
-    {
-        try
-        {
-            return _context?.Theme;
-        }
-        catch (Exception)
-        {
-            return null;
         }
     }
 }

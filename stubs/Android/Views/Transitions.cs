@@ -31,18 +31,12 @@ public abstract class Transition : Java.Lang.Object
     }
     protected Transition(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public long Duration { get; set; } = -1;
-    public long StartDelay { get; set; }
     public ITimeInterpolator Interpolator { get; private set; }
     public string Name => GetType().Name;
     public IList<View> Targets => _targets.ToList();
     public virtual Transition AddListener(ITransitionListener listener)
     {
         _listeners.Add(listener);
-        return this;
-    }
-    public virtual Transition RemoveListener(ITransitionListener listener)
-    {
-        _listeners.Remove(listener);
         return this;
     }
     public virtual Transition AddTarget(View target)
@@ -55,24 +49,10 @@ public abstract class Transition : Java.Lang.Object
         _targetIds.Add(targetId);
         return this;
     }
-    public virtual Transition AddTarget(string targetName) => this;
-    public virtual Transition AddTarget(Type targetType) => this;
     public virtual Transition ExcludeTarget(int targetId, bool exclude)
     {
         if (exclude) { _excludedIds.Add(targetId); }
         else { _excludedIds.Remove(targetId); }
-        return this;
-    }
-    public virtual Transition ExcludeTarget(View target, bool exclude) => this;
-    public virtual Transition ExcludeTarget(Type type, bool exclude) => this;
-    public virtual Transition SetDuration(long duration)
-    {
-        Duration = duration;
-        return this;
-    }
-    public virtual Transition SetStartDelay(long startDelay)
-    {
-        StartDelay = startDelay;
         return this;
     }
     public virtual Transition SetInterpolator(ITimeInterpolator interpolator)
@@ -81,7 +61,6 @@ public abstract class Transition : Java.Lang.Object
         return this;
     }
     public abstract void CaptureStartValues(TransitionValues transitionValues);
-    public abstract void CaptureEndValues(TransitionValues transitionValues);
     internal virtual void RunAtOnce()
     {
         foreach (var listener in _listeners.ToList()) { listener.OnTransitionStart(this); }
@@ -92,10 +71,7 @@ public abstract class Transition : Java.Lang.Object
     }
     public interface ITransitionListener : IJavaObject
     {
-        void OnTransitionCancel(Transition transition);
         void OnTransitionEnd(Transition transition);
-        void OnTransitionPause(Transition transition);
-        void OnTransitionResume(Transition transition);
         void OnTransitionStart(Transition transition);
     }
 }
@@ -115,30 +91,21 @@ public abstract class Visibility : Transition
     {
         if (transitionValues?.View != null) { transitionValues.Values["android:visibility:visibility"] = (int)transitionValues.View.Visibility; }
     }
-    public override void CaptureEndValues(TransitionValues transitionValues) => CaptureStartValues(transitionValues);
     public virtual Animator OnAppear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
     public virtual Animator OnDisappear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
 }
 public class Fade : Visibility
 {
-    public const int In = 1;
-    public const int Out = 2;
-    public Fade() { }
-    public Fade(int fadingMode) { }
     public Fade(Context context, IAttributeSet attrs) : base(context, attrs) { }
 }
 public class Slide : Visibility
 {
-    public Slide() { }
-    public Slide(GravityFlags slideEdge) { }
     public Slide(Context context, IAttributeSet attrs) : base(context, attrs) { }
 }
 public class ChangeBounds : Transition
 {
-    public ChangeBounds() { }
     public ChangeBounds(Context context, IAttributeSet attrs) : base(context, attrs) { }
     public override void CaptureStartValues(TransitionValues transitionValues) { }
-    public override void CaptureEndValues(TransitionValues transitionValues) { }
 }
 public enum TransitionOrdering
 {
@@ -166,14 +133,7 @@ public class TransitionSet : Transition
         base.AddListener(listener);
         return this;
     }
-    public override Transition SetDuration(long duration)
-    {
-        base.SetDuration(duration);
-        foreach (var child in _transitions) { child.SetDuration(duration); }
-        return this;
-    }
     public override void CaptureStartValues(TransitionValues transitionValues) { }
-    public override void CaptureEndValues(TransitionValues transitionValues) { }
     internal override void RunAtOnce()
     {
         foreach (var child in _transitions) { child.RunAtOnce(); }

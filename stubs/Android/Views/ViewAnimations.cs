@@ -16,24 +16,20 @@ namespace Android.Views.Animations;
 public interface IInterpolator : Android.Animation.ITimeInterpolator { }
 public abstract class BaseInterpolator : Java.Lang.Object, IInterpolator
 {
-    public virtual float GetInterpolation(float input) => input;
 }
 public class OvershootInterpolator : BaseInterpolator
 {
-    public OvershootInterpolator() { }
     public OvershootInterpolator(float tension) => Tension = tension;
     public float Tension { get; } = 2f;
 }
 public class AnticipateOvershootInterpolator : BaseInterpolator
 {
-    public AnticipateOvershootInterpolator() { }
     public AnticipateOvershootInterpolator(float tension) => Tension = tension;
     public float Tension { get; } = 2f;
 }
 public class Transformation : Java.Lang.Object
 {
     public float Alpha { get; set; } = 1f;
-    public void Clear() => Alpha = 1f;
 }
 public abstract class Animation : Java.Lang.Object
 {
@@ -42,25 +38,14 @@ public abstract class Animation : Java.Lang.Object
     protected Animation(Context context, IAttributeSet attrs) { }
     protected Animation(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public virtual long Duration { get; set; }
-    public RepeatMode RepeatMode { get; set; }
-    public IInterpolator Interpolator { get; set; }
     public bool HasStarted { get; private set; }
     public bool HasEnded { get; private set; }
     public bool IsInitialized { get; private set; }
     public event EventHandler<AnimationStartEventArgs> AnimationStart;
     public event EventHandler<AnimationEndEventArgs> AnimationEnd;
-    public void SetInterpolator(IInterpolator i) => Interpolator = i;
-    public void SetInterpolator(Context context, int resID) { }
     public virtual void Initialize(int width, int height, int parentWidth, int parentHeight) => IsInitialized = true;
     protected virtual void ApplyTransformation(float interpolatedTime, Transformation t) { }
     public virtual bool WillChangeBounds() => true;
-    public void Start() => HasStarted = false;
-    public void Cancel() => HasEnded = true;
-    public void Reset()
-    {
-        HasStarted = false;
-        HasEnded = false;
-    }
     internal void RunAtOnce(View view)
     {
         HasStarted = true;
@@ -80,7 +65,6 @@ public abstract class Animation : Java.Lang.Object
     public interface IAnimationListener : IJavaObject
     {
         void OnAnimationEnd(Animation animation);
-        void OnAnimationRepeat(Animation animation);
         void OnAnimationStart(Animation animation);
     }
     public class AnimationStartEventArgs : EventArgs
@@ -94,22 +78,14 @@ public abstract class Animation : Java.Lang.Object
         public Animation Animation { get; }
     }
 }
-public enum RepeatMode
-{
-    Restart = 1,
-    Reverse = 2,
-}
 public class AlphaAnimation : Animation
 {
-    public AlphaAnimation(float fromAlpha, float toAlpha) => ToAlpha = toAlpha;
     internal AlphaAnimation() { }
-    public float ToAlpha { get; }
 }
 public class AnimationSet : Animation
 {
     private readonly List<Animation> _animations = new List<Animation>();
     public AnimationSet(bool shareInterpolator) { }
-    public IList<Animation> Animations => _animations;
     public void AddAnimation(Animation a) => _animations.Add(a);
     public override long Duration
     {

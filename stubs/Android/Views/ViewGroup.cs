@@ -86,7 +86,6 @@ public abstract class ViewGroup : View, IViewParent
     public virtual void OnViewAdded(View child) { }
     public virtual void OnViewRemoved(View child) { }
     public virtual bool ShouldDelayChildPressedState() => true;
-    public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
     public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new MarginLayoutParams(Context, attrs);
     protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => p;
     protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
@@ -203,7 +202,6 @@ public abstract class ViewGroup : View, IViewParent
                 BottomMargin = margins.BottomMargin;
             }
         }
-        public MarginLayoutParams(MarginLayoutParams source) : this((LayoutParams)source) { }
         public MarginLayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
         protected MarginLayoutParams(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public int LeftMargin { get; set; }

@@ -26,17 +26,11 @@ public enum GravityFlags
     Fill = 119,
     Start = 8388611,
     End = 8388613,
-    ClipHorizontal = 8,
-    ClipVertical = 128,
-    RelativeLayoutDirection = 8388608,
 }
 [Flags]
 public enum SoftInput
 {
-    StateHidden = 2,
     StateVisible = 4,
-    AdjustResize = 16,
-    AdjustPan = 32,
 }
 public sealed class ViewTreeObserver : Java.Lang.Object
 {
@@ -44,11 +38,6 @@ public sealed class ViewTreeObserver : Java.Lang.Object
     private EventHandler _globalLayoutEvent;
     public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) => _globalLayout.Add(listener);
     public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener victim) => _globalLayout.Remove(victim);
-    public event EventHandler GlobalLayout
-    {
-        add => _globalLayoutEvent += value;
-        remove => _globalLayoutEvent -= value;
-    }
     public void DispatchOnGlobalLayout()
     {
         foreach (var listener in _globalLayout.ToList()) { listener.OnGlobalLayout(); }
@@ -70,19 +59,15 @@ public abstract class Window : Java.Lang.Object
     protected Window(Context context) => Context = context;
     public Context Context { get; }
     public abstract View DecorView { get; }
-    public abstract View CurrentFocus { get; }
     public SoftInput SoftInputMode { get; private set; }
     public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
     public abstract void SetContentView(View view);
     public abstract void SetContentView(View view, ViewGroup.LayoutParams @params);
     public abstract void SetContentView(int layoutResID);
-    public abstract void AddContentView(View view, ViewGroup.LayoutParams @params);
     public View FindViewById(int id) => DecorView.FindViewById(id);
     public T FindViewById<T>(int id)
         where T : View => DecorView.FindViewById<T>(id);
     public abstract LayoutInflater LayoutInflater { get; }
-    public Transitions.Transition EnterTransition { get; set; }
-    public Transitions.Transition ExitTransition { get; set; }
 }
 internal sealed class PhoneWindow : Window
 {
@@ -97,7 +82,6 @@ internal sealed class PhoneWindow : Window
         _decor.AddView(_content, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
     }
     public override View DecorView => _decor;
-    public override View CurrentFocus => _decor.FindFocus();
     public override LayoutInflater LayoutInflater
     {
         get
@@ -121,7 +105,6 @@ internal sealed class PhoneWindow : Window
         _content.RemoveAllViews();
         LayoutInflater.Inflate(layoutResID, _content, true);
     }
-    public override void AddContentView(View view, ViewGroup.LayoutParams @params) => _content.AddView(view, @params);
     public bool IsAttached => _decor.IsAttachedToWindow;
     public void Attach(int width, int height)
     {
@@ -139,11 +122,6 @@ public class ContextThemeWrapper : ContextWrapper
         : base(@base)
     {
         _themeResource = themeResId;
-    }
-    public ContextThemeWrapper(Context @base, Resources.Theme theme)
-        : base(@base)
-    {
-        _theme = theme;
     }
     protected ContextThemeWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public override Resources.Theme Theme
@@ -183,12 +161,6 @@ public enum MotionEventActions
 {
     Down = 0,
     Up = 1,
-    Move = 2,
-    Cancel = 3,
-    Outside = 4,
-    PointerDown = 5,
-    PointerUp = 6,
-    Mask = 255,
 }
 public sealed class MotionEvent : InputEvent
 {
@@ -209,14 +181,10 @@ public sealed class MotionEvent : InputEvent
     public float RawY { get; }
     public long DownTime { get; }
     public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y, downTime, eventTime);
-    public static MotionEvent Obtain(MotionEvent other) => new MotionEvent(other.Action, other.X, other.Y, other.DownTime, other.EventTime);
-    public void Recycle() { }
 }
 public enum KeyEventActions
 {
-    Down = 0,
     Up = 1,
-    Multiple = 2,
 }
 public class KeyEvent : InputEvent
 {
@@ -228,7 +196,6 @@ public class GestureDetector : Java.Lang.Object
     private readonly IOnGestureListener _listener;
     private EventHandler<DoubleTapEventArgs> _doubleTap;
     public GestureDetector(Context context, IOnGestureListener listener) => _listener = listener;
-    public GestureDetector(IOnGestureListener listener) => _listener = listener;
     public event EventHandler<DoubleTapEventArgs> DoubleTap
     {
         add => _doubleTap += value;
@@ -237,18 +204,9 @@ public class GestureDetector : Java.Lang.Object
     public virtual bool OnTouchEvent(MotionEvent ev) => false;
     public interface IOnGestureListener : IJavaObject
     {
-        bool OnDown(MotionEvent e);
-        bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
-        void OnLongPress(MotionEvent e);
-        bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY);
-        void OnShowPress(MotionEvent e);
-        bool OnSingleTapUp(MotionEvent e);
     }
     public interface IOnDoubleTapListener : IJavaObject
     {
-        bool OnDoubleTap(MotionEvent e);
-        bool OnDoubleTapEvent(MotionEvent e);
-        bool OnSingleTapConfirmed(MotionEvent e);
     }
     public class DoubleTapEventArgs : EventArgs
     {
@@ -263,13 +221,8 @@ public class GestureDetector : Java.Lang.Object
     public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
     {
         public virtual bool OnDown(MotionEvent e) => false;
-        public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
         public virtual void OnLongPress(MotionEvent e) { }
-        public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) => false;
-        public virtual void OnShowPress(MotionEvent e) { }
-        public virtual bool OnSingleTapUp(MotionEvent e) => false;
         public virtual bool OnDoubleTap(MotionEvent e) => false;
-        public virtual bool OnDoubleTapEvent(MotionEvent e) => false;
         public virtual bool OnSingleTapConfirmed(MotionEvent e) => false;
     }
 }

@@ -17,11 +17,7 @@ public interface IValueCallback : IJavaObject
 public interface IWebResourceRequest : IJavaObject
 {
     Android.Net.Uri Url { get; }
-    bool IsForMainFrame { get; }
-    bool HasGesture { get; }
-    bool IsRedirect { get; }
     string Method { get; }
-    IDictionary<string, string> RequestHeaders { get; }
 }
 internal sealed class WebResourceRequest : Java.Lang.Object, IWebResourceRequest
 {
@@ -31,66 +27,31 @@ internal sealed class WebResourceRequest : Java.Lang.Object, IWebResourceRequest
         HasGesture = hasGesture;
     }
     public Android.Net.Uri Url { get; }
-    public bool IsForMainFrame => true;
     public bool HasGesture { get; }
-    public bool IsRedirect => false;
     public string Method => "GET";
-    public IDictionary<string, string> RequestHeaders { get; } = new Dictionary<string, string>();
 }
 public enum ClientError
 {
-    Unknown = -1,
-    HostLookup = -2,
-    Connect = -6,
-    Timeout = -8,
-    BadUrl = -12,
 }
 public enum MixedContentHandling
 {
     AlwaysAllow = 0,
-    NeverAllow = 1,
-    CompatibilityMode = 2,
 }
 public abstract class ClientCertRequest : Java.Lang.Object
 {
-    public abstract string Host { get; }
-    public abstract void Cancel();
 }
 public abstract class WebResourceError : Java.Lang.Object
 {
-    public abstract ClientError ErrorCode { get; }
 }
 public class WebResourceResponse : Java.Lang.Object
 {
-    public WebResourceResponse(string mimeType, string encoding, System.IO.Stream data)
-    {
-        MimeType = mimeType;
-        Encoding = encoding;
-        Data = data;
-    }
-    public WebResourceResponse(string mimeType, string encoding, int statusCode, string reasonPhrase, IDictionary<string, string> responseHeaders, System.IO.Stream data)
-        : this(mimeType, encoding, data)
-    {
-        StatusCode = statusCode;
-        ReasonPhrase = reasonPhrase;
-        ResponseHeaders = responseHeaders;
-    }
-    public string MimeType { get; set; }
-    public string Encoding { get; set; }
     public System.IO.Stream Data { get; set; }
-    public int StatusCode { get; private set; } = 200;
-    public string ReasonPhrase { get; private set; } = "OK";
-    public IDictionary<string, string> ResponseHeaders { get; set; }
 }
 public class HttpAuthHandler : Handler
 {
-    public virtual void Cancel() { }
-    public virtual void Proceed(string username, string password) { }
 }
 public class SslErrorHandler : Handler
 {
-    public virtual void Cancel() { }
-    public virtual void Proceed() { }
 }
 public class WebSettings : Java.Lang.Object
 {
@@ -166,14 +127,10 @@ public class WebView : AbsoluteLayout
     public string Title { get; private set; }
     public int Progress { get; private set; }
     public WebSettings Settings => _settings;
-    public WebViewClient WebViewClient => _client;
-    public WebChromeClient WebChromeClient => _chromeClient;
     public bool IsDestroyed { get; private set; }
-    public IReadOnlyList<string> History => _history;
     public void SetWebViewClient(WebViewClient client) => _client = client ?? new WebViewClient();
     public void SetWebChromeClient(WebChromeClient client) => _chromeClient = client;
     public void LoadUrl(string url) => Navigate(url, false, null);
-    public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => LoadUrl(url);
     public bool CanGoBack() => _index > 0;
     public bool CanGoForward() => _index >= 0 && _index < _history.Count - 1;
     public void GoBack()

@@ -11,20 +11,13 @@ namespace Android.Widget;
 public interface IAdapter : IJavaObject
 {
     int Count { get; }
-    bool HasStableIds { get; }
-    bool IsEmpty { get; }
-    int ViewTypeCount { get; }
-    Java.Lang.Object GetItem(int position);
     long GetItemId(int position);
-    int GetItemViewType(int position);
     View GetView(int position, View convertView, ViewGroup parent);
     void RegisterDataSetObserver(DataSetObserver observer);
     void UnregisterDataSetObserver(DataSetObserver observer);
 }
 public interface IListAdapter : IAdapter
 {
-    bool AreAllItemsEnabled();
-    bool IsEnabled(int position);
 }
 public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
 {
@@ -32,12 +25,7 @@ public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
     protected BaseAdapter() { }
     protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public abstract int Count { get; }
-    public virtual bool HasStableIds => false;
-    public virtual bool IsEmpty => Count == 0;
-    public virtual int ViewTypeCount => 1;
-    public abstract Java.Lang.Object GetItem(int position);
     public abstract long GetItemId(int position);
-    public virtual int GetItemViewType(int position) => 0;
     public abstract View GetView(int position, View convertView, ViewGroup parent);
     public virtual bool AreAllItemsEnabled() => true;
     public virtual bool IsEnabled(int position) => true;
@@ -62,21 +50,13 @@ public abstract class BaseAdapter<T> : BaseAdapter
 {
     protected BaseAdapter() { }
     protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-    public abstract T this[int position] { get; }
-    public override Java.Lang.Object GetItem(int position)
-    {
-        var item = this[position];
-        return item as Java.Lang.Object ?? (item == null ? null : new Java.Lang.String(item.ToString()));
-    }
 }
 public class ArrayAdapter<T> : BaseAdapter<T>
 {
     private readonly List<T> _items;
     private readonly int _resource;
     private readonly int _textViewId;
-    public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, 0, new List<T>()) { }
     public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) : this(context, textViewResourceId, 0, objects) { }
-    public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, 0, objects) { }
     public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects)
     {
         Context = context;
@@ -86,24 +66,7 @@ public class ArrayAdapter<T> : BaseAdapter<T>
     }
     public Context Context { get; }
     public override int Count => _items.Count;
-    public override T this[int position] => _items[position];
     public override long GetItemId(int position) => position;
-    public int GetPosition(T item) => _items.IndexOf(item);
-    public void Add(T item)
-    {
-        _items.Add(item);
-        NotifyDataSetChanged();
-    }
-    public void Clear()
-    {
-        _items.Clear();
-        NotifyDataSetChanged();
-    }
-    public void Remove(T item)
-    {
-        _items.Remove(item);
-        NotifyDataSetChanged();
-    }
     public override View GetView(int position, View convertView, ViewGroup parent)
     {
         var view = convertView ?? CreateItemView(parent);
@@ -130,7 +93,6 @@ public enum ChoiceMode
     None = 0,
     Single = 1,
     Multiple = 2,
-    MultipleModal = 3,
 }
 public abstract class AdapterView : ViewGroup
 {
@@ -140,7 +102,6 @@ public abstract class AdapterView : ViewGroup
     private EventHandler<ItemLongClickEventArgs> _itemLongClick;
     protected AdapterView(Context context) : base(context) { }
     protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     protected abstract IAdapter RawAdapter { get; set; }
     public int Count => RawAdapter?.Count ?? 0;
@@ -227,7 +188,6 @@ public abstract class AdapterView<T> : AdapterView
 {
     protected AdapterView(Context context) : base(context) { }
     protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public abstract T Adapter { get; set; }
     protected override IAdapter RawAdapter
@@ -258,7 +218,6 @@ public abstract class AbsListView : AdapterView<IListAdapter>
             ChoiceMode = choice == "singleChoice" ? ChoiceMode.Single : choice == "multipleChoice" ? ChoiceMode.Multiple : ChoiceMode.None;
         }
     }
-    protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
     protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer)
         : base(javaReference, transfer)
     {
@@ -355,16 +314,10 @@ public abstract class AbsListView : AdapterView<IListAdapter>
         public override void OnChanged() => _list.RebuildItems();
         public override void OnInvalidated() => _list.RebuildItems();
     }
-    public new class LayoutParams : ViewGroup.LayoutParams
-    {
-        public LayoutParams(int width, int height) : base(width, height) { }
-        public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
-    }
 }
 public class ListView : AbsListView
 {
     public ListView(Context context) : base(context) { }
     public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 }

@@ -20,7 +20,6 @@ public class TextView : View
     private ICharSequence _text = new Java.Lang.String(string.Empty);
     private ICharSequence _hint;
     private ColorStateList _textColors = ColorStateList.ValueOf(Color.Black);
-    private ColorStateList _hintTextColors;
     private IInputFilter[] _filters = new IInputFilter[0];
     private readonly Drawable[] _compoundDrawables = new Drawable[4];
     private int _selectionStart;
@@ -55,15 +54,11 @@ public class TextView : View
         set => _hint = value;
     }
     public ColorStateList TextColors => _textColors;
-    public float TextSize { get; set; } = 14f * 2.625f;
     public Typeface Typeface { get; set; } = Typeface.Default;
     public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
     public InputTypes InputType { get; set; }
     public ImeAction ImeOptions { get; set; }
     public ITransformationMethod TransformationMethod { get; set; }
-    public int MaxLines { get; private set; } = int.MaxValue;
-    public PaintFlags PaintFlags { get; set; }
-    public TextPaint Paint { get; } = new TextPaint();
     public bool IsAllCaps { get; private set; }
     public int SelectionEnd => Math.Min(_selectionEnd, Length());
     public int Length() => _text?.Length() ?? 0;
@@ -88,20 +83,10 @@ public class TextView : View
         AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
     }
     public void SetText(char[] text, int start, int len) => Text = new string(text, start, len);
-    public void Append(string text) => Text = Text + text;
-    public void Append(ICharSequence text) => Text = Text + text;
     protected virtual void OnTextChanged(ICharSequence text, int start, int lengthBefore, int lengthAfter) { }
     public void SetTextColor(Color color) => _textColors = ColorStateList.ValueOf(color);
     public void SetTextColor(ColorStateList colors) => _textColors = colors ?? throw new Java.Lang.NullPointerException("colors");
-    public void SetHintTextColor(Color color) => _hintTextColors = ColorStateList.ValueOf(color);
-    public void SetHintTextColor(ColorStateList colors) => _hintTextColors = colors;
-    public void SetTextSize(ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
-    public void SetTextAppearance(int resId) { }
-    public void SetTextAppearance(Context context, int resId) => SetTextAppearance(resId);
     public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
-    public void SetTypeface(Typeface tf) => Typeface = tf;
-    public void SetSingleLine() => SetSingleLine(true);
-    public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
     public void SetFilters(IInputFilter[] filters) => _filters = filters ?? throw new IllegalArgumentException("filters");
     public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
     public event EventHandler<TextChangedEventArgs> TextChanged;
@@ -126,17 +111,12 @@ public class TextView : View
         _compoundDrawables[3] = bottom;
     }
     public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) => SetCompoundDrawables(left, top, right, bottom);
-    public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) =>
-        SetCompoundDrawables(DrawableOrNull(left), DrawableOrNull(top), DrawableOrNull(right), DrawableOrNull(bottom));
-    public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom) => SetCompoundDrawables(start, top, end, bottom);
-    public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom) => SetCompoundDrawablesWithIntrinsicBounds(start, top, end, bottom);
     public string Error { get; set; }
     internal override void InitializeAccessibilityNodeInfoInternal(AccessibilityNodeInfo info)
     {
         base.InitializeAccessibilityNodeInfoInternal(info);
         info.Text = Text;
     }
-    private Drawable DrawableOrNull(int id) => id == 0 ? null : Resources.GetDrawable(id);
     private ICharSequence ApplyFilters(ICharSequence text, ICharSequence old)
     {
         foreach (var filter in _filters)
@@ -179,8 +159,6 @@ public class TextView : View
     public enum BufferType
     {
         Normal = 0,
-        Spannable = 1,
-        Editable = 2,
     }
     internal void SetSelectionInternal(int start, int end)
     {
@@ -306,7 +284,6 @@ public abstract class CompoundButton : Button, ICheckable
         return handled;
     }
     public void SetButtonDrawable(Drawable drawable) => ButtonDrawable = drawable;
-    public void SetButtonDrawable(int resId) => ButtonDrawable = resId == 0 ? null : Resources.GetDrawable(resId);
     public event EventHandler<CheckedChangeEventArgs> CheckedChange
     {
         add => _checkedChange += value;
@@ -324,7 +301,6 @@ public abstract class CompoundButton : Button, ICheckable
     }
     public class CheckedChangeEventArgs : EventArgs
     {
-        public CheckedChangeEventArgs(bool isChecked) => IsChecked = isChecked;
         public CheckedChangeEventArgs(CompoundButton buttonView, bool isChecked)
         {
             ButtonView = buttonView;
@@ -337,7 +313,6 @@ public abstract class CompoundButton : Button, ICheckable
 public interface ICheckable : IJavaObject
 {
     bool Checked { get; set; }
-    void Toggle();
 }
 public class CheckBox : CompoundButton
 {
@@ -345,17 +320,6 @@ public class CheckBox : CompoundButton
     public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
     public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-}
-public class RadioButton : CompoundButton
-{
-    public RadioButton(Context context) : base(context) { }
-    public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-    protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-    public override void Toggle()
-    {
-        if (!Checked) { base.Toggle(); }
-    }
 }
 public class ToggleButton : CompoundButton
 {
@@ -391,9 +355,7 @@ public class CheckedTextView : TextView, ICheckable
         }
     }
     public Drawable CheckMarkDrawable { get; private set; }
-    public void Toggle() => Checked = !Checked;
     public void SetCheckMarkDrawable(int resId) => CheckMarkDrawable = resId == 0 ? null : Resources.GetDrawable(resId);
-    public void SetCheckMarkDrawable(Drawable d) => CheckMarkDrawable = d;
     internal override void AddDrawableStates(List<int> states)
     {
         if (_checked) { states.Add(Android.Resource.Attribute.StateChecked); }

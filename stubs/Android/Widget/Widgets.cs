@@ -17,11 +17,6 @@ public enum Orientation
     Horizontal = 0,
     Vertical = 1,
 }
-public enum ToastLength
-{
-    Short = 0,
-    Long = 1,
-}
 public class ImageView : View
 {
     private Drawable _drawable;
@@ -59,7 +54,6 @@ public class ImageView : View
     }
     public void SetAlpha(int alpha) { }
     public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Resources, bm));
-    public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
 }
 public class ImageButton : ImageView
 {
@@ -129,11 +123,6 @@ public class LinearLayout : ViewGroup
     public new class LayoutParams : ViewGroup.MarginLayoutParams
     {
         public LayoutParams(int width, int height) : base(width, height) { }
-        public LayoutParams(int width, int height, float weight)
-            : base(width, height)
-        {
-            Weight = weight;
-        }
         public LayoutParams(ViewGroup.LayoutParams p)
             : base(p)
         {
@@ -174,7 +163,6 @@ public class TableRow : LinearLayout
 }
 public class RelativeLayout : ViewGroup
 {
-    public const int True = -1;
     public RelativeLayout(Context context) : base(context) { }
     public RelativeLayout(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
     public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
@@ -191,7 +179,6 @@ public class RelativeLayout : ViewGroup
     protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
     public new class LayoutParams : ViewGroup.MarginLayoutParams
     {
-        public LayoutParams(int width, int height) : base(width, height) { }
         public LayoutParams(ViewGroup.LayoutParams p) : base(p) { }
         public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
     }
@@ -210,11 +197,6 @@ public class FrameLayout : ViewGroup
     public new class LayoutParams : ViewGroup.MarginLayoutParams
     {
         public LayoutParams(int width, int height) : base(width, height) { }
-        public LayoutParams(int width, int height, GravityFlags gravity)
-            : base(width, height)
-        {
-            Gravity = gravity;
-        }
         public LayoutParams(ViewGroup.LayoutParams p)
             : base(p)
         {
@@ -232,32 +214,18 @@ public class FrameLayout : ViewGroup
 }
 public class ScrollView : FrameLayout
 {
-    public int ScrollX { get; set; }
-    public int ScrollY { get; set; }
     public ScrollView(Context context) : base(context) { }
     public ScrollView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
     public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-    public void ScrollTo(int x, int y)
-    {
-        ScrollX = x;
-        ScrollY = y;
-    }
 }
 public class HorizontalScrollView : FrameLayout
 {
-    public int ScrollX { get; set; }
-    public int ScrollY { get; set; }
     public HorizontalScrollView(Context context) : base(context) { }
     public HorizontalScrollView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
     public HorizontalScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
     public HorizontalScrollView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
     protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-    public void ScrollTo(int x, int y)
-    {
-        ScrollX = x;
-        ScrollY = y;
-    }
 }
 public class AbsoluteLayout : ViewGroup
 {
@@ -315,18 +283,12 @@ public abstract class AbsSeekBar : ProgressBar
     {
         Focusable = true;
     }
-    protected AbsSeekBar(Context context, IAttributeSet attrs, int defStyleAttr)
-        : base(context, attrs, defStyleAttr)
-    {
-        Focusable = true;
-    }
     protected AbsSeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 }
 public class SeekBar : AbsSeekBar
 {
     public SeekBar(Context context) : base(context) { }
     public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     protected SeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
     internal override void OnProgressRefresh(int progress, bool fromUser) => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, fromUser));
@@ -354,11 +316,6 @@ public class NumberPicker : LinearLayout
     }
     public NumberPicker(Context context, IAttributeSet attrs)
         : base(context, attrs)
-    {
-        Orientation = Orientation.Vertical;
-    }
-    public NumberPicker(Context context, IAttributeSet attrs, int defStyleAttr)
-        : base(context, attrs, defStyleAttr)
     {
         Orientation = Orientation.Vertical;
     }
@@ -605,25 +562,4 @@ public class SearchView : LinearLayout
         public bool Handled { get; set; }
         public string Query { get; }
     }
-}
-public class Toast : Java.Lang.Object
-{
-    private string _text;
-    public Toast(Context context) => Context = context;
-    public Context Context { get; }
-    public ToastLength Duration { get; set; }
-    public View View { get; set; }
-    public GravityFlags Gravity { get; private set; }
-    public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { _text = text, Duration = duration };
-    public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => MakeText(context, text?.ToString(), duration);
-    public static Toast MakeText(Context context, int resId, ToastLength duration) => MakeText(context, context.Resources.GetString(resId), duration);
-    public void SetText(string text) => _text = text;
-    public void SetText(int resId) => _text = Context.Resources.GetString(resId);
-    public void Show()
-    {
-        var text = _text;
-        if (text == null && View != null) { text = (View as TextView)?.Text ?? View.FindViewById<TextView>(Android.Resource.Id.Message)?.Text; }
-        lock (AndroidHost.Toasts) { AndroidHost.Toasts.Add(text ?? string.Empty); }
-    }
-    public void Cancel() { }
 }

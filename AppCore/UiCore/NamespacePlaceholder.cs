@@ -1,7 +1,0 @@
-namespace AppCore.UiCore
-{
-    /// <summary>Keeps the namespace, which the platform code imports, in existence; it holds no type yet.</summary>
-    internal static class NamespacePlaceholder
-    {
-    }
-}
