@@ -1,45 +1,10 @@
-// Stand-in for the Droid parts of MvvmCross 5's File, ResourceLoader and Location plugins: the app's files folder, its assets, the device's location.
+// Stand-in for the Droid part of MvvmCross 5's Location plugin: the device's location.
 using System;
-using System.IO;
 using Android.Content;
 using Android.Locations;
-using Android.OS;
 using MvvmCross.Droid.Platform;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Plugins;
-using MvvmCross.Plugins.Location;
-
-namespace MvvmCross.Plugins.File.Droid
-{
-    public class Plugin : IMvxPlugin
-    {
-        public void Load()
-        {
-            var context = Mvx.Resolve<IMvxAndroidGlobals>().ApplicationContext;
-            Mvx.RegisterSingleton<IMvxFileStore>(new MvxIoFileStore(context.FilesDir.AbsolutePath));
-        }
-    }
-}
-
-namespace MvvmCross.Plugins.ResourceLoader.Droid
-{
-    public class MvxAndroidResourceLoader : MvxResourceLoader
-    {
-        public override void GetResourceStream(string resourcePath, Action<Stream> streamAction)
-        {
-            var context = Mvx.Resolve<IMvxAndroidGlobals>().ApplicationContext;
-            using (var input = context.Assets.Open(resourcePath.TrimStart('/')))
-            {
-                streamAction(input);
-            }
-        }
-    }
-
-    public class Plugin : IMvxPlugin
-    {
-        public void Load() => Mvx.RegisterSingleton<IMvxResourceLoader>(new MvxAndroidResourceLoader());
-    }
-}
 
 namespace MvvmCross.Plugins.Location.Droid
 {
@@ -102,12 +67,6 @@ namespace MvvmCross.Plugins.Location.Droid
             public Listener(MvxAndroidLocationWatcher owner) => _owner = owner;
 
             public void OnLocationChanged(Location location) => _owner.SendLocation(ToGeoLocation(location));
-
-            public void OnProviderDisabled(string provider) => _owner.SendError(new MvxLocationError(MvxLocationErrorCode.ServiceUnavailable));
-
-            public void OnProviderEnabled(string provider) { }
-
-            public void OnStatusChanged(string provider, Availability status, Bundle extras) { }
         }
     }
 
