@@ -119,7 +119,6 @@ namespace Plugin.CurrentActivity
         public void OnActivityDestroyed(Activity activity) => Activity = Activity == activity ? null : Activity;
         public void OnActivityPaused(Activity activity) { }
         public void OnActivityResumed(Activity activity) => Activity = activity;
-        public void OnActivitySaveInstanceState(Activity activity, Bundle outState) { }
         public void OnActivityStarted(Activity activity) => Activity = activity;
         public void OnActivityStopped(Activity activity) { }
     }

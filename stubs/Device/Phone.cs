@@ -36,7 +36,6 @@ public sealed class Phone : IDisposable
     public TimeSpan Settle { get; set; } = TimeSpan.FromMilliseconds(600);
     public Application Application { get; private set; }
     public Activity TopActivity => _stack.Count == 0 ? null : _stack[^1].Activity;
-    public IReadOnlyList<Activity> Activities => _stack.Select(e => e.Activity).ToList();
     /// <summary>Errors the app threw since the start.</summary>
     public List<string> Errors { get; } = new();
 

@@ -11,8 +11,6 @@ namespace OloApiClient
         /// <summary>Token of the signed-in user, sent on calls that need one; null when signed out.</summary>
         string AuthToken { get; set; }
 
-        Uri BaseAddress { get; }
-
         Task<IList<Restaurant>> GetRestaurantsNearAsync(double latitude, double longitude, double radiusMiles = 50, int limit = 20);
         Task<Restaurant> GetRestaurantAsync(long restaurantId);
         Task<Menu> GetMenuAsync(long restaurantId);
@@ -62,7 +60,6 @@ namespace OloApiClient
         Task<Favorite> SaveFavoriteAsync(string orderId, string name);
         Task DeleteFavoriteAsync(long favoriteId);
         Task<Basket> CreateBasketFromFavoriteAsync(long favoriteId);
-        Task<IList<LoyaltyReward>> GetLoyaltyRewardsAsync();
         Task<IList<LoyaltyReward>> GetOffersAsync();
         Task<IList<Restaurant>> GetFavoriteLocationsAsync();
         Task AddFavoriteLocationAsync(long restaurantId);

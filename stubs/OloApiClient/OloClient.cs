@@ -28,8 +28,6 @@ namespace OloApiClient
 
         public string AuthToken { get; set; }
 
-        public Uri BaseAddress => _http.BaseAddress;
-
         public Task<IList<Restaurant>> GetRestaurantsNearAsync(double latitude, double longitude, double radiusMiles = 50, int limit = 20) =>
             Send<IList<Restaurant>>(HttpMethod.Get, FormattableString.Invariant($"restaurants/near?lat={latitude}&lng={longitude}&radius={radiusMiles}&limit={limit}"));
 
@@ -167,9 +165,6 @@ namespace OloApiClient
 
         public Task<Basket> CreateBasketFromFavoriteAsync(long favoriteId) =>
             Send<Basket>(HttpMethod.Post, $"users/me/favorites/{favoriteId}/basket");
-
-        public Task<IList<LoyaltyReward>> GetLoyaltyRewardsAsync() =>
-            Send<IList<LoyaltyReward>>(HttpMethod.Get, "users/me/rewards");
 
         public Task<IList<LoyaltyReward>> GetOffersAsync() =>
             Send<IList<LoyaltyReward>>(HttpMethod.Get, "users/me/offers");

@@ -32,7 +32,6 @@ namespace OloApiClient.Entities
     /// <summary>State of a placed order. Received: placed and waiting to be started (or to be checked in).</summary>
     public enum OrderState
     {
-        Unknown,
         Received,
         InProgress,
         Completed,

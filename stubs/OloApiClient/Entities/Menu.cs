@@ -17,7 +17,6 @@ namespace OloApiClient.Entities
         public long Id { get; set; }
         public string Name { get; set; }
         public string Description { get; set; }
-        public string ImageName { get; set; }
         public List<Product> Products { get; set; } = new List<Product>();
     }
 
@@ -58,7 +57,6 @@ namespace OloApiClient.Entities
         public string Name { get; set; }
         public decimal Cost { get; set; }
         public bool IsDefault { get; set; }
-        public int? Calories { get; set; }
         public string DisplayGroupName { get; set; }
         public string ImageName { get; set; }
         public List<OptionGroup> OptionGroups { get; set; } = new List<OptionGroup>();

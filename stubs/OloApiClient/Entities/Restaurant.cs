@@ -28,7 +28,6 @@ namespace OloApiClient.Entities
         public decimal TaxRate { get; set; }
         public decimal DeliveryFee { get; set; }
         public decimal MinimumDeliveryOrder { get; set; }
-        public double DeliveryRadiusMiles { get; set; }
         /// <summary>Minutes needed to prepare an order (earliest ready time = now + this).</summary>
         public int LeadTimeMinutes { get; set; }
         /// <summary>How many days ahead an advance order may be placed.</summary>

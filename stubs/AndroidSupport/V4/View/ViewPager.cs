@@ -81,8 +81,6 @@ namespace Android.Support.V4.View
 
         public interface IOnPageChangeListener : IJavaObject
         {
-            void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
-            void OnPageScrollStateChanged(int state);
             void OnPageSelected(int position);
         }
     }

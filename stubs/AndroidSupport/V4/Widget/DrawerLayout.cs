@@ -26,7 +26,6 @@ namespace Android.Support.V4.Widget
         public void SetDrawerLockMode(int lockMode) { }
         public bool IsDrawerOpen(View drawer) => _open.Contains(drawer);
         public bool IsDrawerOpen(int gravity) => _open.Contains(FindDrawer(gravity));
-        public void OpenDrawer(int gravity) => OpenDrawer(FindDrawer(gravity));
         public void CloseDrawer(int gravity) => CloseDrawer(FindDrawer(gravity));
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
 
@@ -90,7 +89,6 @@ namespace Android.Support.V4.Widget
                 }
             }
 
-            public LayoutParams(int width, int height, int gravity) : base(width, height) => Gravity = gravity;
             protected LayoutParams(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
             public int Gravity { get; set; }
@@ -100,8 +98,6 @@ namespace Android.Support.V4.Widget
         {
             void OnDrawerClosed(View drawerView);
             void OnDrawerOpened(View drawerView);
-            void OnDrawerSlide(View drawerView, float slideOffset);
-            void OnDrawerStateChanged(int newState);
         }
     }
 }

@@ -41,7 +41,5 @@ namespace Android.Support.V7.App
         public void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnDrawerOpened(View drawerView) { }
         public virtual void OnDrawerClosed(View drawerView) { }
-        public virtual void OnDrawerSlide(View drawerView, float slideOffset) { }
-        public virtual void OnDrawerStateChanged(int newState) { }
     }
 }

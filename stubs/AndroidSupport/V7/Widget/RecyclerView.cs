@@ -23,7 +23,6 @@ namespace Android.Support.V7.Widget
 
         public RecyclerView(Context context) : base(context) { }
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         protected RecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public bool HasFixedSize { get; set; }

@@ -13,7 +13,6 @@ public enum MvxBindingMode
     Default,
     TwoWay,
     OneWay,
-    OneTime,
     OneWayToSource
 }
 

@@ -14,8 +14,6 @@ public interface IMvxBindingContext
 {
     object DataContext { get; set; }
 
-    void DelayBind(Action action);
-
     void RegisterBinding(object target, IMvxUpdateableBinding binding);
 
     void ClearAllBindings();
@@ -26,11 +24,10 @@ public interface IMvxBindingContextOwner
     IMvxBindingContext BindingContext { get; set; }
 }
 
-// Setting DataContext passes it to every binding; DelayBind runs at once when there is a DataContext, else when one is set.
+// Setting DataContext passes it to every binding.
 public class MvxBindingContext : IMvxBindingContext
 {
     private readonly List<IMvxUpdateableBinding> _bindings = new List<IMvxUpdateableBinding>();
-    private readonly List<Action> _delayed = new List<Action>();
     private object _dataContext;
 
     public MvxBindingContext(object dataContext = null) => _dataContext = dataContext;
@@ -47,24 +44,6 @@ public class MvxBindingContext : IMvxBindingContext
 
             _dataContext = value;
             _bindings.ToList().ForEach(b => b.DataContext = value);
-            if (value != null)
-            {
-                var delayed = _delayed.ToList();
-                _delayed.Clear();
-                delayed.ForEach(a => a());
-            }
-        }
-    }
-
-    public void DelayBind(Action action)
-    {
-        if (_dataContext != null)
-        {
-            action();
-        }
-        else
-        {
-            _delayed.Add(action);
         }
     }
 
@@ -80,7 +59,6 @@ public class MvxBindingContext : IMvxBindingContext
     {
         var bindings = _bindings.ToList();
         _bindings.Clear();
-        _delayed.Clear();
         bindings.ForEach(b => b.Dispose());
     }
 }
@@ -90,10 +68,6 @@ public static class MvxBindingContextOwnerExtensions
     public static MvxFluentBindingDescriptionSet<TOwningTarget, TSource> CreateBindingSet<TOwningTarget, TSource>(this TOwningTarget self)
         where TOwningTarget : class, IMvxBindingContextOwner
         => new MvxFluentBindingDescriptionSet<TOwningTarget, TSource>(self);
-
-    public static void DelayBind(this IMvxBindingContextOwner owner, Action action) => owner.BindingContext.DelayBind(action);
-
-    public static void ClearAllBindings(this IMvxBindingContextOwner owner) => owner.BindingContext?.ClearAllBindings();
 }
 
 // Nothing binds until Apply (of the set or of one binding); the parts of each binding may come in any order.

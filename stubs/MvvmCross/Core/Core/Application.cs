@@ -32,12 +32,10 @@ public class MvxViewModelLoader : IMvxViewModelLoader
 
 public interface IMvxAppStart
 {
-    void Start(object hint = null);
 }
 
 public class MvxAppStart<TViewModel> : MvxNavigatingObject, IMvxAppStart where TViewModel : IMvxViewModel
 {
-    public virtual void Start(object hint = null) => ShowViewModel<TViewModel>(hint);
 }
 
 public interface IMvxApplication

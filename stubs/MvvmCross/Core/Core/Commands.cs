@@ -10,11 +10,7 @@ namespace MvvmCross.Core.ViewModels;
 
 public interface IMvxCommand : ICommand
 {
-    void RaiseCanExecuteChanged();
-
     void Execute();
-
-    bool CanExecute();
 }
 
 // Runs an action with the command parameter cast to T; CanExecuteChanged is raised on the main thread.
@@ -43,13 +39,9 @@ public class MvxCommand<T> : IMvxCommand
 
     public event EventHandler CanExecuteChanged;
 
-    public bool IsRunning => _running > 0;
-
     public void RaiseCanExecuteChanged() => MvxMainThreadDispatcher.Current.RequestMainThreadAction(() => CanExecuteChanged?.Invoke(this, EventArgs.Empty));
 
     public bool CanExecute(object parameter) => (_allowConcurrent || _running == 0) && (_canExecute == null || _canExecute(Cast(parameter)));
-
-    public bool CanExecute() => CanExecute(null);
 
     public void Execute() => Execute(null);
 

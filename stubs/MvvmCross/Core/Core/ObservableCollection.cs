@@ -15,13 +15,6 @@ public class MvxObservableCollection<T> : ObservableCollection<T>
     {
     }
 
-    public MvxObservableCollection(IEnumerable<T> items)
-        : base(items)
-    {
-    }
-
-    public void AddRange(IEnumerable<T> items) => Batch(items.ToList(), false);
-
     public void ReplaceWith(IEnumerable<T> items) => Batch(items.ToList(), true);
 
     protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)

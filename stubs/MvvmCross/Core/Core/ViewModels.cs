@@ -37,9 +37,7 @@ public enum MvxRequestedByType
 {
     Unknown,
     Bookmark,
-    UserAction,
-    Other,
-    AutomatedService
+    UserAction
 }
 
 public class MvxRequestedBy
@@ -72,10 +70,6 @@ public class MvxBundle : IMvxBundle
 
 public class MvxViewModelRequest
 {
-    public MvxViewModelRequest()
-    {
-    }
-
     public MvxViewModelRequest(Type viewModelType, IMvxBundle parameterBundle = null, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = null)
     {
         ViewModelType = viewModelType;

@@ -17,8 +17,6 @@ public interface IMvxViewPresenter
     void Show(MvxViewModelRequest request);
 
     void ChangePresentation(MvxPresentationHint hint);
-
-    void Close(IMvxViewModel toClose);
 }
 
 public abstract class MvxViewPresenter : IMvxViewPresenter

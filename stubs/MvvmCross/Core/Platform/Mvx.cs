@@ -29,16 +29,11 @@ public static class Mvx
 
     public static void LazyConstructAndRegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class => RegisterSingleton(constructor);
 
-    public static void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
-        => RegisterSingleton<TInterface>(IocConstruct<TType>());
-
     public static T IocConstruct<T>() where T : class => (T)Ioc.IoCConstruct(typeof(T));
 
     public static object IocConstruct(Type type) => Ioc.IoCConstruct(type);
 
     public static void CallbackWhenRegistered<T>(Action<T> action) where T : class => Ioc.CallbackWhenRegistered(typeof(T), () => action(Resolve<T>()));
-
-    public static void Trace(string message, params object[] args) => MvxTrace.Trace(MvxTraceLevel.Diagnostic, null, message, args);
 
     public static void Warning(string message, params object[] args) => MvxTrace.Trace(MvxTraceLevel.Warning, null, message, args);
 

@@ -23,8 +23,7 @@ public class MvxGeoLocation
 
 public enum MvxLocationAccuracy
 {
-    Fine,
-    Coarse
+    Fine
 }
 
 public class MvxLocationOptions
@@ -38,10 +37,7 @@ public class MvxLocationOptions
 
 public enum MvxLocationErrorCode
 {
-    ServiceUnavailable,
-    PermissionDenied,
-    PositionUnavailable,
-    Timeout
+    ServiceUnavailable
 }
 
 public class MvxLocationError

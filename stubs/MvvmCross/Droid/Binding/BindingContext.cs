@@ -84,11 +84,4 @@ namespace MvvmCross.Binding.Droid.BindingContext
 
         internal static void Pop() => Inflating.Pop();
     }
-
-    public static class MvxBindingContextOwnerExtensions
-    {
-        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup) => ((IMvxAndroidBindingContext)owner.BindingContext).BindingInflate(resourceId, viewGroup);
-
-        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup, bool attachToRoot) => ((IMvxAndroidBindingContext)owner.BindingContext).BindingInflate(resourceId, viewGroup, attachToRoot);
-    }
 }

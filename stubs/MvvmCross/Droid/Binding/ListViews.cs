@@ -20,13 +20,6 @@ namespace MvvmCross.Binding.Droid.Views
         public static int ReadListItemTemplateId(Context context, IAttributeSet attrs) => attrs == null ? 0 : attrs.GetAttributeResourceValue(MvxBindingLayoutInflaterFactory.AppNamespace, "MvxItemTemplate", 0);
     }
 
-    public class MvxJavaContainer : Java.Lang.Object
-    {
-        public MvxJavaContainer(object value) => Object = value;
-
-        public object Object { get; }
-    }
-
     public interface IMvxAdapter : IListAdapter
     {
         IEnumerable ItemsSource { get; set; }
@@ -103,8 +96,6 @@ namespace MvvmCross.Binding.Droid.Views
         public virtual object GetRawItem(int position) => MvxEnumerableExtensions.ElementAt(_itemsSource, position);
 
         public virtual int GetPosition(object value) => MvxEnumerableExtensions.GetPosition(_itemsSource, value);
-
-        public override Java.Lang.Object GetItem(int position) => new MvxJavaContainer(GetRawItem(position));
 
         public override long GetItemId(int position) => position;
 
@@ -195,12 +186,6 @@ namespace MvvmCross.Binding.Droid.Views
             set => Adapter.ItemsSource = value;
         }
 
-        public int ItemTemplateId
-        {
-            get => Adapter.ItemTemplateId;
-            set => Adapter.ItemTemplateId = value;
-        }
-
         public new ICommand ItemClick
         {
             get => _itemClick;
@@ -223,12 +208,6 @@ namespace MvvmCross.Binding.Droid.Views
         {
             get => Adapter.ItemsSource;
             set => Adapter.ItemsSource = value;
-        }
-
-        public int ItemTemplateId
-        {
-            get => Adapter.ItemTemplateId;
-            set => Adapter.ItemTemplateId = value;
         }
 
         private void Rebuild()

@@ -1,5 +1,4 @@
 // Stand-in for MvvmCross 5's support fragments (MvvmCross.Droid.Support.V4, MvvmCross.Droid.Shared): MvxFragment with its view model and binding context.
-using System;
 using Android.OS;
 using Android.Views;
 using MvvmCross.Binding.BindingContext;
@@ -15,28 +14,14 @@ namespace MvvmCross.Droid.Shared.Fragments
         object DataContext { get; set; }
 
         IMvxViewModel ViewModel { get; set; }
-
-        string UniqueImmutableCacheTag { get; }
     }
 }
 
 namespace MvvmCross.Droid.Shared.Attributes
 {
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class MvxFragmentAttribute : Attribute
+    /// <summary>Keeps the namespace, which the app imports, in existence; the app takes no type from it.</summary>
+    internal static class NamespacePlaceholder
     {
-        public MvxFragmentAttribute(Type parentActivityViewModelType, int fragmentContentId, bool addToBackStack = false)
-        {
-            ParentActivityViewModelType = parentActivityViewModelType;
-            FragmentContentId = fragmentContentId;
-            AddToBackStack = addToBackStack;
-        }
-
-        public Type ParentActivityViewModelType { get; }
-
-        public int FragmentContentId { get; }
-
-        public bool AddToBackStack { get; }
     }
 }
 
@@ -78,8 +63,6 @@ namespace MvvmCross.Droid.Support.V4
                 OnViewModelSet();
             }
         }
-
-        public string UniqueImmutableCacheTag => Tag;
 
         protected virtual void OnViewModelSet() { }
 
@@ -166,17 +149,5 @@ namespace MvvmCross.Droid.Support.V4
             var androidFragment = (Fragment)fragment;
             fragment.BindingContext = new MvxAndroidBindingContext(androidFragment.Activity, holder, fragment.DataContext);
         }
-    }
-}
-
-namespace MvvmCross.Binding.BindingContext
-{
-    using MvvmCross.Droid.Shared.Fragments;
-
-    public static class MvxFragmentBindingInflateExtensions
-    {
-        public static View BindingInflate(this IMvxFragmentView fragment, int resourceId, ViewGroup viewGroup) => ((IMvxAndroidBindingContext)fragment.BindingContext).BindingInflate(resourceId, viewGroup);
-
-        public static View BindingInflate(this IMvxFragmentView fragment, int resourceId, ViewGroup viewGroup, bool attachToRoot) => ((IMvxAndroidBindingContext)fragment.BindingContext).BindingInflate(resourceId, viewGroup, attachToRoot);
     }
 }

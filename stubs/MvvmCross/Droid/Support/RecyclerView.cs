@@ -194,12 +194,6 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
             set => Adapter.ItemsSource = value;
         }
 
-        public int ItemTemplateId
-        {
-            get => Adapter.ItemTemplateId;
-            set => Adapter.ItemTemplateId = value;
-        }
-
         public ICommand ItemClick
         {
             get => Adapter?.ItemClick;

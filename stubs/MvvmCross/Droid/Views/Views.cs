@@ -20,14 +20,11 @@ namespace MvvmCross.Droid.Views
 {
     public interface IMvxAndroidView : IMvxBindingContextOwner, IMvxLayoutInflaterHolder
     {
-        object DataContext { get; set; }
-
         IMvxViewModel ViewModel { get; set; }
     }
 
     public interface IMvxAndroidSplashScreenActivity
     {
-        void InitializationComplete();
     }
 
     public interface IMvxAndroidViewPresenter : IMvxViewPresenter
