@@ -6,12 +6,7 @@ namespace AppCore
     public interface IAccessibilityManager : IDisposable
     {
         IAdaFocusSetter FocusSetter { get; }
-        bool IsEnabled { get; }
         bool IsTouchExploreEnabled { get; }
         void Announcement(string message, int milliseconds = 100);
-        void LayoutChanged();
-        void RemoveElementInFocusFromCache(string id);
-        bool RestoreElementInFocus(string id, int milliseconds = 750);
-        void SaveElementInFocus(string id);
     }
 }

@@ -6,9 +6,7 @@ namespace AppCore
     public interface ILoadingIndicatorDisplay
     {
         event EventHandler LoadingDismissed;
-        bool AutoBindLoading { get; }
         bool IsShowing { get; }
-        void Initialize();
         void ShowIndicator(string message);
         void HideIndicator();
     }

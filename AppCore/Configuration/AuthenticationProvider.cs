@@ -4,8 +4,6 @@ namespace AppCore.Configuration
     public enum AuthenticationProvider
     {
         Native,
-        Default,
-        Facebook,
-        Google
+        Default
     }
 }

@@ -2,7 +2,6 @@ namespace AppCore.Configuration
 {
     public enum CurbsideTrackingProvider
     {
-        None,
-        Olo
+        None
     }
 }

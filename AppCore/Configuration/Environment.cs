@@ -2,8 +2,6 @@ namespace AppCore.Configuration
 {
     public enum Environment
     {
-        Production,
-        Staging,
-        Development
+        Production
     }
 }

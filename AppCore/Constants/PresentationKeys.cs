@@ -4,10 +4,7 @@ namespace AppCore.Constants
     public static class PresentationKeys
     {
         public const string ClearStack = "__CLEAR_STACK__";
-        public const string InPlace = "__IN_PLACE__";
         public const string NavigateBackClearStack = "_NAVIGATE_BACK_CLEAR_STACK_";
         public const string ClearModalStack = "__CLEAR_MODAL_STACK__";
-        public const string ClearModalStackAndContinue = "_CLEAR_MODAL_STACK_AND_CONTINUE_";
-        public const string StartModalStack = "__START_MODAL_STACK__";
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text.Json;
@@ -29,24 +28,6 @@ namespace AppCore.Localizations
         }
 
         public string GetText(string namespaceKey, string typeKey, string name) => TryGetText(out var text, namespaceKey, typeKey, name) ? text : name;
-
-        public string GetText(string namespaceKey, string typeKey, string name, params object[] formatArgs)
-        {
-            var format = GetText(namespaceKey, typeKey, name);
-            if (formatArgs == null || formatArgs.Length == 0 || format == null)
-            {
-                return format;
-            }
-
-            try
-            {
-                return string.Format(CultureInfo.CurrentCulture, format, formatArgs);
-            }
-            catch (FormatException)
-            {
-                return format;
-            }
-        }
 
         public bool TryGetText(out string textValue, string namespaceKey, string typeKey, string name)
         {

@@ -5,8 +5,6 @@ namespace AppCore.Localizations
     {
         public const string Alert_Title = "Alert_Title";
         public const string Alert_Ok = "Button_Ok";
-        public const string Button_Ok = "Button_Ok";
-        public const string Button_Cancel = "Button_Cancel";
         public const string NotifyOrderingAvailable_Title = "NotifyOrderingAvailable_Title";
         public const string NotifyOrderingAvailable_AlertMessageTitle = "NotifyOrderingAvailable_AlertMessageTitle";
         public const string NotifyOrderingAvailable_AlertMessage = "NotifyOrderingAvailable_AlertMessage";

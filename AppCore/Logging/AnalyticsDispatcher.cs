@@ -12,22 +12,6 @@ namespace AppCore.Logging
         private readonly object _lock = new object();
         private readonly List<IAnalyticsEngine> _engines = new List<IAnalyticsEngine>();
 
-        public void AddEngine(IAnalyticsEngine engine)
-        {
-            if (engine == null || engine == this)
-            {
-                return;
-            }
-
-            lock (_lock)
-            {
-                if (!_engines.Contains(engine))
-                {
-                    _engines.Add(engine);
-                }
-            }
-        }
-
         public void LogAddItemToBasket(Basket currentBasket, long productId) => Dispatch(engine => engine.LogAddItemToBasket(currentBasket, productId));
 
         public void LogEvent(string category, string action, string label, decimal? value = null)

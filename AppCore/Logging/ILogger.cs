@@ -6,8 +6,6 @@ namespace AppCore.Logging
     public interface ILogger
     {
         void Error(Exception ex, IDictionary<string, string> data = null);
-        void Error(string message, IDictionary<string, string> data = null);
         void Warning(string message);
-        void Info(string message);
     }
 }

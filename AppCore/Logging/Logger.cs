@@ -20,20 +20,9 @@ namespace AppCore.Logging
             Store(ex, data);
         }
 
-        public void Error(string message, IDictionary<string, string> data = null)
-        {
-            Mvx.Error("{0}{1}", message, Describe(data));
-            Store(new Exception(message), data);
-        }
-
         public void Warning(string message)
         {
             Mvx.Warning("{0}", message);
-        }
-
-        public void Info(string message)
-        {
-            Mvx.Trace("{0}", message);
         }
 
         private static string Describe(IDictionary<string, string> data) => data == null || data.Count == 0 ? string.Empty : " (" + string.Join(", ", data.Select(kv => kv.Key + ": " + kv.Value)) + ")";

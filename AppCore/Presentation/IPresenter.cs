@@ -6,7 +6,5 @@ namespace AppCore.Presentation
     public interface IPresenter
     {
         void Show(MvxViewModelRequest request);
-
-        bool NavigateBack(bool checkBackButtonHandler = true);
     }
 }

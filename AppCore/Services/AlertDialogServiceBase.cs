@@ -20,7 +20,6 @@ namespace AppCore.Services
         }
 
         public abstract Task ShowAsync(string message, Action<int> onComplete, string title, string okButton, bool usePresentingViewControllerForAlerts = false);
-        public Task ShowAsync(UserMessagePayload payload) => ShowAsync(payload, DefaultTitle, DefaultOkButton);
         public abstract Task ShowAsync(UserMessagePayload payload, string title, string okButton);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using AppCore.Data.Entities;
 
 namespace AppCore.Services
 {
@@ -8,8 +7,5 @@ namespace AppCore.Services
     public interface IAlertDialogService
     {
         Task ShowAsync(string message, Action<int> onComplete = null, bool usePresentingViewControllerForAlerts = false);
-        Task ShowAsync(string message, Action<int> onComplete, string title, string okButton, bool usePresentingViewControllerForAlerts = false);
-        Task ShowAsync(UserMessagePayload payload);
-        Task ShowAsync(UserMessagePayload payload, string title, string okButton);
     }
 }

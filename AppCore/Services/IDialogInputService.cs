@@ -6,7 +6,6 @@ namespace AppCore.Services
     /// <summary>Asks the user for input in a dialog; each task ends when the dialog closes.</summary>
     public interface IDialogInputService
     {
-        Task<string> GetStringAsync(InputDialogParameters parameters, Func<string, bool> validateHandler = null);
         Task<ButtonType> GetChoiceAsync(DialogParameters parameters);
 
         Task<int?> GetChoiceListAsync(ChoiceListDialogParameters parameters);

@@ -25,7 +25,6 @@ namespace AppCore.ViewModels
         public IList<IMenuItem> MenuItems { get => _menuItems; private set => SetProperty(ref _menuItems, value); }
         public bool ShowsVersionInfo { get => _showsVersionInfo; private set => SetProperty(ref _showsVersionInfo, value); }
         public string VersionInfo => Configuration?.VersionLabel;
-        public string ApplicationName => Configuration?.ApplicationName;
         public IMvxCommand MenuItemSelectedCommand { get; }
         public IMvxCommand ShowVersionInfoCommand { get; }
         public IMvxCommand HideVersionInfoCommand { get; }

@@ -1,9 +1,7 @@
-using System.Reflection;
 
 namespace AppCore.Instrumentation.Diagnostics
 {
     public interface IStackFrame
     {
-        MethodBase GetMethod();
     }
 }

@@ -24,8 +24,6 @@ namespace AppCore.ViewModels.Adapters
 
         SelectionStyle SelectionStyle { get; }
 
-        bool HasSubOptions { get; }
-
         string SubOptionsDescription { get; }
 
         IList<IMenuOptionGroup> OptionGroups { get; }

@@ -15,12 +15,6 @@ namespace AppCore.ViewModels.Adapters
 
         IList<IMenuOption> Options { get; }
 
-        int MinSelects { get; }
-
-        int? MaxSelects { get; }
-
-        bool IsMandatory { get; }
-
         bool SupportsChoiceQuantities { get; }
 
         SelectionStyle SelectionStyle { get; }

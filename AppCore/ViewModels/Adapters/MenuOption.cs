@@ -24,7 +24,6 @@ namespace AppCore.ViewModels.Adapters
         public string Name => _option.Name;
         public decimal Cost => _option.Cost;
         public string CostText => Cost > 0 ? "+" + Cost.ToString("C", CultureInfo.GetCultureInfo("en-US")) : string.Empty;
-        public int? Calories => _option.Calories;
         public bool IsDefaultChoice => _option.IsDefault;
 
         public bool IsSelected

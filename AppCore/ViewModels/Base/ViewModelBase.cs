@@ -164,8 +164,6 @@ namespace AppCore.ViewModels.Base
             return command;
         }
 
-        protected IMvxCommand CreateCommand<T>(Func<T, Task> execute) => CreateCommand<T>(async parameter => { await execute(parameter); return CommandSucceeded; });
-
         protected IMvxCommand CreateSyncCommand(Action execute)
         {
             MvxCommand command = null;

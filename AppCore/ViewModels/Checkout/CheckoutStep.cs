@@ -7,7 +7,6 @@ namespace AppCore.ViewModels.Checkout
         Upsell,
         SignIn,
         Phone,
-        CustomFields,
-        PlaceOrder
+        CustomFields
     }
 }

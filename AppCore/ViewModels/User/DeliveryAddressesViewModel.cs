@@ -38,8 +38,6 @@ namespace AppCore.ViewModels.User
             return true;
         }
 
-        public override void OnResume() => base.OnResume();
-
         private async Task<int> SelectAsync(DeliveryAddress address)
         {
             var basket = StateManager?.CurrentBasket;

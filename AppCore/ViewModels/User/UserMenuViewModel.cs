@@ -31,7 +31,6 @@ namespace AppCore.ViewModels.User
         public bool SupportsOnlyThirdPartyAuthentication => CurrentUser?.IsExternal ?? false;
         public bool CanChangePassword => !SupportsOnlyThirdPartyAuthentication;
         public bool ShouldUpdateUserInfo => !SupportsOnlyThirdPartyAuthentication;
-        public bool SupportsOffersInbox => Configuration?.SupportsOffersInbox ?? false;
         public IMvxCommand UpdateUserInfoCommand { get; }
         public IMvxCommand UpdatePasswordCommand { get; }
         public IMvxCommand ContactOptionsCommand { get; }
