@@ -20,6 +20,37 @@ namespace MvvmCross.Binding.Droid.Views
         public static int ReadListItemTemplateId(Context context, IAttributeSet attrs) => attrs == null ? 0 : attrs.GetAttributeResourceValue(MvxBindingLayoutInflaterFactory.AppNamespace, "MvxItemTemplate", 0);
     }
 
+    // An adapter's items source: setting another one, or a change of its items, calls the adapter back.
+    internal sealed class MvxItemsSource
+    {
+        private readonly Action _changed;
+        private IDisposable _subscription;
+
+        public MvxItemsSource(Action changed) => _changed = changed;
+
+        public IEnumerable Items { get; private set; }
+
+        public int Count => MvxEnumerableExtensions.Count(Items);
+
+        public object ElementAt(int position) => MvxEnumerableExtensions.ElementAt(Items, position);
+
+        public void Set(IEnumerable value)
+        {
+            if (ReferenceEquals(Items, value))
+            {
+                return;
+            }
+            _subscription?.Dispose();
+            Items = value;
+            _subscription = value is INotifyCollectionChanged observed
+                ? MvxWeakEventSubscription.WeakSubscribe(observed, OnCollectionChanged)
+                : null;
+            _changed();
+        }
+
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => _changed();
+    }
+
     public interface IMvxAdapter : IListAdapter
     {
         IEnumerable ItemsSource { get; set; }
@@ -32,14 +63,14 @@ namespace MvvmCross.Binding.Droid.Views
     // Rows are MvxListItemViews: the item template bound to the item; DataSetChanged follows the items source's changes.
     public class MvxAdapter : BaseAdapter, IMvxAdapter
     {
-        private IEnumerable _itemsSource;
-        private IDisposable _itemsSourceSubscription;
+        private readonly MvxItemsSource _itemsSource;
         private int _itemTemplateId;
 
         public MvxAdapter(Context context) : this(context, MvxAndroidBindingContextHelpers.Current()) { }
 
         public MvxAdapter(Context context, IMvxAndroidBindingContext bindingContext)
         {
+            _itemsSource = new MvxItemsSource(RaiseDataSetChanged);
             Context = context;
             BindingContext = bindingContext ?? new MvxAndroidBindingContext(context, new MvxSimpleLayoutInflaterHolder(LayoutInflater.From(context)));
         }
@@ -65,25 +96,11 @@ namespace MvvmCross.Binding.Droid.Views
 
         public IEnumerable ItemsSource
         {
-            get => _itemsSource;
+            get => _itemsSource.Items;
             set => SetItemsSource(value);
         }
 
-        protected virtual void SetItemsSource(IEnumerable value)
-        {
-            if (ReferenceEquals(_itemsSource, value))
-            {
-                return;
-            }
-            _itemsSourceSubscription?.Dispose();
-            _itemsSource = value;
-            _itemsSourceSubscription = value is INotifyCollectionChanged observed
-                ? MvxWeakEventSubscription.WeakSubscribe(observed, OnItemsSourceCollectionChanged)
-                : null;
-            RaiseDataSetChanged();
-        }
-
-        private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => RaiseDataSetChanged();
+        protected virtual void SetItemsSource(IEnumerable value) => _itemsSource.Set(value);
 
         private void RaiseDataSetChanged()
         {
@@ -91,11 +108,11 @@ namespace MvvmCross.Binding.Droid.Views
             DataSetChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        public override int Count => MvxEnumerableExtensions.Count(_itemsSource);
+        public override int Count => _itemsSource.Count;
 
-        public virtual object GetRawItem(int position) => MvxEnumerableExtensions.ElementAt(_itemsSource, position);
+        public virtual object GetRawItem(int position) => _itemsSource.ElementAt(position);
 
-        public virtual int GetPosition(object value) => MvxEnumerableExtensions.GetPosition(_itemsSource, value);
+        public virtual int GetPosition(object value) => MvxEnumerableExtensions.GetPosition(_itemsSource.Items, value);
 
         public override long GetItemId(int position) => position;
 

@@ -1,7 +1,6 @@
 // Stand-in for MvvmCross 5's MvvmCross.Droid.Support.V7.RecyclerView: MvxRecyclerView, MvxRecyclerAdapter and MvxRecyclerViewHolder.
 using System;
 using System.Collections;
-using System.Collections.Specialized;
 using System.Windows.Input;
 using Android.Content;
 using Android.Util;
@@ -9,8 +8,6 @@ using Android.Views;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Droid.BindingContext;
 using MvvmCross.Binding.Droid.Views;
-using MvvmCross.Binding.ExtensionMethods;
-using MvvmCross.Platform.WeakSubscription;
 
 namespace MvvmCross.Droid.Support.V7.RecyclerView
 {
@@ -74,14 +71,17 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
     public class MvxRecyclerAdapter : RecyclerView.Adapter, IMvxRecyclerAdapter
     {
-        private IEnumerable _itemsSource;
-        private IDisposable _itemsSourceSubscription;
+        private readonly MvxItemsSource _itemsSource;
         private int _itemTemplateId;
         private ICommand _itemClick;
 
         public MvxRecyclerAdapter() : this(MvxAndroidBindingContextHelpers.Current()) { }
 
-        public MvxRecyclerAdapter(IMvxAndroidBindingContext bindingContext) => BindingContext = bindingContext;
+        public MvxRecyclerAdapter(IMvxAndroidBindingContext bindingContext)
+        {
+            _itemsSource = new MvxItemsSource(NotifyDataSetChanged);
+            BindingContext = bindingContext;
+        }
 
         protected IMvxAndroidBindingContext BindingContext { get; }
 
@@ -111,7 +111,7 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
         private void RebindShownItems()
         {
-            if (_itemsSource != null)
+            if (_itemsSource.Items != null)
             {
                 NotifyDataSetChanged();
             }
@@ -119,29 +119,15 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
         public IEnumerable ItemsSource
         {
-            get => _itemsSource;
+            get => _itemsSource.Items;
             set => SetItemsSource(value);
         }
 
-        protected virtual void SetItemsSource(IEnumerable value)
-        {
-            if (ReferenceEquals(_itemsSource, value))
-            {
-                return;
-            }
-            _itemsSourceSubscription?.Dispose();
-            _itemsSource = value;
-            _itemsSourceSubscription = value is INotifyCollectionChanged observed
-                ? MvxWeakEventSubscription.WeakSubscribe(observed, OnItemsSourceCollectionChanged)
-                : null;
-            NotifyDataSetChanged();
-        }
+        protected virtual void SetItemsSource(IEnumerable value) => _itemsSource.Set(value);
 
-        private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => NotifyDataSetChanged();
+        public override int ItemCount => _itemsSource.Count;
 
-        public override int ItemCount => MvxEnumerableExtensions.Count(_itemsSource);
-
-        public virtual object GetItem(int position) => MvxEnumerableExtensions.ElementAt(_itemsSource, position);
+        public virtual object GetItem(int position) => _itemsSource.ElementAt(position);
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
