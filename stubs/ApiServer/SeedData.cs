@@ -10,7 +10,7 @@ namespace ApiServer
         public List<MenuSeed> Menus { get; set; } = new List<MenuSeed>();
         public List<CouponSeed> Coupons { get; set; } = new List<CouponSeed>();
         public List<GiftCardSeed> GiftCards { get; set; } = new List<GiftCardSeed>();
-        public List<UserSeed> Users { get; set; } = new List<UserSeed>();
+        public List<UserRecord> Users { get; set; } = new List<UserRecord>();
     }
 
     public class MenuSeed
@@ -35,7 +35,8 @@ namespace ApiServer
         public decimal Balance { get; set; }
     }
 
-    public class UserSeed
+    /// <summary>A user as data.json gives it, kept by the store as the account.</summary>
+    public class UserRecord
     {
         public long Id { get; set; }
         public string FirstName { get; set; }
@@ -54,6 +55,12 @@ namespace ApiServer
         public List<long> FavoriteLocationIds { get; set; } = new List<long>();
         public List<PastOrderSeed> PastOrders { get; set; } = new List<PastOrderSeed>();
         public List<FavoriteSeed> Favorites { get; set; } = new List<FavoriteSeed>();
+
+        /// <summary>Kept by the store, not read from the data file: the ids of the user's placed orders.</summary>
+        internal List<string> OrderIds { get; } = new List<string>();
+
+        /// <summary>Kept by the store, not read from the data file: the saved favourites with the lines they order.</summary>
+        internal List<Store.FavoriteRecord> SavedFavorites { get; } = new List<Store.FavoriteRecord>();
     }
 
     public class BillingAccountSeed : BillingAccount

@@ -9,53 +9,17 @@ namespace ApiServer
 {
     public partial class Store
     {
-        private class UserRecord
-        {
-            public long Id;
-            public string FirstName;
-            public string LastName;
-            public string EmailAddress;
-            public string Password;
-            public string PhoneNumber;
-            public string Country;
-            public string ExternalProvider;
-            public int LoyaltyPoints;
-            public ContactOptions ContactOptions = new ContactOptions();
-            public List<DeliveryAddress> DeliveryAddresses = new List<DeliveryAddress>();
-            public List<BillingAccountSeed> BillingAccounts = new List<BillingAccountSeed>();
-            public List<LoyaltyReward> Rewards = new List<LoyaltyReward>();
-            public List<LoyaltyReward> Offers = new List<LoyaltyReward>();
-            public List<long> FavoriteLocationIds = new List<long>();
-            public List<string> OrderIds = new List<string>();
-            public List<FavoriteRecord> Favorites = new List<FavoriteRecord>();
-        }
-
-        private class FavoriteRecord
+        internal class FavoriteRecord
         {
             public Favorite Favorite;
             public List<BasketProductRequest> Lines;
         }
 
-        private void SeedUser(UserSeed seed)
+        private void SeedUser(UserRecord user)
         {
-            var user = new UserRecord
-            {
-                Id = seed.Id == 0 ? NextId() : seed.Id,
-                FirstName = seed.FirstName,
-                LastName = seed.LastName,
-                EmailAddress = seed.EmailAddress,
-                Password = seed.Password,
-                PhoneNumber = seed.PhoneNumber,
-                Country = seed.Country ?? "US",
-                ExternalProvider = seed.ExternalProvider,
-                LoyaltyPoints = seed.LoyaltyPoints,
-                ContactOptions = seed.ContactOptions ?? new ContactOptions(),
-                DeliveryAddresses = seed.DeliveryAddresses,
-                BillingAccounts = seed.BillingAccounts,
-                Rewards = seed.Rewards,
-                Offers = seed.Offers,
-                FavoriteLocationIds = seed.FavoriteLocationIds
-            };
+            user.Id = user.Id == 0 ? NextId() : user.Id;
+            user.Country = user.Country ?? "US";
+            user.ContactOptions = user.ContactOptions ?? new ContactOptions();
             foreach (var offer in user.Offers)
             {
                 offer.IsOffer = true;
@@ -70,7 +34,7 @@ namespace ApiServer
             {
                 account.Id = NextId();
             }
-            foreach (var past in seed.PastOrders)
+            foreach (var past in user.PastOrders)
             {
                 var basket = NewBasket(FindRestaurant(past.RestaurantId), past.Products);
                 basket.Basket.DeliveryMode = past.DeliveryMode;
@@ -82,11 +46,11 @@ namespace ApiServer
                 order.ReadyTime = placed.AddMinutes(order.LeadMinutes);
                 order.StartTime = order.ReadyTime;
             }
-            foreach (var fave in seed.Favorites)
+            foreach (var fave in user.Favorites)
             {
                 var basket = NewBasket(FindRestaurant(fave.RestaurantId), fave.Products);
                 _baskets.Remove(basket.Basket.Id);
-                user.Favorites.Add(new FavoriteRecord
+                user.SavedFavorites.Add(new FavoriteRecord
                 {
                     Favorite = new Favorite
                     {
@@ -426,7 +390,7 @@ namespace ApiServer
         {
             lock (_lock)
             {
-                return RequireUser(token).Favorites.Select(f => Clone(f.Favorite)).ToList();
+                return RequireUser(token).SavedFavorites.Select(f => Clone(f.Favorite)).ToList();
             }
         }
 
@@ -444,7 +408,7 @@ namespace ApiServer
                 {
                     throw ApiError.BadRequest("Please enter a name for this favorite.");
                 }
-                if (user.Favorites.Any(f => string.Equals(f.Favorite.Name, name.Trim(), StringComparison.OrdinalIgnoreCase)))
+                if (user.SavedFavorites.Any(f => string.Equals(f.Favorite.Name, name.Trim(), StringComparison.OrdinalIgnoreCase)))
                 {
                     throw ApiError.BadRequest("A favorite with this name already exists.");
                 }
@@ -461,7 +425,7 @@ namespace ApiServer
                     },
                     Lines = Clone(order.Lines)
                 };
-                user.Favorites.Add(record);
+                user.SavedFavorites.Add(record);
                 return Clone(record.Favorite);
             }
         }
@@ -471,7 +435,7 @@ namespace ApiServer
             lock (_lock)
             {
                 var user = RequireUser(token);
-                if (user.Favorites.RemoveAll(f => f.Favorite.Id == id) == 0)
+                if (user.SavedFavorites.RemoveAll(f => f.Favorite.Id == id) == 0)
                 {
                     throw ApiError.NotFound("Favorite not found.");
                 }
@@ -483,7 +447,7 @@ namespace ApiServer
             lock (_lock)
             {
                 var user = RequireUser(token);
-                var favorite = user.Favorites.FirstOrDefault(f => f.Favorite.Id == id) ?? throw ApiError.NotFound("Favorite not found.");
+                var favorite = user.SavedFavorites.FirstOrDefault(f => f.Favorite.Id == id) ?? throw ApiError.NotFound("Favorite not found.");
                 return BasketFromLines(favorite.Favorite.RestaurantId, favorite.Lines, favorite.Favorite.DeliveryMode);
             }
         }
