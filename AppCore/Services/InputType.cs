@@ -5,8 +5,6 @@ namespace AppCore.Services
     {
         Text,
         Number,
-        Secure,
-        Email,
-        Phone
+        Secure
     }
 }

@@ -24,8 +24,6 @@ public enum ConfigChanges
     UiMode = 512,
     ScreenSize = 1024,
     SmallestScreenSize = 2048,
-    Density = 4096,
-    LayoutDirection = 8192,
     FontScale = 1073741824,
 }
 public enum Permission
@@ -36,8 +34,6 @@ public enum Permission
 [Flags]
 public enum PackageInfoFlags
 {
-    Activities = 1,
-    MetaData = 128,
     MatchDefaultOnly = 65536,
 }
 public class PackageInfo : Java.Lang.Object
@@ -53,10 +49,8 @@ public class PackageManager : Java.Lang.Object
         if (packageName != AndroidHost.PackageName) { throw new NameNotFoundException(packageName); }
         return new PackageInfo { PackageName = packageName, VersionName = AndroidHost.VersionName, VersionCode = AndroidHost.VersionCode };
     }
-    public virtual PackageInfo GetPackageInfo(string packageName, int flags) => GetPackageInfo(packageName, (PackageInfoFlags)flags);
     public class NameNotFoundException : Android.Util.AndroidException
     {
-        public NameNotFoundException() { }
         public NameNotFoundException(string name) : base(name) { }
     }
 }
