@@ -197,7 +197,9 @@ internal sealed class ScreenPrinter
     /// <summary>The view, list item, tab, map marker or menu item the name means; null (with a note) when none.</summary>
     private object Find(string name, bool textField)
     {
-        var views = TappableViews().ToList();
+        // A showing dialog is modal: only the newest one's views take a finger.
+        var dialog = Dialogs().FirstOrDefault();
+        var views = (dialog == null ? TappableViews() : VisibleViews(dialog.Window.DecorView)).ToList();
         var item = Regex.Match(name, @"^(.+)#(\d+)$");
         if (item.Success)
         {
@@ -224,7 +226,7 @@ internal sealed class ScreenPrinter
             view = VisibleViews(holder).OfType<EditText>().FirstOrDefault();
         }
         if (view != null) { return view; }
-        if (!textField)
+        if (!textField && dialog == null)
         {
             var marker = views.Select(MapOf).Where(m => m != null).SelectMany(m => m.Markers).FirstOrDefault(m => m.Visible && Matches(m.Title, name));
             if (marker != null) { return marker; }
