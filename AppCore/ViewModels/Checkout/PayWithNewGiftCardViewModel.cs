@@ -35,18 +35,6 @@ namespace AppCore.ViewModels.Checkout
         public decimal? Balance { get => _balance; private set => SetProperty(ref _balance, value); }
         protected override PaymentType PaymentType => PaymentType.GiftCard;
 
-        protected override async Task<int> AddPaymentAsync()
-        {
-            try
-            {
-                return await base.AddPaymentAsync();
-            }
-            finally
-            {
-                OnAddPaymentCommandFinished?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
         protected override async Task<int> ValidateAsync()
         {
             var number = new string((CardNumber ?? string.Empty).Where(char.IsDigit).ToArray());
@@ -87,6 +75,8 @@ namespace AppCore.ViewModels.Checkout
         {
             payment.GiftCardNumber = new string((CardNumber ?? string.Empty).Where(char.IsDigit).ToArray());
             payment.Pin = Pin;
+            // Raised before the screen closes: its view stops listening then, and the PIN dialog closes on this.
+            OnAddPaymentCommandFinished?.Invoke(this, EventArgs.Empty);
         }
     }
 }
