@@ -83,6 +83,7 @@ namespace AppCoreUI.Droid
                 // rather than the last one.
                 var handler = new EventHandler((sender, e) =>
                 {
+                    ViewModel.Tip = _tipView.Value;
                     ViewModel.SelectPaymentOptionCommand.Execute(option);
                 });
 

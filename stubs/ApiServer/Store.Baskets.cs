@@ -15,6 +15,7 @@ namespace ApiServer
             public Dictionary<long, BasketProductRequest> Lines = new Dictionary<long, BasketProductRequest>();
             public CouponSeed Coupon;
             public bool Submitted;
+            public bool TipSet;
         }
 
         private BasketRecord NewBasket(Restaurant restaurant, IEnumerable<BasketProductRequest> lines)
@@ -198,8 +199,9 @@ namespace ApiServer
                 ? restaurant.DeliveryFee
                 : 0m;
             basket.SalesTax = Round((basket.SubTotal - basket.Discount) * restaurant.TaxRate);
-            basket.SuggestedTipPercentage = restaurant.SuggestedTipPercentage;
-            basket.SuggestedTipAmount = Round(basket.SubTotal * restaurant.SuggestedTipPercentage / 100m);
+            // A tip is suggested only until the app sets one.
+            basket.SuggestedTipPercentage = record.TipSet ? 0m : restaurant.SuggestedTipPercentage;
+            basket.SuggestedTipAmount = Round(basket.SubTotal * basket.SuggestedTipPercentage / 100m);
             basket.Total = basket.SubTotal - basket.Discount + basket.SalesTax + basket.CustomerHandoffCharge + basket.Tip;
             basket.EarliestReadyTime = EarliestReadyTime(restaurant, basket.DeliveryMode);
         }
@@ -396,6 +398,7 @@ namespace ApiServer
                     throw ApiError.BadRequest("The tip cannot be negative.");
                 }
                 record.Basket.Tip = Round(amount);
+                record.TipSet = true;
                 return Result(record);
             }
         }

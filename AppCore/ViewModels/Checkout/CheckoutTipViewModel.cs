@@ -18,7 +18,7 @@ namespace AppCore.ViewModels.Checkout
 
         public CheckoutTipViewModel()
         {
-            SelectPaymentOptionCommand = CreateSyncCommand<IPaymentOption>(ShowPaymentOption);
+            SelectPaymentOptionCommand = CreateCommand<IPaymentOption>(SelectPaymentOptionAsync);
             ContinueCommand = CreateCommand(ContinueAsync);
             Subscribe<StateChangedMessage>(message =>
             {
@@ -51,7 +51,21 @@ namespace AppCore.ViewModels.Checkout
             return true;
         }
 
+        private async Task SelectPaymentOptionAsync(IPaymentOption option)
+        {
+            // The chosen tip goes on the basket first, which this screen refills from when it shows again.
+            await SetTipAsync();
+            ShowPaymentOption(option);
+        }
+
         private async Task<int> ContinueAsync()
+        {
+            await SetTipAsync();
+            CloseSelf();
+            return CommandSucceeded;
+        }
+
+        private async Task SetTipAsync()
         {
             var before = CurrentBasket.Total;
             var payments = StateManager.Payments.ToList();
@@ -64,9 +78,6 @@ namespace AppCore.ViewModels.Checkout
                 last.Amount = System.Math.Max(0m, last.Amount + basket.Total - before);
                 StateManager.Payments = payments;
             }
-
-            CloseSelf();
-            return CommandSucceeded;
         }
     }
 }
