@@ -133,8 +133,9 @@ namespace Tests.Jobs
             app.Run("tap ButtonContainer", "tap Continue", "tap Continue", "tap Payments", "tap Add a gift card", "type CardNumber 6000111122223333",
                 "type PaymentAmount 5", "tap CallToAction", "type Input 9999", "tap Submit", "screen");
             app.Shows("The gift card PIN is not correct.");
-            app.Run("tap OK", "tap CallToAction", "type Input 1234", "tap Submit");
+            app.Run("tap OK", "type Input 1234", "tap Submit");
             app.Shows("Remaining: $7.11");
+            app.Lacks("PIN required");
             app.Run("tap Pay in store", "tap CallToAction", "tap ButtonContainer", "tap ButtonContainer");
             app.Shows("Thank you!", "\"$12.11\"");
         }
@@ -146,8 +147,10 @@ namespace Tests.Jobs
             app.Run("tap ButtonContainer", "tap Continue", "tap Continue", "tap AddTipButton", "tap Visa ending in 1111", "tap CallToAction",
                 "type TipAmount 3", "enter TipAmount", "tap ButtonContainer");
             app.Shows("\"$3.00\"", "\"$15.11\"");
-            app.Run("tap ButtonContainer");
-            app.Shows("Thank you!", "\"$15.11\"");
+            app.Run("tap AddTipButton");
+            app.Shows("\"3.00\"");
+            app.Run("tap PercentButton25", "tap Visa ending in 1111", "tap CallToAction", "tap ButtonContainer", "tap ButtonContainer");
+            app.Shows("Thank you!", "\"$2.87\"", "\"$14.98\"");
         }
     }
 }
