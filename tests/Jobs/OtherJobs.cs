@@ -64,7 +64,7 @@ namespace Tests.Jobs
             Assert.Equal("Welcome!", app.Title);
             app.Run("open dalvedex://restaurant/1");
             Assert.Equal("Menu", app.Title);
-            app.Shows("\"Burgers\"");
+            app.Shows("\"Burgers\"", "[desc: Back]");
         }
     }
 }

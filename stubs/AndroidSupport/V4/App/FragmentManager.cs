@@ -105,6 +105,10 @@ namespace Android.Support.V4.App
             {
                 record.BackStackId = AllocateBackStackId();
             }
+            if (toBackStack)
+            {
+                _backStack.Add(record);
+            }
             foreach (var op in record.Ops)
             {
                 op.Fragment._backStackNesting += toBackStack ? 1 : 0;
@@ -124,10 +128,6 @@ namespace Android.Support.V4.App
                     }
                 }
                 AddFragment(op.Fragment, op.ContainerId, op.Tag, false);
-            }
-            if (toBackStack)
-            {
-                _backStack.Add(record);
             }
             StartTransitions(transitions);
             if (toBackStack)
