@@ -2,11 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using AppCore.Configuration;
 using MvvmCross.Platform;
 
 namespace AppCore.Logging
 {
-    /// <summary>Writes log entries to the MvvmCross trace; errors also go to the registered IErrorStore with their data.</summary>
+    /// <summary>Writes log entries to the MvvmCross trace; errors also go to the registered IErrorStore with their data and the brand's error tags.</summary>
     public class Logger : ILogger
     {
         public void Error(Exception ex, IDictionary<string, string> data = null)
@@ -47,7 +48,8 @@ namespace AppCore.Logging
 
             try
             {
-                store.Store(ex, data == null ? null : new Hashtable(data.ToDictionary(kv => (object)kv.Key, kv => (object)kv.Value)));
+                var tags = Mvx.TryResolve<IAppConfiguration>(out var configuration) ? configuration?.ErrorTags : null;
+                store.Store(ex, data == null ? null : new Hashtable(data.ToDictionary(kv => (object)kv.Key, kv => (object)kv.Value)), tags);
             }
             catch (Exception storeError)
             {
