@@ -97,7 +97,7 @@ namespace Tests.Jobs
         public void CreateAccountChecksEachFieldThenSignsIn()
         {
             using var app = App.Start();
-            app.Run("nav", "tap Sign in", "tap Create an account", "type Email new@example.com", "type Password Password9!", "type Confirm Password8!", "tap ButtonContainer");
+            app.Run("nav", "tap Sign in", "tap Create an account", "tap CurrentCountryLayout", "tap Cancel", "type Email new@example.com", "type Password Password9!", "type Confirm Password8!", "tap ButtonContainer");
             app.Shows("The passwords do not match.");
             app.Run("tap OK", "type Confirm Password9!", "type FirstName Nina", "type LastName New", "tap ButtonContainer");
             Assert.Equal("Welcome, Nina!", app.Title);

@@ -116,11 +116,11 @@ namespace AppCore.ViewModels.Base
         /// <summary>The billing and account countries offered.</summary>
         protected static readonly string[] Countries = { "United States", "Canada", "United Kingdom", "Australia", "Mexico" };
 
-        /// <summary>Asks for one of <paramref name="choices"/>; the chosen index, or null when cancelled.</summary>
+        /// <summary>Asks for one of <paramref name="choices"/>; the chosen index, or on Cancel the one already selected (null when none).</summary>
         protected async Task<int?> ChooseAsync(string title, IList<string> choices, int selectedIndex)
         {
             var dialogs = TryResolve<IDialogInputService>();
-            var index = dialogs == null ? null : await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters { Title = title, Choices = choices, SelectedIndex = selectedIndex });
+            var index = dialogs == null ? null : await dialogs.GetChoiceListAsync(new ChoiceListDialogParameters { Title = title, Choices = choices, SelectedIndex = selectedIndex, NeutralButton = GetText("Button_Cancel") });
             return index.HasValue && index.Value >= 0 && index.Value < choices.Count ? index : null;
         }
 
