@@ -45,7 +45,7 @@ namespace Tests.Jobs
         {
             using var app = App.Start();
             app.Run("nav", "tap Privacy & Agreements", "tap User Agreement");
-            app.Shows("[url: https://orders.example/user-agreement?restrictedFlow=true]");
+            app.Shows("[url: https://orders.example/user-agreement?restrictedFlow=true]", "#ImageButtonRefresh");
         }
 
         [Fact]

@@ -172,7 +172,13 @@ public class WebView : AbsoluteLayout
     public IReadOnlyList<string> History => _history;
     public void SetWebViewClient(WebViewClient client) => _client = client ?? new WebViewClient();
     public void SetWebChromeClient(WebChromeClient client) => _chromeClient = client;
-    public void LoadUrl(string url) => Navigate(url, false, null);
+    public void LoadUrl(string url)
+    {
+        if (_index < _history.Count - 1) { _history.RemoveRange(_index + 1, _history.Count - _index - 1); }
+        _history.Add(url);
+        _index = _history.Count - 1;
+        Navigate(url, false, null);
+    }
     public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => LoadUrl(url);
     public bool CanGoBack() => _index > 0;
     public bool CanGoForward() => _index >= 0 && _index < _history.Count - 1;
@@ -199,20 +205,8 @@ public class WebView : AbsoluteLayout
             if (IsDestroyed) { return; }
             var isHistory = historyIndex.HasValue;
             var target = isHistory ? _history[historyIndex.Value] : url;
-            if (!isHistory)
-            {
-                var request = new WebResourceRequest(target, byUser);
-                var overridden = AndroidHost.SdkInt >= 24 ? _client.ShouldOverrideUrlLoading(this, request) : _client.ShouldOverrideUrlLoading(this, target);
-                if (overridden) { return; }
-            }
             var isReload = isHistory && historyIndex.Value == _index;
             if (isHistory) { _index = historyIndex.Value; }
-            else
-            {
-                if (_index < _history.Count - 1) { _history.RemoveRange(_index + 1, _history.Count - _index - 1); }
-                _history.Add(target);
-                _index = _history.Count - 1;
-            }
             Progress = 10;
             _client.OnPageStarted(this, target, null);
             if (AndroidHost.SdkInt >= 21) { _client.ShouldInterceptRequest(this, new WebResourceRequest(target, byUser)); }
