@@ -6,6 +6,7 @@ namespace AppCore.Configuration
     public interface IAppConfiguration
     {
         bool ForceWebViewLogin { get; }
+        IList<string> ErrorTags { get; }
         IList<IMenuItem> MainMenuItems { get; }
         IList<IMenuItem> HomeMenuItems { get; }
         List<AuthenticationProvider> AuthenticationProviders { get; }

@@ -49,7 +49,7 @@ namespace Tests.Jobs
         {
             using var app = App.Start();
             app.Run("nav", "tap Privacy & Agreements", "tap User Agreement");
-            app.Shows("[url: https://orders.example/user-agreement?restrictedFlow=true]");
+            app.Shows("[url: https://orders.example/user-agreement?restrictedFlow=true]", "#ImageButtonRefresh");
         }
 
         [Fact]
@@ -68,7 +68,7 @@ namespace Tests.Jobs
             Assert.Equal("Welcome!", app.Title);
             app.Run("open dalvedex://restaurant/1");
             Assert.Equal("Menu", app.Title);
-            app.Shows("\"Burgers\"");
+            app.Shows("\"Burgers\"", "[desc: Back]");
         }
     }
 }
