@@ -6,7 +6,9 @@ using MvvmCross.Platform.Core;
 
 namespace AppCore
 {
-    /// <summary>Keeps, per command, the focus action a view added last, and runs it when the command finishes.</summary>
+    /// <summary>
+    /// Keeps, per command, the focus action a view added last, and runs it when the command finishes.
+    /// </summary>
     public class AdaFocusSetter : IAdaFocusSetter
     {
         private readonly object _lock = new object();

@@ -11,7 +11,9 @@ using OloApiClient;
 
 namespace AppCore
 {
-    /// <summary>The app's MvvmCross application: registers the core services and starts at the home screen.</summary>
+    /// <summary>
+    /// The app's MvvmCross application: registers the core services and starts at the home screen.
+    /// </summary>
     public class App : MvxApplication
     {
         public override void Initialize()

@@ -2,7 +2,9 @@ using System;
 
 namespace AppCore
 {
-    /// <summary>The platform's screen-reader state and announcements, and the focus setter.</summary>
+    /// <summary>
+    /// The platform's screen-reader state and announcements, and the focus setter.
+    /// </summary>
     public interface IAccessibilityManager : IDisposable
     {
         IAdaFocusSetter FocusSetter { get; }

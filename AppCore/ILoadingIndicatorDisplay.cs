@@ -2,7 +2,9 @@ using System;
 
 namespace AppCore
 {
-    /// <summary>The platform's blocking loading indicator.</summary>
+    /// <summary>
+    /// The platform's blocking loading indicator.
+    /// </summary>
     public interface ILoadingIndicatorDisplay
     {
         event EventHandler LoadingDismissed;

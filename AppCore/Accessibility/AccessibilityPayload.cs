@@ -1,6 +1,8 @@
 namespace AppCore.Accessibility
 {
-    /// <summary>What a screen reader says about a view: the text of BaseMessageKey followed by the current state message.</summary>
+    /// <summary>
+    /// What a screen reader says about a view: the text of BaseMessageKey followed by the current state message.
+    /// </summary>
     public sealed class AccessibilityPayload
     {
         private readonly string _message;

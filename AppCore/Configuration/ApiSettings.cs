@@ -2,7 +2,9 @@ using System;
 
 namespace AppCore.Configuration
 {
-    /// <summary>Where the ordering API server is: environment variable OLO_API_URL, read on each access, default http://127.0.0.1:5080/.</summary>
+    /// <summary>
+    /// Where the ordering API server is: environment variable OLO_API_URL, read on each access, default http://127.0.0.1:5080/.
+    /// </summary>
     public static class ApiSettings
     {
         public const string ApiUrlVariable = "OLO_API_URL";

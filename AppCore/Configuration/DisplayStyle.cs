@@ -1,6 +1,8 @@
 namespace AppCore.Configuration
 {
-    /// <summary>How a menu's categories or an option group's options are laid out.</summary>
+    /// <summary>
+    /// How a menu's categories or an option group's options are laid out.
+    /// </summary>
     public enum DisplayStyle
     {
         List,

@@ -1,6 +1,8 @@
 namespace AppCore.Configuration
 {
-    /// <summary>The brand's key for the ordering API.</summary>
+    /// <summary>
+    /// The brand's key for the ordering API.
+    /// </summary>
     public class EnvironmentKeys
     {
         public EnvironmentKeys(string apiKey) => ApiKey = apiKey;

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 
 namespace AppCore.Configuration
 {
-    /// <summary>The brand's settings (implemented by the platform's AppConfigBase).</summary>
+    /// <summary>
+    /// The brand's settings (implemented by the platform's AppConfigBase).
+    /// </summary>
     public interface IAppConfiguration
     {
         bool ForceWebViewLogin { get; }

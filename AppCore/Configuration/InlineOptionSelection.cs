@@ -1,6 +1,8 @@
 namespace AppCore.Configuration
 {
-    /// <summary>Which button of an inline (two- or three-way) option is selected.</summary>
+    /// <summary>
+    /// Which button of an inline (two- or three-way) option is selected.
+    /// </summary>
     public enum InlineOptionSelection
     {
         No,

@@ -1,6 +1,8 @@
 namespace AppCore.Configuration
 {
-    /// <summary>Settings of the LevelUp loyalty integration.</summary>
+    /// <summary>
+    /// Settings of the LevelUp loyalty integration.
+    /// </summary>
     public class LevelUpConfiguration
     {
         public LevelUpConfiguration(string appId, string clientId, string clientSecret, bool isEnabled)

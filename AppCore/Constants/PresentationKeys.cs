@@ -1,6 +1,8 @@
 namespace AppCore.Constants
 {
-    /// <summary>Keys of a view-model request's presentation values that tell the presenter how to show the screen.</summary>
+    /// <summary>
+    /// Keys of a view-model request's presentation values that tell the presenter how to show the screen.
+    /// </summary>
     public static class PresentationKeys
     {
         public const string ClearStack = "__CLEAR_STACK__";

@@ -5,7 +5,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>A basket line's product name, preceded by the quantity when more than one ("2 x Burger").</summary>
+    /// <summary>
+    /// A basket line's product name, preceded by the quantity when more than one ("2 x Burger").
+    /// </summary>
     public class BasketProductNameValueConverter : MvxValueConverter<BasketProduct, string>
     {
         protected override string Convert(BasketProduct value, Type targetType, object parameter, CultureInfo culture)

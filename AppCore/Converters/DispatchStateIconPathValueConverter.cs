@@ -3,7 +3,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>The icon of a tracker step: "state_completed.png", "state_current.png", "state_inactive.png" or "state_cancel.png".</summary>
+    /// <summary>
+    /// The icon of a tracker step: "state_completed.png", "state_current.png", "state_inactive.png" or "state_cancel.png".
+    /// </summary>
     public class DispatchStateIconPathValueConverter : DispatchStateConverterBase
     {
         protected override object ConvertStep(DispatchStatusViewModel viewModel, DispatchProgressStep step, OrderStatus order)

@@ -5,7 +5,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>A tracker step's detail line (estimated times).</summary>
+    /// <summary>
+    /// A tracker step's detail line (estimated times).
+    /// </summary>
     public class DispatchStateSubtitleValueConverter : DispatchStateConverterBase
     {
         protected override object ConvertStep(DispatchStatusViewModel viewModel, DispatchProgressStep step, OrderStatus order)

@@ -3,7 +3,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>A tracker step's text colour: the platform's inactive colour for steps not reached yet, the active colour otherwise.</summary>
+    /// <summary>
+    /// A tracker step's text colour: the platform's inactive colour for steps not reached yet, the active colour otherwise.
+    /// </summary>
     public abstract class DispatchStateTextColorValueConverterBase : DispatchStateConverterBase
     {
         public abstract object ActiveColor { get; }

@@ -4,7 +4,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>A tracker step's title: "Preparing", "Picked up", "Delivered" (or "Cancelled").</summary>
+    /// <summary>
+    /// A tracker step's title: "Preparing", "Picked up", "Delivered" (or "Cancelled").
+    /// </summary>
     public class DispatchStateTitleValueConverter : DispatchStateConverterBase
     {
         protected override object ConvertStep(DispatchStatusViewModel viewModel, DispatchProgressStep step, OrderStatus order)

@@ -1,6 +1,8 @@
 namespace AppCore.Converters
 {
-    /// <summary>Where a step of a delivery's tracker stands.</summary>
+    /// <summary>
+    /// Where a step of a delivery's tracker stands.
+    /// </summary>
     public enum DispatchStepState
     {
         Inactive,

@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>What to do on arrival for a manual-fire basket or order at a restaurant: ManualFireInstructions(Order, Restaurant).</summary>
+    /// <summary>
+    /// What to do on arrival for a manual-fire basket or order at a restaurant: ManualFireInstructions(Order, Restaurant).
+    /// </summary>
     public class ManualFireInstructionsValueCombiner : MvxValueCombiner<string>
     {
         protected override bool TryGetValue(IList<object> values, out string value)

@@ -8,7 +8,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>An order's state as the customer reads it: OrderStatus(Order).</summary>
+    /// <summary>
+    /// An order's state as the customer reads it: OrderStatus(Order).
+    /// </summary>
     public class OrderStatusValueCombiner : MvxValueCombiner<string>
     {
         protected override bool TryGetValue(IList<object> values, out string value)

@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>A restaurant's postal address on two lines: street, then "City, State Zip".</summary>
+    /// <summary>
+    /// A restaurant's postal address on two lines: street, then "City, State Zip".
+    /// </summary>
     public class RestaurantAddressValueConverter : MvxValueConverter<Restaurant, string>
     {
         protected override string Convert(Restaurant value, Type targetType, object parameter, CultureInfo culture)

@@ -4,7 +4,9 @@ using MvvmCross.Platform.Converters;
 
 namespace AppCore.Converters
 {
-    /// <summary>Formats the value with the parameter as a composite format ("Remaining: ${0:0.00}"); with no parameter, the value's text.</summary>
+    /// <summary>
+    /// Formats the value with the parameter as a composite format ("Remaining: ${0:0.00}"); with no parameter, the value's text.
+    /// </summary>
     public class StringFormatValueConverter : MvxValueConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)

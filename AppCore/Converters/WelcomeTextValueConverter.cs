@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Converters
 {
-    /// <summary>The home screen's title from the current user: "Welcome, Ann!" when signed in with a first name, else "Welcome!".</summary>
+    /// <summary>
+    /// The home screen's title from the current user: "Welcome, Ann!" when signed in with a first name, else "Welcome!".
+    /// </summary>
     public class WelcomeTextValueConverter : MvxValueConverter<User, string>
     {
         protected override string Convert(User value, Type targetType, object parameter, CultureInfo culture)

@@ -8,7 +8,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Extensions
 {
-    /// <summary>The texts the screens show for handoff modes, wanted times and manual fire.</summary>
+    /// <summary>
+    /// The texts the screens show for handoff modes, wanted times and manual fire.
+    /// </summary>
     public static class DisplayExtensions
     {
         public static string GetFriendlyDescription(this DeliveryMode mode, Restaurant restaurant) => mode.GetFriendlyDescription(AppLanguageBinder.Current, restaurant);

@@ -4,7 +4,9 @@ using System.Threading.Tasks;
 
 namespace AppCore.Instrumentation
 {
-    /// <summary>The platform's HTTP stack; the API client sends every request through it.</summary>
+    /// <summary>
+    /// The platform's HTTP stack; the API client sends every request through it.
+    /// </summary>
     public interface IHttpMessageHandler
     {
         Task<HttpResponseMessage> Send(HttpRequestMessage request, CancellationToken cancellationToken);

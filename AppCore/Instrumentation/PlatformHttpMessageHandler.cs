@@ -5,7 +5,9 @@ using System.Threading.Tasks;
 
 namespace AppCore.Instrumentation
 {
-    /// <summary>Lets an HttpClient send through the platform's IHttpMessageHandler.</summary>
+    /// <summary>
+    /// Lets an HttpClient send through the platform's IHttpMessageHandler.
+    /// </summary>
     public class PlatformHttpMessageHandler : HttpMessageHandler
     {
         private readonly IHttpMessageHandler _handler;

@@ -7,7 +7,9 @@ using MvvmCross.Localization;
 
 namespace AppCore.Localizations
 {
-    /// <summary>Serves the language texts shipped in this assembly (Localizations/Text/&lt;language&gt;.json).</summary>
+    /// <summary>
+    /// Serves the language texts shipped in this assembly (Localizations/Text/&lt;language&gt;.json).
+    /// </summary>
     public class AppTextProvider : IMvxTextProvider
     {
         private const string ResourcePrefix = "AppCore.Localizations.Text.";

@@ -1,6 +1,8 @@
 namespace AppCore.Localizations
 {
-    /// <summary>The namespace and type keys of the app's language binders; the text provider serves the same texts under any keys.</summary>
+    /// <summary>
+    /// The namespace and type keys of the app's language binders; the text provider serves the same texts under any keys.
+    /// </summary>
     public static class TextProviderConstants
     {
         public const string GeneralNamespace = "AppCore";

@@ -1,6 +1,8 @@
 namespace AppCore.Localizations
 {
-    /// <summary>Keys of the language texts that code (rather than a layout) looks up.</summary>
+    /// <summary>
+    /// Keys of the language texts that code (rather than a layout) looks up.
+    /// </summary>
     public static class TranslationKey
     {
         public const string Alert_Title = "Alert_Title";

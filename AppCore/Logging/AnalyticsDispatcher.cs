@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Logging
 {
-    /// <summary>Hands every analytics event to the IAnalyticsEngine registered in IoC.</summary>
+    /// <summary>
+    /// Hands every analytics event to the IAnalyticsEngine registered in IoC.
+    /// </summary>
     public class AnalyticsDispatcher : IAnalyticsDispatcher
     {
         private readonly object _lock = new object();

@@ -1,6 +1,8 @@
 namespace AppCore.Logging
 {
-    /// <summary>What the app logs analytics to: hands every event to each registered analytics engine.</summary>
+    /// <summary>
+    /// What the app logs analytics to: hands every event to each registered analytics engine.
+    /// </summary>
     public interface IAnalyticsDispatcher : IAnalyticsEngine
     {
     }

@@ -2,7 +2,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Logging
 {
-    /// <summary>An analytics back end (the platform registers one).</summary>
+    /// <summary>
+    /// An analytics back end (the platform registers one).
+    /// </summary>
     public interface IAnalyticsEngine
     {
         void LogAddItemToBasket(Basket currentBasket, long productId);

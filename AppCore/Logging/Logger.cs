@@ -7,7 +7,9 @@ using MvvmCross.Platform;
 
 namespace AppCore.Logging
 {
-    /// <summary>Writes log entries to the MvvmCross trace; errors also go to the registered IErrorStore with their data and the brand's error tags.</summary>
+    /// <summary>
+    /// Writes log entries to the MvvmCross trace; errors also go to the registered IErrorStore with their data and the brand's error tags.
+    /// </summary>
     public class Logger : ILogger
     {
         public void Error(Exception ex, IDictionary<string, string> data = null)

@@ -89,8 +89,8 @@ namespace AppCore.Presentation
 
         private static bool SameValues(IDictionary<string, string> a, IDictionary<string, string> b)
         {
-            a ??= new Dictionary<string, string>();
-            b ??= new Dictionary<string, string>();
+            a = a ?? new Dictionary<string, string>();
+            b = b ?? new Dictionary<string, string>();
             return a.Count == b.Count && a.All(kv => b.TryGetValue(kv.Key, out var value) && value == kv.Value);
         }
     }

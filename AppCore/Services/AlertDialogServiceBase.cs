@@ -6,7 +6,9 @@ using MvvmCross.Localization;
 
 namespace AppCore.Services
 {
-    /// <summary>Fills in the default title and OK text from the language texts; the platform shows the dialog.</summary>
+    /// <summary>
+    /// Fills in the default title and OK text from the language texts; the platform shows the dialog.
+    /// </summary>
     public abstract class AlertDialogServiceBase : IAlertDialogService
     {
         protected AlertDialogServiceBase(IMvxLanguageBinder language) => Language = language;

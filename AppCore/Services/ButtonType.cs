@@ -1,6 +1,8 @@
 namespace AppCore.Services
 {
-    /// <summary>The button that closed a choice dialog.</summary>
+    /// <summary>
+    /// The button that closed a choice dialog.
+    /// </summary>
     public enum ButtonType
     {
         Positive,

@@ -1,6 +1,8 @@
 namespace AppCore.Services
 {
-    /// <summary>Title, message and button texts of a dialog; a null button is not shown.</summary>
+    /// <summary>
+    /// Title, message and button texts of a dialog; a null button is not shown.
+    /// </summary>
     public class DialogParameters
     {
         public string Title { get; set; }

@@ -3,7 +3,9 @@ using System.Threading.Tasks;
 
 namespace AppCore.Services
 {
-    /// <summary>Asks the user for input in a dialog; each task ends when the dialog closes.</summary>
+    /// <summary>
+    /// Asks the user for input in a dialog; each task ends when the dialog closes.
+    /// </summary>
     public interface IDialogInputService
     {
         Task<ButtonType> GetChoiceAsync(DialogParameters parameters);

@@ -4,7 +4,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Services
 {
-    /// <summary>The app state the view models share: who is signed in, the basket, the restaurant being ordered from.</summary>
+    /// <summary>
+    /// The app state the view models share: who is signed in, the basket, the restaurant being ordered from.
+    /// </summary>
     public interface IStateManager
     {
         User CurrentUser { get; set; }

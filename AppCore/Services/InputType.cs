@@ -1,6 +1,8 @@
 namespace AppCore.Services
 {
-    /// <summary>What kind of text an input dialog takes.</summary>
+    /// <summary>
+    /// What kind of text an input dialog takes.
+    /// </summary>
     public enum InputType
     {
         Text,

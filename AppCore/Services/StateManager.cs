@@ -9,7 +9,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.Services
 {
-    /// <summary>Holds the shared app state in memory.</summary>
+    /// <summary>
+    /// Holds the shared app state in memory.
+    /// </summary>
     public class StateManager : IStateManager
     {
         private readonly IOloClient _client;
@@ -26,7 +28,7 @@ namespace AppCore.Services
 
         public User CurrentUser
         {
-            get => _currentUser;
+            get { return _currentUser; }
             set
             {
                 if (_client != null)
@@ -42,14 +44,46 @@ namespace AppCore.Services
         }
 
         public bool IsUserLoggedIn => _currentUser != null && !string.IsNullOrEmpty(_currentUser.AuthToken);
-        public Basket CurrentBasket { get => _currentBasket; set => Set(ref _currentBasket, value); }
-        public Restaurant CurrentRestaurant { get => _currentRestaurant; set => Set(ref _currentRestaurant, value); }
-        public Menu CurrentMenu { get => _currentMenu; set => Set(ref _currentMenu, value); }
-        public OrderStatus LastOrder { get => _lastOrder; set => Set(ref _lastOrder, value); }
-        public string LastGuestOrderId { get => _lastGuestOrderId; set => Set(ref _lastGuestOrderId, value); }
-        public GuestInfo Guest { get => _guest; set => Set(ref _guest, value); }
-        public List<PaymentMethod> Payments { get => _payments; set => Set(ref _payments, value ?? new List<PaymentMethod>()); }
-        public MvxCoordinates LastKnownLocation { get => _lastKnownLocation; set => Set(ref _lastKnownLocation, value); }
+        public Basket CurrentBasket
+        {
+            get { return _currentBasket; }
+            set { Set(ref _currentBasket, value); }
+        }
+        public Restaurant CurrentRestaurant
+        {
+            get { return _currentRestaurant; }
+            set { Set(ref _currentRestaurant, value); }
+        }
+        public Menu CurrentMenu
+        {
+            get { return _currentMenu; }
+            set { Set(ref _currentMenu, value); }
+        }
+        public OrderStatus LastOrder
+        {
+            get { return _lastOrder; }
+            set { Set(ref _lastOrder, value); }
+        }
+        public string LastGuestOrderId
+        {
+            get { return _lastGuestOrderId; }
+            set { Set(ref _lastGuestOrderId, value); }
+        }
+        public GuestInfo Guest
+        {
+            get { return _guest; }
+            set { Set(ref _guest, value); }
+        }
+        public List<PaymentMethod> Payments
+        {
+            get { return _payments; }
+            set { Set(ref _payments, value ?? new List<PaymentMethod>()); }
+        }
+        public MvxCoordinates LastKnownLocation
+        {
+            get { return _lastKnownLocation; }
+            set { Set(ref _lastKnownLocation, value); }
+        }
 
         public void SignOut()
         {

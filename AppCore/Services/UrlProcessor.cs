@@ -15,7 +15,9 @@ using MvvmCross.Platform;
 
 namespace AppCore.Services
 {
-    /// <summary>Opens the screen a link of the app's scheme names (dalvedex://restaurant/{id}, order/{id}, basket, ...), and completes external sign-ins.</summary>
+    /// <summary>
+    /// Opens the screen a link of the app's scheme names (dalvedex://restaurant/{id}, order/{id}, basket, ...), and completes external sign-ins.
+    /// </summary>
     public static class UrlProcessor
     {
         public const string DefaultScheme = "dalvedex";

@@ -10,7 +10,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>The app start: the home menu, the basket shortcut and the location service.</summary>
+    /// <summary>
+    /// The app start: the home menu, the basket shortcut and the location service.
+    /// </summary>
     public class HomeViewModel : MenuViewModelBase
     {
         private IList<IMenuItem> _menuItems;
@@ -26,7 +28,11 @@ namespace AppCore.ViewModels
             BuildMenu();
         }
 
-        public IList<IMenuItem> MenuItems { get => _menuItems; private set => SetProperty(ref _menuItems, value); }
+        public IList<IMenuItem> MenuItems
+        {
+            get { return _menuItems; }
+            private set { SetProperty(ref _menuItems, value); }
+        }
         public Basket CurrentBasket => StateManager?.CurrentBasket;
         public bool LocationTracksInBackground => false;
         public IMvxCommand MenuItemSelectedCommand { get; }

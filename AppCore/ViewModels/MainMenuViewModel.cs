@@ -7,7 +7,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>The drawer: the user's entry (sign in, or the account menu), the configured main menu, and the version info.</summary>
+    /// <summary>
+    /// The drawer: the user's entry (sign in, or the account menu), the configured main menu, and the version info.
+    /// </summary>
     public class MainMenuViewModel : MenuViewModelBase
     {
         private IList<IMenuItem> _menuItems;
@@ -22,8 +24,16 @@ namespace AppCore.ViewModels
             BuildMenu();
         }
 
-        public IList<IMenuItem> MenuItems { get => _menuItems; private set => SetProperty(ref _menuItems, value); }
-        public bool ShowsVersionInfo { get => _showsVersionInfo; private set => SetProperty(ref _showsVersionInfo, value); }
+        public IList<IMenuItem> MenuItems
+        {
+            get { return _menuItems; }
+            private set { SetProperty(ref _menuItems, value); }
+        }
+        public bool ShowsVersionInfo
+        {
+            get { return _showsVersionInfo; }
+            private set { SetProperty(ref _showsVersionInfo, value); }
+        }
         public string VersionInfo => Configuration?.VersionLabel;
         public IMvxCommand MenuItemSelectedCommand { get; }
         public IMvxCommand ShowVersionInfoCommand { get; }

@@ -9,7 +9,9 @@ using AppCore.ViewModels.Vendor;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>Shared by the home menu, the drawer and sub-menus: opens the screen a menu item stands for.</summary>
+    /// <summary>
+    /// Shared by the home menu, the drawer and sub-menus: opens the screen a menu item stands for.
+    /// </summary>
     public abstract class MenuViewModelBase : ViewModelBase
     {
         public event EventHandler<IMenuItem> UnhandledMenuItem;

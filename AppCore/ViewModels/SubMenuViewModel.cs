@@ -5,7 +5,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels
 {
-    /// <summary>The items of one sub-menu of the configuration ("Privacy &amp; Agreements").</summary>
+    /// <summary>
+    /// The items of one sub-menu of the configuration ("Privacy &amp; Agreements").
+    /// </summary>
     public class SubMenuViewModel : MenuViewModelBase
     {
         private string _title;
@@ -13,8 +15,16 @@ namespace AppCore.ViewModels
 
         public SubMenuViewModel() => MenuItemSelectedCommand = CreateSyncCommand<IMenuItem>(OpenMenuItem);
 
-        public string Title { get => _title; private set => SetProperty(ref _title, value); }
-        public IList<IMenuItem> MenuItems { get => _menuItems; private set => SetProperty(ref _menuItems, value); }
+        public string Title
+        {
+            get { return _title; }
+            private set { SetProperty(ref _title, value); }
+        }
+        public IList<IMenuItem> MenuItems
+        {
+            get { return _menuItems; }
+            private set { SetProperty(ref _menuItems, value); }
+        }
         public IMvxCommand MenuItemSelectedCommand { get; }
 
         public void Init(string title) => Title = title;

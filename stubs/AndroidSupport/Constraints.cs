@@ -18,10 +18,10 @@ namespace Android.Support.Constraints
 
 namespace Android.Support.Constraint
 {
-    public static class NamespaceMarker { }
+    public static class NamespacePlaceholder { }
 }
 
 namespace Android.Support.V7.Content
 {
-    public static class NamespaceMarker { }
+    public static class NamespacePlaceholder { }
 }

@@ -48,7 +48,9 @@ namespace Android.Gms.Maps
         public bool MapToolbarEnabled { get; set; } = true;
     }
 
-    /// <summary>A map keeping markers, camera and settings; the host raises taps with PerformMarkerClick/PerformInfoWindowClick and finds maps in AllMaps.</summary>
+    /// <summary>
+    /// A map keeping markers, camera and settings; the host raises taps with PerformMarkerClick/PerformInfoWindowClick and finds maps in AllMaps.
+    /// </summary>
     public sealed class GoogleMap : Java.Lang.Object
     {
         private static readonly List<WeakReference<GoogleMap>> _allMaps = new List<WeakReference<GoogleMap>>();
@@ -103,7 +105,9 @@ namespace Android.Gms.Maps
             CameraZoom = update.Zoom ?? CameraZoom;
         }
 
-        /// <summary>A tap on a marker: MarkerClick, then unless handled the info window opens and the camera centres on it.</summary>
+        /// <summary>
+        /// A tap on a marker: MarkerClick, then unless handled the info window opens and the camera centres on it.
+        /// </summary>
         public bool PerformMarkerClick(Marker marker)
         {
             var args = new MarkerClickEventArgs(false, marker);
@@ -149,7 +153,9 @@ namespace Android.Gms.Maps
         }
     }
 
-    /// <summary>A view showing a map; GetMapAsync calls back on the main queue; the lifecycle calls do nothing.</summary>
+    /// <summary>
+    /// A view showing a map; GetMapAsync calls back on the main queue; the lifecycle calls do nothing.
+    /// </summary>
     public class MapView : FrameLayout
     {
         private GoogleMap _map;

@@ -48,7 +48,9 @@ namespace Card.IO
         public string PostalCode { get; set; }
     }
 
-    /// <summary>The card scanner: finishes at once with Ok and NextScannedCard in ExtraScanResult (then cleared), or Canceled when none is set.</summary>
+    /// <summary>
+    /// The card scanner: finishes at once with Ok and NextScannedCard in ExtraScanResult (then cleared), or Canceled when none is set.
+    /// </summary>
     public class CardIOActivity : Activity
     {
         public const string ExtraScanResult = "io.card.payment.scanResult";
@@ -89,7 +91,9 @@ namespace Square.Picasso
         public RequestCreator Load(string path) => new RequestCreator();
     }
 
-    /// <summary>An image request: Into sets a blank image and calls the success callback on the main queue.</summary>
+    /// <summary>
+    /// An image request: Into sets a blank image and calls the success callback on the main queue.
+    /// </summary>
     public class RequestCreator : Java.Lang.Object
     {
         public RequestCreator NoFade() => this;
@@ -110,7 +114,9 @@ namespace Plugin.CurrentActivity
         public static CurrentActivityImplementation Current { get; } = new CurrentActivityImplementation();
     }
 
-    /// <summary>Tracks the current activity through the application's activity lifecycle callbacks.</summary>
+    /// <summary>
+    /// Tracks the current activity through the application's activity lifecycle callbacks.
+    /// </summary>
     public class CurrentActivityImplementation : Java.Lang.Object, Application.IActivityLifecycleCallbacks
     {
         public Activity Activity { get; set; }
@@ -143,7 +149,9 @@ namespace Plugin.Permissions
 {
     using Plugin.Permissions.Abstractions;
 
-    /// <summary>Hands a request to the current activity; the results the activity forwards complete it.</summary>
+    /// <summary>
+    /// Hands a request to the current activity; the results the activity forwards complete it.
+    /// </summary>
     public class PermissionsImplementation
     {
         private const int PermissionCode = 25;

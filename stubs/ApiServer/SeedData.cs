@@ -35,7 +35,9 @@ namespace ApiServer
         public decimal Balance { get; set; }
     }
 
-    /// <summary>A user as data.json gives it, kept by the store as the account.</summary>
+    /// <summary>
+    /// A user as data.json gives it, kept by the store as the account.
+    /// </summary>
     public class UserRecord
     {
         public long Id { get; set; }
@@ -56,16 +58,22 @@ namespace ApiServer
         public List<PastOrderSeed> PastOrders { get; set; } = new List<PastOrderSeed>();
         public List<FavoriteSeed> Favorites { get; set; } = new List<FavoriteSeed>();
 
-        /// <summary>Kept by the store, not read from the data file: the ids of the user's placed orders.</summary>
+        /// <summary>
+        /// Kept by the store, not read from the data file: the ids of the user's placed orders.
+        /// </summary>
         internal List<string> OrderIds { get; } = new List<string>();
 
-        /// <summary>Kept by the store, not read from the data file: the saved favourites with the lines they order.</summary>
+        /// <summary>
+        /// Kept by the store, not read from the data file: the saved favourites with the lines they order.
+        /// </summary>
         internal List<Store.FavoriteRecord> SavedFavorites { get; } = new List<Store.FavoriteRecord>();
     }
 
     public class BillingAccountSeed : BillingAccount
     {
-        /// <summary>For a saved gift card: the card it draws on.</summary>
+        /// <summary>
+        /// For a saved gift card: the card it draws on.
+        /// </summary>
         public string GiftCardNumber { get; set; }
     }
 

@@ -16,7 +16,9 @@ using OloApiClient;
 
 namespace ApiServer
 {
-    /// <summary>A running server: its bound address and its state. Dispose stops it.</summary>
+    /// <summary>
+    /// A running server: its bound address and its state. Dispose stops it.
+    /// </summary>
     public sealed class ServerHost : IAsyncDisposable, IDisposable
     {
         public const string DefaultUrl = "http://127.0.0.1:5080";
@@ -30,12 +32,16 @@ namespace ApiServer
             Address = address;
         }
 
-        /// <summary>The bound address with a trailing slash, e.g. "http://127.0.0.1:5080/".</summary>
+        /// <summary>
+        /// The bound address with a trailing slash, e.g. "http://127.0.0.1:5080/".
+        /// </summary>
         public string Address { get; }
 
         public Store Store { get; }
 
-        /// <summary>Starts the server on <paramref name="url"/> (port 0 picks a free one) with the data file (null: data.json beside the assembly).</summary>
+        /// <summary>
+        /// Starts the server on <paramref name="url"/> (port 0 picks a free one) with the data file (null: data.json beside the assembly).
+        /// </summary>
         public static ServerHost Start(string url, string dataPath = null)
         {
             var app = Build(new string[0], url, dataPath, quiet: true, out var store);
@@ -44,7 +50,9 @@ namespace ApiServer
             return new ServerHost(app, store, address.TrimEnd('/') + "/");
         }
 
-        /// <summary>Runs the server until the process is stopped: --urls URL (default http://127.0.0.1:5080), --data PATH.</summary>
+        /// <summary>
+        /// Runs the server until the process is stopped: --urls URL (default http://127.0.0.1:5080), --data PATH.
+        /// </summary>
         public static void Run(string[] args)
         {
             string url = null;

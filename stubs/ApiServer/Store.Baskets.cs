@@ -144,7 +144,9 @@ namespace ApiServer
             };
         }
 
-        /// <summary>Each group's choices must be within its limits; the groups of chosen options are checked in turn.</summary>
+        /// <summary>
+        /// Each group's choices must be within its limits; the groups of chosen options are checked in turn.
+        /// </summary>
         private static void CheckGroups(List<OptionGroup> groups, Dictionary<long, int> chosen, HashSet<long> used, List<BasketChoice> choices)
         {
             foreach (var group in groups ?? new List<OptionGroup>())
@@ -490,7 +492,9 @@ namespace ApiServer
             }
         }
 
-        /// <summary>A new basket at the restaurant with the lines that are still on its menu.</summary>
+        /// <summary>
+        /// A new basket at the restaurant with the lines that are still on its menu.
+        /// </summary>
         private Basket BasketFromLines(long restaurantId, IEnumerable<BasketProductRequest> lines, DeliveryMode deliveryMode)
         {
             var restaurant = FindRestaurant(restaurantId);

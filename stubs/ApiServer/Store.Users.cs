@@ -176,7 +176,9 @@ namespace ApiServer
             }
         }
 
-        /// <summary>The external provider's sign-in: a new token for the user linked to the provider, or null.</summary>
+        /// <summary>
+        /// The external provider's sign-in: a new token for the user linked to the provider, or null.
+        /// </summary>
         public string ExternalSignIn(string provider, string email)
         {
             lock (_lock)

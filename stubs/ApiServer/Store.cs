@@ -9,7 +9,9 @@ using OloApiClient.Entities;
 
 namespace ApiServer
 {
-    /// <summary>All state of the server and the rules applied to it. Every public method takes the lock.</summary>
+    /// <summary>
+    /// All state of the server and the rules applied to it. Every public method takes the lock.
+    /// </summary>
     public partial class Store
     {
         private static readonly CultureInfo Money = CultureInfo.GetCultureInfo("en-US");
@@ -65,17 +67,23 @@ namespace ApiServer
             }
         }
 
-        /// <summary>Notify-me requests: (restaurant id, e-mail).</summary>
+        /// <summary>
+        /// Notify-me requests: (restaurant id, e-mail).
+        /// </summary>
         public List<KeyValuePair<long, string>> NotifyRequests { get; } = new List<KeyValuePair<long, string>>();
 
-        /// <summary>E-mail addresses that asked for a password reset.</summary>
+        /// <summary>
+        /// E-mail addresses that asked for a password reset.
+        /// </summary>
         public List<string> PasswordResetRequests { get; } = new List<string>();
 
         public List<FeedbackSubmission> Feedback { get; } = new List<FeedbackSubmission>();
 
         public DateTime Now => DateTime.Now + _clockOffset;
 
-        /// <summary>Moves the server's clock forward (orders' status follows it).</summary>
+        /// <summary>
+        /// Moves the server's clock forward (orders' status follows it).
+        /// </summary>
         public void AdvanceClock(TimeSpan by)
         {
             lock (_lock)
@@ -231,7 +239,9 @@ namespace ApiServer
                 && time.TimeOfDay >= ParseTime(r.Start) && time.TimeOfDay <= ParseTime(r.End));
         }
 
-        /// <summary>The first moment at or after <paramref name="from"/> that falls in the hours of the mode, or null.</summary>
+        /// <summary>
+        /// The first moment at or after <paramref name="from"/> that falls in the hours of the mode, or null.
+        /// </summary>
         private static DateTime? NextOpenTime(Restaurant restaurant, DeliveryMode mode, DateTime from)
         {
             var ranges = RangesFor(restaurant, mode);

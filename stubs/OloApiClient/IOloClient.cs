@@ -8,7 +8,9 @@ namespace OloApiClient
 {
     public interface IOloClient
     {
-        /// <summary>Token of the signed-in user, sent on calls that need one; null when signed out.</summary>
+        /// <summary>
+        /// Token of the signed-in user, sent on calls that need one; null when signed out.
+        /// </summary>
         string AuthToken { get; set; }
 
         Task<IList<Restaurant>> GetRestaurantsNearAsync(double latitude, double longitude, double radiusMiles = 50, int limit = 20);
@@ -67,7 +69,9 @@ namespace OloApiClient
 
         Task SubmitFeedbackAsync(FeedbackSubmission feedback);
 
-        /// <summary>URL of the external provider's sign-in page; it redirects to returnUri with "?token=..." (or "?error=...").</summary>
+        /// <summary>
+        /// URL of the external provider's sign-in page; it redirects to returnUri with "?token=..." (or "?error=...").
+        /// </summary>
         string GetExternalLoginUrl(string provider, string returnUri);
     }
 }

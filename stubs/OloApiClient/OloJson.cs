@@ -6,7 +6,9 @@ namespace OloApiClient
 {
     public static class OloJson
     {
-        /// <summary>camelCase names, enums as their names, names matched without regard to case.</summary>
+        /// <summary>
+        /// camelCase names, enums as their names, names matched without regard to case.
+        /// </summary>
         public static readonly JsonSerializerOptions Options = Configure(new JsonSerializerOptions());
 
         public static JsonSerializerOptions Configure(JsonSerializerOptions options)

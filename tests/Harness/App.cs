@@ -47,17 +47,23 @@ namespace Tests.Harness
 
         public Phone Phone { get; }
 
-        /// <summary>The screen printed after the last command.</summary>
+        /// <summary>
+        /// The screen printed after the last command.
+        /// </summary>
         public string Screen { get; private set; }
 
-        /// <summary>The files folder, to start the app again on the same one.</summary>
+        /// <summary>
+        /// The files folder, to start the app again on the same one.
+        /// </summary>
         public string Files => _files;
 
         public static App Start(params string[] deviceArgs) => new App(deviceArgs, null);
 
         public static App StartOn(string files, params string[] deviceArgs) => new App(deviceArgs, files);
 
-        /// <summary>Runs the commands in turn, failing on any device note (a tap on nothing, an error); returns the last screen.</summary>
+        /// <summary>
+        /// Runs the commands in turn, failing on any device note (a tap on nothing, an error); returns the last screen.
+        /// </summary>
         public string Run(params string[] commands)
         {
             foreach (var command in commands)
@@ -68,7 +74,9 @@ namespace Tests.Harness
             return Screen;
         }
 
-        /// <summary>Asks the app's presenter for the view model's screen (with a presentation key) and lets it settle.</summary>
+        /// <summary>
+        /// Asks the app's presenter for the view model's screen (with a presentation key) and lets it settle.
+        /// </summary>
         public void Show(Type viewModel, string presentationKey = null)
         {
             var presentation = presentationKey == null ? null : new MvxBundle(new Dictionary<string, string> { { presentationKey, "true" } });
@@ -76,10 +84,14 @@ namespace Tests.Harness
             Run("screen");
         }
 
-        /// <summary>The toolbar title of the screen shown.</summary>
+        /// <summary>
+        /// The toolbar title of the screen shown.
+        /// </summary>
         public string Title => Regex.Match(Screen, "^Title: \"(.*)\"$", RegexOptions.Multiline).Groups[1].Value;
 
-        /// <summary>Asserts the screen shows each text (a text, id or flag as printed).</summary>
+        /// <summary>
+        /// Asserts the screen shows each text (a text, id or flag as printed).
+        /// </summary>
         public void Shows(params string[] texts)
         {
             foreach (var text in texts)
@@ -98,7 +110,9 @@ namespace Tests.Harness
 
         public void Dispose() => Stop(true);
 
-        /// <summary>Ends the app and the server; deleteFiles false keeps the files folder for a second start.</summary>
+        /// <summary>
+        /// Ends the app and the server; deleteFiles false keeps the files folder for a second start.
+        /// </summary>
         public void Stop(bool deleteFiles)
         {
             if (_stopped)

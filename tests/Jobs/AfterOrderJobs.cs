@@ -4,7 +4,9 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-    /// <summary>Issues 11 and 12: after ordering, and the account.</summary>
+    /// <summary>
+    /// Issues 11 and 12: after ordering, and the account.
+    /// </summary>
     public class AfterOrderJobs
     {
         private static readonly string[] ReorderAndPay = { "tap ButtonContainer", "tap ButtonContainer", "type CustomField Jane", "tap ButtonContainer", "tap Payments", "tap Visa ending in 1111", "tap CallToAction", "tap ButtonContainer", "tap ButtonContainer" };

@@ -3,12 +3,16 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-    /// <summary>Issues 9 and 10: basket, order setup, checkout and payment.</summary>
+    /// <summary>
+    /// Issues 9 and 10: basket, order setup, checkout and payment.
+    /// </summary>
     public class CheckoutJobs
     {
         internal static readonly string[] SignIn = { "nav", "tap Sign in", "type Email jane@example.com", "type Password Password1!", "tap ButtonContainer" };
 
-        /// <summary>A basket of a Classic Burger and Fries at State Street (subtotal $11.48, total $12.11).</summary>
+        /// <summary>
+        /// A basket of a Classic Burger and Fries at State Street (subtotal $11.48, total $12.11).
+        /// </summary>
         internal static readonly string[] Basket =
         {
             "tap Start new order", "type search_src_text Madison", "tap SearchButton", "tap Restaurantlist#0", "tap ButtonContainer", "tap VendorMenuList#1", "tap CategoryList#0",

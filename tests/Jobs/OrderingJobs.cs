@@ -4,7 +4,9 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-    /// <summary>Issues 7 and 8: find a restaurant, its menu, add and edit basket items.</summary>
+    /// <summary>
+    /// Issues 7 and 8: find a restaurant, its menu, add and edit basket items.
+    /// </summary>
     public class OrderingJobs
     {
         internal static App Search(string place)

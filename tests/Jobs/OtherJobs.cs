@@ -4,7 +4,9 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-    /// <summary>Issues 12, 13 and 14: sign-in, feedback, sub-menu and web pages, deep links.</summary>
+    /// <summary>
+    /// Issues 12, 13 and 14: sign-in, feedback, sub-menu and web pages, deep links.
+    /// </summary>
     public class OtherJobs
     {
         [Fact]

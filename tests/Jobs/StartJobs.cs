@@ -5,7 +5,9 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-    /// <summary>Issue 6: home screen, drawer menu, outdated-version warning.</summary>
+    /// <summary>
+    /// Issue 6: home screen, drawer menu, outdated-version warning.
+    /// </summary>
     public class StartJobs
     {
         [Fact]

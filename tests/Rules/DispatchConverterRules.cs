@@ -12,7 +12,9 @@ using Xunit;
 
 namespace Tests.Rules
 {
-    /// <summary>Issue 11: the dispatch-state converters' icons and colours (they need the app's theme and drawables).</summary>
+    /// <summary>
+    /// Issue 11: the dispatch-state converters' icons and colours (they need the app's theme and drawables).
+    /// </summary>
     public class DispatchConverterRules
     {
         private static int Color(string attribute) => Android.App.Application.Context.GetThemeColor(

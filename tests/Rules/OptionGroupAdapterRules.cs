@@ -10,7 +10,9 @@ using Xunit;
 
 namespace Tests.Rules
 {
-    /// <summary>Issue 8: how OptionGroupRecyclerAdapter flattens option groups into rows and lays them out.</summary>
+    /// <summary>
+    /// Issue 8: how OptionGroupRecyclerAdapter flattens option groups into rows and lays them out.
+    /// </summary>
     public class OptionGroupAdapterRules
     {
         private class Option : MvxNotifyPropertyChanged, IMenuOption

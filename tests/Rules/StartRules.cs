@@ -18,7 +18,9 @@ using Xunit;
 
 namespace Tests.Rules
 {
-    /// <summary>Issue 6: the rules the start rests on.</summary>
+    /// <summary>
+    /// Issue 6: the rules the start rests on.
+    /// </summary>
     public class StartRules
     {
         [Theory]

@@ -2,7 +2,9 @@ using System;
 
 namespace AppCore.Data.Entities
 {
-    /// <summary>A message shown to the user; AfterCloseAction runs with Id when the user closes it.</summary>
+    /// <summary>
+    /// A message shown to the user; AfterCloseAction runs with Id when the user closes it.
+    /// </summary>
     public class UserMessagePayload
     {
         public UserMessagePayload()

@@ -2,7 +2,9 @@ using MvvmCross.Plugins.Messenger;
 
 namespace AppCore.Messaging.Messages
 {
-    /// <summary>A modal view (a modal screen or the blocking loading indicator) started or ended.</summary>
+    /// <summary>
+    /// A modal view (a modal screen or the blocking loading indicator) started or ended.
+    /// </summary>
     public class ModalViewChangedMessage : MvxMessage
     {
         public ModalViewChangedMessage(object sender, bool isBlocking, bool isStarted) : base(sender)

@@ -1,6 +1,8 @@
 namespace AppCore.Providers.Abstract
 {
-    /// <summary>Keeps the namespace, which the platform code imports, in existence; it holds no type yet.</summary>
+    /// <summary>
+    /// Keeps the namespace, which the platform code imports, in existence; it holds no type yet.
+    /// </summary>
     internal static class NamespacePlaceholder
     {
     }

@@ -4,7 +4,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>A restaurant as a row of the location list and a marker of the map.</summary>
+    /// <summary>
+    /// A restaurant as a row of the location list and a marker of the map.
+    /// </summary>
     public class BindableRestaurant : MvxNotifyPropertyChanged
     {
         private bool _isSelected;
@@ -24,8 +26,16 @@ namespace AppCore.ViewModels.Adapters
         public bool IsAvailable => Restaurant.IsAvailable;
         public string AvailabilityMessage => Restaurant.AvailabilityMessage;
         public string Telephone => Restaurant.Telephone;
-        public bool IsSelected { get => _isSelected; set => SetProperty(ref _isSelected, value); }
-        public bool IsFavorite { get => _isFavorite; set => SetProperty(ref _isFavorite, value); }
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set { SetProperty(ref _isSelected, value); }
+        }
+        public bool IsFavorite
+        {
+            get { return _isFavorite; }
+            set { SetProperty(ref _isFavorite, value); }
+        }
         public ICommand InfoCommand { get; set; }
         public override string ToString() => Name;
     }

@@ -1,6 +1,8 @@
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>The header row of an option group in the option-group adapter.</summary>
+    /// <summary>
+    /// The header row of an option group in the option-group adapter.
+    /// </summary>
     public class HeaderItem
     {
         public HeaderItem(IMenuOptionGroup group) => Group = group;

@@ -3,7 +3,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>One choice of an option group, as the option-group adapter shows it.</summary>
+    /// <summary>
+    /// One choice of an option group, as the option-group adapter shows it.
+    /// </summary>
     public interface IMenuOption : IMvxNotifyPropertyChanged
     {
         long Id { get; }

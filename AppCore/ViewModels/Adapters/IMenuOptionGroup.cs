@@ -4,7 +4,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>A group of choices of a product or of an option, as the option-group adapter shows it.</summary>
+    /// <summary>
+    /// A group of choices of a product or of an option, as the option-group adapter shows it.
+    /// </summary>
     public interface IMenuOptionGroup : IMvxNotifyPropertyChanged
     {
         long Id { get; }

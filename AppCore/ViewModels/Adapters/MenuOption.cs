@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>One choice of a menu option group, chosen or not, with its nested groups.</summary>
+    /// <summary>
+    /// One choice of a menu option group, chosen or not, with its nested groups.
+    /// </summary>
     public class MenuOption : MvxNotifyPropertyChanged, IMenuOption
     {
         private readonly ProductOption _option;
@@ -28,7 +30,7 @@ namespace AppCore.ViewModels.Adapters
 
         public bool IsSelected
         {
-            get => _isSelected;
+            get { return _isSelected; }
             set
             {
                 if (SetProperty(ref _isSelected, value))

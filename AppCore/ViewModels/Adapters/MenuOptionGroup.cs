@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Adapters
 {
-    /// <summary>An option group of the menu with the choices the customer made in it.</summary>
+    /// <summary>
+    /// An option group of the menu with the choices the customer made in it.
+    /// </summary>
     public class MenuOptionGroup : MvxNotifyPropertyChanged, IMenuOptionGroup
     {
         private readonly OptionGroup _group;

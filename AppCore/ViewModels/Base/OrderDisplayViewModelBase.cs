@@ -35,7 +35,7 @@ namespace AppCore.ViewModels.Base
 
         public OrderStatus Order
         {
-            get => _order;
+            get { return _order; }
             protected set
             {
                 if (SetProperty(ref _order, value))
@@ -45,11 +45,31 @@ namespace AppCore.ViewModels.Base
             }
         }
 
-        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
-        public string Password { get => _password; set => SetProperty(ref _password, value); }
-        public string FavoriteName { get => _favoriteName; set => SetProperty(ref _favoriteName, value); }
-        public bool IsCreatingAccount { get => _isCreatingAccount; private set => SetProperty(ref _isCreatingAccount, value); }
-        public bool IsSavingFavorite { get => _isSavingFavorite; private set => SetProperty(ref _isSavingFavorite, value); }
+        public Restaurant Restaurant
+        {
+            get { return _restaurant; }
+            private set { SetProperty(ref _restaurant, value); }
+        }
+        public string Password
+        {
+            get { return _password; }
+            set { SetProperty(ref _password, value); }
+        }
+        public string FavoriteName
+        {
+            get { return _favoriteName; }
+            set { SetProperty(ref _favoriteName, value); }
+        }
+        public bool IsCreatingAccount
+        {
+            get { return _isCreatingAccount; }
+            private set { SetProperty(ref _isCreatingAccount, value); }
+        }
+        public bool IsSavingFavorite
+        {
+            get { return _isSavingFavorite; }
+            private set { SetProperty(ref _isSavingFavorite, value); }
+        }
 
         public bool OrderNeedsOloCheckin => Order != null && Order.DeliveryMode == DeliveryMode.Curbside
             && Order.TimeMode != TimeMode.ManualFire && !Order.IsCheckedIn && Order.Status == OrderState.Received;

@@ -45,8 +45,16 @@ namespace AppCore.ViewModels.Base
 
         public event EventHandler<SafeOperationCompletedEventArgs> SafeOperationCompleted;
         public event EventHandler LoadingComplete;
-        public bool IsLoading { get => _isLoading; protected set => SetProperty(ref _isLoading, value); }
-        public bool LoadingSuccessful { get => _loadingSuccessful; protected set => SetProperty(ref _loadingSuccessful, value); }
+        public bool IsLoading
+        {
+            get { return _isLoading; }
+            protected set { SetProperty(ref _isLoading, value); }
+        }
+        public bool LoadingSuccessful
+        {
+            get { return _loadingSuccessful; }
+            protected set { SetProperty(ref _loadingSuccessful, value); }
+        }
         public bool IsBusy => _busyCount > 0;
         public IMvxMessenger Messenger => _messenger ?? (_messenger = TryResolve<IMvxMessenger>());
         public ILogger Logger => _logger ?? (_logger = TryResolve<ILogger>());
@@ -113,10 +121,14 @@ namespace AppCore.ViewModels.Base
 
         protected string GetText(string key, params object[] args) => Language?.GetText(key, args) ?? string.Format(key, args);
 
-        /// <summary>The billing and account countries offered.</summary>
+        /// <summary>
+        /// The billing and account countries offered.
+        /// </summary>
         protected static readonly string[] Countries = { "United States", "Canada", "United Kingdom", "Australia", "Mexico" };
 
-        /// <summary>Asks for one of <paramref name="choices"/>; the chosen index, or on Cancel the one already selected (null when none).</summary>
+        /// <summary>
+        /// Asks for one of <paramref name="choices"/>; the chosen index, or on Cancel the one already selected (null when none).
+        /// </summary>
         protected async Task<int?> ChooseAsync(string title, IList<string> choices, int selectedIndex)
         {
             var dialogs = TryResolve<IDialogInputService>();
@@ -241,7 +253,9 @@ namespace AppCore.ViewModels.Base
             ShowMessage(GetText("Error_General"));
         }
 
-        /// <summary>Shows the text of <paramref name="key"/> and gives <paramref name="result"/> (a failing field's focus code).</summary>
+        /// <summary>
+        /// Shows the text of <paramref name="key"/> and gives <paramref name="result"/> (a failing field's focus code).
+        /// </summary>
         protected int Fail(string key, int result)
         {
             ShowMessage(GetText(key));

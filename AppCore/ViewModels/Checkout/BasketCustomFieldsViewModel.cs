@@ -6,7 +6,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The restaurant's own order fields (for the basket's handoff mode).</summary>
+    /// <summary>
+    /// The restaurant's own order fields (for the basket's handoff mode).
+    /// </summary>
     public class BasketCustomFieldsViewModel : CheckoutViewModelBase
     {
         public const int NoFailingField = -1;
@@ -14,7 +16,11 @@ namespace AppCore.ViewModels.Checkout
 
         public BasketCustomFieldsViewModel() => ContinueCommand = CreateCommand(ContinueAsync);
 
-        public IList<BindableOptionCustomField> CustomFields { get => _customFields; private set => SetProperty(ref _customFields, value); }
+        public IList<BindableOptionCustomField> CustomFields
+        {
+            get { return _customFields; }
+            private set { SetProperty(ref _customFields, value); }
+        }
         public IMvxCommand ContinueCommand { get; }
 
         protected override Task<bool> LoadAsync()

@@ -54,7 +54,11 @@ namespace AppCore.ViewModels.Checkout
             CurrentBasket != null && (CurrentBasket.DeliveryMode == DeliveryMode.Delivery || CurrentBasket.DeliveryMode == DeliveryMode.Dispatch);
 
         public bool WarnAboutCouponRedemption => CurrentBasket?.AppliedRewards?.Any() ?? false;
-        public IList<LoyaltyReward> LoyaltyScheme { get => _loyaltyScheme; private set => SetProperty(ref _loyaltyScheme, value); }
+        public IList<LoyaltyReward> LoyaltyScheme
+        {
+            get { return _loyaltyScheme; }
+            private set { SetProperty(ref _loyaltyScheme, value); }
+        }
 
         public DateTime LocalAdvanceOrderTimeMaximum =>
             DateTime.Now.Date.AddDays(Math.Max(1, Restaurant?.AdvanceOrderDays ?? 1)).AddMinutes(-1);

@@ -1,6 +1,8 @@
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The steps of checkout, in order.</summary>
+    /// <summary>
+    /// The steps of checkout, in order.
+    /// </summary>
     public enum CheckoutStep
     {
         Basket,

@@ -9,7 +9,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The tip (suggested percentages or a custom amount) and the payment options on one screen.</summary>
+    /// <summary>
+    /// The tip (suggested percentages or a custom amount) and the payment options on one screen.
+    /// </summary>
     public class CheckoutTipViewModel : CheckoutViewModelBase
     {
         private decimal _tip;
@@ -29,8 +31,16 @@ namespace AppCore.ViewModels.Checkout
             });
         }
 
-        public decimal Tip { get => _tip; set => SetProperty(ref _tip, value); }
-        public IList<IPaymentOption> PaymentOptions { get => _paymentOptions; private set => SetProperty(ref _paymentOptions, value); }
+        public decimal Tip
+        {
+            get { return _tip; }
+            set { SetProperty(ref _tip, value); }
+        }
+        public IList<IPaymentOption> PaymentOptions
+        {
+            get { return _paymentOptions; }
+            private set { SetProperty(ref _paymentOptions, value); }
+        }
         public IMvxCommand SelectPaymentOptionCommand { get; }
         public IMvxCommand ContinueCommand { get; }
 

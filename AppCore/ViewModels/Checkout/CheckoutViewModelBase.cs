@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>A view model of a checkout step: moves on to the next step that applies.</summary>
+    /// <summary>
+    /// A view model of a checkout step: moves on to the next step that applies.
+    /// </summary>
     public abstract class CheckoutViewModelBase : ViewModelBase
     {
         public Basket CurrentBasket => StateManager?.CurrentBasket;

@@ -6,14 +6,20 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The phone number for the order, asked when the user or guest has none.</summary>
+    /// <summary>
+    /// The phone number for the order, asked when the user or guest has none.
+    /// </summary>
     public class CollectPhoneNumberViewModel : CheckoutViewModelBase
     {
         private string _phoneNumber;
 
         public CollectPhoneNumberViewModel() => CollectNumberCommand = CreateCommand(CollectAsync);
 
-        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
+        public string PhoneNumber
+        {
+            get { return _phoneNumber; }
+            set { SetProperty(ref _phoneNumber, value); }
+        }
         public IMvxCommand CollectNumberCommand { get; }
 
         private async Task<int> CollectAsync()

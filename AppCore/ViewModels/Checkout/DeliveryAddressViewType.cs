@@ -1,6 +1,8 @@
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>Which tab of the order setup's address part shows: the saved addresses or a new one.</summary>
+    /// <summary>
+    /// Which tab of the order setup's address part shows: the saved addresses or a new one.
+    /// </summary>
     public enum DeliveryAddressViewType
     {
         HomeView,

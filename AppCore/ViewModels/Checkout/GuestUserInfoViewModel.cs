@@ -4,7 +4,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>A guest's first name, last name and e-mail for the order.</summary>
+    /// <summary>
+    /// A guest's first name, last name and e-mail for the order.
+    /// </summary>
     public class GuestUserInfoViewModel : CheckoutViewModelBase
     {
         public const int FirstNameMissing = 101;
@@ -25,10 +27,26 @@ namespace AppCore.ViewModels.Checkout
             _phoneNumber = guest?.PhoneNumber;
         }
 
-        public string FirstName { get => _firstName; set => SetProperty(ref _firstName, value); }
-        public string LastName { get => _lastName; set => SetProperty(ref _lastName, value); }
-        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
-        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
+        public string FirstName
+        {
+            get { return _firstName; }
+            set { SetProperty(ref _firstName, value); }
+        }
+        public string LastName
+        {
+            get { return _lastName; }
+            set { SetProperty(ref _lastName, value); }
+        }
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set { SetProperty(ref _emailAddress, value); }
+        }
+        public string PhoneNumber
+        {
+            get { return _phoneNumber; }
+            set { SetProperty(ref _phoneNumber, value); }
+        }
         public IMvxCommand ContinueGuestCheckoutCommand { get; }
 
         private async Task<int> ContinueAsync()

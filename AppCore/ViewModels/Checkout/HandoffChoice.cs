@@ -3,7 +3,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>A handoff mode offered for check-in or order setup, with its label.</summary>
+    /// <summary>
+    /// A handoff mode offered for check-in or order setup, with its label.
+    /// </summary>
     public class HandoffChoice
     {
         public HandoffChoice(DeliveryMode mode, string label)

@@ -3,7 +3,9 @@ using AppCore.ViewModels.Generic;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The brand's loyalty site, to link a loyalty account; nothing shows where the brand sets none.</summary>
+    /// <summary>
+    /// The brand's loyalty site, to link a loyalty account; nothing shows where the brand sets none.
+    /// </summary>
     public class LinkLoyaltyWebViewModel : WebViewModel
     {
         protected override Task<bool> LoadAsync()

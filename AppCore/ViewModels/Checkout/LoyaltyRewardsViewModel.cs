@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The signed-in user's rewards for this basket; applying or removing one changes the totals.</summary>
+    /// <summary>
+    /// The signed-in user's rewards for this basket; applying or removing one changes the totals.
+    /// </summary>
     public class LoyaltyRewardsViewModel : CheckoutViewModelBase
     {
         private IList<LoyaltyReward> _rewards = new List<LoyaltyReward>();
@@ -20,7 +22,11 @@ namespace AppCore.ViewModels.Checkout
             LinkLoyaltyAccountCommand = CreateSyncCommand(() => ShowViewModel<LinkLoyaltyWebViewModel>());
         }
 
-        public IList<LoyaltyReward> Rewards { get => _rewards; private set => SetProperty(ref _rewards, value); }
+        public IList<LoyaltyReward> Rewards
+        {
+            get { return _rewards; }
+            private set { SetProperty(ref _rewards, value); }
+        }
 
         public bool CanLinkLoyaltyAccount => !string.IsNullOrEmpty(Configuration?.ExternalLoyaltySiteUrl);
         public IMvxCommand ToggleRewardCommand { get; }

@@ -8,7 +8,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>Check-in, second step: the chosen mode's fields (such as the car), then the check-in itself.</summary>
+    /// <summary>
+    /// Check-in, second step: the chosen mode's fields (such as the car), then the check-in itself.
+    /// </summary>
     public class ManualFireCustomFieldsViewModel : ViewModelBase
     {
         public const int NoFailingField = -1;
@@ -19,8 +21,16 @@ namespace AppCore.ViewModels.Checkout
 
         public ManualFireCustomFieldsViewModel() => ContinueCommand = CreateCommand(ContinueAsync);
 
-        public HandoffChoice Mode { get => _mode; private set => SetProperty(ref _mode, value); }
-        public IList<BindableOptionCustomField> CustomFields { get => _customFields; private set => SetProperty(ref _customFields, value); }
+        public HandoffChoice Mode
+        {
+            get { return _mode; }
+            private set { SetProperty(ref _mode, value); }
+        }
+        public IList<BindableOptionCustomField> CustomFields
+        {
+            get { return _customFields; }
+            private set { SetProperty(ref _customFields, value); }
+        }
         public IMvxCommand ContinueCommand { get; }
 
         public void Init(string orderId, DeliveryMode mode, string origin = null)

@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>Check-in, first step: how the customer wants to receive the order.</summary>
+    /// <summary>
+    /// Check-in, first step: how the customer wants to receive the order.
+    /// </summary>
     public class ManualFireHandoffChoicesViewModel : ViewModelBase
     {
         private string _orderId;
@@ -21,7 +23,7 @@ namespace AppCore.ViewModels.Checkout
 
         public IList<HandoffChoice> Choices
         {
-            get => _choices;
+            get { return _choices; }
             private set
             {
                 if (SetProperty(ref _choices, value))

@@ -5,7 +5,9 @@ using MvvmCross.Plugins.Location;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The confirmation of the order just placed.</summary>
+    /// <summary>
+    /// The confirmation of the order just placed.
+    /// </summary>
     public class OrderPlacedViewModel : OrderDisplayViewModelBase
     {
         public OrderPlacedViewModel() => DisplayLocationPermissionPromptCommand = CreateSyncCommand(DisplayLocationPermissionPrompt);

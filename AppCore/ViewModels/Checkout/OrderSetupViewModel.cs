@@ -11,7 +11,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>Setting up an order before the menu: handoff mode, time wanted, and a saved or new delivery address.</summary>
+    /// <summary>
+    /// Setting up an order before the menu: handoff mode, time wanted, and a saved or new delivery address.
+    /// </summary>
     public class OrderSetupViewModel : ViewModelBase
     {
         private long _restaurantId;
@@ -37,11 +39,15 @@ namespace AppCore.ViewModels.Checkout
             ContinueCommand = CreateCommand(ContinueAsync);
         }
 
-        public Restaurant Vendor { get => _vendor; private set => SetProperty(ref _vendor, value); }
+        public Restaurant Vendor
+        {
+            get { return _vendor; }
+            private set { SetProperty(ref _vendor, value); }
+        }
 
         public DeliveryMode DeliveryMode
         {
-            get => _deliveryMode;
+            get { return _deliveryMode; }
             private set
             {
                 if (SetProperty(ref _deliveryMode, value))
@@ -66,7 +72,7 @@ namespace AppCore.ViewModels.Checkout
 
         public TimeMode TimeMode
         {
-            get => _timeMode;
+            get { return _timeMode; }
             private set
             {
                 if (SetProperty(ref _timeMode, value))
@@ -78,7 +84,7 @@ namespace AppCore.ViewModels.Checkout
 
         public DateTime? TimeWanted
         {
-            get => _timeWanted;
+            get { return _timeWanted; }
             private set
             {
                 if (SetProperty(ref _timeWanted, value))
@@ -90,7 +96,7 @@ namespace AppCore.ViewModels.Checkout
 
         public DeliveryAddressViewType AddressViewType
         {
-            get => _addressViewType;
+            get { return _addressViewType; }
             private set
             {
                 if (SetProperty(ref _addressViewType, value))
@@ -102,7 +108,7 @@ namespace AppCore.ViewModels.Checkout
 
         public IList<SelectableObject<DeliveryAddress>> SavedAddresses
         {
-            get => _savedAddresses;
+            get { return _savedAddresses; }
             private set
             {
                 if (SetProperty(ref _savedAddresses, value))
@@ -113,9 +119,21 @@ namespace AppCore.ViewModels.Checkout
         }
 
         public bool HasSavedAddresses => SavedAddresses.Count > 0;
-        public string StreetAddress { get => _streetAddress; set => SetProperty(ref _streetAddress, value); }
-        public string City { get => _city; set => SetProperty(ref _city, value); }
-        public string ZipCode { get => _zipCode; set => SetProperty(ref _zipCode, value); }
+        public string StreetAddress
+        {
+            get { return _streetAddress; }
+            set { SetProperty(ref _streetAddress, value); }
+        }
+        public string City
+        {
+            get { return _city; }
+            set { SetProperty(ref _city, value); }
+        }
+        public string ZipCode
+        {
+            get { return _zipCode; }
+            set { SetProperty(ref _zipCode, value); }
+        }
         public IMvxCommand SetTimeWantedCommand { get; }
         public IMvxCommand SetDeliveryModeCommand { get; }
         public IMvxCommand ManualFireTutorialCommand { get; }

@@ -5,11 +5,17 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>Part of the total paid with a saved card or account of the signed-in user.</summary>
+    /// <summary>
+    /// Part of the total paid with a saved card or account of the signed-in user.
+    /// </summary>
     public class PayWithBillingAccountViewModel : PaymentOptionViewModelBase
     {
         private BillingAccount _account;
-        public BillingAccount Account { get => _account; private set => SetProperty(ref _account, value); }
+        public BillingAccount Account
+        {
+            get { return _account; }
+            private set { SetProperty(ref _account, value); }
+        }
         public string Description => Account?.Description;
         protected override PaymentType PaymentType => PaymentType.BillingAccount;
 

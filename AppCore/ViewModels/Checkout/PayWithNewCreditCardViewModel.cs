@@ -28,13 +28,41 @@ namespace AppCore.ViewModels.Checkout
 
         public PayWithNewCreditCardViewModel() => SelectCountryCommand = CreateSyncCommand(() => _ = SelectCountryAsync());
 
-        public string CardNumber { get => _cardNumber; set => SetProperty(ref _cardNumber, value); }
-        public string ExpiryMonth { get => _expiryMonth; set => SetProperty(ref _expiryMonth, value); }
-        public int? ExpiryYear { get => _expiryYear; set => SetProperty(ref _expiryYear, value); }
-        public string CVV { get => _cvv; set => SetProperty(ref _cvv, value); }
-        public string ZipCode { get => _zipCode; set => SetProperty(ref _zipCode, value); }
-        public string Country { get => _country; set => SetProperty(ref _country, value); }
-        public bool SaveOnFile { get => _saveOnFile; set => SetProperty(ref _saveOnFile, value); }
+        public string CardNumber
+        {
+            get { return _cardNumber; }
+            set { SetProperty(ref _cardNumber, value); }
+        }
+        public string ExpiryMonth
+        {
+            get { return _expiryMonth; }
+            set { SetProperty(ref _expiryMonth, value); }
+        }
+        public int? ExpiryYear
+        {
+            get { return _expiryYear; }
+            set { SetProperty(ref _expiryYear, value); }
+        }
+        public string CVV
+        {
+            get { return _cvv; }
+            set { SetProperty(ref _cvv, value); }
+        }
+        public string ZipCode
+        {
+            get { return _zipCode; }
+            set { SetProperty(ref _zipCode, value); }
+        }
+        public string Country
+        {
+            get { return _country; }
+            set { SetProperty(ref _country, value); }
+        }
+        public bool SaveOnFile
+        {
+            get { return _saveOnFile; }
+            set { SetProperty(ref _saveOnFile, value); }
+        }
         public IMvxCommand SelectCountryCommand { get; }
         protected override PaymentType PaymentType => PaymentType.CreditCard;
 

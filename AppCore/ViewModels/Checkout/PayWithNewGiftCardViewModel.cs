@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>Part of the total paid with a gift card; its PIN is asked in a dialog and the card is checked with the server.</summary>
+    /// <summary>
+    /// Part of the total paid with a gift card; its PIN is asked in a dialog and the card is checked with the server.
+    /// </summary>
     public class PayWithNewGiftCardViewModel : PaymentOptionViewModelBase
     {
         private string _cardNumber;
@@ -19,7 +21,7 @@ namespace AppCore.ViewModels.Checkout
 
         public string CardNumber
         {
-            get => _cardNumber;
+            get { return _cardNumber; }
             set
             {
                 if (SetProperty(ref _cardNumber, value))
@@ -29,10 +31,22 @@ namespace AppCore.ViewModels.Checkout
             }
         }
 
-        public string Pin { get => _pin; set => SetProperty(ref _pin, value); }
+        public string Pin
+        {
+            get { return _pin; }
+            set { SetProperty(ref _pin, value); }
+        }
         public int MaxPinLength => 8;
-        public bool AccountIsValid { get => _accountIsValid; private set => SetProperty(ref _accountIsValid, value); }
-        public decimal? Balance { get => _balance; private set => SetProperty(ref _balance, value); }
+        public bool AccountIsValid
+        {
+            get { return _accountIsValid; }
+            private set { SetProperty(ref _accountIsValid, value); }
+        }
+        public decimal? Balance
+        {
+            get { return _balance; }
+            private set { SetProperty(ref _balance, value); }
+        }
         protected override PaymentType PaymentType => PaymentType.GiftCard;
 
         protected override async Task<int> ValidateAsync()

@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>A screen that adds one payment of a given kind and amount to the order.</summary>
+    /// <summary>
+    /// A screen that adds one payment of a given kind and amount to the order.
+    /// </summary>
     public abstract class PaymentOptionViewModelBase : CheckoutViewModelBase
     {
         public const int FocusControl_Amount = 1;
@@ -20,7 +22,11 @@ namespace AppCore.ViewModels.Checkout
 
         protected PaymentOptionViewModelBase() => AddPaymentCommand = CreateCommand(AddPaymentAsync);
 
-        public decimal Amount { get => _amount; set => SetProperty(ref _amount, value); }
+        public decimal Amount
+        {
+            get { return _amount; }
+            set { SetProperty(ref _amount, value); }
+        }
         protected PaymentMethod ExistingPayment { get; set; }
         public IMvxCommand AddPaymentCommand { get; }
         protected abstract PaymentType PaymentType { get; }

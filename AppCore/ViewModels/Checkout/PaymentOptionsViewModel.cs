@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The payments of the order: saved accounts, added cards, the ways to add one, and what is left to pay.</summary>
+    /// <summary>
+    /// The payments of the order: saved accounts, added cards, the ways to add one, and what is left to pay.
+    /// </summary>
     public class PaymentOptionsViewModel : CheckoutViewModelBase
     {
         private IList<IPaymentOption> _paymentOptions = new List<IPaymentOption>();
@@ -20,7 +22,11 @@ namespace AppCore.ViewModels.Checkout
             ContinueCommand = CreateSyncCommand(Continue);
         }
 
-        public IList<IPaymentOption> PaymentOptions { get => _paymentOptions; private set => SetProperty(ref _paymentOptions, value); }
+        public IList<IPaymentOption> PaymentOptions
+        {
+            get { return _paymentOptions; }
+            private set { SetProperty(ref _paymentOptions, value); }
+        }
         public decimal RemainingBalance => PaymentOptionsBuilder.RemainingBalance(StateManager);
         public decimal Total => CurrentBasket?.Total ?? 0m;
         public IMvxCommand SelectPaymentOptionCommand { get; }

@@ -10,7 +10,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The order review: summary, totals, tip and payments, and placing the order.</summary>
+    /// <summary>
+    /// The order review: summary, totals, tip and payments, and placing the order.
+    /// </summary>
     public class PlaceOrderViewModel : CheckoutViewModelBase
     {
         private static readonly CultureInfo Money = CultureInfo.GetCultureInfo("en-US");

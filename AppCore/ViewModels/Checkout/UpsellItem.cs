@@ -4,7 +4,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>A suggested product and whether it has been added.</summary>
+    /// <summary>
+    /// A suggested product and whether it has been added.
+    /// </summary>
     public class UpsellItem : MvxNotifyPropertyChanged
     {
         private bool _isAdded;
@@ -15,7 +17,11 @@ namespace AppCore.ViewModels.Checkout
         public string Name => Product.Name;
         public decimal Cost => Product.Cost;
         public string CostText => Product.Cost.ToString("C", CultureInfo.GetCultureInfo("en-US"));
-        public bool IsAdded { get => _isAdded; set => SetProperty(ref _isAdded, value); }
+        public bool IsAdded
+        {
+            get { return _isAdded; }
+            set { SetProperty(ref _isAdded, value); }
+        }
         public override string ToString() => Name;
     }
 }

@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
 {
-    /// <summary>The restaurant's suggested products before checkout; each can be added to the basket.</summary>
+    /// <summary>
+    /// The restaurant's suggested products before checkout; each can be added to the basket.
+    /// </summary>
     public class UpsellViewModel : CheckoutViewModelBase
     {
         private IList<UpsellItem> _items = new List<UpsellItem>();
@@ -17,7 +19,11 @@ namespace AppCore.ViewModels.Checkout
             ContinueCheckoutCommand = CreateCommand(() => ContinueCheckoutAsync(CheckoutStep.Upsell));
         }
 
-        public IList<UpsellItem> UpsellProducts { get => _items; private set => SetProperty(ref _items, value); }
+        public IList<UpsellItem> UpsellProducts
+        {
+            get { return _items; }
+            private set { SetProperty(ref _items, value); }
+        }
         public IMvxCommand AddUpsellProductCommand { get; }
         public IMvxCommand ContinueCheckoutCommand { get; }
 

@@ -3,7 +3,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>Feedback, second step: its kind (compliment, issue, question, suggestion).</summary>
+    /// <summary>
+    /// Feedback, second step: its kind (compliment, issue, question, suggestion).
+    /// </summary>
     public class FeedbackCategoryViewModel : ViewModelBase
     {
         private string _target;

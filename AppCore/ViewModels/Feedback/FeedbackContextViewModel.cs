@@ -3,7 +3,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>Feedback, third step: in general, or about a specific (the last) order; then the form of a guest or of the signed-in user.</summary>
+    /// <summary>
+    /// Feedback, third step: in general, or about a specific (the last) order; then the form of a guest or of the signed-in user.
+    /// </summary>
     public class FeedbackContextViewModel : ViewModelBase
     {
         private string _target;

@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>Feedback, last step: the message (and, for a guest, name and e-mail) sent to the server.</summary>
+    /// <summary>
+    /// Feedback, last step: the message (and, for a guest, name and e-mail) sent to the server.
+    /// </summary>
     public abstract class FeedbackSubmissionBase : ViewModelBase
     {
         private string _target;
@@ -17,7 +19,11 @@ namespace AppCore.ViewModels.Feedback
 
         protected FeedbackSubmissionBase() => SubmitFeedbackCommand = CreateCommand(SubmitAsync);
 
-        public string Feedback { get => _feedback; set => SetProperty(ref _feedback, value); }
+        public string Feedback
+        {
+            get { return _feedback; }
+            set { SetProperty(ref _feedback, value); }
+        }
         public string Target => _target;
         public string Category => _category;
         public string Context => _context;

@@ -3,7 +3,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>Thanks for the feedback; the view offers the store page for a review.</summary>
+    /// <summary>
+    /// Thanks for the feedback; the view offers the store page for a review.
+    /// </summary>
     public class FeedbackSubmittedViewModel : ViewModelBase
     {
         public FeedbackSubmittedViewModel() => DoneCommand = CreateSyncCommand(ShowHome);

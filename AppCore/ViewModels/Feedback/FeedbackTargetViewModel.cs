@@ -3,7 +3,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>Feedback, first step: what it is about (the app, the food, the service, something else).</summary>
+    /// <summary>
+    /// Feedback, first step: what it is about (the app, the food, the service, something else).
+    /// </summary>
     public class FeedbackTargetViewModel : ViewModelBase
     {
         public FeedbackTargetViewModel()

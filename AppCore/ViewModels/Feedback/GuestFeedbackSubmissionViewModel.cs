@@ -2,13 +2,23 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>A guest's feedback: full name, e-mail and message.</summary>
+    /// <summary>
+    /// A guest's feedback: full name, e-mail and message.
+    /// </summary>
     public class GuestFeedbackSubmissionViewModel : FeedbackSubmissionBase
     {
         private string _fullName;
         private string _emailAddress;
-        public string FullName { get => _fullName; set => SetProperty(ref _fullName, value); }
-        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
+        public string FullName
+        {
+            get { return _fullName; }
+            set { SetProperty(ref _fullName, value); }
+        }
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set { SetProperty(ref _emailAddress, value); }
+        }
 
         protected override int Validate()
         {

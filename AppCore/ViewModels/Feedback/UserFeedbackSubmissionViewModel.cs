@@ -2,7 +2,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Feedback
 {
-    /// <summary>The signed-in user's feedback: the message (name and e-mail come from the account).</summary>
+    /// <summary>
+    /// The signed-in user's feedback: the message (name and e-mail come from the account).
+    /// </summary>
     public class UserFeedbackSubmissionViewModel : FeedbackSubmissionBase
     {
         public string FullName => CurrentUser == null ? null : CurrentUser.FirstName + " " + CurrentUser.LastName;

@@ -7,7 +7,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Generic
 {
-    /// <summary>A web page inside the app (or a file shipped with it, "local://name").</summary>
+    /// <summary>
+    /// A web page inside the app (or a file shipped with it, "local://name").
+    /// </summary>
     public class WebViewModel : ViewModelBase
     {
         private string _url;
@@ -16,9 +18,21 @@ namespace AppCore.ViewModels.Generic
 
         public WebViewModel() => ProcessUrlCommand = CreateSyncCommand<string>(ProcessUrl);
 
-        public string Url { get => _url; protected set => SetProperty(ref _url, value); }
-        public string Title { get => _title; protected set => SetProperty(ref _title, value); }
-        public bool HideActions { get => _hideActions; protected set => SetProperty(ref _hideActions, value); }
+        public string Url
+        {
+            get { return _url; }
+            protected set { SetProperty(ref _url, value); }
+        }
+        public string Title
+        {
+            get { return _title; }
+            protected set { SetProperty(ref _title, value); }
+        }
+        public bool HideActions
+        {
+            get { return _hideActions; }
+            protected set { SetProperty(ref _hideActions, value); }
+        }
         public IMvxCommand ProcessUrlCommand { get; }
 
         public void Init(string url, string title, bool hideActions = false)

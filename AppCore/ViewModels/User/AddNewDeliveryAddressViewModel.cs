@@ -28,13 +28,41 @@ namespace AppCore.ViewModels.User
             RegisterDeliveryBannerDisplayedCommand = CreateSyncCommand(() => BannerDisplayed = true);
         }
 
-        public string StreetAddress { get => _streetAddress; set => SetProperty(ref _streetAddress, value); }
-        public string Building { get => _building; set => SetProperty(ref _building, value); }
-        public string City { get => _city; set => SetProperty(ref _city, value); }
-        public string ZipCode { get => _zipCode; set => SetProperty(ref _zipCode, value); }
-        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
-        public string SpecialInstructions { get => _specialInstructions; set => SetProperty(ref _specialInstructions, value); }
-        public bool BannerDisplayed { get => _bannerDisplayed; private set => SetProperty(ref _bannerDisplayed, value); }
+        public string StreetAddress
+        {
+            get { return _streetAddress; }
+            set { SetProperty(ref _streetAddress, value); }
+        }
+        public string Building
+        {
+            get { return _building; }
+            set { SetProperty(ref _building, value); }
+        }
+        public string City
+        {
+            get { return _city; }
+            set { SetProperty(ref _city, value); }
+        }
+        public string ZipCode
+        {
+            get { return _zipCode; }
+            set { SetProperty(ref _zipCode, value); }
+        }
+        public string PhoneNumber
+        {
+            get { return _phoneNumber; }
+            set { SetProperty(ref _phoneNumber, value); }
+        }
+        public string SpecialInstructions
+        {
+            get { return _specialInstructions; }
+            set { SetProperty(ref _specialInstructions, value); }
+        }
+        public bool BannerDisplayed
+        {
+            get { return _bannerDisplayed; }
+            private set { SetProperty(ref _bannerDisplayed, value); }
+        }
         public IMvxCommand AddNewDeliveryAddressCommand { get; }
         public IMvxCommand RegisterDeliveryBannerDisplayedCommand { get; }
 

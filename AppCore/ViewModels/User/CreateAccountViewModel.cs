@@ -8,7 +8,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>A new account: e-mail, password and its confirmation, names, country; signs the user in.</summary>
+    /// <summary>
+    /// A new account: e-mail, password and its confirmation, names, country; signs the user in.
+    /// </summary>
     public class CreateAccountViewModel : CheckoutViewModelBase
     {
         public const int EmailInvalid = 1;
@@ -32,14 +34,46 @@ namespace AppCore.ViewModels.User
             SelectCountryCommand = CreateCommand(SelectCountryAsync);
         }
 
-        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
-        public string Password { get => _password; set => SetProperty(ref _password, value); }
-        public string ConfirmPassword { get => _confirmPassword; set => SetProperty(ref _confirmPassword, value); }
-        public string FirstName { get => _firstName; set => SetProperty(ref _firstName, value); }
-        public string LastName { get => _lastName; set => SetProperty(ref _lastName, value); }
-        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
-        public string Country { get => _country; set => SetProperty(ref _country, value); }
-        public bool EmailOptIn { get => _emailOptIn; set => SetProperty(ref _emailOptIn, value); }
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set { SetProperty(ref _emailAddress, value); }
+        }
+        public string Password
+        {
+            get { return _password; }
+            set { SetProperty(ref _password, value); }
+        }
+        public string ConfirmPassword
+        {
+            get { return _confirmPassword; }
+            set { SetProperty(ref _confirmPassword, value); }
+        }
+        public string FirstName
+        {
+            get { return _firstName; }
+            set { SetProperty(ref _firstName, value); }
+        }
+        public string LastName
+        {
+            get { return _lastName; }
+            set { SetProperty(ref _lastName, value); }
+        }
+        public string PhoneNumber
+        {
+            get { return _phoneNumber; }
+            set { SetProperty(ref _phoneNumber, value); }
+        }
+        public string Country
+        {
+            get { return _country; }
+            set { SetProperty(ref _country, value); }
+        }
+        public bool EmailOptIn
+        {
+            get { return _emailOptIn; }
+            set { SetProperty(ref _emailOptIn, value); }
+        }
         public IMvxCommand CreateAccountCommand { get; }
         public IMvxCommand SelectCountryCommand { get; }
 

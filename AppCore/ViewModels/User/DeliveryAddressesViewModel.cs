@@ -5,7 +5,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>The signed-in user's delivery addresses: pick one for the basket, delete one, or add one.</summary>
+    /// <summary>
+    /// The signed-in user's delivery addresses: pick one for the basket, delete one, or add one.
+    /// </summary>
     public class DeliveryAddressesViewModel : ViewModelBase
     {
         private DeliveryMode _mode = DeliveryMode.Delivery;
@@ -20,7 +22,11 @@ namespace AppCore.ViewModels.User
         }
 
         public MvxObservableCollection<DeliveryAddress> DeliveryAddresses { get; } = new MvxObservableCollection<DeliveryAddress>();
-        public bool BannerDisplayed { get => _bannerDisplayed; private set => SetProperty(ref _bannerDisplayed, value); }
+        public bool BannerDisplayed
+        {
+            get { return _bannerDisplayed; }
+            private set { SetProperty(ref _bannerDisplayed, value); }
+        }
         public IMvxCommand SelectDeliveryAddressCommand { get; }
         public IMvxCommand DeleteDeliveryAddressCommand { get; }
         public IMvxCommand AddNewDeliveryAddressCommand { get; }

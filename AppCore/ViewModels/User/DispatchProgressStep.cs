@@ -1,6 +1,8 @@
 namespace AppCore.ViewModels.User
 {
-    /// <summary>The three steps of a delivery's tracker.</summary>
+    /// <summary>
+    /// The three steps of a delivery's tracker.
+    /// </summary>
     public enum DispatchProgressStep
     {
         Prepare,

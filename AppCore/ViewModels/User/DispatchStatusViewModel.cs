@@ -20,9 +20,17 @@ namespace AppCore.ViewModels.User
             SummaryCommand = CreateSyncCommand(() => ShowViewModel<DispatchSummaryViewModel>(new { orderId = _orderId }));
         }
 
-        public OrderStatus Order { get => _order; private set => SetProperty(ref _order, value); }
+        public OrderStatus Order
+        {
+            get { return _order; }
+            private set { SetProperty(ref _order, value); }
+        }
         public DeliveryState DeliveryState => Order?.DeliveryState ?? DeliveryState.Unknown;
-        public int DispatchStatusUpdated { get => _dispatchStatusUpdated; private set => SetProperty(ref _dispatchStatusUpdated, value); }
+        public int DispatchStatusUpdated
+        {
+            get { return _dispatchStatusUpdated; }
+            private set { SetProperty(ref _dispatchStatusUpdated, value); }
+        }
         public IMvxCommand UpdateStatusCommand { get; }
         public IMvxCommand SummaryCommand { get; }
 

@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>A delivery order's summary: status, estimated delivery time and address.</summary>
+    /// <summary>
+    /// A delivery order's summary: status, estimated delivery time and address.
+    /// </summary>
     public class DispatchSummaryViewModel : ViewModelBase
     {
         private string _orderId;
@@ -16,7 +18,7 @@ namespace AppCore.ViewModels.User
 
         public OrderStatus Order
         {
-            get => _order;
+            get { return _order; }
             private set
             {
                 if (SetProperty(ref _order, value))

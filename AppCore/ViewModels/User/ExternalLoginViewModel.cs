@@ -17,8 +17,16 @@ namespace AppCore.ViewModels.User
         private bool _externalLoginInProcess;
         public string Title => GetText("ExternalLogin_Title");
         public bool ForceWebView => Configuration?.ForceWebViewLogin ?? false;
-        public Uri ExternalAuthUri { get => _externalAuthUri; private set => SetProperty(ref _externalAuthUri, value); }
-        public bool ExternalLoginInProcess { get => _externalLoginInProcess; set => SetProperty(ref _externalLoginInProcess, value); }
+        public Uri ExternalAuthUri
+        {
+            get { return _externalAuthUri; }
+            private set { SetProperty(ref _externalAuthUri, value); }
+        }
+        public bool ExternalLoginInProcess
+        {
+            get { return _externalLoginInProcess; }
+            set { SetProperty(ref _externalLoginInProcess, value); }
+        }
         public string ReturnUri => (Configuration?.UrlScheme ?? "dalvedex") + "://externallogin";
 
         public void Init(AuthenticationProvider provider, bool isCheckout = false)
@@ -73,7 +81,9 @@ namespace AppCore.ViewModels.User
             ShowMessage(GetText("ExternalLogin_Failed"));
         }
 
-        /// <summary>The sign-in screen waiting for the provider's redirect, if any.</summary>
+        /// <summary>
+        /// The sign-in screen waiting for the provider's redirect, if any.
+        /// </summary>
         public static ExternalLoginViewModel Pending => _pending != null && _pending.TryGetTarget(out var viewModel) ? viewModel : null;
 
         public static async Task CompletePendingLoginAsync(string token)

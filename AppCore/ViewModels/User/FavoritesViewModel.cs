@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>The signed-in user's favourite orders: a tap orders one again, a long press deletes it.</summary>
+    /// <summary>
+    /// The signed-in user's favourite orders: a tap orders one again, a long press deletes it.
+    /// </summary>
     public class FavoritesViewModel : ViewModelBase
     {
         private bool _noFavorites;
@@ -20,7 +22,11 @@ namespace AppCore.ViewModels.User
 
         public MvxObservableCollection<Favorite> Faves { get; } = new MvxObservableCollection<Favorite>();
 
-        public bool NoFavorites { get => _noFavorites; private set => SetProperty(ref _noFavorites, value); }
+        public bool NoFavorites
+        {
+            get { return _noFavorites; }
+            private set { SetProperty(ref _noFavorites, value); }
+        }
 
         public IMvxCommand OrderFavoriteCommand { get; }
         public IMvxCommand DeleteFavoriteCommand { get; }

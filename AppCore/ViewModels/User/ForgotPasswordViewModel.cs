@@ -5,14 +5,20 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>Asks the server to send a password reset to an e-mail address.</summary>
+    /// <summary>
+    /// Asks the server to send a password reset to an e-mail address.
+    /// </summary>
     public class ForgotPasswordViewModel : ViewModelBase
     {
         private string _emailAddress;
 
         public ForgotPasswordViewModel() => ResetPasswordCommand = CreateCommand(ResetAsync);
 
-        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set { SetProperty(ref _emailAddress, value); }
+        }
         public IMvxCommand ResetPasswordCommand { get; }
 
         public void Init(string emailAddress = null) => EmailAddress = emailAddress;

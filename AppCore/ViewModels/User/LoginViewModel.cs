@@ -8,7 +8,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>Signing in with e-mail and password or an external provider; in checkout, going on as a guest.</summary>
+    /// <summary>
+    /// Signing in with e-mail and password or an external provider; in checkout, going on as a guest.
+    /// </summary>
     public class LoginViewModel : CheckoutViewModelBase
     {
         public const int EmailMissing = 101;
@@ -28,9 +30,21 @@ namespace AppCore.ViewModels.User
         }
 
         public string Title => GetText(IsCheckout ? "Login_Title_Checkout" : "Login_Title");
-        public bool IsCheckout { get => _isCheckout; private set => SetProperty(ref _isCheckout, value); }
-        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
-        public string Password { get => _password; set => SetProperty(ref _password, value); }
+        public bool IsCheckout
+        {
+            get { return _isCheckout; }
+            private set { SetProperty(ref _isCheckout, value); }
+        }
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set { SetProperty(ref _emailAddress, value); }
+        }
+        public string Password
+        {
+            get { return _password; }
+            set { SetProperty(ref _password, value); }
+        }
 
         /// <summary>The provider buttons: Native is the form above, and Default (the brand's own provider, whose name no
         /// Android resource can carry) is the form's "other way" link (a parameterless StartExternalLoginCommand).</summary>
@@ -40,7 +54,11 @@ namespace AppCore.ViewModels.User
         public bool HasExternalLogin => BrandProviders.Any(p => p != AuthenticationProvider.Native);
         private IList<AuthenticationProvider> BrandProviders => Configuration?.AuthenticationProviders ?? new List<AuthenticationProvider>();
 
-        public Uri ExternalAuthUri { get => _externalAuthUri; private set => SetProperty(ref _externalAuthUri, value); }
+        public Uri ExternalAuthUri
+        {
+            get { return _externalAuthUri; }
+            private set { SetProperty(ref _externalAuthUri, value); }
+        }
         public IMvxCommand LoginCommand { get; }
         public IMvxCommand StartExternalLoginCommand { get; }
         public IMvxCommand CreateAccountCommand { get; }

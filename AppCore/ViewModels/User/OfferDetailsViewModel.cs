@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>One offer; applying it to the basket replaces an applied reward (the view asks first).</summary>
+    /// <summary>
+    /// One offer; applying it to the basket replaces an applied reward (the view asks first).
+    /// </summary>
     public class OfferDetailsViewModel : ViewModelBase
     {
         private string _reference;
@@ -14,7 +16,11 @@ namespace AppCore.ViewModels.User
 
         public OfferDetailsViewModel() => ApplyOfferCommand = CreateCommand(ApplyAsync);
 
-        public LoyaltyReward Offer { get => _offer; private set => SetProperty(ref _offer, value); }
+        public LoyaltyReward Offer
+        {
+            get { return _offer; }
+            private set { SetProperty(ref _offer, value); }
+        }
         public AppliedReward CurrentlyAppliedReward => StateManager?.CurrentBasket?.AppliedRewards?.FirstOrDefault();
         public bool IsCouponApplied => StateManager?.CurrentBasket?.Coupon != null;
         public IMvxCommand ApplyOfferCommand { get; }

@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>The signed-in user's offers; one opens its details.</summary>
+    /// <summary>
+    /// The signed-in user's offers; one opens its details.
+    /// </summary>
     public class OffersListViewModel : ViewModelBase
     {
         private IList<LoyaltyReward> _offers = new List<LoyaltyReward>();
@@ -22,7 +24,11 @@ namespace AppCore.ViewModels.User
             });
         }
 
-        public IList<LoyaltyReward> Offers { get => _offers; private set => SetProperty(ref _offers, value); }
+        public IList<LoyaltyReward> Offers
+        {
+            get { return _offers; }
+            private set { SetProperty(ref _offers, value); }
+        }
 
         public IMvxCommand ViewOfferCommand { get; }
 

@@ -2,7 +2,9 @@ using AppCore.ViewModels.Base;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>A past order with the same actions as the confirmation.</summary>
+    /// <summary>
+    /// A past order with the same actions as the confirmation.
+    /// </summary>
     public class OrderDetailsViewModel : OrderDisplayViewModelBase
     {
     }

@@ -6,7 +6,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>The signed-in user's recent orders; a row opens the order, its button checks in.</summary>
+    /// <summary>
+    /// The signed-in user's recent orders; a row opens the order, its button checks in.
+    /// </summary>
     public class RecentOrdersViewModel : ViewModelBase
     {
         private bool _noRecents;
@@ -32,7 +34,11 @@ namespace AppCore.ViewModels.User
 
         public MvxObservableCollection<OrderStatus> RecentOrders { get; } = new MvxObservableCollection<OrderStatus>();
 
-        public bool NoRecents { get => _noRecents; private set => SetProperty(ref _noRecents, value); }
+        public bool NoRecents
+        {
+            get { return _noRecents; }
+            private set { SetProperty(ref _noRecents, value); }
+        }
 
         public IMvxCommand ViewOrderCommand { get; }
         public IMvxCommand ManualFireOrderCommand { get; }
@@ -43,7 +49,9 @@ namespace AppCore.ViewModels.User
             return true;
         }
 
-        /// <summary>Coming back (e.g. from a check-in) reads the orders again.</summary>
+        /// <summary>
+        /// Coming back (e.g. from a check-in) reads the orders again.
+        /// </summary>
         public override void OnResume()
         {
             base.OnResume();

@@ -5,7 +5,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>The signed-in user's contact (or ordering) preferences.</summary>
+    /// <summary>
+    /// The signed-in user's contact (or ordering) preferences.
+    /// </summary>
     public class UpdateContactOptionsViewModel : ViewModelBase
     {
         private bool _emailOptIn;
@@ -14,9 +16,21 @@ namespace AppCore.ViewModels.User
 
         public UpdateContactOptionsViewModel() => UpdateOptionsCommand = CreateCommand(UpdateAsync);
 
-        public bool EmailOptIn { get => _emailOptIn; set => SetProperty(ref _emailOptIn, value); }
-        public bool SmsOptIn { get => _smsOptIn; set => SetProperty(ref _smsOptIn, value); }
-        public bool OrderStatusSms { get => _orderStatusSms; set => SetProperty(ref _orderStatusSms, value); }
+        public bool EmailOptIn
+        {
+            get { return _emailOptIn; }
+            set { SetProperty(ref _emailOptIn, value); }
+        }
+        public bool SmsOptIn
+        {
+            get { return _smsOptIn; }
+            set { SetProperty(ref _smsOptIn, value); }
+        }
+        public bool OrderStatusSms
+        {
+            get { return _orderStatusSms; }
+            set { SetProperty(ref _orderStatusSms, value); }
+        }
         public bool SupportsOnlyThirdPartyAuthentication => CurrentUser?.IsExternal ?? false;
         public IMvxCommand UpdateOptionsCommand { get; }
 

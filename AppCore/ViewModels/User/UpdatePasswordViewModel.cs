@@ -5,7 +5,9 @@ using OloApiClient;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>Changes the signed-in user's password (the current one is checked by the server).</summary>
+    /// <summary>
+    /// Changes the signed-in user's password (the current one is checked by the server).
+    /// </summary>
     public class UpdatePasswordViewModel : ViewModelBase
     {
         public const int CurrentPasswordWrong = 0;
@@ -18,9 +20,21 @@ namespace AppCore.ViewModels.User
 
         public UpdatePasswordViewModel() => UpdatePasswordCommand = CreateCommand(UpdateAsync);
 
-        public string Password { get => _password; set => SetProperty(ref _password, value); }
-        public string NewPassword { get => _newPassword; set => SetProperty(ref _newPassword, value); }
-        public string ConfirmNewPassword { get => _confirmNewPassword; set => SetProperty(ref _confirmNewPassword, value); }
+        public string Password
+        {
+            get { return _password; }
+            set { SetProperty(ref _password, value); }
+        }
+        public string NewPassword
+        {
+            get { return _newPassword; }
+            set { SetProperty(ref _newPassword, value); }
+        }
+        public string ConfirmNewPassword
+        {
+            get { return _confirmNewPassword; }
+            set { SetProperty(ref _confirmNewPassword, value); }
+        }
         public IMvxCommand UpdatePasswordCommand { get; }
 
         protected override Task<bool> LoadAsync() => Task.FromResult(IsUserLoggedIn);

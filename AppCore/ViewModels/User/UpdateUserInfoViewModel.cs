@@ -4,7 +4,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>The signed-in user's names and e-mail.</summary>
+    /// <summary>
+    /// The signed-in user's names and e-mail.
+    /// </summary>
     public class UpdateUserInfoViewModel : ViewModelBase
     {
         public const int FirstNameMissing = 0;
@@ -18,10 +20,26 @@ namespace AppCore.ViewModels.User
 
         public UpdateUserInfoViewModel() => UpdateInfoCommand = CreateCommand(UpdateAsync);
 
-        public string FirstName { get => _firstName; set => SetProperty(ref _firstName, value); }
-        public string LastName { get => _lastName; set => SetProperty(ref _lastName, value); }
-        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
-        public string PhoneNumber { get => _phoneNumber; set => SetProperty(ref _phoneNumber, value); }
+        public string FirstName
+        {
+            get { return _firstName; }
+            set { SetProperty(ref _firstName, value); }
+        }
+        public string LastName
+        {
+            get { return _lastName; }
+            set { SetProperty(ref _lastName, value); }
+        }
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set { SetProperty(ref _emailAddress, value); }
+        }
+        public string PhoneNumber
+        {
+            get { return _phoneNumber; }
+            set { SetProperty(ref _phoneNumber, value); }
+        }
         public IMvxCommand UpdateInfoCommand { get; }
 
         protected override async Task<bool> LoadAsync()

@@ -5,7 +5,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.User
 {
-    /// <summary>The account menu: profile, password, contact preferences, addresses, orders, favourites, offers, and signing out.</summary>
+    /// <summary>
+    /// The account menu: profile, password, contact preferences, addresses, orders, favourites, offers, and signing out.
+    /// </summary>
     public class UserMenuViewModel : ViewModelBase
     {
         public UserMenuViewModel()

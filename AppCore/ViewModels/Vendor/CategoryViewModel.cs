@@ -7,7 +7,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>A category's products, with the menu's legend and disclaimers.</summary>
+    /// <summary>
+    /// A category's products, with the menu's legend and disclaimers.
+    /// </summary>
     public class CategoryViewModel : ViewModelBase
     {
         private long _restaurantId;
@@ -17,8 +19,16 @@ namespace AppCore.ViewModels.Vendor
 
         public CategoryViewModel() => SelectProductCommand = CreateSyncCommand<Product>(SelectProduct);
 
-        public Category Category { get => _category; private set => SetProperty(ref _category, value); }
-        public IReadOnlyList<MenuItemLabelDisclaimer> Disclaimers { get => _disclaimers; private set => SetProperty(ref _disclaimers, value); }
+        public Category Category
+        {
+            get { return _category; }
+            private set { SetProperty(ref _category, value); }
+        }
+        public IReadOnlyList<MenuItemLabelDisclaimer> Disclaimers
+        {
+            get { return _disclaimers; }
+            private set { SetProperty(ref _disclaimers, value); }
+        }
         public bool HasDisclaimers => Disclaimers != null && Disclaimers.Any();
         public IMvxCommand SelectProductCommand { get; }
 

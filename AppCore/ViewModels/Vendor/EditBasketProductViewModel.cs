@@ -39,15 +39,27 @@ namespace AppCore.ViewModels.Vendor
             Subscribe<SelectedSubOptionsChangedMessage>(OnSubOptionsChanged);
         }
 
-        public Product Product { get => _product; private set => SetProperty(ref _product, value); }
-        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
-        public IList<IMenuOptionGroup> OptionGroups { get => _optionGroups; private set => SetProperty(ref _optionGroups, value); }
+        public Product Product
+        {
+            get { return _product; }
+            private set { SetProperty(ref _product, value); }
+        }
+        public Restaurant Restaurant
+        {
+            get { return _restaurant; }
+            private set { SetProperty(ref _restaurant, value); }
+        }
+        public IList<IMenuOptionGroup> OptionGroups
+        {
+            get { return _optionGroups; }
+            private set { SetProperty(ref _optionGroups, value); }
+        }
         public bool IsEditing => _basketProductId != 0;
         public bool IsEditingOption => _editedOption != null;
 
         public int Quantity
         {
-            get => _quantity;
+            get { return _quantity; }
             set
             {
                 if (SetProperty(ref _quantity, value))
@@ -57,7 +69,11 @@ namespace AppCore.ViewModels.Vendor
             }
         }
 
-        public string SpecialInstructions { get => _specialInstructions; set => SetProperty(ref _specialInstructions, value); }
+        public string SpecialInstructions
+        {
+            get { return _specialInstructions; }
+            set { SetProperty(ref _specialInstructions, value); }
+        }
         public int? SpecialInstructionsMaxLength => Restaurant?.SpecialInstructionsMaxLength;
         public string Description => IsEditingOption ? null : Product?.Description;
         public string ImageUrl => Product?.ImageName;

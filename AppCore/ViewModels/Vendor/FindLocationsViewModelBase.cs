@@ -12,7 +12,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>Finding restaurants by address or by the device's location, as a list or a map, filtered.</summary>
+    /// <summary>
+    /// Finding restaurants by address or by the device's location, as a list or a map, filtered.
+    /// </summary>
     public abstract class FindLocationsViewModelBase : ViewModelBase
     {
         private string _address;
@@ -38,11 +40,15 @@ namespace AppCore.ViewModels.Vendor
 
         public OrderMode Mode { get; protected set; } = OrderMode.Carryout;
         public bool IsTransferringBasket { get; protected set; }
-        public string Address { get => _address; set => SetProperty(ref _address, value); }
+        public string Address
+        {
+            get { return _address; }
+            set { SetProperty(ref _address, value); }
+        }
 
         public LocationViewType LocationViewType
         {
-            get => _locationViewType;
+            get { return _locationViewType; }
             private set
             {
                 if (SetProperty(ref _locationViewType, value))
@@ -54,12 +60,20 @@ namespace AppCore.ViewModels.Vendor
 
         public bool IsListVisible => LocationViewType == LocationViewType.List;
         public bool IsMapVisible => LocationViewType == LocationViewType.Map;
-        public bool IsSearchingByLocation { get => _isSearchingByLocation; private set => SetProperty(ref _isSearchingByLocation, value); }
-        public IList<BindableRestaurant> Restaurants { get => _restaurants; private set => SetProperty(ref _restaurants, value); }
+        public bool IsSearchingByLocation
+        {
+            get { return _isSearchingByLocation; }
+            private set { SetProperty(ref _isSearchingByLocation, value); }
+        }
+        public IList<BindableRestaurant> Restaurants
+        {
+            get { return _restaurants; }
+            private set { SetProperty(ref _restaurants, value); }
+        }
 
         public IList<BindableRestaurant> FilteredRestaurants
         {
-            get => _filteredRestaurants;
+            get { return _filteredRestaurants; }
             private set
             {
                 if (SetProperty(ref _filteredRestaurants, value))

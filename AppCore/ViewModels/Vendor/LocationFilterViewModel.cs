@@ -4,7 +4,9 @@ using AppCore.ViewModels.Base;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>The attributes the found restaurants can be narrowed to; choices apply at once.</summary>
+    /// <summary>
+    /// The attributes the found restaurants can be narrowed to; choices apply at once.
+    /// </summary>
     public class LocationFilterViewModel : ViewModelBase
     {
         private readonly LocationFilter _filter;

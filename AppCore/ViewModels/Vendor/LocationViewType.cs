@@ -1,6 +1,8 @@
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>How found restaurants are shown.</summary>
+    /// <summary>
+    /// How found restaurants are shown.
+    /// </summary>
     public enum LocationViewType
     {
         List,

@@ -8,7 +8,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>Asks for an e-mail address to be told when a restaurant starts taking online orders.</summary>
+    /// <summary>
+    /// Asks for an e-mail address to be told when a restaurant starts taking online orders.
+    /// </summary>
     public class NotifyOrderingAvailableViewModel : ViewModelBase, INotifySuccess
     {
         private long _restaurantId;
@@ -22,8 +24,16 @@ namespace AppCore.ViewModels.Vendor
         }
 
         public event EventHandler OnNotifySuccess;
-        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
-        public string EmailAddress { get => _emailAddress; set => SetProperty(ref _emailAddress, value); }
+        public Restaurant Restaurant
+        {
+            get { return _restaurant; }
+            private set { SetProperty(ref _restaurant, value); }
+        }
+        public string EmailAddress
+        {
+            get { return _emailAddress; }
+            set { SetProperty(ref _emailAddress, value); }
+        }
         public IMvxCommand NotifyCommand { get; }
         public IMvxCommand CloseCommand { get; }
 

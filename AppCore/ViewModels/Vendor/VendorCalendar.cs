@@ -3,7 +3,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>The opening hours of one handoff mode (or the business), as rows of day and hour ranges.</summary>
+    /// <summary>
+    /// The opening hours of one handoff mode (or the business), as rows of day and hour ranges.
+    /// </summary>
     public class VendorCalendar
     {
         public VendorCalendar(CalendarType type, string label, IList<KeyValuePair<string, IEnumerable<string>>> days)

@@ -13,7 +13,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>A restaurant's address, phone and opening hours per handoff mode, and the favourite toggle.</summary>
+    /// <summary>
+    /// A restaurant's address, phone and opening hours per handoff mode, and the favourite toggle.
+    /// </summary>
     public class VendorInfoViewModel : ViewModelBase
     {
         private static readonly CalendarType[] ShownCalendars =
@@ -52,14 +54,30 @@ namespace AppCore.ViewModels.Vendor
             });
         }
 
-        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
+        public Restaurant Restaurant
+        {
+            get { return _restaurant; }
+            private set { SetProperty(ref _restaurant, value); }
+        }
 
         public string Address => Restaurant == null ? null
             : Restaurant.StreetAddress + Environment.NewLine + Restaurant.City + ", " + Restaurant.State + " " + Restaurant.Zip;
 
-        public IList<VendorCalendar> Hours { get => _hours; private set => SetProperty(ref _hours, value); }
-        public CalendarType SelectedCalendarType { get => _selectedCalendarType; set => SetProperty(ref _selectedCalendarType, value); }
-        public bool IsFavorite { get => _isFavorite; private set => SetProperty(ref _isFavorite, value); }
+        public IList<VendorCalendar> Hours
+        {
+            get { return _hours; }
+            private set { SetProperty(ref _hours, value); }
+        }
+        public CalendarType SelectedCalendarType
+        {
+            get { return _selectedCalendarType; }
+            set { SetProperty(ref _selectedCalendarType, value); }
+        }
+        public bool IsFavorite
+        {
+            get { return _isFavorite; }
+            private set { SetProperty(ref _isFavorite, value); }
+        }
         public IMvxCommand UpdateFavoriteLocationCommand { get; }
         public IMvxCommand ShowLocationCommand { get; }
         public IMvxCommand CallCommand { get; }

@@ -4,12 +4,18 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>A restaurant on the map; the view starts the maps app for directions.</summary>
+    /// <summary>
+    /// A restaurant on the map; the view starts the maps app for directions.
+    /// </summary>
     public class VendorLocationViewModel : ViewModelBase
     {
         private long _restaurantId;
         private Restaurant _restaurant;
-        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
+        public Restaurant Restaurant
+        {
+            get { return _restaurant; }
+            private set { SetProperty(ref _restaurant, value); }
+        }
 
         public void Init(long restaurantId) => _restaurantId = restaurantId;
 

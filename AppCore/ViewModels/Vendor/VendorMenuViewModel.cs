@@ -12,7 +12,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Vendor
 {
-    /// <summary>A restaurant's menu: its categories, its message, and the way to the basket.</summary>
+    /// <summary>
+    /// A restaurant's menu: its categories, its message, and the way to the basket.
+    /// </summary>
     public class VendorMenuViewModel : ViewModelBase
     {
         private long _restaurantId;
@@ -26,8 +28,16 @@ namespace AppCore.ViewModels.Vendor
             Subscribe<StateChangedMessage>(OnStateChanged);
         }
 
-        public Restaurant Restaurant { get => _restaurant; private set => SetProperty(ref _restaurant, value); }
-        public IList<Category> Categories { get => _categories; private set => SetProperty(ref _categories, value); }
+        public Restaurant Restaurant
+        {
+            get { return _restaurant; }
+            private set { SetProperty(ref _restaurant, value); }
+        }
+        public IList<Category> Categories
+        {
+            get { return _categories; }
+            private set { SetProperty(ref _categories, value); }
+        }
 
         public DisplayStyle CategoryDisplayStyle =>
             string.Equals(Configuration?.DisplayGroupStyle, "tile", StringComparison.OrdinalIgnoreCase)

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using Android.Content.Res;
 using Android.Views;
-namespace Android.Graphics.Drawables.Shapes;
-public abstract class Shape : Java.Lang.Object { }
-public class RectShape : Shape { }
+namespace Android.Graphics.Drawables.Shapes
+{
+    public abstract class Shape : Java.Lang.Object { }
+    public class RectShape : Shape { }
+}

@@ -14,8 +14,10 @@ using Android.Views;
 using Android.Views.Accessibility;
 using Android.Views.InputMethods;
 using Java.Lang;
-namespace Java.Lang;
-public class IndexOutOfBoundsException : RuntimeException
+namespace Java.Lang
 {
-    public IndexOutOfBoundsException(string message) : base(message) { }
+    public class IndexOutOfBoundsException : RuntimeException
+    {
+        public IndexOutOfBoundsException(string message) : base(message) { }
+    }
 }

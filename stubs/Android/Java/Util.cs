@@ -1,3 +1,5 @@
 // Stand-in for the Java.Util namespace the app imports (one placeholder type).
-namespace Java.Util;
-public static class NamespacePlaceholder { }
+namespace Java.Util
+{
+    public static class NamespacePlaceholder { }
+}

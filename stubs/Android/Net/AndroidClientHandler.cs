@@ -3,21 +3,23 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Runtime;
-namespace Xamarin.Android.Net;
-public class AndroidClientHandler : HttpClientHandler
+namespace Xamarin.Android.Net
 {
-    protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+    public class AndroidClientHandler : HttpClientHandler
     {
-        AndroidHost.HttpStarted();
-        try
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
-            if (response.Content != null) { await response.Content.LoadIntoBufferAsync().ConfigureAwait(false); }
-            return response;
-        }
-        finally
-        {
-            AndroidHost.HttpEnded();
+            AndroidHost.HttpStarted();
+            try
+            {
+                var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
+                if (response.Content != null) { await response.Content.LoadIntoBufferAsync().ConfigureAwait(false); }
+                return response;
+            }
+            finally
+            {
+                AndroidHost.HttpEnded();
+            }
         }
     }
 }

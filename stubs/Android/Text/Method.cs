@@ -7,14 +7,16 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Runtime;
 using Java.Lang;
-namespace Android.Text.Method;
-public interface ITransformationMethod : IJavaObject
+namespace Android.Text.Method
 {
-}
-public abstract class ReplacementTransformationMethod : Java.Lang.Object, ITransformationMethod
-{
-}
-public class SingleLineTransformationMethod : ReplacementTransformationMethod
-{
-    public static SingleLineTransformationMethod Instance { get; } = new SingleLineTransformationMethod();
+    public interface ITransformationMethod : IJavaObject
+    {
+    }
+    public abstract class ReplacementTransformationMethod : Java.Lang.Object, ITransformationMethod
+    {
+    }
+    public class SingleLineTransformationMethod : ReplacementTransformationMethod
+    {
+        public static SingleLineTransformationMethod Instance { get; } = new SingleLineTransformationMethod();
+    }
 }

@@ -4,5 +4,7 @@ using System.Collections.Generic;
 using Android.OS;
 using Android.Runtime;
 using Java.Lang;
-namespace Android.Accessibilityservice;
-public static class NamespacePlaceholder { }
+namespace Android.Accessibilityservice
+{
+    public static class NamespacePlaceholder { }
+}

@@ -9,8 +9,10 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-namespace Android.Net.Http;
-public class SslError : Java.Lang.Object
+namespace Android.Net.Http
 {
-    public string Url { get; set; }
+    public class SslError : Java.Lang.Object
+    {
+        public string Url { get; set; }
+    }
 }

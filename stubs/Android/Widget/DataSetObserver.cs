@@ -7,11 +7,13 @@ using Android.Database;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
-namespace Android.Database;
-public abstract class DataSetObserver : Java.Lang.Object
+namespace Android.Database
 {
-    protected DataSetObserver() { }
-    protected DataSetObserver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-    public virtual void OnChanged() { }
-    public virtual void OnInvalidated() { }
+    public abstract class DataSetObserver : Java.Lang.Object
+    {
+        protected DataSetObserver() { }
+        protected DataSetObserver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public virtual void OnChanged() { }
+        public virtual void OnInvalidated() { }
+    }
 }

@@ -20,8 +20,8 @@ namespace Android.Support.Design.Widget
 
         public string Hint
         {
-            get => _hint ?? EditText?.Hint;
-            set => _hint = value;
+            get { return _hint ?? EditText?.Hint; }
+            set { _hint = value; }
         }
 
         public override void AddView(View child, int index, ViewGroup.LayoutParams @params)

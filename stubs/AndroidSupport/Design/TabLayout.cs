@@ -9,7 +9,9 @@ using Android.Widget;
 
 namespace Android.Support.Design.Widget
 {
-    /// <summary>Each tab is a clickable TabView (holding its custom view, or a TextView with its text) in a horizontal strip, the only child; a click selects the tab. TabItem children become tabs.</summary>
+    /// <summary>
+    /// Each tab is a clickable TabView (holding its custom view, or a TextView with its text) in a horizontal strip, the only child; a click selects the tab. TabItem children become tabs.
+    /// </summary>
     public class TabLayout : HorizontalScrollView
     {
         private readonly List<Tab> _tabs = new List<Tab>();
@@ -161,7 +163,9 @@ namespace Android.Support.Design.Widget
                 return this;
             }
 
-            /// <summary>Shows the custom view (with the text in its android:id/text1, as Android does) or a TextView with the text.</summary>
+            /// <summary>
+            /// Shows the custom view (with the text in its android:id/text1, as Android does) or a TextView with the text.
+            /// </summary>
             private void Update()
             {
                 if (CustomView != null && CustomView.Parent != View)
@@ -194,7 +198,9 @@ namespace Android.Support.Design.Widget
         }
     }
 
-    /// <summary>A tab declared in a layout (android:text, android:layout); its TabLayout turns it into a Tab.</summary>
+    /// <summary>
+    /// A tab declared in a layout (android:text, android:layout); its TabLayout turns it into a Tab.
+    /// </summary>
     public sealed class TabItem : View
     {
         private const string AndroidNs = "http://schemas.android.com/apk/res/android";

@@ -12,7 +12,9 @@ namespace OloApiClient.Entities
         public List<BasketProduct> Products { get; set; } = new List<BasketProduct>();
         public DeliveryMode DeliveryMode { get; set; }
         public TimeMode TimeMode { get; set; }
-        /// <summary>Null for ASAP and manual fire.</summary>
+        /// <summary>
+        /// Null for ASAP and manual fire.
+        /// </summary>
         public DateTime? TimeWanted { get; set; }
         public DateTime EarliestReadyTime { get; set; }
         public DeliveryAddress DeliveryAddress { get; set; }
@@ -21,7 +23,9 @@ namespace OloApiClient.Entities
         public List<AppliedReward> AppliedRewards { get; set; } = new List<AppliedReward>();
         public List<CustomFieldValue> CustomFields { get; set; } = new List<CustomFieldValue>();
         public decimal SubTotal { get; set; }
-        /// <summary>Coupon and reward discounts together.</summary>
+        /// <summary>
+        /// Coupon and reward discounts together.
+        /// </summary>
         public decimal Discount { get; set; }
         public decimal SalesTax { get; set; }
         public decimal CustomerHandoffCharge { get; set; }
@@ -34,14 +38,20 @@ namespace OloApiClient.Entities
 
     public class BasketProduct
     {
-        /// <summary>Line id within the basket.</summary>
+        /// <summary>
+        /// Line id within the basket.
+        /// </summary>
         public long Id { get; set; }
         public long ProductId { get; set; }
         public string Name { get; set; }
         public int Quantity { get; set; }
-        /// <summary>Price of one product without options.</summary>
+        /// <summary>
+        /// Price of one product without options.
+        /// </summary>
         public decimal BaseCost { get; set; }
-        /// <summary>(BaseCost + chosen options) × Quantity.</summary>
+        /// <summary>
+        /// (BaseCost + chosen options) × Quantity.
+        /// </summary>
         public decimal TotalCost { get; set; }
         public string SpecialInstructions { get; set; }
         public List<BasketChoice> Choices { get; set; } = new List<BasketChoice>();
@@ -68,13 +78,17 @@ namespace OloApiClient.Entities
         public decimal Amount { get; set; }
     }
 
-    /// <summary>A product line to add to or replace in a basket.</summary>
+    /// <summary>
+    /// A product line to add to or replace in a basket.
+    /// </summary>
     public class BasketProductRequest
     {
         public long ProductId { get; set; }
         public int Quantity { get; set; } = 1;
         public string SpecialInstructions { get; set; }
-        /// <summary>Chosen options at every nesting level.</summary>
+        /// <summary>
+        /// Chosen options at every nesting level.
+        /// </summary>
         public List<BasketChoiceRequest> Choices { get; set; } = new List<BasketChoiceRequest>();
     }
 

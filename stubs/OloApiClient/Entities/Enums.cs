@@ -1,7 +1,9 @@
 // Stand-in for the ordering API client library's enumerations (OloApiClient.Entities).
 namespace OloApiClient.Entities
 {
-    /// <summary>How the customer receives the order (handoff mode).</summary>
+    /// <summary>
+    /// How the customer receives the order (handoff mode).
+    /// </summary>
     public enum DeliveryMode
     {
         Pickup,
@@ -12,7 +14,9 @@ namespace OloApiClient.Entities
         Dispatch
     }
 
-    /// <summary>When the order is wanted.</summary>
+    /// <summary>
+    /// When the order is wanted.
+    /// </summary>
     public enum TimeMode
     {
         Asap,
@@ -20,7 +24,9 @@ namespace OloApiClient.Entities
         ManualFire
     }
 
-    /// <summary>How a basket is ordered: online through the app, or ahead for carryout/delivery.</summary>
+    /// <summary>
+    /// How a basket is ordered: online through the app, or ahead for carryout/delivery.
+    /// </summary>
     public enum OrderMode
     {
         Online,
@@ -29,7 +35,9 @@ namespace OloApiClient.Entities
         Delivery
     }
 
-    /// <summary>State of a placed order. Received: placed and waiting to be started (or to be checked in).</summary>
+    /// <summary>
+    /// State of a placed order. Received: placed and waiting to be started (or to be checked in).
+    /// </summary>
     public enum OrderState
     {
         Unknown,
@@ -39,7 +47,9 @@ namespace OloApiClient.Entities
         Cancelled
     }
 
-    /// <summary>Steps of a delivery carried out by a dispatch service.</summary>
+    /// <summary>
+    /// Steps of a delivery carried out by a dispatch service.
+    /// </summary>
     public enum DeliveryState
     {
         Unknown,
@@ -49,7 +59,9 @@ namespace OloApiClient.Entities
         Cancelled
     }
 
-    /// <summary>Which opening hours a restaurant calendar lists; pickup follows Business, dispatch follows Delivery.</summary>
+    /// <summary>
+    /// Which opening hours a restaurant calendar lists; pickup follows Business, dispatch follows Delivery.
+    /// </summary>
     public enum CalendarType
     {
         Unknown,
@@ -60,7 +72,9 @@ namespace OloApiClient.Entities
         DineIn
     }
 
-    /// <summary>Kind of a payment at submit.</summary>
+    /// <summary>
+    /// Kind of a payment at submit.
+    /// </summary>
     public enum PaymentType
     {
         CreditCard,

@@ -8,7 +8,9 @@ namespace OloApiClient.Entities
         public long RestaurantId { get; set; }
         public List<Category> Categories { get; set; } = new List<Category>();
         public List<MenuItemLabelDisclaimer> Disclaimers { get; set; } = new List<MenuItemLabelDisclaimer>();
-        /// <summary>Products suggested before checkout.</summary>
+        /// <summary>
+        /// Products suggested before checkout.
+        /// </summary>
         public List<long> UpsellProductIds { get; set; } = new List<long>();
     }
 
@@ -36,17 +38,23 @@ namespace OloApiClient.Entities
         public List<MenuItemLabel> MenuItemLabels { get; set; } = new List<MenuItemLabel>();
     }
 
-    /// <summary>Choices of a product or of an option; between MinSelects and MaxSelects options may be chosen.</summary>
+    /// <summary>
+    /// Choices of a product or of an option; between MinSelects and MaxSelects options may be chosen.
+    /// </summary>
     public class OptionGroup
     {
         public long Id { get; set; }
         public string Description { get; set; }
         public int MinSelects { get; set; }
-        /// <summary>Null: no upper limit.</summary>
+        /// <summary>
+        /// Null: no upper limit.
+        /// </summary>
         public int? MaxSelects { get; set; }
         public bool Mandatory => MinSelects > 0;
         public bool SupportsChoiceQuantities { get; set; }
-        /// <summary>"List", "ImageList" or "TextGrid".</summary>
+        /// <summary>
+        /// "List", "ImageList" or "TextGrid".
+        /// </summary>
         public string DisplayStyle { get; set; }
         public List<ProductOption> Options { get; set; } = new List<ProductOption>();
     }

@@ -6,7 +6,9 @@ namespace OloApiClient.Entities
 {
     public static class MenuImageExtensions
     {
-        /// <summary>The URL of the image of the given group (e.g. "mobile-app"), or null.</summary>
+        /// <summary>
+        /// The URL of the image of the given group (e.g. "mobile-app"), or null.
+        /// </summary>
         public static string GetImageUrl(this IEnumerable<MenuImage> images, string groupName)
         {
             return images?.FirstOrDefault(i => i.GroupName == groupName)?.Url;

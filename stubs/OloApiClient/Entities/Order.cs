@@ -6,9 +6,13 @@ namespace OloApiClient.Entities
 {
     public class OrderStatus
     {
-        /// <summary>Order id used in the API's order routes.</summary>
+        /// <summary>
+        /// Order id used in the API's order routes.
+        /// </summary>
         public string Id { get; set; }
-        /// <summary>Order number shown to the customer.</summary>
+        /// <summary>
+        /// Order number shown to the customer.
+        /// </summary>
         public string OloId { get; set; }
         public long RestaurantId { get; set; }
         public string RestaurantName { get; set; }
@@ -16,7 +20,9 @@ namespace OloApiClient.Entities
         public DeliveryMode DeliveryMode { get; set; }
         public TimeMode TimeMode { get; set; }
         public DateTime TimePlaced { get; set; }
-        /// <summary>Null while a manual-fire order waits for check-in.</summary>
+        /// <summary>
+        /// Null while a manual-fire order waits for check-in.
+        /// </summary>
         public DateTime? ReadyTime { get; set; }
         public List<BasketProduct> Products { get; set; } = new List<BasketProduct>();
         public DeliveryAddress DeliveryAddress { get; set; }
@@ -46,7 +52,9 @@ namespace OloApiClient.Entities
         public string Cvv { get; set; }
         public string ZipCode { get; set; }
         public string Country { get; set; }
-        /// <summary>Keep the new card as a billing account of the signed-in user.</summary>
+        /// <summary>
+        /// Keep the new card as a billing account of the signed-in user.
+        /// </summary>
         public bool SaveOnFile { get; set; }
         public string GiftCardNumber { get; set; }
         public string Pin { get; set; }
@@ -65,7 +73,9 @@ namespace OloApiClient.Entities
     public class SubmitOrderRequest
     {
         public List<PaymentMethod> Payments { get; set; } = new List<PaymentMethod>();
-        /// <summary>Required when no user is signed in.</summary>
+        /// <summary>
+        /// Required when no user is signed in.
+        /// </summary>
         public GuestInfo Guest { get; set; }
     }
 
@@ -83,11 +93,17 @@ namespace OloApiClient.Entities
 
     public class FeedbackSubmission
     {
-        /// <summary>"App", "Food", "Service" or "Other".</summary>
+        /// <summary>
+        /// "App", "Food", "Service" or "Other".
+        /// </summary>
         public string Target { get; set; }
-        /// <summary>"Compliment", "Issue", "Question" or "Suggestion".</summary>
+        /// <summary>
+        /// "Compliment", "Issue", "Question" or "Suggestion".
+        /// </summary>
         public string Category { get; set; }
-        /// <summary>"General" or "Specific".</summary>
+        /// <summary>
+        /// "General" or "Specific".
+        /// </summary>
         public string Context { get; set; }
         public string Text { get; set; }
         public string FullName { get; set; }

@@ -16,9 +16,13 @@ namespace OloApiClient.Entities
         public string Telephone { get; set; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        /// <summary>Miles from the point of a search; 0 when not searched by point.</summary>
+        /// <summary>
+        /// Miles from the point of a search; 0 when not searched by point.
+        /// </summary>
         public double Distance { get; set; }
-        /// <summary>Whether online ordering is open at this restaurant.</summary>
+        /// <summary>
+        /// Whether online ordering is open at this restaurant.
+        /// </summary>
         public bool IsAvailable { get; set; }
         public string AvailabilityMessage { get; set; }
         public string CustomerFacingMessage { get; set; }
@@ -28,9 +32,13 @@ namespace OloApiClient.Entities
         public decimal TaxRate { get; set; }
         public decimal DeliveryFee { get; set; }
         public decimal MinimumDeliveryOrder { get; set; }
-        /// <summary>Minutes needed to prepare an order (earliest ready time = now + this).</summary>
+        /// <summary>
+        /// Minutes needed to prepare an order (earliest ready time = now + this).
+        /// </summary>
         public int LeadTimeMinutes { get; set; }
-        /// <summary>How many days ahead an advance order may be placed.</summary>
+        /// <summary>
+        /// How many days ahead an advance order may be placed.
+        /// </summary>
         public int AdvanceOrderDays { get; set; }
         public int? SpecialInstructionsMaxLength { get; set; }
         public bool SupportsLoyalty { get; set; }
@@ -39,18 +47,26 @@ namespace OloApiClient.Entities
         public bool SupportsBasketTransfers { get; set; }
         public bool SupportsGuestOrdering { get; set; }
         public decimal SuggestedTipPercentage { get; set; }
-        /// <summary>Attributes the location filter offers (e.g. "Wi-Fi", "Drive-thru").</summary>
+        /// <summary>
+        /// Attributes the location filter offers (e.g. "Wi-Fi", "Drive-thru").
+        /// </summary>
         public List<string> Attributes { get; set; } = new List<string>();
-        /// <summary>Fields the customer fills in the basket (brand's custom order fields).</summary>
+        /// <summary>
+        /// Fields the customer fills in the basket (brand's custom order fields).
+        /// </summary>
         public List<CustomField> CustomFields { get; set; } = new List<CustomField>();
-        /// <summary>Fields asked at check-in ("I'm here"), per handoff mode.</summary>
+        /// <summary>
+        /// Fields asked at check-in ("I'm here"), per handoff mode.
+        /// </summary>
         public List<CustomField> CheckInFields { get; set; } = new List<CustomField>();
         public List<string> AcceptedCardTypes { get; set; } = new List<string>();
         public bool AcceptsGiftCards { get; set; }
         public bool AcceptsPayInStore { get; set; }
     }
 
-    /// <summary>Opening hours of one handoff mode (or the business), one range per weekday.</summary>
+    /// <summary>
+    /// Opening hours of one handoff mode (or the business), one range per weekday.
+    /// </summary>
     public class RestaurantCalendar
     {
         public CalendarType Type { get; set; }
@@ -61,13 +77,19 @@ namespace OloApiClient.Entities
     public class CalendarRange
     {
         public DayOfWeek Weekday { get; set; }
-        /// <summary>"HH:mm" local time.</summary>
+        /// <summary>
+        /// "HH:mm" local time.
+        /// </summary>
         public string Start { get; set; }
-        /// <summary>"HH:mm" local time.</summary>
+        /// <summary>
+        /// "HH:mm" local time.
+        /// </summary>
         public string End { get; set; }
     }
 
-    /// <summary>A field the restaurant asks for; Modes empty means every handoff mode.</summary>
+    /// <summary>
+    /// A field the restaurant asks for; Modes empty means every handoff mode.
+    /// </summary>
     public class CustomField
     {
         public long Id { get; set; }
@@ -77,7 +99,9 @@ namespace OloApiClient.Entities
         public List<DeliveryMode> Modes { get; set; } = new List<DeliveryMode>();
     }
 
-    /// <summary>A value given for a CustomField.</summary>
+    /// <summary>
+    /// A value given for a CustomField.
+    /// </summary>
     public class CustomFieldValue
     {
         public long FieldId { get; set; }

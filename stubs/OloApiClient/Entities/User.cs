@@ -12,9 +12,13 @@ namespace OloApiClient.Entities
         public string EmailAddress { get; set; }
         public string PhoneNumber { get; set; }
         public string Country { get; set; }
-        /// <summary>Set on sign-in and account creation; sent on calls that need a user.</summary>
+        /// <summary>
+        /// Set on sign-in and account creation; sent on calls that need a user.
+        /// </summary>
         public string AuthToken { get; set; }
-        /// <summary>Signed in through an external provider only (no password).</summary>
+        /// <summary>
+        /// Signed in through an external provider only (no password).
+        /// </summary>
         public bool IsExternal { get; set; }
         public int LoyaltyPoints { get; set; }
     }
@@ -40,7 +44,9 @@ namespace OloApiClient.Entities
     public class BillingAccount
     {
         public long Id { get; set; }
-        /// <summary>E.g. "Visa ending in 1111".</summary>
+        /// <summary>
+        /// E.g. "Visa ending in 1111".
+        /// </summary>
         public string Description { get; set; }
         public PaymentType AccountType { get; set; }
         public string CardType { get; set; }
@@ -51,7 +57,9 @@ namespace OloApiClient.Entities
         public bool Removable { get; set; } = true;
     }
 
-    /// <summary>An order saved under a name, to be ordered again.</summary>
+    /// <summary>
+    /// An order saved under a name, to be ordered again.
+    /// </summary>
     public class Favorite
     {
         public long Id { get; set; }
@@ -62,7 +70,9 @@ namespace OloApiClient.Entities
         public DeliveryMode DeliveryMode { get; set; }
     }
 
-    /// <summary>A loyalty reward or an offer the user can apply to a basket.</summary>
+    /// <summary>
+    /// A loyalty reward or an offer the user can apply to a basket.
+    /// </summary>
     public class LoyaltyReward
     {
         public string Reference { get; set; }
@@ -72,9 +82,13 @@ namespace OloApiClient.Entities
         public decimal Amount { get; set; }
         public int Quantity { get; set; } = 1;
         public DateTime? ExpirationDate { get; set; }
-        /// <summary>True for an offer, false for a loyalty reward.</summary>
+        /// <summary>
+        /// True for an offer, false for a loyalty reward.
+        /// </summary>
         public bool IsOffer { get; set; }
-        /// <summary>Set in the rewards for a basket: whether it is applied to it.</summary>
+        /// <summary>
+        /// Set in the rewards for a basket: whether it is applied to it.
+        /// </summary>
         public bool Applied { get; set; }
     }
 }

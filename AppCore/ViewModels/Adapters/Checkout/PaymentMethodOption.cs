@@ -5,7 +5,9 @@ using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Adapters.Checkout
 {
-    /// <summary>A payment option backed by a payment of the order (possibly with no amount yet).</summary>
+    /// <summary>
+    /// A payment option backed by a payment of the order (possibly with no amount yet).
+    /// </summary>
     public abstract class PaymentMethodOption : MvxNotifyPropertyChanged, IPaymentOption
     {
         protected PaymentMethodOption(string description, PaymentMethod payment, Type viewModelType)

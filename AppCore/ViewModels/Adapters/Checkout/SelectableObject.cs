@@ -3,7 +3,9 @@ using MvvmCross.Core.ViewModels;
 
 namespace AppCore.ViewModels.Adapters.Checkout
 {
-    /// <summary>An item of a list with its selected state (e.g. a saved delivery address).</summary>
+    /// <summary>
+    /// An item of a list with its selected state (e.g. a saved delivery address).
+    /// </summary>
     public class SelectableObject<T> : MvxNotifyPropertyChanged
     {
         private bool _isSelected;
@@ -15,7 +17,11 @@ namespace AppCore.ViewModels.Adapters.Checkout
         }
 
         public T Item { get; }
-        public bool IsSelected { get => _isSelected; set => SetProperty(ref _isSelected, value); }
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set { SetProperty(ref _isSelected, value); }
+        }
         public ICommand DeleteCommand { get; set; }
         public override string ToString() => Item?.ToString();
     }

@@ -16,7 +16,7 @@ namespace Android.Support.V4.App
 
         public bool Cancelable
         {
-            get => _cancelable;
+            get { return _cancelable; }
             set
             {
                 _cancelable = value;

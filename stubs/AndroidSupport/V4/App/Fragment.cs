@@ -55,7 +55,7 @@ namespace Android.Support.V4.App
 
         public bool HasOptionsMenu
         {
-            get => _hasOptionsMenu;
+            get { return _hasOptionsMenu; }
             set
             {
                 if (_hasOptionsMenu != value)

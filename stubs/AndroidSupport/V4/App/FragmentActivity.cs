@@ -93,7 +93,9 @@ namespace Android.Support.V4.App
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
 
-        /// <summary>Runs a request for a fragment with the fragment's index in the high bits of the code, as Android does.</summary>
+        /// <summary>
+        /// Runs a request for a fragment with the fragment's index in the high bits of the code, as Android does.
+        /// </summary>
         internal void StartForFragment(Fragment fragment, int requestCode, Action<int> start)
         {
             if (requestCode == -1)

@@ -412,7 +412,9 @@ namespace Android.Support.V4.App
         }
     }
 
-    /// <summary>A batch of fragment operations; Commit runs it on the main queue (ExecutePendingTransactions runs it at once).</summary>
+    /// <summary>
+    /// A batch of fragment operations; Commit runs it on the main queue (ExecutePendingTransactions runs it at once).
+    /// </summary>
     public class FragmentTransaction : Java.Lang.Object, FragmentManager.IBackStackEntry
     {
         private readonly FragmentManager _manager;

@@ -37,7 +37,7 @@ namespace Android.Support.V4.View
 
         public PagerAdapter Adapter
         {
-            get => _adapter;
+            get { return _adapter; }
             set
             {
                 for (int i = 0; i < _items.Count; i++)
@@ -57,7 +57,7 @@ namespace Android.Support.V4.View
 
         public int CurrentItem
         {
-            get => _currentItem;
+            get { return _currentItem; }
             set
             {
                 value = Math.Max(0, Math.Min(value, _items.Count - 1));

@@ -11,7 +11,9 @@ namespace Android.Support.V4.Widget
 {
     using View = Android.Views.View;
 
-    /// <summary>The first child is the content; a child with layout_gravity start/left/end/right (or, when none has one, any later child) is a drawer. A closed drawer is Invisible, an open one Visible; open/close happen at once and notify the listener.</summary>
+    /// <summary>
+    /// The first child is the content; a child with layout_gravity start/left/end/right (or, when none has one, any later child) is a drawer. A closed drawer is Invisible, an open one Visible; open/close happen at once and notify the listener.
+    /// </summary>
     public class DrawerLayout : ViewGroup
     {
         public const int LockModeUnlocked = 0, LockModeLockedClosed = 1;
@@ -77,7 +79,9 @@ namespace Android.Support.V4.Widget
             return drawers.FirstOrDefault(d => _gravities.TryGetValue(d, out int g) && ((g & 0x07) == 0x05) == end) ?? drawers.FirstOrDefault();
         }
 
-        /// <summary>Keeps the child's layout_gravity ("start", "left|center", "0x800003", ...).</summary>
+        /// <summary>
+        /// Keeps the child's layout_gravity ("start", "left|center", "0x800003", ...).
+        /// </summary>
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(Context context, IAttributeSet attrs) : base(context, attrs)

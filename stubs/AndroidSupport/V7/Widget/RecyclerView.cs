@@ -10,7 +10,9 @@ using Android.Views;
 
 namespace Android.Support.V7.Widget
 {
-    /// <summary>The adapter creates and binds a holder for every item; item views are the children in item order; any notification rebuilds them all (posted).</summary>
+    /// <summary>
+    /// The adapter creates and binds a holder for every item; item views are the children in item order; any notification rebuilds them all (posted).
+    /// </summary>
     public class RecyclerView : ViewGroup
     {
         public const int NoPosition = -1;

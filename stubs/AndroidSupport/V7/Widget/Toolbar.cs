@@ -8,7 +8,9 @@ using Android.Views;
 
 namespace Android.Support.V7.Widget
 {
-    /// <summary>An app bar; the host raises its navigation button with PerformNavigationClick and its own menu items with their PerformClick.</summary>
+    /// <summary>
+    /// An app bar; the host raises its navigation button with PerformNavigationClick and its own menu items with their PerformClick.
+    /// </summary>
     public class Toolbar : ViewGroup
     {
         private View.IOnClickListener _navigationListener;
@@ -33,11 +35,13 @@ namespace Android.Support.V7.Widget
 
         public string Title
         {
-            get => TitleFormatted?.ToString();
-            set => TitleFormatted = value == null ? null : new Java.Lang.String(value);
+            get { return TitleFormatted?.ToString(); }
+            set { TitleFormatted = value == null ? null : new Java.Lang.String(value); }
         }
 
-        /// <summary>A tap on the navigation button; false when no listener took it.</summary>
+        /// <summary>
+        /// A tap on the navigation button; false when no listener took it.
+        /// </summary>
         public bool PerformNavigationClick()
         {
             _navigationListener?.OnClick(this);

@@ -6,36 +6,37 @@ using MvvmCross.Binding.Bindings;
 using MvvmCross.Binding.Parse.Binding;
 using MvvmCross.Platform;
 
-namespace MvvmCross.Binding.Binders;
-
-public interface IMvxBinder
+namespace MvvmCross.Binding.Binders
 {
-    IEnumerable<IMvxUpdateableBinding> Bind(object source, object target, string bindingText);
-
-    IEnumerable<IMvxUpdateableBinding> LanguageBind(object source, object target, string bindingText);
-}
-
-public class MvxFromTextBinder : IMvxBinder
-{
-    public IEnumerable<IMvxUpdateableBinding> Bind(object source, object target, string bindingText)
-        => Bind(source, target, MvxBindingDescriptionParser.Parse(bindingText, false));
-
-    public IEnumerable<IMvxUpdateableBinding> LanguageBind(object source, object target, string bindingText)
-        => Bind(source, target, MvxBindingDescriptionParser.Parse(bindingText, true));
-
-    public static IMvxUpdateableBinding BindSingle(object source, object target, MvxBindingDescription description)
+    public interface IMvxBinder
     {
-        try
-        {
-            return new MvxFullBinding(source, target, description);
-        }
-        catch (Exception ex)
-        {
-            Mvx.Warning("Binding {0} could not be made: {1}", description, ex);
-            return null;
-        }
+        IEnumerable<IMvxUpdateableBinding> Bind(object source, object target, string bindingText);
+
+        IEnumerable<IMvxUpdateableBinding> LanguageBind(object source, object target, string bindingText);
     }
 
-    private static IEnumerable<IMvxUpdateableBinding> Bind(object source, object target, IEnumerable<MvxBindingDescription> descriptions)
-        => descriptions.Select(d => BindSingle(source, target, d)).Where(b => b != null).ToList();
+    public class MvxFromTextBinder : IMvxBinder
+    {
+        public IEnumerable<IMvxUpdateableBinding> Bind(object source, object target, string bindingText)
+            => Bind(source, target, MvxBindingDescriptionParser.Parse(bindingText, false));
+
+        public IEnumerable<IMvxUpdateableBinding> LanguageBind(object source, object target, string bindingText)
+            => Bind(source, target, MvxBindingDescriptionParser.Parse(bindingText, true));
+
+        public static IMvxUpdateableBinding BindSingle(object source, object target, MvxBindingDescription description)
+        {
+            try
+            {
+                return new MvxFullBinding(source, target, description);
+            }
+            catch (Exception ex)
+            {
+                Mvx.Warning("Binding {0} could not be made: {1}", description, ex);
+                return null;
+            }
+        }
+
+        private static IEnumerable<IMvxUpdateableBinding> Bind(object source, object target, IEnumerable<MvxBindingDescription> descriptions)
+            => descriptions.Select(d => BindSingle(source, target, d)).Where(b => b != null).ToList();
+    }
 }

@@ -6,46 +6,47 @@ using MvvmCross.Localization;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Converters;
 
-namespace MvvmCross.Binding;
-
-public enum MvxBindingMode
+namespace MvvmCross.Binding
 {
-    Default,
-    TwoWay,
-    OneWay,
-    OneWayToSource
-}
-
-public static class MvxBindingConstant
-{
-    public static readonly object UnsetValue = new object();
-}
-
-// Each registry is filled by the Fill* virtuals first and registered afterwards, so callbacks waiting for it add to it and win.
-public class MvxBindingBuilder
-{
-    public virtual void DoRegistration()
+    public enum MvxBindingMode
     {
-        Mvx.RegisterSingleton<IMvxBinder>(new MvxFromTextBinder());
-        var converters = new MvxValueConverterRegistry();
-        FillValueConverters(converters);
-        Mvx.RegisterSingleton<IMvxValueConverterLookup>(converters);
-        Mvx.RegisterSingleton<IMvxValueConverterRegistry>(converters);
-        var combiners = new MvxValueCombinerRegistry();
-        FillValueCombiners(combiners);
-        Mvx.RegisterSingleton<IMvxValueCombinerRegistry>(combiners);
-        var targets = new MvxTargetBindingFactoryRegistry();
-        FillTargetFactories(targets);
-        Mvx.RegisterSingleton<IMvxTargetBindingFactoryRegistry>(targets);
+        Default,
+        TwoWay,
+        OneWay,
+        OneWayToSource
     }
 
-    protected virtual void FillValueConverters(IMvxValueConverterRegistry registry) => registry.AddOrOverwrite("Language", new MvxLanguageConverter());
-
-    protected virtual void FillValueCombiners(IMvxValueCombinerRegistry registry)
+    public static class MvxBindingConstant
     {
+        public static readonly object UnsetValue = new object();
     }
 
-    protected virtual void FillTargetFactories(IMvxTargetBindingFactoryRegistry registry)
+    // Each registry is filled by the Fill* virtuals first and registered afterwards, so callbacks waiting for it add to it and win.
+    public class MvxBindingBuilder
     {
+        public virtual void DoRegistration()
+        {
+            Mvx.RegisterSingleton<IMvxBinder>(new MvxFromTextBinder());
+            var converters = new MvxValueConverterRegistry();
+            FillValueConverters(converters);
+            Mvx.RegisterSingleton<IMvxValueConverterLookup>(converters);
+            Mvx.RegisterSingleton<IMvxValueConverterRegistry>(converters);
+            var combiners = new MvxValueCombinerRegistry();
+            FillValueCombiners(combiners);
+            Mvx.RegisterSingleton<IMvxValueCombinerRegistry>(combiners);
+            var targets = new MvxTargetBindingFactoryRegistry();
+            FillTargetFactories(targets);
+            Mvx.RegisterSingleton<IMvxTargetBindingFactoryRegistry>(targets);
+        }
+
+        protected virtual void FillValueConverters(IMvxValueConverterRegistry registry) => registry.AddOrOverwrite("Language", new MvxLanguageConverter());
+
+        protected virtual void FillValueCombiners(IMvxValueCombinerRegistry registry)
+        {
+        }
+
+        protected virtual void FillTargetFactories(IMvxTargetBindingFactoryRegistry registry)
+        {
+        }
     }
 }

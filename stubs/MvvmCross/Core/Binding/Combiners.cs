@@ -1,56 +1,57 @@
 // Stand-in for MvvmCross 5's MvvmCross.Binding.Combiners: value combiner bases and the named combiner registry.
 using System.Collections.Generic;
 
-namespace MvvmCross.Binding.Combiners;
-
-public interface IMvxValueCombiner
+namespace MvvmCross.Binding.Combiners
 {
-    bool TryGetValue(IList<object> values, out object value);
-}
-
-public abstract class MvxValueCombiner : IMvxValueCombiner
-{
-    public virtual bool TryGetValue(IList<object> values, out object value)
+    public interface IMvxValueCombiner
     {
-        value = MvxBindingConstant.UnsetValue;
-        return false;
-    }
-}
-
-public abstract class MvxValueCombiner<T> : MvxValueCombiner
-{
-    public sealed override bool TryGetValue(IList<object> values, out object value)
-    {
-        var ok = TryGetValue(values, out T typed);
-        value = ok ? typed : MvxBindingConstant.UnsetValue;
-        return ok;
+        bool TryGetValue(IList<object> values, out object value);
     }
 
-    protected abstract bool TryGetValue(IList<object> values, out T value);
-}
-
-public interface IMvxValueCombinerRegistry
-{
-    void AddOrOverwrite(string name, IMvxValueCombiner combiner);
-}
-
-public class MvxValueCombinerRegistry : IMvxValueCombinerRegistry
-{
-    private readonly Dictionary<string, IMvxValueCombiner> _combiners = new Dictionary<string, IMvxValueCombiner>();
-
-    public void AddOrOverwrite(string name, IMvxValueCombiner combiner)
+    public abstract class MvxValueCombiner : IMvxValueCombiner
     {
-        lock (_combiners)
+        public virtual bool TryGetValue(IList<object> values, out object value)
         {
-            _combiners[name] = combiner;
+            value = MvxBindingConstant.UnsetValue;
+            return false;
         }
     }
 
-    public IMvxValueCombiner Find(string name)
+    public abstract class MvxValueCombiner<T> : MvxValueCombiner
     {
-        lock (_combiners)
+        public sealed override bool TryGetValue(IList<object> values, out object value)
         {
-            return _combiners.TryGetValue(name, out var combiner) ? combiner : null;
+            var ok = TryGetValue(values, out T typed);
+            value = ok ? typed : MvxBindingConstant.UnsetValue;
+            return ok;
+        }
+
+        protected abstract bool TryGetValue(IList<object> values, out T value);
+    }
+
+    public interface IMvxValueCombinerRegistry
+    {
+        void AddOrOverwrite(string name, IMvxValueCombiner combiner);
+    }
+
+    public class MvxValueCombinerRegistry : IMvxValueCombinerRegistry
+    {
+        private readonly Dictionary<string, IMvxValueCombiner> _combiners = new Dictionary<string, IMvxValueCombiner>();
+
+        public void AddOrOverwrite(string name, IMvxValueCombiner combiner)
+        {
+            lock (_combiners)
+            {
+                _combiners[name] = combiner;
+            }
+        }
+
+        public IMvxValueCombiner Find(string name)
+        {
+            lock (_combiners)
+            {
+                return _combiners.TryGetValue(name, out var combiner) ? combiner : null;
+            }
         }
     }
 }

@@ -5,33 +5,34 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using MvvmCross.Platform.Core;
 
-namespace MvvmCross.Core.ViewModels;
-
-public interface IMvxNotifyPropertyChanged : INotifyPropertyChanged
+namespace MvvmCross.Core.ViewModels
 {
-}
-
-public abstract class MvxNotifyPropertyChanged : IMvxNotifyPropertyChanged
-{
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    public virtual Task RaisePropertyChanged([CallerMemberName] string whichProperty = "") => RaisePropertyChanged(new PropertyChangedEventArgs(whichProperty));
-
-    public virtual Task RaisePropertyChanged(PropertyChangedEventArgs changedArgs)
+    public interface IMvxNotifyPropertyChanged : INotifyPropertyChanged
     {
-        MvxMainThreadDispatcher.Current.RequestMainThreadAction(() => PropertyChanged?.Invoke(this, changedArgs));
-        return Task.CompletedTask;
     }
 
-    protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+    public abstract class MvxNotifyPropertyChanged : IMvxNotifyPropertyChanged
     {
-        if (EqualityComparer<T>.Default.Equals(storage, value))
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public virtual Task RaisePropertyChanged([CallerMemberName] string whichProperty = "") => RaisePropertyChanged(new PropertyChangedEventArgs(whichProperty));
+
+        public virtual Task RaisePropertyChanged(PropertyChangedEventArgs changedArgs)
         {
-            return false;
+            MvxMainThreadDispatcher.Current.RequestMainThreadAction(() => PropertyChanged?.Invoke(this, changedArgs));
+            return Task.CompletedTask;
         }
 
-        storage = value;
-        RaisePropertyChanged(propertyName);
-        return true;
+        protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(storage, value))
+            {
+                return false;
+            }
+
+            storage = value;
+            RaisePropertyChanged(propertyName);
+            return true;
+        }
     }
 }

@@ -5,46 +5,47 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 
-namespace MvvmCross.Core.ViewModels;
-
-public class MvxObservableCollection<T> : ObservableCollection<T>
+namespace MvvmCross.Core.ViewModels
 {
-    private bool _suppress;
-
-    public MvxObservableCollection()
+    public class MvxObservableCollection<T> : ObservableCollection<T>
     {
-    }
+        private bool _suppress;
 
-    public void ReplaceWith(IEnumerable<T> items) => Batch(items.ToList(), true);
-
-    protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
-    {
-        if (!_suppress)
+        public MvxObservableCollection()
         {
-            base.OnCollectionChanged(e);
-        }
-    }
-
-    protected override void OnPropertyChanged(PropertyChangedEventArgs e)
-    {
-        if (!_suppress)
-        {
-            base.OnPropertyChanged(e);
-        }
-    }
-
-    private void Batch(List<T> items, bool clear)
-    {
-        _suppress = true;
-        if (clear)
-        {
-            Clear();
         }
 
-        items.ForEach(Add);
-        _suppress = false;
-        OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
-        OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        public void ReplaceWith(IEnumerable<T> items) => Batch(items.ToList(), true);
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            if (!_suppress)
+            {
+                base.OnCollectionChanged(e);
+            }
+        }
+
+        protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+        {
+            if (!_suppress)
+            {
+                base.OnPropertyChanged(e);
+            }
+        }
+
+        private void Batch(List<T> items, bool clear)
+        {
+            _suppress = true;
+            if (clear)
+            {
+                Clear();
+            }
+
+            items.ForEach(Add);
+            _suppress = false;
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
+            OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
     }
 }

@@ -1,11 +1,12 @@
 // Stand-in for MvvmCross 5's File plugin (MvvmCross.Plugins.File): the app loads it at start and takes nothing from it.
 using MvvmCross.Platform.Plugins;
 
-namespace MvvmCross.Plugins.File;
-
-public class PluginLoader : IMvxPluginLoader
+namespace MvvmCross.Plugins.File
 {
-    public static readonly PluginLoader Instance = new PluginLoader();
+    public class PluginLoader : IMvxPluginLoader
+    {
+        public static readonly PluginLoader Instance = new PluginLoader();
 
-    public void EnsureLoaded() { }
+        public void EnsureLoaded() { }
+    }
 }

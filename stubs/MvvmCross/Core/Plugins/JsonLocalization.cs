@@ -2,11 +2,12 @@
 using MvvmCross.Platform;
 using MvvmCross.Platform.Plugins;
 
-namespace MvvmCross.Plugins.JsonLocalization;
-
-public class PluginLoader : IMvxPluginLoader
+namespace MvvmCross.Plugins.JsonLocalization
 {
-    public static readonly PluginLoader Instance = new PluginLoader();
+    public class PluginLoader : IMvxPluginLoader
+    {
+        public static readonly PluginLoader Instance = new PluginLoader();
 
-    public void EnsureLoaded() => Mvx.Resolve<IMvxPluginManager>().EnsurePluginLoaded<Json.PluginLoader>();
+        public void EnsureLoaded() => Mvx.Resolve<IMvxPluginManager>().EnsurePluginLoaded<Json.PluginLoader>();
+    }
 }

@@ -1,9 +1,10 @@
 // Stand-in for MvvmCross 5's MvvmCross.Platform.UI.MvxVisibility.
-namespace MvvmCross.Platform.UI;
-
-public enum MvxVisibility
+namespace MvvmCross.Platform.UI
 {
-    Visible,
-    Hidden,
-    Collapsed
+    public enum MvxVisibility
+    {
+        Visible,
+        Hidden,
+        Collapsed
+    }
 }

@@ -2,16 +2,17 @@
 using MvvmCross.Platform;
 using MvvmCross.Platform.Plugins;
 
-namespace MvvmCross.Plugins.PhoneCall;
-
-public interface IMvxPhoneCallTask
+namespace MvvmCross.Plugins.PhoneCall
 {
-    void MakePhoneCall(string name, string number);
-}
+    public interface IMvxPhoneCallTask
+    {
+        void MakePhoneCall(string name, string number);
+    }
 
-public class PluginLoader : IMvxPluginLoader
-{
-    public static readonly PluginLoader Instance = new PluginLoader();
+    public class PluginLoader : IMvxPluginLoader
+    {
+        public static readonly PluginLoader Instance = new PluginLoader();
 
-    public void EnsureLoaded() => Mvx.Resolve<IMvxPluginManager>().EnsurePlatformAdaptionLoaded<PluginLoader>();
+        public void EnsureLoaded() => Mvx.Resolve<IMvxPluginManager>().EnsurePlatformAdaptionLoaded<PluginLoader>();
+    }
 }

@@ -7,45 +7,46 @@ using MvvmCross.Platform.Converters;
 using MvvmCross.Platform.Plugins;
 using MvvmCross.Platform.UI;
 
-namespace MvvmCross.Plugins.Visibility;
-
-public interface IMvxNativeVisibility
+namespace MvvmCross.Plugins.Visibility
 {
-    object ToNative(MvxVisibility visibility);
-}
-
-// True values are Visible; others Collapsed, or Hidden when the parameter is true. The result is the native value when IMvxNativeVisibility is registered.
-public class MvxVisibilityValueConverter : MvxValueConverter
-{
-    public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    public interface IMvxNativeVisibility
     {
-        var visibility = Convert(value, parameter, culture);
-        return Mvx.TryResolve<IMvxNativeVisibility>(out var native) ? native.ToNative(visibility) : visibility;
+        object ToNative(MvxVisibility visibility);
     }
 
-    protected virtual MvxVisibility Convert(object value, object parameter, CultureInfo culture)
-        => IsATrueValue(value, parameter, false) ? MvxVisibility.Visible : parameter.ConvertToBoolean() ? MvxVisibility.Hidden : MvxVisibility.Collapsed;
-
-    protected virtual bool IsATrueValue(object value, object parameter, bool defaultValue) => value == null ? defaultValue : value.ConvertToBoolean();
-}
-
-public class MvxInvertedVisibilityValueConverter : MvxVisibilityValueConverter
-{
-    protected override MvxVisibility Convert(object value, object parameter, CultureInfo culture)
-        => !IsATrueValue(value, parameter, false) ? MvxVisibility.Visible : parameter.ConvertToBoolean() ? MvxVisibility.Hidden : MvxVisibility.Collapsed;
-}
-
-public class PluginLoader : IMvxPluginLoader
-{
-    public static readonly PluginLoader Instance = new PluginLoader();
-
-    public void EnsureLoaded()
+    // True values are Visible; others Collapsed, or Hidden when the parameter is true. The result is the native value when IMvxNativeVisibility is registered.
+    public class MvxVisibilityValueConverter : MvxValueConverter
     {
-        Mvx.Resolve<IMvxPluginManager>().EnsurePlatformAdaptionLoaded<PluginLoader>();
-        Mvx.CallbackWhenRegistered<IMvxValueConverterRegistry>(registry =>
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            registry.AddOrOverwrite("Visibility", new MvxVisibilityValueConverter());
-            registry.AddOrOverwrite("InvertedVisibility", new MvxInvertedVisibilityValueConverter());
-        });
+            var visibility = Convert(value, parameter, culture);
+            return Mvx.TryResolve<IMvxNativeVisibility>(out var native) ? native.ToNative(visibility) : visibility;
+        }
+
+        protected virtual MvxVisibility Convert(object value, object parameter, CultureInfo culture)
+            => IsATrueValue(value, parameter, false) ? MvxVisibility.Visible : parameter.ConvertToBoolean() ? MvxVisibility.Hidden : MvxVisibility.Collapsed;
+
+        protected virtual bool IsATrueValue(object value, object parameter, bool defaultValue) => value == null ? defaultValue : value.ConvertToBoolean();
+    }
+
+    public class MvxInvertedVisibilityValueConverter : MvxVisibilityValueConverter
+    {
+        protected override MvxVisibility Convert(object value, object parameter, CultureInfo culture)
+            => !IsATrueValue(value, parameter, false) ? MvxVisibility.Visible : parameter.ConvertToBoolean() ? MvxVisibility.Hidden : MvxVisibility.Collapsed;
+    }
+
+    public class PluginLoader : IMvxPluginLoader
+    {
+        public static readonly PluginLoader Instance = new PluginLoader();
+
+        public void EnsureLoaded()
+        {
+            Mvx.Resolve<IMvxPluginManager>().EnsurePlatformAdaptionLoaded<PluginLoader>();
+            Mvx.CallbackWhenRegistered<IMvxValueConverterRegistry>(registry =>
+            {
+                registry.AddOrOverwrite("Visibility", new MvxVisibilityValueConverter());
+                registry.AddOrOverwrite("InvertedVisibility", new MvxInvertedVisibilityValueConverter());
+            });
+        }
     }
 }

@@ -83,7 +83,7 @@ namespace MvvmCross.Binding.Droid.Views
 
         public int ItemTemplateId
         {
-            get => _itemTemplateId;
+            get { return _itemTemplateId; }
             set
             {
                 if (_itemTemplateId != value)
@@ -96,8 +96,8 @@ namespace MvvmCross.Binding.Droid.Views
 
         public IEnumerable ItemsSource
         {
-            get => _itemsSource.Items;
-            set => SetItemsSource(value);
+            get { return _itemsSource.Items; }
+            set { SetItemsSource(value); }
         }
 
         protected virtual void SetItemsSource(IEnumerable value) => _itemsSource.Set(value);
@@ -136,16 +136,16 @@ namespace MvvmCross.Binding.Droid.Views
 
         public IMvxBindingContext BindingContext
         {
-            get => AndroidBindingContext;
-            set => throw new NotSupportedException("The binding context of a list item is fixed");
+            get { return AndroidBindingContext; }
+            set { throw new NotSupportedException("The binding context of a list item is fixed"); }
         }
 
         protected IMvxAndroidBindingContext AndroidBindingContext { get; }
 
         public object DataContext
         {
-            get => AndroidBindingContext.DataContext;
-            set => AndroidBindingContext.DataContext = value;
+            get { return AndroidBindingContext.DataContext; }
+            set { AndroidBindingContext.DataContext = value; }
         }
     }
 
@@ -184,7 +184,7 @@ namespace MvvmCross.Binding.Droid.Views
         // Setting another adapter carries over the items and template it lacks.
         public new IMvxAdapter Adapter
         {
-            get => base.Adapter as IMvxAdapter;
+            get { return base.Adapter as IMvxAdapter; }
             set
             {
                 var existing = Adapter;
@@ -199,14 +199,14 @@ namespace MvvmCross.Binding.Droid.Views
 
         public IEnumerable ItemsSource
         {
-            get => Adapter?.ItemsSource;
-            set => Adapter.ItemsSource = value;
+            get { return Adapter?.ItemsSource; }
+            set { Adapter.ItemsSource = value; }
         }
 
         public new ICommand ItemClick
         {
-            get => _itemClick;
-            set => _itemClick = value;
+            get { return _itemClick; }
+            set { _itemClick = value; }
         }
     }
 
@@ -223,8 +223,8 @@ namespace MvvmCross.Binding.Droid.Views
 
         public IEnumerable ItemsSource
         {
-            get => Adapter.ItemsSource;
-            set => Adapter.ItemsSource = value;
+            get { return Adapter.ItemsSource; }
+            set { Adapter.ItemsSource = value; }
         }
 
         private void Rebuild()

@@ -18,13 +18,13 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
 
         public object DataContext
         {
-            get => BindingContext.DataContext;
-            set => BindingContext.DataContext = value;
+            get { return BindingContext.DataContext; }
+            set { BindingContext.DataContext = value; }
         }
 
         public IMvxViewModel ViewModel
         {
-            get => DataContext as IMvxViewModel;
+            get { return DataContext as IMvxViewModel; }
             set
             {
                 DataContext = value;

@@ -19,7 +19,9 @@ namespace MvvmCross.Droid.Shared.Fragments
 
 namespace MvvmCross.Droid.Shared.Attributes
 {
-    /// <summary>Keeps the namespace, which the app imports, in existence; the app takes no type from it.</summary>
+    /// <summary>
+    /// Keeps the namespace, which the app imports, in existence; the app takes no type from it.
+    /// </summary>
     internal static class NamespacePlaceholder
     {
     }
@@ -37,13 +39,13 @@ namespace MvvmCross.Droid.Support.V4
 
         IMvxBindingContext IMvxBindingContextOwner.BindingContext
         {
-            get => BindingContext;
-            set => BindingContext = (IMvxAndroidBindingContext)value;
+            get { return BindingContext; }
+            set { BindingContext = (IMvxAndroidBindingContext)value; }
         }
 
         public object DataContext
         {
-            get => _dataContext;
+            get { return _dataContext; }
             set
             {
                 _dataContext = value;
@@ -56,7 +58,7 @@ namespace MvvmCross.Droid.Support.V4
 
         public virtual IMvxViewModel ViewModel
         {
-            get => DataContext as IMvxViewModel;
+            get { return DataContext as IMvxViewModel; }
             set
             {
                 DataContext = value;

@@ -35,14 +35,14 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
         public IMvxBindingContext BindingContext
         {
-            get => _bindingContext;
-            set => throw new NotSupportedException("The binding context of a view holder is fixed");
+            get { return _bindingContext; }
+            set { throw new NotSupportedException("The binding context of a view holder is fixed"); }
         }
 
         public object DataContext
         {
-            get => _bindingContext.DataContext;
-            set => _bindingContext.DataContext = value;
+            get { return _bindingContext.DataContext; }
+            set { _bindingContext.DataContext = value; }
         }
 
         public ICommand Click { get; set; }
@@ -88,7 +88,7 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         // Changing the command or template rebinds the shown rows (they take the command in OnBindViewHolder).
         public ICommand ItemClick
         {
-            get => _itemClick;
+            get { return _itemClick; }
             set
             {
                 _itemClick = value;
@@ -98,7 +98,7 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
         public int ItemTemplateId
         {
-            get => _itemTemplateId;
+            get { return _itemTemplateId; }
             set
             {
                 if (_itemTemplateId != value)
@@ -119,8 +119,8 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
         public IEnumerable ItemsSource
         {
-            get => _itemsSource.Items;
-            set => SetItemsSource(value);
+            get { return _itemsSource.Items; }
+            set { SetItemsSource(value); }
         }
 
         protected virtual void SetItemsSource(IEnumerable value) => _itemsSource.Set(value);
@@ -160,7 +160,7 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         // Setting another adapter carries over the bound items, and the template and click command it lacks.
         public new IMvxRecyclerAdapter Adapter
         {
-            get => GetAdapter() as IMvxRecyclerAdapter;
+            get { return GetAdapter() as IMvxRecyclerAdapter; }
             set
             {
                 var existing = Adapter;
@@ -176,14 +176,14 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
 
         public IEnumerable ItemsSource
         {
-            get => Adapter?.ItemsSource;
-            set => Adapter.ItemsSource = value;
+            get { return Adapter?.ItemsSource; }
+            set { Adapter.ItemsSource = value; }
         }
 
         public ICommand ItemClick
         {
-            get => Adapter?.ItemClick;
-            set => Adapter.ItemClick = value;
+            get { return Adapter?.ItemClick; }
+            set { Adapter.ItemClick = value; }
         }
     }
 }
