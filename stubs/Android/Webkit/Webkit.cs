@@ -136,27 +136,27 @@ namespace Android.Webkit
             if (_index < _history.Count - 1) { _history.RemoveRange(_index + 1, _history.Count - _index - 1); }
             _history.Add(url);
             _index = _history.Count - 1;
-            Navigate(url, false, null);
+            Navigate(url, null);
         }
         public bool CanGoBack() => _index > 0;
         public bool CanGoForward() => _index >= 0 && _index < _history.Count - 1;
         public void GoBack()
         {
-            if (CanGoBack()) { Navigate(null, false, _index - 1); }
+            if (CanGoBack()) { Navigate(null, _index - 1); }
         }
         public void GoForward()
         {
-            if (CanGoForward()) { Navigate(null, false, _index + 1); }
+            if (CanGoForward()) { Navigate(null, _index + 1); }
         }
         public void Reload()
         {
-            if (_index >= 0) { Navigate(null, false, _index); }
+            if (_index >= 0) { Navigate(null, _index); }
         }
         public void ClearCache(bool includeDiskFiles) { }
         public void OnPause() { }
         public void OnResume() { }
         public void Destroy() => IsDestroyed = true;
-        private void Navigate(string url, bool byUser, int? historyIndex)
+        private void Navigate(string url, int? historyIndex)
         {
             AndroidHost.Post(() =>
             {
@@ -167,7 +167,7 @@ namespace Android.Webkit
                 if (isHistory) { _index = historyIndex.Value; }
                 Progress = 10;
                 _client.OnPageStarted(this, target, null);
-                if (AndroidHost.SdkInt >= 21) { _client.ShouldInterceptRequest(this, new WebResourceRequest(target, byUser)); }
+                if (AndroidHost.SdkInt >= 21) { _client.ShouldInterceptRequest(this, new WebResourceRequest(target, false)); }
                 else { _client.ShouldInterceptRequest(this, target); }
                 _client.OnLoadResource(this, target);
                 _client.DoUpdateVisitedHistory(this, target, isReload);
