@@ -262,9 +262,9 @@ namespace ApiServer
                         }
                         break;
                     case PaymentType.External:
-                        if (string.IsNullOrWhiteSpace(payment.ExternalReference))
+                        if (!restaurant.AcceptsExternalPayments)
                         {
-                            throw ApiError.BadRequest("The payment was not confirmed by the payment service.");
+                            throw ApiError.BadRequest("Paying with an external provider is not possible at this location.");
                         }
                         break;
                 }

@@ -1,4 +1,6 @@
 using System;
+using MvvmCross.Platform;
+using MvvmCross.Plugins.Location;
 using Tests.Harness;
 using Xunit;
 
@@ -11,9 +13,9 @@ namespace Tests.Jobs
     {
         private static readonly string[] ReorderAndPay = { "tap ButtonContainer", "tap ButtonContainer", "type CustomField Jane", "tap ButtonContainer", "tap Payments", "tap Visa ending in 1111", "tap CallToAction", "tap ButtonContainer", "tap ButtonContainer" };
 
-        private static App RecentOrder()
+        private static App RecentOrder(params string[] deviceArgs)
         {
-            var app = App.Start();
+            var app = App.Start(deviceArgs);
             app.Run(CheckoutJobs.SignIn);
             app.Run("tap HomeMenuList#2", "tap RecentOrdersList#0");
             return app;
@@ -46,9 +48,11 @@ namespace Tests.Jobs
         [Fact]
         public void ManualFireOrderIsCheckedIn()
         {
-            using var app = RecentOrder();
+            using var app = RecentOrder("--deny", "ACCESS_FINE_LOCATION,ACCESS_COARSE_LOCATION");
             app.Run("tap Reorder", "tap WantedTimeContainer", "tap Make it when I arrive");
             app.Run(ReorderAndPay);
+            app.Shows("Permission asked: android.permission.ACCESS_FINE_LOCATION (refused)");
+            Assert.False(Mvx.Resolve<IMvxLocationWatcher>().Started);
             app.Server.Store.AdvanceClock(TimeSpan.FromMinutes(5));
             app.Run("tap CheckInButton", "back");
             app.Shows("#CheckInButton");

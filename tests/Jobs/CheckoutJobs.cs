@@ -145,7 +145,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void GiftCardWithPinAndPayInStoreSplitTheTotal()
+        public void GiftCardWithPinExternalPaymentAndPayInStoreSplitTheTotal()
         {
             using var app = WithBasket(signedIn: true);
             app.Run("tap ButtonContainer", "tap Continue", "tap Continue", "tap Payments", "tap Visa ending in 1111", "tap CallToAction", "longtap Visa ending in 1111", "tap Remove");
@@ -156,6 +156,8 @@ namespace Tests.Jobs
             app.Run("tap OK", "type Input 1234", "tap Submit");
             app.Shows("Remaining: $7.11");
             app.Lacks("PIN required");
+            app.Run("tap Pay with external provider", "type PaymentAmount 3", "tap CallToAction");
+            app.Shows("Remaining: $4.11");
             app.Run("tap Pay in store", "tap CallToAction", "tap ButtonContainer", "tap ButtonContainer");
             app.Shows("Thank you!", "\"$12.11\"");
         }

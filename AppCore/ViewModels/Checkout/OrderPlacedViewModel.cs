@@ -10,7 +10,7 @@ namespace AppCore.ViewModels.Checkout
     /// </summary>
     public class OrderPlacedViewModel : OrderDisplayViewModelBase
     {
-        public OrderPlacedViewModel() => DisplayLocationPermissionPromptCommand = CreateSyncCommand(DisplayLocationPermissionPrompt);
+        public OrderPlacedViewModel() => DisplayLocationPermissionPromptCommand = CreateCommand(DisplayLocationPermissionPromptAsync);
 
         public IMvxCommand DisplayLocationPermissionPromptCommand { get; }
 
@@ -27,7 +27,8 @@ namespace AppCore.ViewModels.Checkout
             return loaded;
         }
 
-        private void DisplayLocationPermissionPrompt()
+        // An order that waits for its check-in follows the location, once the user grants it.
+        private async Task DisplayLocationPermissionPromptAsync()
         {
             if (!IsPendingCheckIn)
             {
@@ -35,10 +36,16 @@ namespace AppCore.ViewModels.Checkout
             }
 
             var watcher = TryResolve<IMvxLocationWatcher>();
-            if (watcher != null && !watcher.Started)
+            var permission = TryResolve<Services.ILocationPermission>();
+            if (watcher != null && !watcher.Started && permission != null)
             {
                 try
                 {
+                    if (!await permission.IsGrantedAsync(true) || watcher.Started)
+                    {
+                        return;
+                    }
+
                     watcher.Start(new MvxLocationOptions(), location =>
                     {
                         if (location?.Coordinates != null && StateManager != null)

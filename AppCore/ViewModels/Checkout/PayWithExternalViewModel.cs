@@ -1,4 +1,3 @@
-using System;
 using OloApiClient.Entities;
 
 namespace AppCore.ViewModels.Checkout
@@ -9,7 +8,5 @@ namespace AppCore.ViewModels.Checkout
     public class PayWithExternalViewModel : PaymentOptionViewModelBase
     {
         protected override PaymentType PaymentType => PaymentType.External;
-
-        protected override void FillPayment(PaymentMethod payment) => payment.ExternalReference = payment.ExternalReference ?? Guid.NewGuid().ToString("N");
     }
 }

@@ -53,6 +53,11 @@ namespace AppCore.ViewModels.Checkout
                 options.Add(new PaymentOption(text("PaymentOptions_PayInStore"), typeof(PayWithPayInStoreViewModel)));
             }
 
+            if ((restaurant == null || restaurant.AcceptsExternalPayments) && !payments.Any(p => p.Type == PaymentType.External))
+            {
+                options.Add(new PaymentOption(text("PaymentOptions_External"), typeof(PayWithExternalViewModel)));
+            }
+
             return options;
         }
 

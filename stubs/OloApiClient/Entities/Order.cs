@@ -59,7 +59,6 @@ namespace OloApiClient.Entities
         public string GiftCardNumber { get; set; }
         public string Pin { get; set; }
         public long? BillingAccountId { get; set; }
-        public string ExternalReference { get; set; }
     }
 
     public class GuestInfo

@@ -62,6 +62,7 @@ namespace OloApiClient.Entities
         public List<string> AcceptedCardTypes { get; set; } = new List<string>();
         public bool AcceptsGiftCards { get; set; }
         public bool AcceptsPayInStore { get; set; }
+        public bool AcceptsExternalPayments { get; set; }
     }
 
     /// <summary>
