@@ -88,39 +88,13 @@ namespace AppCore.ViewModels
             var watcher = TryResolve<IMvxLocationWatcher>();
             if (watcher != null && !watcher.Started)
             {
-                _ = StartWatcherAsync(watcher, !(resuming is true));
+                _ = StartLocationWatcherAsync(watcher, !(resuming is true));
             }
 
             if (!_startReported)
             {
                 _startReported = true;
                 CommandFinished(StartLocationServiceCommand, CommandSucceeded);
-            }
-        }
-
-        // The location is asked for when the view is created; a resume starts the watcher only if it
-        // was granted meanwhile.
-        private async Task StartWatcherAsync(IMvxLocationWatcher watcher, bool ask)
-        {
-            try
-            {
-                var permission = TryResolve<Services.ILocationPermission>();
-                if (permission != null && await permission.IsGrantedAsync(ask) && !watcher.Started)
-                {
-                    watcher.Start(new MvxLocationOptions(), OnLocation, error => { });
-                }
-            }
-            catch (System.Exception ex)
-            {
-                Logger?.Error(ex);
-            }
-        }
-
-        private void OnLocation(MvxGeoLocation location)
-        {
-            if (location?.Coordinates != null && StateManager != null)
-            {
-                StateManager.LastKnownLocation = location.Coordinates;
             }
         }
 

@@ -12,6 +12,7 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Localization;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Core;
+using MvvmCross.Plugins.Location;
 using MvvmCross.Plugins.Messenger;
 using OloApiClient;
 
@@ -338,6 +339,32 @@ namespace AppCore.ViewModels.Base
         protected static MvxBundle Presentation(string key) => new MvxBundle(new Dictionary<string, string> { { key, "true" } });
 
         protected void RunOnMainThread(Action action) => MvxMainThreadDispatcher.Current.RequestMainThreadAction(action);
+
+        // The watcher starts once the location is granted; ask false only reads the permission (a resume
+        // starts the watcher only if it was granted meanwhile).
+        protected async Task StartLocationWatcherAsync(IMvxLocationWatcher watcher, bool ask)
+        {
+            try
+            {
+                var permission = TryResolve<ILocationPermission>();
+                if (permission != null && await permission.IsGrantedAsync(ask) && !watcher.Started)
+                {
+                    watcher.Start(new MvxLocationOptions(), OnLocation, error => { });
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger?.Error(ex);
+            }
+        }
+
+        private void OnLocation(MvxGeoLocation location)
+        {
+            if (location?.Coordinates != null && StateManager != null)
+            {
+                StateManager.LastKnownLocation = location.Coordinates;
+            }
+        }
 
         protected static T TryResolve<T>() where T : class
         {

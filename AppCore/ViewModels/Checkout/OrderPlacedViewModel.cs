@@ -30,34 +30,10 @@ namespace AppCore.ViewModels.Checkout
         // An order that waits for its check-in follows the location, once the user grants it.
         private async Task DisplayLocationPermissionPromptAsync()
         {
-            if (!IsPendingCheckIn)
-            {
-                return;
-            }
-
             var watcher = TryResolve<IMvxLocationWatcher>();
-            var permission = TryResolve<Services.ILocationPermission>();
-            if (watcher != null && !watcher.Started && permission != null)
+            if (IsPendingCheckIn && watcher != null && !watcher.Started)
             {
-                try
-                {
-                    if (!await permission.IsGrantedAsync(true) || watcher.Started)
-                    {
-                        return;
-                    }
-
-                    watcher.Start(new MvxLocationOptions(), location =>
-                    {
-                        if (location?.Coordinates != null && StateManager != null)
-                        {
-                            StateManager.LastKnownLocation = location.Coordinates;
-                        }
-                    }, error => { });
-                }
-                catch (System.Exception ex)
-                {
-                    Logger?.Error(ex);
-                }
+                await StartLocationWatcherAsync(watcher, true);
             }
         }
     }
