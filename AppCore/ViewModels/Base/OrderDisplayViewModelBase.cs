@@ -144,8 +144,7 @@ namespace AppCore.ViewModels.Base
         {
             if (string.IsNullOrWhiteSpace(Password))
             {
-                ShowMessage(GetText("OrderDisplay_CreateAccount_PasswordRequired"));
-                return CommandFailed;
+                return Fail("OrderDisplay_CreateAccount_PasswordRequired", CommandFailed);
             }
 
             var user = await ApiClient.CreateAccountFromOrderAsync(_orderId, Password);
@@ -159,8 +158,7 @@ namespace AppCore.ViewModels.Base
         {
             if (string.IsNullOrWhiteSpace(FavoriteName))
             {
-                ShowMessage(GetText("OrderDisplay_FavoriteNameRequired"));
-                return CommandFailed;
+                return Fail("OrderDisplay_FavoriteNameRequired", CommandFailed);
             }
 
             await ApiClient.SaveFavoriteAsync(_orderId, FavoriteName.Trim());

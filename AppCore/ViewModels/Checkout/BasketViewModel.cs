@@ -235,8 +235,7 @@ namespace AppCore.ViewModels.Checkout
             var basket = CurrentBasket;
             if (basket == null || !basket.Products.Any())
             {
-                ShowMessage(GetText("Basket_Empty"));
-                return CommandFailed;
+                return Fail("Basket_Empty", CommandFailed);
             }
 
             if (CurrentDeliveryModeRequiresAddress && basket.DeliveryAddress == null)

@@ -27,8 +27,7 @@ namespace AppCore.ViewModels.Checkout
             var digits = new string((PhoneNumber ?? string.Empty).Where(char.IsDigit).ToArray());
             if (digits.Length < 10)
             {
-                ShowMessage(GetText("Phone_Invalid"));
-                return ErrorCode.InValidated_PhoneNumber;
+                return Fail("Phone_Invalid", ErrorCode.InValidated_PhoneNumber);
             }
 
             if (IsUserLoggedIn)

@@ -53,20 +53,17 @@ namespace AppCore.ViewModels.Checkout
         {
             if (string.IsNullOrWhiteSpace(FirstName))
             {
-                ShowMessage(GetText("GuestUserInfo_FirstNameRequired"));
-                return FirstNameMissing;
+                return Fail("GuestUserInfo_FirstNameRequired", FirstNameMissing);
             }
 
             if (string.IsNullOrWhiteSpace(LastName))
             {
-                ShowMessage(GetText("GuestUserInfo_LastNameRequired"));
-                return LastNameMissing;
+                return Fail("GuestUserInfo_LastNameRequired", LastNameMissing);
             }
 
             if (!IsEmail(EmailAddress))
             {
-                ShowMessage(GetText("GuestUserInfo_EmailRequired"));
-                return EmailInvalid;
+                return Fail("GuestUserInfo_EmailRequired", EmailInvalid);
             }
 
             StateManager.Guest = new GuestInfo

@@ -241,8 +241,7 @@ namespace AppCore.ViewModels.Checkout
                     : new DeliveryAddress { StreetAddress = StreetAddress, City = City, ZipCode = ZipCode };
                 if (address == null || string.IsNullOrWhiteSpace(address.StreetAddress) || string.IsNullOrWhiteSpace(address.City) || string.IsNullOrWhiteSpace(address.ZipCode))
                 {
-                    ShowMessage(GetText("OrderSetup_AddressRequired"));
-                    return CommandFailed;
+                    return Fail("OrderSetup_AddressRequired", CommandFailed);
                 }
             }
 

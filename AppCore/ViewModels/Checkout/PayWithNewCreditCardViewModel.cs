@@ -73,41 +73,35 @@ namespace AppCore.ViewModels.Checkout
             var number = Digits(CardNumber);
             if (number.Length < 12 || number.Length > 19 || !LuhnValid(number))
             {
-                ShowMessage(GetText("PaymentOptions_InvalidCardNumber"));
-                return Task.FromResult(FocusControl_CardNumber);
+                return Task.FromResult(Fail("PaymentOptions_InvalidCardNumber", FocusControl_CardNumber));
             }
 
             if (!int.TryParse(ExpiryMonth, out var month) || month < 1 || month > 12)
             {
-                ShowMessage(GetText("PaymentOptions_InvalidExpiryMonth"));
-                return Task.FromResult(FocusControl_ExpiryMonth);
+                return Task.FromResult(Fail("PaymentOptions_InvalidExpiryMonth", FocusControl_ExpiryMonth));
             }
 
             if (!ExpiryYear.HasValue)
             {
-                ShowMessage(GetText("PaymentOptions_InvalidExpiryYear"));
-                return Task.FromResult(FocusControl_ExpiryYear);
+                return Task.FromResult(Fail("PaymentOptions_InvalidExpiryYear", FocusControl_ExpiryYear));
             }
 
             var year = ExpiryYear.Value < 100 ? 2000 + ExpiryYear.Value : ExpiryYear.Value;
             var now = DateTime.Now;
             if (year < now.Year || (year == now.Year && month < now.Month))
             {
-                ShowMessage(GetText("PaymentOptions_InvalidExpiryYear"));
-                return Task.FromResult(FocusControl_ExpiryYear);
+                return Task.FromResult(Fail("PaymentOptions_InvalidExpiryYear", FocusControl_ExpiryYear));
             }
 
             var cvv = Digits(CVV);
             if (cvv.Length < 3 || cvv.Length > 4)
             {
-                ShowMessage(GetText("PaymentOptions_InvalidCvv"));
-                return Task.FromResult(FocusControl_Cvv);
+                return Task.FromResult(Fail("PaymentOptions_InvalidCvv", FocusControl_Cvv));
             }
 
             if (string.IsNullOrWhiteSpace(ZipCode))
             {
-                ShowMessage(GetText("PaymentOptions_InvalidZip"));
-                return Task.FromResult(FocusControl_ZipCode);
+                return Task.FromResult(Fail("PaymentOptions_InvalidZip", FocusControl_ZipCode));
             }
 
             return Task.FromResult(CommandSucceeded);

@@ -54,8 +54,7 @@ namespace AppCore.ViewModels.Checkout
             var number = new string((CardNumber ?? string.Empty).Where(char.IsDigit).ToArray());
             if (number.Length < 8)
             {
-                ShowMessage(GetText("PaymentOptions_InvalidGiftCard"));
-                return FocusControl_CardNumber;
+                return Fail("PaymentOptions_InvalidGiftCard", FocusControl_CardNumber);
             }
 
             if (string.IsNullOrEmpty(Pin))

@@ -60,15 +60,13 @@ namespace AppCore.ViewModels.Checkout
         {
             if (Amount <= 0)
             {
-                ShowMessage(GetText("PaymentOptions_AmountRequired"));
-                return FocusControl_Amount;
+                return Fail("PaymentOptions_AmountRequired", FocusControl_Amount);
             }
 
             var otherPayments = StateManager.Payments.Where(p => p != ExistingPayment).Sum(p => p.Amount);
             if (Amount > CurrentBasket.Total - otherPayments)
             {
-                ShowMessage(GetText("PaymentOptions_AmountTooLarge"));
-                return FocusControl_AmountExceedsBalance;
+                return Fail("PaymentOptions_AmountTooLarge", FocusControl_AmountExceedsBalance);
             }
 
             var invalid = await ValidateAsync();

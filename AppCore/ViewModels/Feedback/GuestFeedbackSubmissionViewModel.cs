@@ -24,20 +24,17 @@ namespace AppCore.ViewModels.Feedback
         {
             if (string.IsNullOrWhiteSpace(FullName))
             {
-                ShowMessage(GetText("Feedback_NameRequired"));
-                return (int)GuestFeedbackFocusOptions.FullnameFocus;
+                return Fail("Feedback_NameRequired", (int)GuestFeedbackFocusOptions.FullnameFocus);
             }
 
             if (!IsEmail(EmailAddress))
             {
-                ShowMessage(GetText("Feedback_EmailRequired"));
-                return (int)GuestFeedbackFocusOptions.EmailFocus;
+                return Fail("Feedback_EmailRequired", (int)GuestFeedbackFocusOptions.EmailFocus);
             }
 
             if (string.IsNullOrWhiteSpace(Feedback))
             {
-                ShowMessage(GetText("Feedback_MessageRequired"));
-                return (int)GuestFeedbackFocusOptions.FeedbackFocus;
+                return Fail("Feedback_MessageRequired", (int)GuestFeedbackFocusOptions.FeedbackFocus);
             }
 
             return 0;

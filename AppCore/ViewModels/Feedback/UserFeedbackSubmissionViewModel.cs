@@ -14,8 +14,7 @@ namespace AppCore.ViewModels.Feedback
         {
             if (string.IsNullOrWhiteSpace(Feedback))
             {
-                ShowMessage(GetText("Feedback_MessageRequired"));
-                return (int)UserFeedbackFocusOptions.FeedbackFocus;
+                return Fail("Feedback_MessageRequired", (int)UserFeedbackFocusOptions.FeedbackFocus);
             }
 
             return 0;

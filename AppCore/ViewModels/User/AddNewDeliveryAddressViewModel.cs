@@ -72,20 +72,17 @@ namespace AppCore.ViewModels.User
         {
             if (string.IsNullOrWhiteSpace(StreetAddress))
             {
-                ShowMessage(GetText("AddNewDeliveryAddress_StreetRequired"));
-                return StreetAddressMissing;
+                return Fail("AddNewDeliveryAddress_StreetRequired", StreetAddressMissing);
             }
 
             if (string.IsNullOrWhiteSpace(ZipCode))
             {
-                ShowMessage(GetText("AddNewDeliveryAddress_ZipRequired"));
-                return ZipCodeMissing;
+                return Fail("AddNewDeliveryAddress_ZipRequired", ZipCodeMissing);
             }
 
             if (string.IsNullOrWhiteSpace(City))
             {
-                ShowMessage(GetText("AddNewDeliveryAddress_CityRequired"));
-                return CityMissing;
+                return Fail("AddNewDeliveryAddress_CityRequired", CityMissing);
             }
 
             var address = new DeliveryAddress

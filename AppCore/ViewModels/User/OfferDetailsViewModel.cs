@@ -39,8 +39,7 @@ namespace AppCore.ViewModels.User
             var basket = StateManager?.CurrentBasket;
             if (basket == null)
             {
-                ShowMessage(GetText("OfferDetails_NoBasket"));
-                return CommandFailed;
+                return Fail("OfferDetails_NoBasket", CommandFailed);
             }
 
             var applied = CurrentlyAppliedReward;

@@ -146,8 +146,7 @@ namespace AppCore.ViewModels.Vendor
                 var location = permission != null && await permission.IsGrantedAsync(true) ? CurrentLocation() : null;
                 if (location == null)
                 {
-                    ShowMessage(GetText("FindLocations_NoLocation"));
-                    return CommandFailed;
+                    return Fail("FindLocations_NoLocation", CommandFailed);
                 }
 
                 await SearchNearAsync(location.Latitude, location.Longitude);

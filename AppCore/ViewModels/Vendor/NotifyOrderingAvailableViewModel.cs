@@ -51,8 +51,7 @@ namespace AppCore.ViewModels.Vendor
             var email = EmailAddress?.Trim();
             if (!IsEmail(email))
             {
-                ShowMessage(GetText("Error_InvalidEmail"));
-                return ErrorCode.InValidated_EMailAddress;
+                return Fail("Error_InvalidEmail", ErrorCode.InValidated_EMailAddress);
             }
 
             await ApiClient.NotifyWhenOrderingAvailableAsync(_restaurantId, email);
