@@ -161,6 +161,7 @@ namespace AppCoreUI.Droid.Views
         {
             base.OnViewCreated(view, savedInstanceState);
             _viewShouldRegisterLoadingComplete = true;
+            _loaded = false;
         }
 
         /// <inheritdoc />
@@ -251,16 +252,17 @@ namespace AppCoreUI.Droid.Views
                         {
                             this.ViewModel.BindLoadingIndicator();
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            this.ViewModel?.Logger?.Error(ex);
                         }
                     });
                 }
             });
 
-            // Registration happens once per created view. If loading has already finished, the
-            // completion path runs immediately instead of waiting for an event that has already
-            // fired.
+            // Registration happens once per created view, and again after a stop that came before
+            // loading finished. If loading has already finished, the completion path runs
+            // immediately instead of waiting for an event that has already fired.
             if (this._viewShouldRegisterLoadingComplete)
             {
                 if (!this.ViewModel.IsLoading)
@@ -288,9 +290,9 @@ namespace AppCoreUI.Droid.Views
             this.ViewModel.LoadingComplete -= this.OnLoadingComplete;
             this.LoadingIndicator.LoadingDismissed -= this.OnLoadingDismissed;
             this._isVisible = false;
-            // Clearing _loaded makes the next start wait for loading again before setting initial
-            // focus.
-            _loaded = false;
+            // A fragment stopped before its loading finished registers again at the next start; a
+            // loaded one keeps _loaded, so the next resume sets initial focus again.
+            _viewShouldRegisterLoadingComplete = !_loaded;
         }
 
         public void SetAdaFocusOnTitle()

@@ -64,7 +64,7 @@ namespace AppCoreUI.Droid.Views
         {
             base.OnResume();
 			// Handlers and lifecycle callbacks are attached only while resumed and detached in
-			// OnPause, so child fragments created while paused never receive the title delegates.
+			// OnPause; children created before this resume get the title delegates below.
 			_lifecycleCallbacks.FragmentCreated += OnFragmentCreated;
 			_lifecycleCallbacks.FragmentDestroyed += OnFragmentDestroyed;
 			_toolbar.AnimatedNavigationClick += OnBackPressed;
@@ -72,6 +72,10 @@ namespace AppCoreUI.Droid.Views
 			// Passing false limits the callbacks to direct children, not fragments nested inside
 			// them.
 			ChildFragmentManager.RegisterFragmentLifecycleCallbacks(_lifecycleCallbacks, false);
+			foreach (var child in ChildFragmentManager.Fragments)
+			{
+				OnFragmentCreated(ChildFragmentManager, new OloFragmentLifecycleCallbacks.FragmentEventArgs(child));
+			}
         }
 
         public override void OnPause()

@@ -1,4 +1,9 @@
+using System.Linq;
+using Android.Gms.Maps;
+using AppCore.Presentation;
+using AppCoreUI.Droid;
 using Firebase.Analytics;
+using MvvmCross.Platform;
 using Tests.Harness;
 using Xunit;
 
@@ -58,6 +63,12 @@ namespace Tests.Jobs
             app.Lacks("#DeliveryCalendarIndicator");
             app.Run("tap ShowDriveThruCalendar");
             app.Shows("6:00 AM - 11:59 PM");
+            int Maps() => ((Presenter)Mvx.Resolve<IPresenter>()).CurrentFragment.FragmentManager.Fragments.Count(f => f is SupportMapFragment);
+            var maps = Maps();
+            app.Run("tap Show on map");
+            app.Shows("Marker \"DalveDex State Street\"");
+            app.Run("back");
+            Assert.Equal(maps, Maps());
             app.Run("tap FavoriteIcon", "type Email jane@example.com", "type Password Password1!", "tap ButtonContainer");
             app.Shows("#FavoriteIcon \"Favorite location\" (checked)");
         }

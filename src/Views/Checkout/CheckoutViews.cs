@@ -221,14 +221,14 @@ namespace AppCoreUI.Droid.Views.Checkout
 
         void OnItemLongClicked(object sender, AdapterView.ItemLongClickEventArgs e)
         {
-            // The position is stored even for options that cannot be removed, and is used later to
-            // restore focus.
-            _selectedIndex = e.Position;
             IPaymentOption option = ViewModel.PaymentOptions[e.Position];
             // Only saved billing accounts and newly entered gift or credit cards offer removal;
             // other options ignore a long press.
             if (option is PayWithBillingAccountOption || option is PayWithNewGiftCardAccountOption || option is PayWithNewCreditCardAccountOption)
             {
+                // The position is stored for a removable option only, and is used later to restore
+                // focus.
+                _selectedIndex = e.Position;
                 String message = Language.GetText("PaymentOptions_Remove_Template", option.Description);
                 var dlg = ConfirmDialogFragment.GetInstance(
                     message,

@@ -95,11 +95,16 @@ namespace AppCoreUI.Droid.Views.Checkout
             if (ViewModel.Order != null)
             {
                 // Actions are wired only when an order exists, which keeps buttons inert on an
-                // empty order.
+                // empty order; each is detached first, so a second completion wires it once.
+                _checkInTutorial.Click -= ClickCheckInTutorial;
                 _checkInTutorial.Click += ClickCheckInTutorial;
+                _reviewButton.Click -= LoadPlayStoreAppPage;
                 _reviewButton.Click += LoadPlayStoreAppPage;
+                _cancelOrderButton.Click -= ConfirmOrderCancellation;
                 _cancelOrderButton.Click += ConfirmOrderCancellation;
+                _saveFavoriteButton.Click -= ClickSaveFavorite;
                 _saveFavoriteButton.Click += ClickSaveFavorite;
+                _createAccountButton.Click -= ClickCreateAccount;
                 _createAccountButton.Click += ClickCreateAccount;
 
                 foreach (var product in ViewModel.Order.Products)

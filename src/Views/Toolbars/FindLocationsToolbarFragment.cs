@@ -104,6 +104,7 @@ namespace AppCoreUI.Droid.Views.Toolbars
 			_search.QueryTextSubmit -= OnQueryTextSubmitted;
 			_search.QueryTextChange -= OnQueryTextChange;
             _tabs.TabSelected -= OnTabSelected;
+            ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
 
             base.OnDestroyView();
         }
@@ -135,16 +136,14 @@ namespace AppCoreUI.Droid.Views.Toolbars
             selectedTab.SendAccessibilityEvent(EventTypes.ViewAccessibilityFocused);
 
             // After 200 ms, if the tab still lacks accessibility focus, a plain focus event is
-            // sent as a fallback; this runs on a thread-pool thread.
-            _ = Task.Run(async () => 
+            // sent as a fallback on the UI thread.
+            selectedTab.PostDelayed(() =>
             {
-                await Task.Delay(200);
-
                 if (!selectedTab.IsAccessibilityFocused)
                 {
                     selectedTab.SendAccessibilityEvent(EventTypes.ViewFocused);
                 }
-            });
+            }, 200);
         }
 
         void OnQueryTextSubmitted(object sender, SearchView.QueryTextSubmitEventArgs e)

@@ -45,7 +45,7 @@ namespace AppCoreUI.Droid.Views.User
             _webView.Settings.LoadWithOverviewMode = true;
             _webView.Settings.UseWideViewPort = true;
             _webView.Settings.JavaScriptEnabled = true;
-            _webView.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
+            _webView.Settings.MixedContentMode = MixedContentHandling.NeverAllow;
             // Recaptcha needs the plugin state turned on.
             _webView.Settings.SetPluginState(WebSettings.PluginState.On); // Must be turned on for Recaptcha to work
 

@@ -94,7 +94,7 @@ namespace AppCoreUI.Droid.Views.User {
         public override void OnActivityResult(int requestCode, int resultCode, Intent data) {
             if (requestCode == REQUEST_CODE_OFFER_ALREADY_APPLIED_WARNING_DIALOG || requestCode == REQUEST_CODE_COUPON_ALREADY_APPLIED_WARNING_DIALOG) {
                 // Both request codes share the same handling; only the warning text differed.
-                _applyOfferWarningDialog.Dismiss();
+                _applyOfferWarningDialog?.Dismiss();
 
                 if (resultCode == (int)Result.Ok) {
                     // Yes

@@ -63,7 +63,7 @@ namespace AppCoreUI.Droid.Views.Vendor
             _initialized = false;
             foreach (var togglePair in _calendarToggles)
             {
-                var calendar = ViewModel.Hours.FirstOrDefault(cal => cal.Type == togglePair.Key);
+                var calendar = ViewModel.Hours?.FirstOrDefault(cal => cal.Type == togglePair.Key);
                 // Service types with no hours keep the container's layout visibility. They also
                 // get no click handler, so they can never be selected.
                 if (calendar != null)

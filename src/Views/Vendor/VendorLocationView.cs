@@ -48,7 +48,7 @@ namespace AppCoreUI.Droid.Views.Vendor
             else
             {
                 var supportMapFragment = new SupportMapFragment();
-                var ft = FragmentManager.BeginTransaction();
+                var ft = ChildFragmentManager.BeginTransaction();
                 ft.Add(AppCoreUI.DroidResources.Resource.Id.FrameLayoutMap, supportMapFragment);
                 ft.Commit();
                 var myHandler = new Handler();

@@ -20,6 +20,7 @@ namespace AppCoreUI.Droid.Views.Vendor
     {
         private FloatingCallToActionButton _checkoutButton;
         private MvxRecyclerView _recyclerView;
+        private Decorators.DividerItemDecoration _divider;
         private VendorMenuRecyclerAdapter _adapter;
 
         protected override int LayoutId => AppCoreUI.DroidResources.Resource.Layout.Vendor_VendorMenu;
@@ -85,15 +86,20 @@ namespace AppCoreUI.Droid.Views.Vendor
                 return;
             }
 
-            // AddItemDecoration below only adds decorations and does not remove old ones. Each
-            // switch to List therefore adds one more divider decoration.
+            // AddItemDecoration below only adds decorations, so the divider added for an earlier
+            // List style is removed first.
             _recyclerView.InvalidateItemDecorations();
+            if (_divider != null)
+            {
+                _recyclerView.RemoveItemDecoration(_divider);
+            }
 
             switch (ViewModel.CategoryDisplayStyle)
             {
                 case DisplayStyle.List:
                     _recyclerView.Adapter.ItemTemplateId = AppCoreUI.DroidResources.Resource.Layout.Vendor_VendorMenu_CategoryListItem;
-                    _recyclerView.AddItemDecoration(new Decorators.DividerItemDecoration(Activity));
+                    _divider = new Decorators.DividerItemDecoration(Activity);
+                    _recyclerView.AddItemDecoration(_divider);
                     _recyclerView.SetLayoutManager(new LinearLayoutManager(Activity));
                     break;
                 case DisplayStyle.Tile:

@@ -37,6 +37,7 @@ namespace Android.Webkit
     public enum MixedContentHandling
     {
         AlwaysAllow = 0,
+        NeverAllow = 1,
     }
     public abstract class ClientCertRequest : Java.Lang.Object
     {

@@ -34,6 +34,7 @@ namespace Android.Support.V4.App
 
         internal FragmentActivity HostActivity => _activity ?? _parent?.Activity;
         public int BackStackEntryCount => _backStack.Count;
+        public IList<Fragment> Fragments => _added.ToList();
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public IBackStackEntry GetBackStackEntryAt(int index) => _backStack[index];
         public Fragment FindFragmentById(int id) => Find(f => f.Id == id);

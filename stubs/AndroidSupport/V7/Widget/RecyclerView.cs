@@ -33,6 +33,7 @@ namespace Android.Support.V7.Widget
         public virtual void SetLayoutManager(LayoutManager layout) => _layoutManager = layout;
         public void SetItemAnimator(ItemAnimator animator) => _itemAnimator = animator;
         public void AddItemDecoration(ItemDecoration decor) => _decorations.Add(decor);
+        public void RemoveItemDecoration(ItemDecoration decor) => _decorations.Remove(decor);
         public void InvalidateItemDecorations() { }
         public ViewHolder FindViewHolderForAdapterPosition(int position) => position >= 0 && position < _holders.Count ? _holders[position] : null;
         public int GetChildAdapterPosition(View child) => _holders.FindIndex(h => h.ItemView == child);
