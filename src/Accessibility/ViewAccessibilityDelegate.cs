@@ -70,9 +70,9 @@ namespace AppCoreUI.Droid.Accessibility {
                 var child = viewGroup.GetChildAt(i);
 
                 // If its a nested ViewGroup deep scan the child
-                if (child is ViewGroup childViewGroup) {
-                    // Nested groups are entered regardless of their own visibility; only the
-                    // hide-descendants setting stops them.
+                if (child is ViewGroup childViewGroup && childViewGroup.Visibility == ViewStates.Visible) {
+                    // Only visible nested groups are entered; a hidden one falls to the check below,
+                    // which skips it with its children.
                     BuildContentDescription(childViewGroup, description);
                 } else {
                     GetContentDescription(child, description);

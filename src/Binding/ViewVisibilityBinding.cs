@@ -66,9 +66,8 @@ namespace AppCoreUI.Droid.Binding
                 return string.Empty;
             }
 
-            // TrimStart removes any leading run of the prefix characters, not just the prefix, so
-            // "announce:ordered" would become "dered".
-            return tag.TrimStart(AnnounceTagPrefix.ToCharArray());
+            // Only the prefix itself is removed, so "announce:ordered" becomes "ordered".
+            return tag.Substring(AnnounceTagPrefix.Length);
         }
 
         /// <summary>
