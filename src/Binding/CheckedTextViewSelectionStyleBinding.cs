@@ -33,13 +33,13 @@ namespace AppCoreUI.Droid.Binding
                 style = (SelectionStyle)value;
             }
 
-            var styleAttribute = Android.Resource.Attribute.ListChoiceIndicatorSingle;
+            var styleAttribute = Android.Resource.Attribute.ListChoiceIndicatorMultiple;
 
-            // Radio uses the multiple-choice indicator attribute and every other style uses the
-            // single-choice one.
+            // Radio uses the single-choice indicator attribute and every other style uses the
+            // multiple-choice one.
             if (style == SelectionStyle.Radio)
             {
-                styleAttribute = Android.Resource.Attribute.ListChoiceIndicatorMultiple;
+                styleAttribute = Android.Resource.Attribute.ListChoiceIndicatorSingle;
             }
 
             TypedValue tv = new TypedValue();
