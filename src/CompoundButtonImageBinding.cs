@@ -26,7 +26,7 @@ namespace AppCoreUI.Droid
 
         public override Type TargetType
         {
-            get { return typeof(Android.Graphics.Drawables.Drawable); }
+            get { return typeof(string); }
         }
 
         protected override void SetValueImpl(object target, object value)

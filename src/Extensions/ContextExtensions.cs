@@ -65,10 +65,10 @@ namespace AppCoreUI.Droid.Extensions
         }
 
         /// <summary>
-        /// If a permission is already granted, the callback runs at once. Otherwise the system
-        /// prompt is shown, after an explanation dialog when Android asks for one. The outcome then
-        /// arrives in the fragment's permission result callback under permissionResponseId, not
-        /// through onGrantedPermission.
+        /// If all the permissions are already granted, the callback runs at once. Otherwise the
+        /// system prompt is shown, after an explanation dialog when Android asks for one. The
+        /// outcome then arrives in the fragment's permission result callback under
+        /// permissionResponseId, not through onGrantedPermission.
         /// </summary>
         public static async Task RequestPermissionWorkFlowAsync(this Fragment fragmentBase, string[] permissions, Action onGrantedPermission, string reasonForPermission, int permissionResponseId)
         {
@@ -93,9 +93,8 @@ namespace AppCoreUI.Droid.Extensions
 
         private static bool HasPermission(string[] permissions, Context context)
         {
-            // Returns true when at least one of the permissions is granted, not only when all of
-            // them are.
-            return permissions.Select(p => ContextCompat.CheckSelfPermission(context, p)).Any(r => r == Permission.Granted);
+            // Returns true only when all of the permissions are granted.
+            return permissions.Select(p => ContextCompat.CheckSelfPermission(context, p)).All(r => r == Permission.Granted);
         }
 
         public static Drawable GetDrawableByPath(this Context context, string path)
@@ -109,7 +108,8 @@ namespace AppCoreUI.Droid.Extensions
             if (!string.IsNullOrWhiteSpace(placeholderName))
             {
                 var resourceId = context.Resources.GetIdentifier(placeholderName, "drawable", context.PackageName);
-                placeholderImage = context.Resources.GetDrawable(resourceId);
+                // A name with no drawable resource gives 0, and then no image.
+                placeholderImage = resourceId == 0 ? null : context.Resources.GetDrawable(resourceId);
             }
 
             return placeholderImage;
