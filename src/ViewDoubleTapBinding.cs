@@ -78,6 +78,8 @@ namespace AppCoreUI.Droid
 		void OnTouch(object sender, View.TouchEventArgs e)
 		{
 			_gestureDetector.OnTouchEvent(e.Event);
+			// The args start handled; clearing it lets the view's own click, long press and scroll run.
+			e.Handled = false;
 		}
 
 		class DoubleTapListener : GestureDetector.SimpleOnGestureListener

@@ -1,6 +1,7 @@
 using Android.Text;
 using Android.Text.Method;
 using Android.Widget;
+using MvvmCross.Binding;
 using MvvmCross.Binding.Droid.Target;
 
 namespace AppCoreUI.Droid.Binding
@@ -14,6 +15,8 @@ namespace AppCoreUI.Droid.Binding
         {
         }
         private EditText View => (EditText)Target;
+        // The length only flows to the view; typed text must not be written back to it.
+        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
         protected override void SetValueImpl(object target, object toSet)
         {
             // Text that does not parse, including null, leaves the existing filters in place.
