@@ -79,11 +79,12 @@ namespace AppCoreUI.Droid
 				return;
 			}
 
+			// Creates the fragment if Initialize could not; an existing one is kept.
+			CreateDialog();
 			LoadingIndicatorFragment _dialog = GetDialog();
 			// The transition must begin before the visibility changes below so the fade captures
 			// the start and end states.
 			TransitionManager.BeginDelayedTransition(_loadingRoot, GetModalTransition());
-			// If the fragment was never created, GetDialog returns null and this line throws.
 			_dialog.Label = message;
 
 			if (!IsShowing)

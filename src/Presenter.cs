@@ -222,7 +222,16 @@ namespace AppCoreUI.Droid
                     }
                     else if (presentationValues.ContainsKey("_CLEAR_MODAL_STACK_AND_CONTINUE_"))
                     {
-                        DismissModalContainerFragment(inflater);
+                        // A new modal stack must not reuse the container while it animates out,
+                        // so the open modal is then removed at once.
+                        if (presentationValues.ContainsKey("__START_MODAL_STACK__"))
+                        {
+                            OnModalExitAnimationEnd();
+                        }
+                        else
+                        {
+                            DismissModalContainerFragment(inflater);
+                        }
                     }
 
                     // This is checked separately from the branches above, so a request can clear
@@ -726,10 +735,11 @@ namespace AppCoreUI.Droid
                 _loadingIndicator = Mvx.Resolve<LoadingIndicator>();
             }
 
-            // Without a resolvable indicator, afterHideFinished is never invoked. This means a new
-            // modal stack would not show its fragment.
+            // Without a resolvable indicator there is nothing to hide, so afterHideFinished runs at
+            // once.
             if (_loadingIndicator == null)
             {
+                afterHideFinished?.Invoke();
                 return;
             }
 
