@@ -34,6 +34,10 @@ namespace AppCoreUI.Droid {
 		/// </summary>
 		private bool _canGoBack;
 		private bool _canGoForward;
+		/// <summary>
+		/// Set when the page being loaded failed, so its finish does not report success again.
+		/// </summary>
+		private bool _pageFailed;
 
 		/// <summary>
 		/// Consulted for every URL that was not dialed; returning true tells the web view the URL
@@ -108,6 +112,7 @@ namespace AppCoreUI.Droid {
 		public override void OnPageStarted(WebView view, string url, Bitmap favicon)
 		{
 			base.OnPageStarted(view, url, favicon);
+			_pageFailed = false;
 
 			// Posted to the activity's UI thread because the indicator is a UI element; with no
 			// activity the indicator is left as it is.
@@ -123,6 +128,7 @@ namespace AppCoreUI.Droid {
 		public override void OnReceivedError(WebView view, ClientError errorCode, string description, string failingUrl)
 		{
 			base.OnReceivedError(view, errorCode, description, failingUrl);
+			_pageFailed = true;
 
 			_fragment?.Activity?.RunOnUiThread(() => _loadingIndicator.Hide());
 
@@ -140,9 +146,12 @@ namespace AppCoreUI.Droid {
 
 			_fragment?.Activity?.RunOnUiThread(() => _loadingIndicator.Hide());
 
-			// Success is raised before finish for the same URL.
-			PageLoadSuccess?.Invoke(url);
-			PageLoadFinished?.Invoke(url);
+			// Success is raised before finish for the same URL; a failed page already had its
+			// finish from the error callback.
+			if (!_pageFailed) {
+				PageLoadSuccess?.Invoke(url);
+				PageLoadFinished?.Invoke(url);
+			}
 			CheckNavigationHistoryChanged();
 		}
 

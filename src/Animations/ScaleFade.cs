@@ -158,17 +158,18 @@ namespace AppCoreUI.Droid.Animations
             };
             alphaAnimator.AddListener(alphaListener);
 
-            OloTransitionListener listener = new OloTransitionListener()
+            OloTransitionListener listener = null;
+            listener = new OloTransitionListener()
             {
                 TransitionEnd = () =>
                 {
                     // Restores the original scale and alpha once the transition ends, since
                     // Visibility may reuse the view.
                     SetValues(view, initialScaleX, initialScaleY, initialAlpha);
+                    RemoveListener(listener);
                 }
             };
-            // Adds a listener every time an animation is created, so listeners pile up on this
-            // transition.
+            // Adds a listener every time an animation is created; each removes itself at its end.
             base.AddListener(listener);
 
             AnimatorSet set = new AnimatorSet();

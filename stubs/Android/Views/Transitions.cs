@@ -40,6 +40,11 @@ namespace Android.Transitions
             _listeners.Add(listener);
             return this;
         }
+        public virtual Transition RemoveListener(ITransitionListener listener)
+        {
+            _listeners.Remove(listener);
+            return this;
+        }
         public virtual Transition AddTarget(View target)
         {
             _targets.Add(target);
