@@ -29,7 +29,7 @@ namespace AppCoreUI.Droid.Accessibility {
                 // No click action is added for the current tab.
                 info.AddAction(Android.Views.Accessibility.Action.AccessibilityFocus);
             } else {
-                info.ActionList.Add(new AccessibilityNodeInfo.AccessibilityAction((int)Android.Views.Accessibility.Action.Click, _clickAction));
+                info.AddAction(new AccessibilityNodeInfo.AccessibilityAction((int)Android.Views.Accessibility.Action.Click, _clickAction));
             }
 
             base.OnInitializeAccessibilityNodeInfo(host, info);

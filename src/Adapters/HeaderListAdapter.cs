@@ -41,8 +41,8 @@ namespace AppCoreUI.Droid.Adapters
 
         public override bool IsEnabled(int position)
         {
-            // When a header layout is configured, position 0 is the header and cannot be tapped.
-            if (position == 0 && _headerLayoutId != 0)
+            // When a header row is inserted, position 0 is the header and cannot be tapped.
+            if (position == 0 && _headerLayoutId != 0 && _headerDataContext != null)
                 return false;
             
             return base.IsEnabled(position);

@@ -109,8 +109,9 @@ namespace AppCoreUI.Droid.Extensions
             ViewGroup.LayoutParams lp = view.LayoutParameters;
             if (lp != null)
             {
-                // The new height only takes effect on the next layout pass.
+                // Setting the params back requests the layout pass that applies the new height.
                 lp.Height = height;
+                view.LayoutParameters = lp;
             }
         }
 

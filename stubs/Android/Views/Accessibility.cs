@@ -62,6 +62,7 @@ namespace Android.Views.Accessibility
             Actions |= action;
             _actions.Add(new AccessibilityAction((int)action, null));
         }
+        public void AddAction(AccessibilityAction action) => _actions.Add(action);
         public sealed class AccessibilityAction : Java.Lang.Object
         {
             public AccessibilityAction(int actionId, ICharSequence label)
