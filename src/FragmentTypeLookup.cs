@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using MvvmCross.Platform.IoC;
 using IMvxFragmentView = MvvmCross.Droid.Shared.Fragments.IMvxFragmentView;
 
@@ -42,10 +43,9 @@ namespace AppCoreUI.Droid
 
         string getStrippedName(Type type)
         {
-            // TrimEnd strips any trailing run of the given characters, not the literal suffix.
-            // Both "NotifyOrderingAvailableView" and "NotifyOrderingAvailableViewModel" become
-            // "NotifyOrderingAvailab", so the two names still match.
-            return type.Name.TrimEnd("View".ToCharArray()).TrimEnd("ViewModel".ToCharArray());
+            // Only the literal suffix is stripped: both "NotifyOrderingAvailableView" and
+            // "NotifyOrderingAvailableViewModel" become "NotifyOrderingAvailable".
+            return Regex.Replace(type.Name, "View(Model)?$", string.Empty);
         }
     }
 }
