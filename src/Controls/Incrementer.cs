@@ -2,10 +2,10 @@
  * A quantity stepper view made of minus and plus buttons and an editable number field, bounded by
  * minimum and maximum values read from XML attributes. A tap changes the value by one and
  * announces the new value to accessibility services. A long press starts a repeating timer that
- * steps on the UI thread until the finger lifts or a bound is reached, then announces once. Every
- * change goes through SetValue, which rejects out-of-range values, updates the field and the
- * buttons' enabled states, and raises ValueChanged. Reaching a bound disables the matching button,
- * and that ends any repeat in progress.
+ * steps on the UI thread until the finger lifts, the gesture is cancelled or a bound is reached,
+ * then announces once. Every change goes through SetValue, which rejects out-of-range values,
+ * updates the field and the buttons' enabled states, and raises ValueChanged. Reaching a bound
+ * disables the matching button, and that ends any repeat in progress.
  */
 using System;
 using System.Diagnostics.CodeAnalysis;
@@ -129,9 +129,9 @@ namespace AppCoreUI.Droid.Controls
 
         private void OnTouch(object sender, View.TouchEventArgs e)
         {
-            // Only the finger lifting ends a repeat; Handled stays false so the button still gets
-            // its normal click and long-click processing.
-            if (e.Event.Action == MotionEventActions.Up)
+            // The finger lifting, or the gesture being cancelled, ends a repeat; Handled stays false
+            // so the button still gets its normal click and long-click processing.
+            if (e.Event.Action == MotionEventActions.Up || e.Event.Action == MotionEventActions.Cancel)
             {
                 if (_isLongPress)
                 {
@@ -212,8 +212,9 @@ namespace AppCoreUI.Droid.Controls
                         // Convert.ToInt32 throws on text such as "12a" or on numbers beyond the
                         // int range, and the catch then shows the last accepted value again; a
                         // parsed number outside the min and max is rejected by SetValue without
-                        // changing the value.
+                        // changing the value, so the field shows the kept value again too.
                         Value = Convert.ToInt32(_quantityField.Text);
+                        _quantityField.Text = _value.ToString();
                     }
                     catch (Exception)
                     {

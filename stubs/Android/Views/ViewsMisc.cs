@@ -162,6 +162,7 @@ namespace Android.Views
     {
         Down = 0,
         Up = 1,
+        Cancel = 3,
     }
     public sealed class MotionEvent : InputEvent
     {
