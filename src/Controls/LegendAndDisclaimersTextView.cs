@@ -63,13 +63,20 @@ namespace AppCoreUI.Droid.Controls
         }
 
         /// <summary>
+        /// Counts the rebuilds started, so a rebuild that a later one overtook drops its text.
+        /// </summary>
+        int _rebuilds;
+
+        /// <summary>
         /// Because the method is async void, every call runs on its own; overlapping calls each
-        /// wait for their downloads, and whichever finishes last sets the text.
+        /// wait for their downloads, and only the one started last sets the text.
         /// </summary>
         async void SetDisclaimers()
         {
             if (_disclaimers.IsNullOrEmpty() || !_showLegend.HasValue)
                 return;
+
+            var rebuild = ++_rebuilds;
 
             // Kept in a local so the loop keeps working on the list captured at the start even if
             // Disclaimers is replaced during an await.
@@ -98,11 +105,11 @@ namespace AppCoreUI.Droid.Controls
                             + Context.DpToPx(1);
 
                         if (imageSize != null) {
-                            // The intrinsic sizes are divided as integers: for example, a 100x32
-                            // image gives a ratio of 3, so its bounds are three times imageSize
-                            // wide and imageSize high.
-                            var ratio = imageDrawable.IntrinsicWidth / imageDrawable.IntrinsicHeight;
-                            imageDrawable.SetBounds(0, 0, ratio * imageSize.Value, imageSize.Value);
+                            // The intrinsic sizes keep their aspect: for example, a 100x32 image
+                            // gives a ratio of 3.125, so its bounds are 3.125 times imageSize wide
+                            // and imageSize high.
+                            var ratio = (float)imageDrawable.IntrinsicWidth / imageDrawable.IntrinsicHeight;
+                            imageDrawable.SetBounds(0, 0, (int)(ratio * imageSize.Value), imageSize.Value);
                         }
                     }
                 }
@@ -139,11 +146,11 @@ namespace AppCoreUI.Droid.Controls
                 }
                 else
                 {
-                    // RemoveEmptyEntries drops empty pieces: with code "*", the text "A* B*"
-                    // splits into "A" and " B" and is appended as "A " with the icon on that
-                    // space, followed by " B ".
+                    // Empty pieces are kept, so a code at either end still gets its icon: with
+                    // code "*", the text "A* B*" splits into "A", " B" and "" and is appended as
+                    // "A " and " B " with the icon on each of those spaces, followed by " ".
                     var splits = disclaimer.Disclaimer.Split(new string[] { disclaimer.Code },
-                        System.StringSplitOptions.RemoveEmptyEntries);
+                        System.StringSplitOptions.None);
 
                     for (var i = 0; i < splits.Length; i++)
                     {
@@ -169,7 +176,8 @@ namespace AppCoreUI.Droid.Controls
             }
 
             builder.Append(disclaimerText);
-            TextFormatted = builder;
+            if (rebuild == _rebuilds)
+                TextFormatted = builder;
         }
 
         /// <summary>
