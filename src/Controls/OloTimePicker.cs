@@ -1,5 +1,4 @@
 using System;
-using System.Threading.Tasks;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -51,8 +50,8 @@ namespace AppCoreUI.Droid.Controls
 
         public int HourDisplay
         {
-            // Gives 0 for both midnight and noon, since 12 % 12 is 0.
-            get => CurrentHourValue % 12;
+            // Gives 12 for both midnight and noon, as a twelve-hour clock shows them.
+            get => CurrentHourValue % 12 == 0 ? 12 : CurrentHourValue % 12;
         }
 
         public int MinuteDisplay
@@ -180,12 +179,11 @@ namespace AppCoreUI.Droid.Controls
         /// </summary>
         private void UpdateContentDescription()
         {
-            Task.Run(async () =>
+            PostDelayed(() =>
             {
-                await Task.Delay(ContentDescriptionUpdateDelayMs);
                 var dt = new DateTime(1970, 1, 1, CurrentHourValue, CurrentMinuteValue, 0);
                 ContentDescription = dt.ToShortTimeString();
-            });
+            }, ContentDescriptionUpdateDelayMs);
         }
     }
 }
