@@ -90,8 +90,8 @@ namespace AppCoreUI.Droid.Controls
             get { return _currentTitle.TextFormatted; }
             set
             {
-                // A null value throws here through ToString.
-                if (CurrentTitle != value.ToString())
+                // A null value clears the title.
+                if (CurrentTitle != value?.ToString())
                 {
                     _currentTitle.TextFormatted = value;
                 }
@@ -174,6 +174,7 @@ namespace AppCoreUI.Droid.Controls
             _titleIsTranistioning = true;
             EnsureNewTitleViewsExist();
             _newTitle.Text = title;
+            _animatedNavigationIcon = navigationIcon;
 
             if (navigationIcon != null)
             {
@@ -299,10 +300,13 @@ namespace AppCoreUI.Droid.Controls
         
         /// <summary>
         /// Swaps the current and new view references instead of discarding them, so the outgoing
-        /// container is reused as the next incoming one without reinflating.
+        /// container is reused as the next incoming one without reinflating. A TransitionTo made
+        /// while one runs fills the same incoming views, so only the first end swaps.
         /// </summary>
         private void OnTransitionEnd()
         {
+            if (!_titleIsTranistioning) return;
+
             var temp = _currentTitleContainer;
             var tempTitle = _currentTitle;
             var tempNavigation = _currentAnimatedNavigation;
