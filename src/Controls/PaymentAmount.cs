@@ -23,6 +23,8 @@ namespace AppCoreUI.Droid.Controls
         public PaymentAmount(Context context) : base(context)
         {
             init(context);
+            // Built from code, so no inflater calls OnFinishInflate to look up the field.
+            OnFinishInflate();
         }
 
         public PaymentAmount(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -53,7 +55,7 @@ namespace AppCoreUI.Droid.Controls
             SetBackgroundColor(context.GetThemeColor(Resource.Attribute.olo_color_callout_box_background));
             
             // Inflate attaches the layout to this view. The EditText is looked up in
-            // OnFinishInflate, so a view built from code leaves _paymentAmount null.
+            // OnFinishInflate, which the constructor for code calls itself.
             Inflate(context, Resource.Layout.Control_PaymentAmount, this);
         }
 
