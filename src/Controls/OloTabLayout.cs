@@ -245,15 +245,15 @@ namespace AppCoreUI.Droid.Controls
 
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
-            // Event handlers are only detached on an explicit dispose, not from the finalizer.
-            if (!disposing)
+            // Event handlers are only detached on an explicit dispose, not from the finalizer, and
+            // before the base releases the peer they are removed through.
+            if (disposing)
             {
-                return;
+                TabSelected -= OnTabSelected;
+                TabUnselected -= OnTabUnselected;
             }
 
-            TabSelected -= OnTabSelected;
-            TabUnselected -= OnTabUnselected;
+            base.Dispose(disposing);
         }
 
         private class TabInfo
