@@ -74,9 +74,9 @@ namespace AppCoreUI.Droid.Dialogs
             // posted rather than run inline.
             DroidApp.SynchronizationContext.Post(ignored =>
             {
-                // With no activity the dialog is never shown and the returned task never
-                // completes.
-                if (_activity == null)
+                // With no AppCompat top activity (e.g. the app in the background) the dialog is
+                // never shown and the returned task never completes.
+                if (FragmentManager == null)
                 {
                     return;
                 }
@@ -204,8 +204,9 @@ namespace AppCoreUI.Droid.Dialogs
                     fragment.Dismiss();
                 }
 
-                // NoSelection (-1) becomes null, so callers get null when nothing is chosen.
-                int? result = fragment.SelectedIndex != ChoiceListDialogFragment.NoSelection
+                // Only Positive yields the choice; Cancel, and NoSelection (-1), become null, so
+                // callers get null when nothing is chosen.
+                int? result = args.Button == DialogButtonType.Positive && fragment.SelectedIndex != ChoiceListDialogFragment.NoSelection
                     ? (int?)fragment.SelectedIndex
                     : null;
 

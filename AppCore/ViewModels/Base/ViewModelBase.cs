@@ -128,7 +128,7 @@ namespace AppCore.ViewModels.Base
         protected static readonly string[] Countries = { "United States", "Canada", "United Kingdom", "Australia", "Mexico" };
 
         /// <summary>
-        /// Asks for one of <paramref name="choices"/>; the chosen index, or on Cancel the one already selected (null when none).
+        /// Asks for one of <paramref name="choices"/>; the chosen index, or null when cancelled.
         /// </summary>
         protected async Task<int?> ChooseAsync(string title, IList<string> choices, int selectedIndex)
         {
