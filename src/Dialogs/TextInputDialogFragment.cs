@@ -60,12 +60,12 @@ namespace AppCoreUI.Droid.Dialogs
         }
 
         /// <summary>
-        /// Subscribes in OnStart and unsubscribes in OnPause, so clicks are handled only while the
+        /// Subscribes in OnResume and unsubscribes in OnPause, so clicks are handled only while the
         /// dialog is in the foreground.
         /// </summary>
-        public override void OnStart()
+        public override void OnResume()
         {
-            base.OnStart();
+            base.OnResume();
             DialogButtonClicked += OnButtonClicked;
         }
 
@@ -274,7 +274,7 @@ namespace AppCoreUI.Droid.Dialogs
                 return;
             }
 
-            _input.Text = InputText;
+            _input.Text = Arguments.GetString(InitialInputTextKey);
         }
 
         private void UpdateMessage()
@@ -287,9 +287,9 @@ namespace AppCoreUI.Droid.Dialogs
 
         private void UpdateTitle()
         {
-            // Looks only for a framework AlertDialog, so the title updates only when Dialog is of
-            // that type.
-            var titleLabel = (((Dialog)Dialog) as Android.App.AlertDialog)?.FindViewById<TextView>(Resource.Id.DialogTitle);
+            // Looks for the support AlertDialog that OnCreateDialog builds, so the title updates
+            // once the dialog exists.
+            var titleLabel = (((Dialog)Dialog) as Android.Support.V7.App.AlertDialog)?.FindViewById<TextView>(Resource.Id.DialogTitle);
             if (titleLabel != null)
             {
                 titleLabel.Text = Title;
