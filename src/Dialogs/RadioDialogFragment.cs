@@ -22,10 +22,10 @@ namespace AppCoreUI.Droid.Dialogs
         private IMvxLanguageBinder _language;
 
         /// <summary>
-        /// The constructor is private, so instances come only from GetInstance and its Arguments
-        /// bundle.
+        /// The constructor is public so the framework can recreate the fragment; code gets
+        /// instances from GetInstance and its Arguments bundle.
         /// </summary>
-        private RadioDialogFragment()
+        public RadioDialogFragment()
         {
             _language = Mvx.Resolve<IMvxLanguageBinder>();
         }
