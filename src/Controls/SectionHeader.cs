@@ -66,14 +66,11 @@ namespace AppCoreUI.Droid.Controls
             }
 
             var attributes = context.ObtainStyledAttributes(attrs, Resource.Styleable.SectionHeader, 0, 0);
-            var titleText = attributes.GetString(Resource.Styleable.SectionHeader_titleText);
             // Setters are used instead of fields so the text views, visibility and padding are
             // updated at once.
-            TitleText = titleText;
-            var subtitleText = attributes.GetString(Resource.Styleable.SectionHeader_subtitleText);
-            SubtitleText = subtitleText;
-            var explanationText = attributes.GetString(Resource.Styleable.SectionHeader_explanationText);
-            ExplanationText = explanationText;
+            TitleText = attributes.GetString(Resource.Styleable.SectionHeader_titleText);
+            SubtitleText = attributes.GetString(Resource.Styleable.SectionHeader_subtitleText);
+            ExplanationText = attributes.GetString(Resource.Styleable.SectionHeader_explanationText);
             // The subtitle stays hidden unless the showSubtitle attribute is true, even when
             // subtitle text is set.
             ShowSubtitle = attributes.GetBoolean(Resource.Styleable.SectionHeader_showSubtitle, false);
