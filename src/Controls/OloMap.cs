@@ -27,7 +27,7 @@ namespace AppCoreUI.Droid.Controls
         /// traced back to its restaurant; rebuilt on every UpdateMap.
         /// </summary>
         private Dictionary<string, int> _markerRestaurantMap;
-        private OloMapMarkerPopupAdapter _customerMarkerPopupAdapter;
+        private OloMapMarkerPopupAdapter _markerPopupAdapter;
         private IEnumerable<BindableRestaurant> _restaurants;
         private ICommand _command;
         private bool _myLocationEnabled;
@@ -124,7 +124,7 @@ namespace AppCoreUI.Droid.Controls
                 .Add(Id, supportMapFragment)
                 .Commit();
 
-            _customerMarkerPopupAdapter = new OloMapMarkerPopupAdapter(inflater);
+            _markerPopupAdapter = new OloMapMarkerPopupAdapter(inflater);
 
             supportMapFragment.GetMapAsync(this);
         }
@@ -134,7 +134,7 @@ namespace AppCoreUI.Droid.Controls
             // Restaurants or MyLocationEnabled may have been set before the map was ready; they
             // are applied here once the map arrives.
             _map = googleMap;
-            _map.SetInfoWindowAdapter(_customerMarkerPopupAdapter);
+            _map.SetInfoWindowAdapter(_markerPopupAdapter);
             _map.InfoWindowClick += OnInfoWindowClick;
             _map.MyLocationEnabled = _myLocationEnabled;
             UpdateMap();
@@ -171,22 +171,22 @@ namespace AppCoreUI.Droid.Controls
             _map.Clear();
             _markerRestaurantMap.Clear();
 
-            var restaurant = _restaurants?.ToArray();
-            if (restaurant == null)
+            var restaurants = _restaurants?.ToArray();
+            if (restaurants == null)
             {
                 return;
             }
 
             // Markers are added in list order, so the stored index matches ElementAt on the same
             // Restaurants sequence.
-            for (var i = 0; i < restaurant.Count(); i++)
+            for (var i = 0; i < restaurants.Count(); i++)
             {
-                var j = restaurant[i];
+                var restaurant = restaurants[i];
                 var markerOption = new MarkerOptions();
-                var latlng = new LatLng(j.Latitude, j.Longitude);
+                var latlng = new LatLng(restaurant.Latitude, restaurant.Longitude);
                 markerOption.SetPosition(latlng);
-                markerOption.SetTitle(j.Name);
-                markerOption.SetSnippet(j.StreetAddress);
+                markerOption.SetTitle(restaurant.Name);
+                markerOption.SetSnippet(restaurant.StreetAddress);
 
                 var marker = _map.AddMarker(markerOption);
                 _markerRestaurantMap.Add(marker.Id, i);
