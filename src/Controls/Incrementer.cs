@@ -229,9 +229,9 @@ namespace AppCoreUI.Droid.Controls
 
                 }
                 // Hide softkeyboard after text change
-                var _inputManager = (InputMethodManager)Context.GetSystemService(Context.InputMethodService);
+                var inputManager = (InputMethodManager)Context.GetSystemService(Context.InputMethodService);
                 // The keyboard is hidden whether or not the typed text was accepted.
-                _inputManager.HideSoftInputFromWindow(WindowToken, 0);
+                inputManager.HideSoftInputFromWindow(WindowToken, HideSoftInputFlags.None);
             }
         }
 
