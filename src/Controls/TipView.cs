@@ -53,9 +53,9 @@ namespace AppCoreUI.Droid.Controls
 		/// used as it is; otherwise the amount is computed from SubTotal. For example, with a
 		/// suggestion of 20 and an amount of 4.50, the 20% button gives 4.50.
 		/// </summary>
-		private decimal FifteenPercentTip => SuggestedTipPercentage == 15 ? SuggestedTipAmount : SubTotal.FifteenPercent();
-		private decimal TwentyPercentTip => SuggestedTipPercentage == 20 ? SuggestedTipAmount : SubTotal.TwentyPercent();
-		private decimal TwentyFivePercentTip => SuggestedTipPercentage == 25 ? SuggestedTipAmount : SubTotal.TwentyFivePercent();
+		private decimal FifteenPercentTip => SuggestedTipPercentage == FifteenPercent ? SuggestedTipAmount : SubTotal.FifteenPercent();
+		private decimal TwentyPercentTip => SuggestedTipPercentage == TwentyPercent ? SuggestedTipAmount : SubTotal.TwentyPercent();
+		private decimal TwentyFivePercentTip => SuggestedTipPercentage == TwentyFivePercent ? SuggestedTipAmount : SubTotal.TwentyFivePercent();
 
 		//public Properties
 		public decimal Value
