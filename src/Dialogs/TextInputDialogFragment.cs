@@ -35,7 +35,7 @@ namespace AppCoreUI.Droid.Dialogs
         /// </summary>
         public TextInputDialogFragment()
         {
-            MaxInputLength = -1;
+            MaxInputLength = NoMaxLength;
             // InputTypes.Null leaves the EditText's own input type from the layout untouched.
             TextInputType = InputTypes.Null;
         }
@@ -230,7 +230,7 @@ namespace AppCoreUI.Droid.Dialogs
             {
                 if (TargetFragment != null)
                 {
-                    TargetFragment.OnActivityResult(TargetRequestCode, 0, null);
+                    TargetFragment.OnActivityResult(TargetRequestCode, (int)Result.Canceled, null);
                 }
             }
             else if (button == DialogButtonType.Positive)
@@ -239,7 +239,7 @@ namespace AppCoreUI.Droid.Dialogs
                 {
                     var intent = new Intent();
                     intent.PutExtra("result", _input.Text);
-                    TargetFragment.OnActivityResult(TargetRequestCode, -1, intent);
+                    TargetFragment.OnActivityResult(TargetRequestCode, (int)Result.Ok, intent);
                 }
             }
         }
