@@ -79,7 +79,7 @@ namespace AppCoreUI.Droid.Dialogs
         private void ChoiceSelected(object sender, DialogClickEventArgs args)
         {
             // Which is the zero-based row index of the tapped item.
-            SelectedIndex = (int)args.Which;
+            SelectedIndex = args.Which;
 
             OnPositiveButtonClick(this, null);
         }

@@ -34,7 +34,7 @@ namespace AppCoreUI.Droid.Dialogs
 
         public void Show()
         {
-            ((Dialog)this.Create()).Show();
+            this.Create().Show();
         }
 
         public AlertDialog Create()

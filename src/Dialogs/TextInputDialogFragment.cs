@@ -289,7 +289,7 @@ namespace AppCoreUI.Droid.Dialogs
         {
             // Looks for the support AlertDialog that OnCreateDialog builds, so the title updates
             // once the dialog exists.
-            var titleLabel = (((Dialog)Dialog) as Android.Support.V7.App.AlertDialog)?.FindViewById<TextView>(Resource.Id.DialogTitle);
+            var titleLabel = (Dialog as Android.Support.V7.App.AlertDialog)?.FindViewById<TextView>(Resource.Id.DialogTitle);
             if (titleLabel != null)
             {
                 titleLabel.Text = Title;
