@@ -56,7 +56,7 @@ namespace AppCoreUI.Droid.Dialogs
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
-            var array = new ArrayAdapter<string>(Activity, AppCoreUI.DroidResources.Resource.Layout.RadioDialogFragmentItem , _items);
+            var adapter = new ArrayAdapter<string>(Activity, AppCoreUI.DroidResources.Resource.Layout.RadioDialogFragmentItem , _items);
 
             _builder = new OloAlertDialogBuilder(Activity)
                         .SetPositiveButtonLegacy(_language.GetText("Button_Cancel"), delegate {
@@ -66,7 +66,7 @@ namespace AppCoreUI.Droid.Dialogs
                             null);
                         })
                         .SetTitle(_title)
-                        .SetSingleChoiceItems(array, _selectedIndex, (s, a) => {
+                        .SetSingleChoiceItems(adapter, _selectedIndex, (s, a) => {
                             
                             var data = new Intent();
                             // Ok carries the tapped row's index under the same "selectedIndex" key
