@@ -124,17 +124,17 @@ namespace AppCoreUI.Droid.Views.Checkout
 
         private void OnDeliveryModeActionFinished(int unused)
         {
-            _deliveryModeContainer?.SetAdaFocus(focusDelayMs: 360, announce: true);
+            _deliveryModeContainer?.SetAdaFocus(focusDelayMs: NativeAdaFocusDelayMilliseconds, announce: true);
         }
 
         private void OnWantedTimeActionFinished(int unused)
         {
-            _wantedTimeContainer?.SetAdaFocus(focusDelayMs: 360, announce: true);
+            _wantedTimeContainer?.SetAdaFocus(focusDelayMs: NativeAdaFocusDelayMilliseconds, announce: true);
         }
 
         private void OnCouponActionFinished(int unused)
         {
-            _couponInfo?.SetAdaFocus(focusDelayMs: 360, announce: true);
+            _couponInfo?.SetAdaFocus(focusDelayMs: NativeAdaFocusDelayMilliseconds, announce: true);
         }
 
         private void OnRewardsActionFinished(int focusDelay = 0)
@@ -151,14 +151,14 @@ namespace AppCoreUI.Droid.Views.Checkout
         {
             if (_productList.ChildCount == 0)
             {
-                this.View.FindViewById<TableRow>(Resource.Id.SubtotalRow).SetAdaFocus(focusDelayMs: 360, announce: true);
+                this.View.FindViewById<TableRow>(Resource.Id.SubtotalRow).SetAdaFocus(focusDelayMs: NativeAdaFocusDelayMilliseconds, announce: true);
                 return;
             }
 
             // Rows are tagged with the product id in UpdateUIFromBasket, so a removed product's id
             // finds nothing and the first row is used.
             var productView = _productList.FindViewWithTag(productId) ?? _productList.GetChildAt(0);
-            productView.SetAdaFocus(focusDelayMs: 360, announce: true);
+            productView.SetAdaFocus(focusDelayMs: NativeAdaFocusDelayMilliseconds, announce: true);
         }
 
         private string GetAboutDispatchTitle()

@@ -287,7 +287,7 @@ namespace AppCoreUI.Droid.Views.Checkout
 
             AddFocusCommand(_ =>
             {
-                wantedTimeContainer.SetAdaFocus(360);
+                wantedTimeContainer.SetAdaFocus(NativeAdaFocusDelayMilliseconds);
             }, ViewModel.SetTimeWantedCommand);
 
             AddFocusCommand(_ =>
@@ -297,7 +297,7 @@ namespace AppCoreUI.Droid.Views.Checkout
 
             AddFocusCommand(_ =>
             {
-                checkInTutorial.SetAdaFocus(360);
+                checkInTutorial.SetAdaFocus(NativeAdaFocusDelayMilliseconds);
             }, ViewModel.ManualFireTutorialCommand);
 
             AddFocusCommand(OnDeleteAddressCommandFinished, ViewModel.DeleteDeliveryAddressCommand);

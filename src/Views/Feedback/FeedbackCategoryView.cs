@@ -39,7 +39,7 @@ namespace AppCoreUI.Droid.Views.Feedback
         {
             var view = View?.FindViewById(Resource.Id.FeedbackTitle);
 
-            view?.SetAdaFocus(360, true);
+            view?.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
         }
     }
 
@@ -66,7 +66,7 @@ namespace AppCoreUI.Droid.Views.Feedback
         {
             var view = View?.FindViewById(Resource.Id.FeedbackTitle);
 
-            view?.SetAdaFocus(360, true);
+            view?.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
         }
     }
 
@@ -172,7 +172,7 @@ namespace AppCoreUI.Droid.Views.Feedback
         {
             var view = View?.FindViewById(Resource.Id.FeedbackTitle);
 
-            view?.SetAdaFocus(360, true);
+            view?.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
         }
     }
 
@@ -215,7 +215,7 @@ namespace AppCoreUI.Droid.Views.Feedback
                 default:
                     {
                         var view = View.FindViewById(Resource.Id.ButtonContainer);
-                        view?.SetAdaFocus(360, true);
+                        view?.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
                     }
                     break;
             }
@@ -270,7 +270,7 @@ namespace AppCoreUI.Droid.Views.Feedback
                 default:
                     {
                         var view = View.FindViewById(Resource.Id.ButtonContainer);
-                        view?.SetAdaFocus(360, true);
+                        view?.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
                     }
                     break;
             }

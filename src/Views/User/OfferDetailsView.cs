@@ -79,7 +79,7 @@ namespace AppCoreUI.Droid.Views.User {
                 button.DoubleSetAdaFocus();
             }
             else {
-                button.SetAdaFocus(360, true);
+                button.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
             }
         }
 

@@ -146,7 +146,7 @@ namespace AppCoreUI.Droid.Views.Vendor
                 return;
             }
 
-            removeMenuItem.SetAdaFocus(360, true);
+            removeMenuItem.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
         }
 
         void OnIncrementerValueChangeRequested(object sender, int requestedValue)

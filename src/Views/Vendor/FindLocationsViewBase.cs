@@ -59,11 +59,11 @@ namespace AppCoreUI.Droid.Views.Vendor
             // toolbar's search field.
             if (ViewModel.IsListVisible && _restaurantList?.Visibility == ViewStates.Visible)
             {
-                _restaurantList.SetAdaFocus(360, true);
+                _restaurantList.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
             }
             else if (ViewModel.IsMapVisible && _mellaniaMap != null && !_mellaniaMap.Restaurants.IsNullOrEmpty())
             {
-                _mellaniaMap.SetAdaFocus(360, true);
+                _mellaniaMap.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
             }
             else if (Activity.SupportFragmentManager.FindFragmentByTag(ToolbarFragmentTag) is FindLocationsToolbarFragment fragment)
             {
@@ -75,7 +75,7 @@ namespace AppCoreUI.Droid.Views.Vendor
         {
             if (ViewModel.IsMapVisible)
             {
-                _mellaniaMap.SetAdaFocus(360, true);
+                _mellaniaMap.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
             }
             else
             {
@@ -95,7 +95,7 @@ namespace AppCoreUI.Droid.Views.Vendor
                     return;
                 }
 
-                listItemView.SetAdaFocus(360, true);
+                listItemView.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
             }
         }
 
