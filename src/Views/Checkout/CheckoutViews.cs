@@ -547,10 +547,10 @@ namespace AppCoreUI.Droid.Views.Checkout
         {
             switch (focusId)
             {
-                case 1:
+                case PaymentOptionViewModelBase.FocusControl_Amount:
                     _payment.RequestFocus();
                     return;
-                case 2:
+                case PaymentOptionViewModelBase.FocusControl_AmountExceedsBalance:
                     _payment.RequestFocus();
                     return;
             }
