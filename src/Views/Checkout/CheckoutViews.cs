@@ -401,7 +401,7 @@ namespace AppCoreUI.Droid.Views.Checkout
             base.OnViewCreated(view, savedInstanceState);
             _customFieldsContainer = view.FindViewById<ViewGroup>(Resource.Id.CustomFieldsContainer);
 
-            AddFocusCommand(OnContinueCommandFinishedFinished, ViewModel.ContinueCommand);
+            AddFocusCommand(OnContinueCommandFinished, ViewModel.ContinueCommand);
         }
 
         protected override void OnLoadingComplete()
@@ -410,7 +410,7 @@ namespace AppCoreUI.Droid.Views.Checkout
             Title = GetLanguage("BasketCustomFields_Title");
         }
 
-        private void OnContinueCommandFinishedFinished(int errorIndex)
+        private void OnContinueCommandFinished(int errorIndex)
         {
             // errorIndex names the child of the fields container whose input failed; an
             // out-of-range index gives no EditText, and focus then goes to the button container.
