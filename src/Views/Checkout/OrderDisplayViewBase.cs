@@ -210,31 +210,31 @@ namespace AppCoreUI.Droid.Views.Checkout
 
         private void RegisterDialogEvents()
         {
-            var dialog = GetCreateAccountDialog();
-            if (dialog != null)
+            var createAccountDialog = GetCreateAccountDialog();
+            if (createAccountDialog != null)
             {
-                dialog.DialogButtonClicked += OnCreateAccountDialogButtonClicked;
+                createAccountDialog.DialogButtonClicked += OnCreateAccountDialogButtonClicked;
             }
 
-            var dialog2 = GetSaveFavoriteDialog();
-            if (dialog2 != null)
+            var saveFavoriteDialog = GetSaveFavoriteDialog();
+            if (saveFavoriteDialog != null)
             {
-                dialog2.DialogButtonClicked += OnSaveFavoriteDialogButtonClicked;
+                saveFavoriteDialog.DialogButtonClicked += OnSaveFavoriteDialogButtonClicked;
             }
         }
 
         private void UnregisterDialogEvents()
         {
-            var dialog = GetCreateAccountDialog();
-            if (dialog != null)
+            var createAccountDialog = GetCreateAccountDialog();
+            if (createAccountDialog != null)
             {
-                dialog.DialogButtonClicked -= OnCreateAccountDialogButtonClicked;
+                createAccountDialog.DialogButtonClicked -= OnCreateAccountDialogButtonClicked;
             }
 
-            var dialog2 = GetSaveFavoriteDialog();
-            if (dialog2 != null)
+            var saveFavoriteDialog = GetSaveFavoriteDialog();
+            if (saveFavoriteDialog != null)
             {
-                dialog2.DialogButtonClicked -= OnSaveFavoriteDialogButtonClicked;
+                saveFavoriteDialog.DialogButtonClicked -= OnSaveFavoriteDialogButtonClicked;
             }
         }
 
