@@ -238,7 +238,7 @@ namespace AppCoreUI.Droid.Views
 
                 // Example: with both a modal and a non-modal fragment present, only the modal one
                 // receives focus.
-                FragmentBase fragment = (FragmentBase)modalFragment ?? (FragmentBase)nonModalFragment;
+                FragmentBase fragment = modalFragment ?? nonModalFragment;
                 if (fragment != null)
                 {
                     fragment.SetInitialAdaFocus();

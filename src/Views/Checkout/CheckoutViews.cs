@@ -377,7 +377,7 @@ namespace AppCoreUI.Droid.Views.Checkout
 
         protected override int LayoutId => Resource.Layout.Checkout_OrderPlaced;
 
-        OrderPlacedViewModel ViewModel => ((OloFragmentBase)this).ViewModel as OrderPlacedViewModel;
+        OrderPlacedViewModel ViewModel => base.ViewModel as OrderPlacedViewModel;
 
         protected override void OnLoadingComplete()
         {

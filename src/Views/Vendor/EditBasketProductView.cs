@@ -134,7 +134,7 @@ namespace AppCoreUI.Droid.Views.Vendor
 
         void SetAdaFocusOnRemoveMenuItem(int unused)
         {
-            var activity = (Android.App.Activity)Activity;
+            var activity = Activity;
 			if (activity == null)
             {
                 return;
