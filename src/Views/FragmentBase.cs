@@ -236,8 +236,6 @@ namespace AppCoreUI.Droid.Views
         {
             base.OnStart();
 
-            var cType = this.GetType().FullName;
-
             // Delay because each time we sidebar backward it freezes. Currently believe this is caused by length of
             // validators applied to a particular set of view models. 
             Task.Delay(50).ContinueWith(_ =>
@@ -406,9 +404,8 @@ namespace AppCoreUI.Droid.Views
             // A null view captured here makes the focus action do nothing.
             AddFocusCommand(_ =>
             {
-                var targetView = view;
-                if (targetView == null) return;
-                targetView.SetAdaFocus();
+                if (view == null) return;
+                view.SetAdaFocus();
             }, commands);
         }
 
@@ -441,9 +438,8 @@ namespace AppCoreUI.Droid.Views
         {
             AddFocusCommand(_ =>
             {
-                var targetView = view;
-                if (targetView == null) return;
-                targetView.SetAdaFocus(focusDelay);
+                if (view == null) return;
+                view.SetAdaFocus(focusDelay);
             }, commands);
         }
 
