@@ -534,10 +534,10 @@ namespace AppCoreUI.Droid.Views
                 return;
             }
 
-            // Here h is derived from the view width and w from its height, and they are passed in
-            // that order as resizeBitmap's maxWidth and maxHeight.
-            var h = this.View.Width - Activity.DpToPx(32f); // Add some padding for larger phones.
-            var w = this.View.Height;
+            // Here maxWidth is derived from the view width and maxHeight from its height, and they
+            // are passed in that order to resizeBitmap.
+            var maxWidth = this.View.Width - Activity.DpToPx(32f); // Add some padding for larger phones.
+            var maxHeight = this.View.Height;
 
             var options = new BitmapFactory.Options();
             // Decoding with InJustDecodeBounds fills only OutWidth and OutHeight, so the full
@@ -549,8 +549,8 @@ namespace AppCoreUI.Droid.Views
             while (true)
             {
                 var sampleSize = options.InSampleSize * 2;
-                if (h >= options.OutWidth / sampleSize &&
-                    w >= options.OutHeight / sampleSize)
+                if (maxWidth >= options.OutWidth / sampleSize &&
+                    maxHeight >= options.OutHeight / sampleSize)
                 {
                     break;
                 }
@@ -561,7 +561,7 @@ namespace AppCoreUI.Droid.Views
             options.InJustDecodeBounds = false;
             var bitmap = BitmapFactory.DecodeResource(Resources, BottomImageResourceId, options);
 
-            bitmap = resizeBitmap(bitmap, h, w);
+            bitmap = resizeBitmap(bitmap, maxWidth, maxHeight);
 
             _bottomBackgroundImage = new BitmapDrawable(Resources, bitmap);
             _bottomBackgroundImage.Gravity = GravityFlags.Bottom | GravityFlags.CenterHorizontal;
