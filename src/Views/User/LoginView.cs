@@ -79,9 +79,9 @@ namespace AppCoreUI.Droid.Views.User
             icon.SetLegacyTint(new Color(button.TextColors.DefaultColor));
             button.SetCompoundDrawablesWithIntrinsicBounds(icon, null, null, null);
 
-            var fontSize = Android.Content.Res.Resources.System.Configuration.FontScale;
+            var fontScale = Android.Content.Res.Resources.System.Configuration.FontScale;
             // When the system font scale is above 1, the accessible label text is used.
-            button.Text = GetLanguage(fontSize > 1 ? "Login_LoginWithProviderLabelAccessible" : "Login_LoginWithProviderLabel", provider);
+            button.Text = GetLanguage(fontScale > 1 ? "Login_LoginWithProviderLabelAccessible" : "Login_LoginWithProviderLabel", provider);
             button.Click += OnExternalAuthButtonClicked;
             // The dictionary maps each button back to its provider for the click handler and lets
             // OnDestroyView detach every handler.
