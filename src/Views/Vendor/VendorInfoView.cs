@@ -121,12 +121,12 @@ namespace AppCoreUI.Droid.Views.Vendor
             // Single throws if Hours has no calendar, or more than one, of this type. This holds
             // for toggle clicks because only types found in Hours get a handler.
             var hoursSummary = ViewModel.Hours.Single(cal => cal.Type == type);
-            foreach (var column in hoursSummary.Days)
+            foreach (var day in hoursSummary.Days)
             {
                 // One inflated row per day. The day's hour ranges are stacked on separate lines.
                 var view = this.BindingInflate(AppCoreUI.DroidResources.Resource.Layout.Vendor_Info_WorkingHours, null);
-                view.FindViewById<TextView>(AppCoreUI.DroidResources.Resource.Id.Day).Text = column.Key.ToString();
-                view.FindViewById<TextView>(AppCoreUI.DroidResources.Resource.Id.Hours).Text = string.Join(Environment.NewLine, column.Value);
+                view.FindViewById<TextView>(AppCoreUI.DroidResources.Resource.Id.Day).Text = day.Key.ToString();
+                view.FindViewById<TextView>(AppCoreUI.DroidResources.Resource.Id.Hours).Text = string.Join(Environment.NewLine, day.Value);
                 _hoursContainer.AddView(view);
             }
         }
@@ -163,10 +163,10 @@ namespace AppCoreUI.Droid.Views.Vendor
                 _indicator.Visibility = _selected ? ViewStates.Visible : ViewStates.Invisible;
             }
 
-            public CalendarToggleHolder(RelativeLayout container, TextView toggle, View indicator, CalendarType calendarType, IMvxLanguageBinder languange)
+            public CalendarToggleHolder(RelativeLayout container, TextView toggle, View indicator, CalendarType calendarType, IMvxLanguageBinder language)
             {
                 _toggle = toggle;
-                _language = languange;
+                _language = language;
                 _toggle.Click += OnClick;
 
                 _indicator = indicator;
