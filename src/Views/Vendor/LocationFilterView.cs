@@ -81,8 +81,7 @@ namespace AppCoreUI.Droid.Views.Vendor
 		/// </summary>
 		public int LayoutForPosition(int position)
 		{
-			var itemCount = _adapter.ItemCount;
-			return position == itemCount - 1
+			return position == _adapter.ItemCount - 1
 				? _footerLayoutId
 				: Resource.Layout.Vendor_LocationFilterItem;
 		}

@@ -51,10 +51,9 @@ namespace AppCoreUI.Droid.Views.Vendor
                 var ft = ChildFragmentManager.BeginTransaction();
                 ft.Add(AppCoreUI.DroidResources.Resource.Id.FrameLayoutMap, supportMapFragment);
                 ft.Commit();
-                var myHandler = new Handler();
                 // Commit is asynchronous, so GetMapAsync is posted to run after the transaction
                 // rather than on a fragment not yet attached.
-                myHandler.Post(() =>
+                new Handler().Post(() =>
                 {
                     supportMapFragment.GetMapAsync(this);
                 });
