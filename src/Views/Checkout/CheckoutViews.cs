@@ -287,7 +287,7 @@ namespace AppCoreUI.Droid.Views.Checkout
 
             AddFocusCommand(_ =>
             {
-                wantedTimeContainer.SetAdaFocus(360);
+                wantedTimeContainer.SetAdaFocus(NativeAdaFocusDelayMilliseconds);
             }, ViewModel.SetTimeWantedCommand);
 
             AddFocusCommand(_ =>
@@ -297,7 +297,7 @@ namespace AppCoreUI.Droid.Views.Checkout
 
             AddFocusCommand(_ =>
             {
-                checkInTutorial.SetAdaFocus(360);
+                checkInTutorial.SetAdaFocus(NativeAdaFocusDelayMilliseconds);
             }, ViewModel.ManualFireTutorialCommand);
 
             AddFocusCommand(OnDeleteAddressCommandFinished, ViewModel.DeleteDeliveryAddressCommand);
@@ -377,7 +377,7 @@ namespace AppCoreUI.Droid.Views.Checkout
 
         protected override int LayoutId => Resource.Layout.Checkout_OrderPlaced;
 
-        OrderPlacedViewModel ViewModel => ((OloFragmentBase)this).ViewModel as OrderPlacedViewModel;
+        OrderPlacedViewModel ViewModel => base.ViewModel as OrderPlacedViewModel;
 
         protected override void OnLoadingComplete()
         {
@@ -401,7 +401,7 @@ namespace AppCoreUI.Droid.Views.Checkout
             base.OnViewCreated(view, savedInstanceState);
             _customFieldsContainer = view.FindViewById<ViewGroup>(Resource.Id.CustomFieldsContainer);
 
-            AddFocusCommand(OnContinueCommandFinishedFinished, ViewModel.ContinueCommand);
+            AddFocusCommand(OnContinueCommandFinished, ViewModel.ContinueCommand);
         }
 
         protected override void OnLoadingComplete()
@@ -410,7 +410,7 @@ namespace AppCoreUI.Droid.Views.Checkout
             Title = GetLanguage("BasketCustomFields_Title");
         }
 
-        private void OnContinueCommandFinishedFinished(int errorIndex)
+        private void OnContinueCommandFinished(int errorIndex)
         {
             // errorIndex names the child of the fields container whose input failed; an
             // out-of-range index gives no EditText, and focus then goes to the button container.
@@ -547,10 +547,10 @@ namespace AppCoreUI.Droid.Views.Checkout
         {
             switch (focusId)
             {
-                case 1:
+                case PaymentOptionViewModelBase.FocusControl_Amount:
                     _payment.RequestFocus();
                     return;
-                case 2:
+                case PaymentOptionViewModelBase.FocusControl_AmountExceedsBalance:
                     _payment.RequestFocus();
                     return;
             }

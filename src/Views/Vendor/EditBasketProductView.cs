@@ -134,7 +134,7 @@ namespace AppCoreUI.Droid.Views.Vendor
 
         void SetAdaFocusOnRemoveMenuItem(int unused)
         {
-            var activity = (Android.App.Activity)Activity;
+            var activity = Activity;
 			if (activity == null)
             {
                 return;
@@ -146,7 +146,7 @@ namespace AppCoreUI.Droid.Views.Vendor
                 return;
             }
 
-            removeMenuItem.SetAdaFocus(360, true);
+            removeMenuItem.SetAdaFocus(NativeAdaFocusDelayMilliseconds, true);
         }
 
         void OnIncrementerValueChangeRequested(object sender, int requestedValue)
