@@ -35,7 +35,7 @@ namespace AppCoreUI.Droid
         /// null whenever no fragment has this tag.
         /// </summary>
         private const string ModalContainerFragmentTag = "ModalContainerFragment";
-        private const int DrawerGravity = 8388611;
+        private const int DrawerGravity = (int)GravityFlags.Start;
 
         private readonly IMvxViewModelLoader _viewModelLoader;
         private readonly IFragmentTypeLookup _fragmentTypeLookup;
