@@ -252,9 +252,9 @@ namespace AppCoreUI.Droid.Adapters
                 viewHolder.RequestLayout();
             }
 
-            // Passes 8 (section header) and 2 (footer) as the row types the base treats specially
+            // Passes the section header and footer as the row types the base treats specially
             // when placing dividers.
-            SetOptionDivider(holder, position, 8, 2);
+            SetOptionDivider(holder, position, LayoutTypeSectionHeader, LayoutTypeFooter);
         }
 
         protected override View InflateViewForHolder(ViewGroup parent, int viewType,
@@ -357,8 +357,8 @@ namespace AppCoreUI.Droid.Adapters
                 }
             }
 
-	        // Equals MaximumColumnCount: full width.
-	        return 2;
+	        // Full width.
+	        return MaximumColumnCount;
         }
 
         #endregion
