@@ -32,7 +32,7 @@ namespace AppCoreUI.Droid.Adapters
     public class OptionGroupRecyclerAdapter : OptionGroupRecyclerAdapterBase, ISpannableAdapter
     {
         private const int MaximumColumnCount = 2;
-        private const int TwoColumnSpan = 1;
+        private const int SingleColumnSpan = 1;
 
         private const int LayoutTypeHeader = 1;
         private const int LayoutTypeFooter = 2;
@@ -353,7 +353,7 @@ namespace AppCoreUI.Droid.Adapters
             {
                 if (displayTypeOption.Style == DisplayStyle.ImageList || displayTypeOption.Style == DisplayStyle.TextGrid)
                 {
-                    return TwoColumnSpan;
+                    return SingleColumnSpan;
                 }
             }
 
