@@ -84,7 +84,7 @@ namespace AppCoreUI.Droid.Binding
                             ? SecondPosition 
                             : ThirdPosition;
 
-            for (var i = lastPosition; i > 0; i--)
+            for (var i = lastPosition; i > FirstPosition; i--)
             {
                 var view = View.GetChildAt(i - 1);
                 View.RemoveView(view);
@@ -107,17 +107,17 @@ namespace AppCoreUI.Droid.Binding
                             : ThirdPosition;
 
             // Coming from Right: the middle child goes to the end.
-            if (viewPosition > 1)
+            if (viewPosition > SecondPosition)
             {
                 var midView = View.GetChildAt(viewPosition - 1);
                 View.RemoveView(midView);
-                View.AddView(midView, 2);
+                View.AddView(midView, ThirdPosition);
             }
-            else if (viewPosition < 1)
+            else if (viewPosition < SecondPosition)
             {
                 var midView = View.GetChildAt(viewPosition + 1);
                 View.RemoveView(midView);
-                View.AddView(midView, 0);
+                View.AddView(midView, FirstPosition);
             }
             
             View.RequestLayout();
@@ -136,7 +136,7 @@ namespace AppCoreUI.Droid.Binding
                             ? FirstPosition 
                             : SecondPosition;
 
-            for (var i = firstPosition; i < 2; i++)
+            for (var i = firstPosition; i < ThirdPosition; i++)
             {
                 var view = View.GetChildAt(i + 1);
                 View.RemoveView(view);
