@@ -81,11 +81,11 @@ namespace AppCoreUI.Droid
 
 			// Creates the fragment if Initialize could not; an existing one is kept.
 			CreateDialog();
-			LoadingIndicatorFragment _dialog = GetDialog();
+			LoadingIndicatorFragment dialog = GetDialog();
 			// The transition must begin before the visibility changes below so the fade captures
 			// the start and end states.
 			TransitionManager.BeginDelayedTransition(_loadingRoot, GetModalTransition());
-			_dialog.Label = message;
+			dialog.Label = message;
 
 			if (!IsShowing)
 			{
@@ -191,13 +191,13 @@ namespace AppCoreUI.Droid
 				return;
             }
 
-			LoadingIndicatorFragment _dialog;
-			_dialog = _activity.SupportFragmentManager.FindFragmentByTag(LoadingIndicatorDialogTag) as LoadingIndicatorFragment;
-			if (_dialog == null)
+			LoadingIndicatorFragment dialog;
+			dialog = _activity.SupportFragmentManager.FindFragmentByTag(LoadingIndicatorDialogTag) as LoadingIndicatorFragment;
+			if (dialog == null)
 			{
-				_dialog = new LoadingIndicatorFragment();
+				dialog = new LoadingIndicatorFragment();
 				var transaction = _activity.SupportFragmentManager.BeginTransaction();
-				transaction.Add(Resource.Id.LoadingContainer, _dialog, LoadingIndicatorDialogTag);
+				transaction.Add(Resource.Id.LoadingContainer, dialog, LoadingIndicatorDialogTag);
 				transaction.Commit();
 				_activity.SupportFragmentManager.ExecutePendingTransactions();
 			}
