@@ -7,9 +7,9 @@ namespace AppCoreUI.Droid.Binding
 {
     public class AdaViewBinding : MvxAndroidTargetBinding
     {
-        private View ViewGroup => Target as View;
+        private View View => Target as View;
 
-        public AdaViewBinding(View viewGroup) : base(viewGroup)
+        public AdaViewBinding(View view) : base(view)
         {
         }
 
@@ -21,7 +21,7 @@ namespace AppCoreUI.Droid.Binding
         /// </summary>
         protected override void SetValueImpl(object target, object value)
         {
-            ViewGroup.SetAccessibilityDelegate(new ViewAccessibilityDelegate(null));
+            View.SetAccessibilityDelegate(new ViewAccessibilityDelegate(null));
         }
     }
 }
