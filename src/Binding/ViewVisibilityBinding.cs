@@ -39,10 +39,10 @@ namespace AppCoreUI.Droid.Binding
 
             if (ShouldAnnounce(previousState, newState, GetAdaAnnounceKey()))
             {
-                string strSysVoice = newState == ViewStates.Visible ? "Ada_ViewVisibilityChange_Visible" : "Ada_ViewVisibilityChange_Hidden";
+                string fallbackTextKey = newState == ViewStates.Visible ? "Ada_ViewVisibilityChange_Visible" : "Ada_ViewVisibilityChange_Hidden";
                 // The tag key is looked up in the language binder, with the generic visible or
                 // hidden text as fallback.
-                Mvx.Resolve<IAccessibilityManager>().Announcement(_language.GetText(GetAdaAnnounceKey(), _language.GetText(strSysVoice)));
+                Mvx.Resolve<IAccessibilityManager>().Announcement(_language.GetText(GetAdaAnnounceKey(), _language.GetText(fallbackTextKey)));
             }
 
             View.Visibility = newState;
