@@ -29,7 +29,7 @@ namespace AppCoreUI.Droid.Extensions
 
             // Adding 0.5 before the int cast rounds to the nearest pixel. For example, 10 dp at
             // density 2.625 gives 26.25 + 0.5 = 26.75, which becomes 26.
-            return (int) (dp * ((float) metrics.Density) + 0.5);
+            return (int) (dp * metrics.Density + 0.5);
         }
 
         public static Color GetThemeColor(this Context context, int themeAttribute)

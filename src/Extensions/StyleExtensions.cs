@@ -93,7 +93,7 @@ namespace AppCoreUI.Droid.Extensions
             }
 
             // The current bold or italic style is kept when the font face is swapped.
-            var style = (TypefaceStyle)(textView.Typeface?.Style ?? TypefaceStyle.Normal);
+            var style = textView.Typeface?.Style ?? TypefaceStyle.Normal;
             textView.SetTypeface(context.Assets.GetTypefaceWithCaching(fontFace), style);
         }
 
@@ -250,7 +250,7 @@ namespace AppCoreUI.Droid.Extensions
                 textColor,       // Normal
             };
 
-            textView.JavaCast<TextView>().SetTextColor(new ColorStateList(states, colors));
+            textView.SetTextColor(new ColorStateList(states, colors));
         }
 
         /// <summary>
