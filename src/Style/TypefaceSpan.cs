@@ -42,7 +42,7 @@ namespace AppCoreUI.Droid.Style {
                 paint.SetTypeface(OloApp.AppContext.Assets.GetTypefaceWithCaching(_fontPath));
 
             if(_fontSize != DEFAULT_FONT_SIZE)
-                paint.TextSize = (float)_fontSize;
+                paint.TextSize = _fontSize;
 
             paint.Flags = paint.Flags | PaintFlags.SubpixelText;
         }
