@@ -281,7 +281,7 @@ namespace AppCoreUI.Droid.Extensions
             // window for the hide to apply.
             InputMethodManager inputManager = (InputMethodManager)view.Context.GetSystemService(Context.InputMethodService);
             
-            inputManager.HideSoftInputFromWindow(view.WindowToken, 0);
+            inputManager.HideSoftInputFromWindow(view.WindowToken, HideSoftInputFlags.None);
         }
 
         /// <summary>
