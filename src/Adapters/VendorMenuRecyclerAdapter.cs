@@ -164,11 +164,9 @@ namespace AppCoreUI.Droid.Adapters
             var layoutType = GetItemViewType(position);
 
             // Header and footer span the whole row so they stay full width in the grid.
-            var span = layoutType == LayoutTypeHeader || layoutType == LayoutTypeFooter
+            return layoutType == LayoutTypeHeader || layoutType == LayoutTypeFooter
                 ? MaxColumnCount
                 : SingleColumnSpan;
-
-            return span;
         }
 	}
 }
