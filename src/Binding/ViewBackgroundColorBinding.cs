@@ -24,8 +24,7 @@ namespace AppCoreUI.Droid.Binding
 
         protected override void SetValueImpl(object target, object value)
         {
-            var setColor = (Color)value;
-            View.SetBackgroundColor(setColor);
+            View.SetBackgroundColor((Color)value);
         }
     }
 }
