@@ -32,7 +32,7 @@ namespace AppCoreUI.Droid.Adapters
     public class OptionGroupRecyclerAdapter : OptionGroupRecyclerAdapterBase, ISpannableAdapter
     {
         private const int MaximumColumnCount = 2;
-        private const int TwoColumnSpan = 1;
+        private const int SingleColumnSpan = 1;
 
         private const int LayoutTypeHeader = 1;
         private const int LayoutTypeFooter = 2;
@@ -252,9 +252,9 @@ namespace AppCoreUI.Droid.Adapters
                 viewHolder.RequestLayout();
             }
 
-            // Passes 8 (section header) and 2 (footer) as the row types the base treats specially
+            // Passes the section header and footer as the row types the base treats specially
             // when placing dividers.
-            SetOptionDivider(holder, position, 8, 2);
+            SetOptionDivider(holder, position, LayoutTypeSectionHeader, LayoutTypeFooter);
         }
 
         protected override View InflateViewForHolder(ViewGroup parent, int viewType,
@@ -353,12 +353,12 @@ namespace AppCoreUI.Droid.Adapters
             {
                 if (displayTypeOption.Style == DisplayStyle.ImageList || displayTypeOption.Style == DisplayStyle.TextGrid)
                 {
-                    return TwoColumnSpan;
+                    return SingleColumnSpan;
                 }
             }
 
-	        // Equals MaximumColumnCount: full width.
-	        return 2;
+	        // Full width.
+	        return MaximumColumnCount;
         }
 
         #endregion
