@@ -105,7 +105,7 @@ namespace AppCoreUI.Droid.Views
         // because the wrapper is attached before any other activity code runs.
         protected override void AttachBaseContext(Context @base)
         {
-            base.AttachBaseContext(MvvmCross.Binding.Droid.Views.MvxContextWrapper.Wrap(@base, this));
+            base.AttachBaseContext(MvvmCrossCompat.OloContextWrapper.Wrap(@base, this));
         }
 
         protected override void OnCreate(Bundle bundle)
