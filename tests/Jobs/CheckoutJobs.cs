@@ -19,6 +19,12 @@ namespace Tests.Jobs
             "tap ContinueButton", "tap VendorMenuList#3", "tap CategoryList#0", "tap ContinueButton", "menu ShowCurrentBasket",
         };
 
+        /// <summary>
+        /// Opens the second restaurant's time choice and picks tomorrow's date, so a time typed next is still open whatever the hour the tests run at.
+        /// </summary>
+        internal static string[] ScheduleForTomorrow =>
+            new[] { "tap Restaurantlist#1", "tap WantedTimeContainer", "tap Schedule for later", "type DatePicker " + System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") };
+
         private static readonly string[] GuestDetails =
         {
             "tap ButtonContainer", "tap Continue", "tap GuestCheckout", "type FirstName Ann", "type LastName Lee", "type Email ann@example.com",
@@ -66,8 +72,8 @@ namespace Tests.Jobs
         public void OrderSetupCarriesALaterTimeAndANewDeliveryAddressToTheBasket()
         {
             using var app = OrderingJobs.Search("Madison");
-            app.Run("tap Restaurantlist#1", "tap WantedTimeContainer", "tap Schedule for later", "type DatePicker " + System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"),
-                "type TimePicker 12:00", "tap OK", "tap DeliveryModeContainer", "tap Delivery", "type StreetAddress 12 Main St", "type City Madison",
+            app.Run(ScheduleForTomorrow);
+            app.Run("type TimePicker 12:00", "tap OK", "tap DeliveryModeContainer", "tap Delivery", "type StreetAddress 12 Main St", "type City Madison",
                 "type Zip 53703", "tap ButtonContainer", "menu ShowCurrentBasket");
             app.Shows("#DeliveryModeDescription \"Delivery\"", "#DeliveryAddressDescription \"12 Main St\"", "at 12:00 PM\"");
         }

@@ -62,7 +62,7 @@ namespace Tests.Rules
         public void TimePickerDescribesTheTimeOnTheMainThread()
         {
             using var app = OrderingJobs.Search("Madison");
-            app.Run("tap Restaurantlist#1", "tap WantedTimeContainer", "tap Schedule for later", "type DatePicker " + System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
+            app.Run(CheckoutJobs.ScheduleForTomorrow);
             var dialog = (DialogFragment)((FragmentActivity)app.Phone.TopActivity).SupportFragmentManager.FindFragmentByTag("DateTimeDialog");
             var picker = dialog.Dialog.FindViewById<OloTimePicker>(Resource.Id.TimePicker);
             var before = picker.ContentDescription;

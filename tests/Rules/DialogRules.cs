@@ -38,8 +38,8 @@ namespace Tests.Rules
         public void CancelOnTheTimeChoiceKeepsTheLaterTimeWithoutAskingForIt()
         {
             using var app = OrderingJobs.Search("Madison");
-            app.Run("tap Restaurantlist#1", "tap WantedTimeContainer", "tap Schedule for later", "type DatePicker " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"),
-                "type TimePicker 12:00", "tap OK", "tap WantedTimeContainer", "tap Cancel");
+            app.Run(CheckoutJobs.ScheduleForTomorrow);
+            app.Run("type TimePicker 12:00", "tap OK", "tap WantedTimeContainer", "tap Cancel");
             app.Lacks("#TimePicker");
             app.Shows("12:00 PM\"");
         }
